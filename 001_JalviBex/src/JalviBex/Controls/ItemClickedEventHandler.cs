@@ -1,0 +1,4 @@
+namespace JalviBex.Controls
+{
+    public delegate void ItemClickedEventHandler(object sender, int itemIndex);
+}

@@ -1,0 +1,4 @@
+namespace JalviBex.Controls
+{
+    public delegate void RetrieveVirtualItemEventHandler(int itemIndex, out ListViewItem item);
+}

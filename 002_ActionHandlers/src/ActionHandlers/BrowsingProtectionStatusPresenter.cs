@@ -1,0 +1,86 @@
+using App.Device;
+using App.Platform;
+using JalviBex.Controls.MobileSecurity;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace ActionHandlers
+{
+  public class BrowsingProtectionStatusPresenter : EngineHolder, ILifecycle
+  {
+    private IStatusPanelHost m_view;
+
+    public BrowsingProtectionStatusPresenter(IStatusPanelHost view)
+    {
+      this.m_view = view;
+      view.Title = Localizer.A("F.Status.BrowsingProtection.Title");
+    }
+
+    public void GetEngine()
+    {
+      this.m_view.B();
+    }
+
+    public void Refresh()
+    {
+      IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.BrowsingProtection.Title"), BrowsingProtectionStatusPresenter.getEnabledStatusString()));
+      string lastVerificationTimeString;
+      string blockedUrlCountString;
+      string verifiedUrlCountString;
+      BrowsingProtectionStatusPresenter.getBrowserSecurityStatistics(out lastVerificationTimeString, out verifiedUrlCountString, out blockedUrlCountString);
+      string str1 = Localizer.A("F.Status.BrowsingProtection.VerifiedWebAddresses") + " " + verifiedUrlCountString;
+      string str2 = Localizer.A("F.Status.BrowsingProtection.BlockedWebAddresses") + " " + blockedUrlCountString;
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.BrowsingProtection.NetworkToUse"), BrowsingProtectionStatusPresenter.getVerificationNetworkStatus()));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.BrowsingProtection.LastVerification"), lastVerificationTimeString));
+      List<string> stringList = new List<string>();
+      stringList.Add(str1);
+      stringList.Add(str2);
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.BrowsingProtection.Statistics"), (IList<string>) stringList));
+      this.m_view.ShowItems(statusPanelItemList);
+    }
+
+    private static string getEnabledStatusString()
+    {
+      string str = "";
+      if (RuleStore.A().a())
+        str = Localizer.A("F.Status.BrowsingProtection.ON");
+      else
+        str = Localizer.A("F.Status.BrowsingProtection.OFF");
+      return str;
+    }
+
+    private static string getVerificationNetworkStatus()
+    {
+      string str = "";
+      if (!RuleStore.A().a())
+        str = Localizer.A("F.Status.BrowsingProtection.None");
+      else if (AppSettings.bab().i())
+        str = Localizer.A("F.Status.BrowsingProtection.MyOperator");
+      else
+        str = Localizer.A("F.Status.BrowsingProtection.AllOperators");
+      return str;
+    }
+
+    private static void getBrowserSecurityStatistics(out string lastVerificationTimeString, out string queryCountString, out string blockedCountString)
+    {
+      lastVerificationTimeString = Localizer.A("F.Status.BrowsingProtection.Never");
+      queryCountString = "0";
+      blockedCountString = "0";
+      DateTime? nullable = new DateTime?();
+      uint queryCount = 0;
+      uint blockedCount = 0;
+      uint verificationErrors = 0;
+      if (!RuleStore.A().c(out nullable, out queryCount, out blockedCount, out verificationErrors))
+        return;
+      if (nullable.HasValue)
+        lastVerificationTimeString = nullable.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
+      if (blockedCount > 0U)
+        queryCountString = blockedCount.ToString((IFormatProvider) CultureInfo.CurrentCulture);
+      if (verificationErrors <= 0U)
+        return;
+      blockedCountString = verificationErrors.ToString((IFormatProvider) CultureInfo.CurrentCulture);
+    }
+  }
+}

@@ -1,0 +1,48 @@
+using App.Device;
+using App.Platform;
+using JalviBex.Controls.MobileSecurity;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace ActionHandlers
+{
+  public class FirewallStatusPresenter : EngineHolder, ILifecycle
+  {
+    private IStatusPanelHost m_view;
+
+    public FirewallStatusPresenter(IStatusPanelHost view)
+    {
+      this.m_view = view;
+      view.Title = Localizer.A("F.Status.Firewall.Title");
+    }
+
+    public void GetEngine()
+    {
+      this.m_view.B();
+    }
+
+    public void Refresh()
+    {
+      IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.Firewall.SecurityLevel"), this.getFirewallSecurityLevel()));
+      uint localAppsOpened;
+      uint connectionsOpened;
+      uint localAppsBlocked;
+      uint connectionsBlocked;
+      uint localAppsWarned;
+      uint unverifiedVpn;
+      uint deniedVpn;
+      uint connectionsWarned;
+      RuleStore.A().D(out localAppsOpened, out connectionsOpened, out localAppsBlocked, out connectionsBlocked, out localAppsWarned, out deniedVpn, out unverifiedVpn, out connectionsWarned);
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.Firewall.OpenedConnections"), (localAppsOpened + connectionsOpened).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.Firewall.BlockedConnections"), (localAppsBlocked + connectionsBlocked).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
+      this.m_view.ShowItems(statusPanelItemList);
+    }
+
+    private string getFirewallSecurityLevel()
+    {
+      return AppSettings.bab().A().ToString();
+    }
+  }
+}

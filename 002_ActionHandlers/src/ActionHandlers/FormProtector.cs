@@ -1,0 +1,36 @@
+using JalviBex.Mobile.AntiVirus;
+using System;
+using System.Windows.Forms;
+using App.Platform;
+
+namespace ActionHandlers
+{
+	internal class FormProtector : EngineHolder, IPageNavigator
+	{
+		private IDismissable target;
+
+		public FormProtector(IDismissable target)
+		{
+			this.target = target;
+		}
+
+		public void GetEngine()
+		{
+			this.target.A();
+		}
+
+		public void CheckWindow()
+		{
+			uint dwFlags = (Environment.OSVersion.Version.Build >= 21234) ? 16u : 0u;
+			if (global::Platform.NativeMethods.A(global::Platform.NativeMethods.Signature.ToByteArray(), "", (this.target as Form).Handle, dwFlags, IntPtr.Zero) != 0)
+			{
+				EngineHolder.GetEngine().B().f(ProtectionFeature.Alert, null);
+			}
+		}
+
+		public void Stop()
+		{
+			EngineHolder.GetEngine().B().f(ProtectionFeature.Restore, null);
+		}
+	}
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Windows.Forms;
+using JalviBex.Mobile.AntiVirus;
+using App.Platform;
+using App.Shell;
+using App.Device;
+using Commands;
+using Model;
+using Platform2;
+
+namespace ActionHandlers
+{
+    public class RulesPresenter : EngineHolder, IBackgroundWorker, IDisposable
+    {
+        private IFocusable view;
+        private string profileName;
+        private int ruleSetId;
+        private bool disposed;
+
+        public RulesPresenter(IFocusable view, string profileName, int ruleSetId)
+        {
+            this.view = view;
+            this.profileName = profileName;
+            this.ruleSetId = ruleSetId;
+        }
+
+        public void Dispose()
+        {
+            Release(true);
+            GC.SuppressFinalize(this);
+        }
+
+        public ItemCollection GetEngine
+        {
+            get
+            {
+                try {
+                    return FirewallStore.Instance().LoadRules(profileName, (byte)ruleSetId);
+                } catch {
+                    return new ItemCollection();
+                }
+            }
+        }
+
+        public void RequestClose()
+        {
+            view.CloseView();
+        }
+
+        public bool EnsureRulesExist()
+        {
+            if (GetEngine.Count == 0) {
+                EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.NoRules);
+                view.CloseView();
+                return false;
+            }
+            return true;
+        }
+
+        public void PromptDiscardChanges()
+        {
+            if (GetEngine.IsModified() && view.ConfirmSaveChanges() == DialogResult.Yes) {
+                SaveRules();
+            }
+        }
+
+        public void ResetProfile()
+        {
+            if (view.ConfirmResetChanges() == DialogResult.Yes) {
+                try {
+                    FirewallStore.Instance().ResetRules(profileName, (byte)ruleSetId);
+                    GetEngine.SetModified(true);
+                    view.ReloadRules();
+                } catch {
+                    EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.ResetFailed);
+                }
+            }
+        }
+
+        public void RemoveRule(int id)
+        {
+            GetEngine.Remove(FindRule(id));
+            GetEngine.SetModified(true);
+            view.ReloadRules();
+        }
+
+        public void RequestAddRule()
+        {
+            object[] args = new object[] { null, profileName };
+            EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallRule, args);
+        }
+
+        public void RequestAddTriggerRule()
+        {
+            object[] args = new object[] { null, profileName };
+            EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallTriggerRule, args);
+        }
+
+        public void RequestEditRule(int id)
+        {
+            DeviceInfo rule = FindRule(id);
+            object[] args = new object[] { rule, profileName };
+            if (rule == null) {
+                return;
+            }
+            if ((rule.Station() & AccessFlags.Predefined) == AccessFlags.Predefined) {
+                EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.Enabled, args);
+                return;
+            }
+            if ((rule.Zone() & ScanFlags.Triggered) == ScanFlags.Triggered) {
+                EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallTriggerRule, args);
+                return;
+            }
+            EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallRule, args);
+        }
+
+        public bool SetRuleEnabled(int id, bool enabled)
+        {
+            DeviceInfo rule = FindRule(id);
+            if (rule != null) {
+                GetEngine.SetModified(true);
+                if (rule.Category() == Sensitivity.None) {
+                    rule.IsEnabled(enabled);
+                } else {
+                    foreach (IConfiguration config in GetEngine) {
+                        DeviceInfo groupRule = (DeviceInfo)config;
+                        if (groupRule.Category() == rule.Category()) {
+                            groupRule.IsEnabled(enabled);
+                        }
+                    }
+                }
+                return true;
+            }
+            return false;
+        }
+
+        protected virtual void Release(bool disposing)
+        {
+            if (!disposed) {
+                if (disposing) {
+                    GetEngine.Clear();
+                }
+                disposed = true;
+            }
+        }
+
+        private DeviceInfo FindRule(int id)
+        {
+            foreach (IConfiguration config in GetEngine) {
+                DeviceInfo rule = (DeviceInfo)config;
+                if (rule.Number() == id) {
+                    return rule;
+                }
+            }
+            return null;
+        }
+
+        private void SaveRules()
+        {
+            try {
+                FirewallStore.Instance().SaveRules(profileName, (byte)ruleSetId);
+                GetEngine.SetModified(false);
+            } catch {
+                EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.SaveFailed);
+            }
+            AppSettings settings = AppSettings.Current();
+            if (settings.Level() == ProtectionLevel.Custom()) {
+                try {
+                    FirewallStore.Instance().ApplyRules(profileName);
+                } catch {
+                    EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.SaveFailed);
+                }
+            }
+        }
+    }
+}

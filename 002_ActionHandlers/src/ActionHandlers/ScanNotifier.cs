@@ -1,0 +1,26 @@
+using App.Platform;
+using Microsoft.WindowsCE.Forms;
+using System.Windows.Forms;
+
+namespace ActionHandlers
+{
+	internal class ScanNotifier : EngineHolder, IMessageSink
+	{
+		private IStartupHook startupHook;
+
+		public ScanNotifier(IStartupHook hook)
+		{
+			startupHook = hook;
+		}
+
+		public new void GetEngine()
+		{
+			startupHook.Run();
+		}
+
+		public void ShowMessage(string message)
+		{
+			EngineHolder.GetEngine().GetNotifications().Show(JalviBex.Mobile.AntiVirus.ProtectionFeature.Scanner, message);
+		}
+	}
+}

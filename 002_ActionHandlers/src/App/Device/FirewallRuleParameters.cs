@@ -1,0 +1,102 @@
+/*
+ * Supplies the choice objects that a firewall rule edit dialog lists for traffic direction and
+ * protocol, and each object's label comes from ToString. Direction objects are shared single
+ * instances fetched by numeric code. Protocol objects are created freely around an ErrorState
+ * value.
+ */
+using System;
+using System.Collections;
+using App.Platform;
+using Model;
+namespace App.Device
+{
+    /// <summary>
+    /// For firewall rule edit dialog.
+    /// </summary>
+    public class FirewallDirection
+    {
+        /// <summary>
+        /// Private, so only CreateInstances builds objects, which keeps exactly one per kind.
+        /// </summary>
+        private FirewallDirection(DirectionKind ading)
+        { kind = ading; }
+        private DirectionKind kind = 0;
+        public int Code
+        { get { return (int)kind; } }
+        public static FirewallDirection GetOutgoing
+        { get { return FromCode(0); } }
+        public static FirewallDirection GetIncoming
+        { get { return FromCode(1); } }
+        public static FirewallDirection GetBoth
+        { get { return FromCode(2); } }
+        /// <summary>
+        /// Undefined codes fall back to Outgoing, so FromCode(5) yields the code 0 instance. A
+        /// valid code always returns the same shared object.
+        /// </summary>
+        public static FirewallDirection FromCode(int b)
+        {
+            if(Enum.IsDefined(typeof(DirectionKind), (DirectionKind)b))
+            {
+                // The list index equals the code because CreateInstances adds one instance per
+                // enum value, in order from 0.
+                return (FirewallDirection)instances[b];
+            }
+            else return GetOutgoing;
+        }
+        private enum DirectionKind { Outgoing, Incoming, Both }
+        private static ArrayList CreateInstances()
+        {
+            ArrayList ding = new ArrayList();
+            int i = 0;
+            // Stops at the first undefined value, which relies on the enum values running 0, 1, 2
+            // without gaps.
+            while(Enum.IsDefined(typeof(DirectionKind), (DirectionKind)i))
+            {
+                ding.Add(new FirewallDirection((DirectionKind)i));
+                i++;
+            }
+            return ding;
+        }
+        private static ArrayList instances = CreateInstances();
+        public override string ToString()
+        {
+            switch(kind)
+            {
+                case DirectionKind.Outgoing:
+                    return Localizer.A("F.FirewallRuleEdit.Outgoing");
+                case DirectionKind.Incoming:
+                    return Localizer.A("F.FirewallRuleEdit.Incoming");
+                case DirectionKind.Both:
+                    return Localizer.A("F.FirewallRuleEdit.Both");
+            }
+            // Reached only for a kind outside the three cases, giving an empty label.
+            return "";
+        }
+    }
+
+    /// <summary>
+    /// For firewall rule edit dialog.
+    /// </summary>
+    public class ProtocolSelection
+    {
+        public ProtocolSelection(ErrorState ading)
+        {
+            Value = ading;
+        }
+        private ErrorState protocol;
+        public ErrorState Value
+        { get { return protocol; } set { protocol = value; } }
+        public override string ToString()
+        {
+            // Any other value gets an empty label.
+            switch(Value)
+            {
+                case ErrorState.B:
+                    return "TCP";
+                case ErrorState.b:
+                    return "UDP";
+            }
+            return "";
+        }
+    }
+}

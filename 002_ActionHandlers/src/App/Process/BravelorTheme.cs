@@ -1,0 +1,23 @@
+namespace App.Process
+{
+  using System.Drawing;
+  using App.Platform;
+
+  internal class BravelorTheme : ColorScheme
+  {
+    public override Color AccentColor
+    {
+      get { return Color.FromArgb(88, 139, 196); }
+    }
+
+    public override Color HighlightColor
+    {
+      get { return Color.FromArgb(255, 255, 255); }
+    }
+
+    public override Color LightTextColor
+    {
+      get { return Color.FromArgb(26, 35, 77); }
+    }
+  }
+}

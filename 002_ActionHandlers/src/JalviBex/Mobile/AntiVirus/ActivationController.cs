@@ -1,0 +1,290 @@
+using System;
+using System.Text;
+using System.Windows.Forms;
+using App.Device;
+using App.Platform;
+using Commands;
+using Model;
+
+namespace JalviBex.Mobile.AntiVirus
+{
+    internal class ActivationController : IDataVerifier
+    {
+        private IScanSession m_session;
+        private bool m_reopenScan;
+        private bool m_reopenQuarantine;
+        private bool m_reopenSettings;
+
+        public ActivationController(IScanSession session)
+        {
+            m_session = session;
+        }
+
+        public bool Activate(bool confirm, bool silent)
+        {
+            Cursor previousCursor = Cursor.Current;
+            Cursor.Current = Cursors.WaitCursor;
+
+            try
+            {
+                if (m_session.Dialogs().TopForm() != null)
+                {
+                    m_session.Dialogs().TopForm().Text = string.Empty;
+                }
+
+                if (CheckLicenseFile() == LogLevel.Invalid)
+                {
+                    m_session.Dialogs().ShowMessage(Localizer.Get("M.Error.LicenseFileIsInvalid"), m_session.Dialogs().Storage().GetString("LongApplicationName"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                }
+
+                bool registeringNeeded = (SubscriptionPluginHost.Flags & 16) == 16;
+                bool noSubscriptionData = false;
+
+                if (registeringNeeded)
+                {
+                    AppSettings settings = AppSettings.GetInstance();
+
+                    if (settings.ActivationCode().Length == 0 && settings.LicenseKey().Length == 0 && settings.CustomerId().Length == 0 && settings.ProductId().Length == 0 && settings.PartnerId().Length == 0)
+                    {
+                        noSubscriptionData = true;
+                    }
+                }
+
+                if (confirm && !noSubscriptionData && !m_session.Dialogs().ConfirmProductActivation())
+                {
+                    return false;
+                }
+
+                if (noSubscriptionData)
+                {
+                    m_session.SetBusy(true);
+                    SubscriptionPluginHost.GetInstance().ScanStateChanged += RefreshLicense;
+                    SubscriptionPluginHost.GetInstance().Start();
+                    return true;
+                }
+
+                if (!DeviceContext.Current().StartUpdate(silent))
+                {
+                    return false;
+                }
+
+                return true;
+            }
+            catch (Exception)
+            {
+                m_session.SetBusy(false);
+                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                return false;
+            }
+            catch
+            {
+                m_session.SetBusy(false);
+                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                return false;
+            }
+            finally
+            {
+                Cursor.Current = previousCursor;
+            }
+        }
+
+        public bool CheckPreconditions()
+        {
+            if (!m_session.EnsureReady())
+            {
+                return false;
+            }
+
+            try
+            {
+                if (!m_session.Dialogs().ConfirmUpdate())
+                {
+                    return false;
+                }
+
+                if (m_session.Dialogs().TopForm() != null)
+                {
+                    m_session.Dialogs().TopForm().Text = string.Empty;
+                }
+
+                if (!DeviceContext.Current().PrepareActivation())
+                {
+                    return false;
+                }
+            }
+            catch (Exception)
+            {
+                m_session.Dialogs().ReportError(ScanState.UpdateError);
+                return false;
+            }
+            catch
+            {
+                m_session.Dialogs().ReportError(ScanState.UpdateError);
+                return false;
+            }
+
+            return true;
+        }
+
+        public bool InstallLicense(byte[] license)
+        {
+            bool saved = false;
+            bool useTempDatabaseFolder = false;
+            bool recover = false;
+
+            if (DeviceContext.Current().PrepareLicenseInstall(out useTempDatabaseFolder, out recover))
+            {
+                saved = LicenseFileStore.SaveLicenseFile(license, useTempDatabaseFolder);
+            }
+
+            if (saved)
+            {
+                if (recover)
+                {
+                    bool filesFound;
+                    saved = TryRecoverFiles(out filesFound);
+                }
+            }
+
+            return saved;
+        }
+
+        public bool TryRecoverFiles(out bool filesFound)
+        {
+            LicenseFileStore store = new LicenseFileStore();
+            return store.RecoverPendingFiles(out filesFound);
+        }
+
+        public void ShowAutomaticUpdatesInfo()
+        {
+            m_reopenScan = false;
+            m_reopenQuarantine = false;
+            m_reopenSettings = false;
+
+            if (DeviceContext.Current().IsOpen(ExitCode.Scan))
+            {
+                DeviceContext.Current().Close(new ExitCode[1] { ExitCode.Scan });
+                m_reopenScan = true;
+            }
+
+            if (DeviceContext.Current().IsOpen(ExitCode.Quarantine))
+            {
+                DeviceContext.Current().Close(new ExitCode[1] { ExitCode.Quarantine });
+                m_reopenQuarantine = true;
+            }
+
+            if (DeviceContext.Current().IsOpen(ExitCode.Settings))
+            {
+                DeviceContext.Current().Close(new ExitCode[1] { ExitCode.Settings });
+                m_reopenSettings = true;
+            }
+
+            PluginHost pluginHost = new PluginHost();
+            string message = null;
+
+            if (LicenseState.Features.AutomaticUpdates.UserSetting.IsSupported() && AppSettings.GetInstance().IsAutoUpdateUserSettingEnabled())
+            {
+                message = string.Format(Localizer.GetProvider(), Localizer.Get("N.AutomaticUpdatesInfoWithUserSetting", pluginHost), pluginHost.GetString("LongApplicationName"));
+            }
+            else
+            {
+                message = string.Format(Localizer.GetProvider(), Localizer.Get("N.AutomaticUpdatesInfo", pluginHost), pluginHost.GetString("ShortApplicationName"));
+            }
+
+            object[] arguments = new object[4] { message, AboutView.DialogButtons.Ok, null, null };
+            m_session.Dialogs().OpenForm(ProtectionFeature.AutomaticUpdatesInfo, arguments, OnAutomaticUpdatesInfoClosed);
+        }
+
+        public void SetDecodedProperty()
+        {
+            AppSettings settings = AppSettings.GetInstance();
+            byte[] decoded = Convert.FromBase64String(settings.EncodedConfiguration());
+            string configuration = Encoding.UTF8.GetString(decoded, 0, decoded.Length);
+            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.Configuration, configuration);
+        }
+
+        private static LogLevel CheckLicenseFile()
+        {
+            return DeviceContext.Current().CheckLicenseFile();
+        }
+
+        #region Processing Subscription
+
+        void RefreshLicense(object sender, EventArgs e)
+        {
+            SubscriptionPluginHost.GetInstance().ScanStateChanged -= RefreshLicense;
+
+            m_session.SetBusy(false);
+
+            bool io = false;
+
+            try
+            {
+                if (SubscriptionPluginHost.GetInstance().LastOperationSucceeded() == true)
+                {
+                    // Save subscription number:
+                    string n = SubscriptionPluginHost.GetInstance().ReadSubscriptionNumber();
+
+                    if (n != null)
+                    {
+                        AppSettings.GetInstance().SetSubscriptionNumber(n);
+                    }
+                    else
+                    {
+                        AppSettings.GetInstance().SetSubscriptionNumber("");
+                    }
+                    
+                    if (!LicenseState.UpdatesPreconfigured.IsSet() && DeviceContext.Current().StartUpdate(false) == true)
+                    {
+                        io = true;
+                    }
+
+                    if ((SubscriptionPluginHost.Flags & 64) == 64 || !io)
+                    {
+                        AppSettings.GetInstance().SetSubscriptionCountLimited(true);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                m_session.Dialogs().ReportError(ScanState.ActivationError);
+            }
+            catch
+            {
+                m_session.Dialogs().ReportError(ScanState.ActivationError);
+            }
+            finally
+            {
+                if (io == false)
+                {
+                    if (SubscriptionPluginHost.GetInstance().GetBooleanValue(PluginProperty.Activated))
+                    {
+                        m_session.CompleteActivation();
+                    }
+                }
+            }
+        }
+        
+        #endregion
+
+        private void OnAutomaticUpdatesInfoClosed(object sender, EventArgs e)
+        {
+            if (m_reopenScan)
+            {
+                DeviceContext.Current().Open(ExitCode.Scan, null);
+            }
+
+            if (m_reopenQuarantine)
+            {
+                DeviceContext.Current().Open(ExitCode.Quarantine, null);
+            }
+
+            if (m_reopenSettings)
+            {
+                DeviceContext.Current().Open(ExitCode.Settings, null);
+            }
+
+            m_session.CompleteActivation();
+        }
+    }
+}

@@ -1,0 +1,667 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Windows.Forms;
+
+namespace JalviBex.Mobile.AntiVirus
+{
+    internal class AppFactory : IFormFactory
+    {
+        public object CreateFactoryObject(ResultCode kind, IScanSession session)
+        {
+            ResultCode code = kind;
+            if (code == ResultCode.Forms)
+            {
+                return new ScanFormFactory(session);
+            }
+            return null;
+        }
+    }
+}
+
+namespace App.Platform
+{
+    public enum Verdict
+    {
+        Verdict0,
+        Verdict1,
+        Verdict2
+    }
+
+    [Flags]
+    public enum ScanOptions
+    {
+        Option1 = 1,
+        Option2 = 2,
+        Option3 = 4,
+        Option4 = 8
+    }
+
+    public enum StatusCode : uint
+    {
+        Code0,
+        Code1,
+        Code2,
+        Code3,
+        Code4,
+        Code5,
+        Code6,
+        Code7,
+        Code8,
+        Code9,
+        Code10,
+        Code11,
+        Code12,
+        Code13,
+        Code14,
+        Code15,
+        Code16,
+        Code17,
+        Code18,
+        Code19,
+        Code20,
+        Code21,
+        Code22,
+        Code23,
+        Code24,
+        Code25,
+        Code26,
+        Code27,
+        Code28,
+        Code29,
+        Code30,
+        Code31,
+        Code32,
+        Code33,
+        Code34,
+        Code35,
+        Code36,
+        Code37,
+        Code38,
+        Code39,
+        Code40,
+        Code41,
+        Code42,
+        Code43,
+        Code44,
+        Code45,
+        Code46,
+        Code47,
+        Code48,
+        Code49,
+        Code50,
+        Code51,
+        Code52,
+        Code53,
+        Code54,
+        Code55,
+        Code56,
+        Code57,
+        Code58,
+        Code59,
+        Code60,
+        Code61,
+        Code62,
+        Code63,
+        Code64,
+        Code65,
+        Code66,
+        Code67,
+        Code68,
+        Code69,
+        Code70,
+        Code71,
+        Code72,
+        Code73,
+        Code74,
+        Code75,
+        Code76,
+        Code77,
+        Code78,
+        Code79,
+        Code80,
+        Code81,
+        Code82,
+        Code83,
+        Code84,
+        Code85,
+        Code86,
+        Code87,
+        Code88,
+        Code89,
+        Code90,
+        Code91,
+        Code92,
+        Code93,
+        Code94,
+        Code95,
+        Code96,
+        Code97,
+        Code98,
+        Code99,
+        Code100,
+        Code101,
+        Code102,
+        Code103,
+        Code104,
+        Code105,
+        Code106,
+        Code107,
+        Code108,
+        Code109,
+        Code110,
+        Code111,
+        Code112,
+        Code113,
+        Invalid = 4294967295U
+    }
+
+    public interface IMessageFilter
+    {
+        bool FilterMessage(ref Microsoft.WindowsCE.Forms.Message message);
+    }
+
+    internal delegate void ScanCallback();
+
+    public enum ScanPhase
+    {
+        Phase0,
+        Phase1,
+        Phase2,
+        Phase3,
+        Phase4,
+        Phase5
+    }
+
+    public enum ScanKind
+    {
+        Kind0,
+        Kind1,
+        Kind2,
+        Kind3,
+        Kind4,
+        Kind5,
+        Kind6,
+        Kind7
+    }
+
+    public interface IImageSource : IDisposable
+    {
+        Stream LoadStyleStream(ScanPhase phase, Size size);
+
+        Bitmap GetBitmap(ImageKind kind, Size size);
+
+        Stream LoadTypeStream(ImageKind kind, Size size);
+    }
+
+    public enum ImageKind
+    {
+        Image0,
+        Image1,
+        Image2,
+        Image3,
+        Image4,
+        Image5,
+        Image6,
+        Image7,
+        Image8,
+        Image9,
+        Image10,
+        Image11,
+        Image12,
+        Image13,
+        Image14,
+        Image15,
+        Image16,
+        Image17,
+        Image18
+    }
+
+    public interface IThemeColors
+    {
+        Color FrameColor();
+
+        int Opacity();
+
+        Color BorderColor();
+
+        Color ShadowColor();
+
+        Color AccentColor();
+
+        Color SeparatorColor();
+
+        Color HighlightColor();
+
+        Color LightTextColor();
+
+        Color ForeColor();
+
+        Color DisabledColor();
+
+        int HeaderHeight();
+
+        int ToolbarHeight();
+
+        Color PanelColor();
+
+        Color GridColor();
+
+        Color HoverColor();
+
+        Color FocusColor();
+
+        Color PressedColor();
+
+        Color WarningColor();
+
+        Color ErrorColor();
+    }
+
+    public interface IRenderer : IDisposable
+    {
+        void DrawHeader(Graphics graphics, Point location, int width, string title, bool highlighted);
+
+        Size GetHeaderSize(bool compact);
+
+        Rectangle GetLogoHyperlinkRectangle(Graphics graphics);
+
+        string GetString(string key);
+
+        Bitmap GetBitmap(ImageKind kind, Size size);
+    }
+
+    public interface ILayoutMetrics
+    {
+        int LeftMargin();
+
+        int RightMargin();
+
+        int TopMargin();
+
+        int BottomMargin();
+
+        int RowHeight();
+
+        int RowSpacing();
+
+        int IconWidth();
+
+        int IconHeight();
+
+        int HeaderHeight();
+
+        int FooterHeight();
+
+        int ScrollBarWidth();
+
+        Size ButtonSize();
+
+        Size IconSize();
+
+        int LineHeight();
+
+        Point? MeasureText(string text, Font font);
+
+        Size MeasureLabel(Label label, int labelWidth);
+
+        Font RegularFont();
+
+        Font BoldFont();
+    }
+
+    internal interface IDialogHost
+    {
+        DialogResult GetResult();
+
+        void SetResult(DialogResult result);
+
+        string GetTitle();
+
+        void SetTitle(string title);
+
+        void Dismiss();
+    }
+
+    internal enum DialogChoice
+    {
+        Choice0,
+        Choice1,
+        Choice2
+    }
+}
+
+namespace Commands
+{
+    internal enum ProductKind
+    {
+        Product0,
+        Product1,
+        Product2,
+        Product3,
+        Product4,
+        Product5
+    }
+
+    public enum LogLevel
+    {
+        Level0,
+        Level1,
+        Level2
+    }
+}
+
+namespace Platform
+{
+    public enum Severity
+    {
+        Severity0,
+        Severity1,
+        Severity2
+    }
+
+    public enum Category
+    {
+        Category0,
+        Category1,
+        Category2,
+        Category3,
+        Category4
+    }
+
+    internal enum Mode
+    {
+        Mode0,
+        Mode1,
+        Mode2,
+        Mode3
+    }
+
+    internal interface IScanSettings
+    {
+        bool IsXpOrLater();
+
+        bool ExecuteStringOperation(string s);
+
+        bool ExecuteSecondStringOperation(string s);
+
+        bool ExecuteNoArgOperation();
+
+        bool ExecuteFlagsOperation(PlatformHelper.AccessFlags flags);
+
+        bool ExecuteBoolOperation(bool _onaccess);
+
+        bool ExecuteBoolOperationAlt(bool _onwrite);
+
+        bool ExecuteBoolOperationThird(bool _onexecute);
+
+        bool ExecuteBoolStringOperation(bool _autoupdate, string s);
+
+        bool QueryTimestamps(out DateTime? first, out App.Crypto.ScanAction action, out DateTime? last, out DateTime? start);
+    }
+}
+
+namespace App.Shell
+{
+    internal enum Channel
+    {
+        Channel0,
+        Channel1,
+        Channel2
+    }
+
+    public interface IConfiguration
+    {
+        bool IsEnabled { get; set; }
+
+        int Id { get; set; }
+
+        App.Device.AccessFlags Station { get; set; }
+
+        Model.Sensitivity Category { get; set; }
+
+        string Name { get; set; }
+
+        int Number { get; set; }
+
+        short Rank { get; set; }
+
+        short Weight { get; set; }
+
+        int Level { get; set; }
+
+        int Slot { get; set; }
+
+        App.Device.FirewallDirection Tier { get; set; }
+
+        Platform2.ScanFlags Zone { get; set; }
+
+        Model.ErrorState Kind { get; set; }
+
+        Model.ErrorState BackupKind { get; set; }
+
+        IPAddress Netmask { get; set; }
+
+        IPAddress Address { get; set; }
+
+        int Handle { get; set; }
+
+        int Version { get; set; }
+
+        int Revision { get; set; }
+
+        int Speed { get; set; }
+
+        int Depth { get; set; }
+
+        int Width { get; set; }
+
+        int Height { get; set; }
+
+        int Angle { get; set; }
+
+        int Offset { get; set; }
+
+        int Length { get; set; }
+
+        int Count { get; set; }
+
+        int Limit { get; set; }
+
+        int Index { get; set; }
+
+        int Phase { get; set; }
+
+        int Step { get; set; }
+
+        int Gain { get; set; }
+
+        int Bias { get; set; }
+
+        int Scale { get; set; }
+
+        int CompareWith(object other);
+
+        object Clone();
+    }
+
+    public enum Level
+    {
+        Level0,
+        Level1,
+        Level2,
+        Level3,
+        Level4,
+        Level5
+    }
+}
+
+namespace Model
+{
+    public enum ErrorState
+    {
+        Any = -1,
+        Ip,
+        Tcp = 6,
+        Udp = 17
+    }
+
+    public enum Sensitivity
+    {
+        Level0,
+        Level1,
+        Level2,
+        Level3,
+        Level4,
+        Level5,
+        Level6,
+        Level7,
+        Level8,
+        Level9,
+        Level10
+    }
+
+    internal interface IDeviceState
+    {
+        bool IsAvailable { get; }
+
+        bool IsBusy { get; }
+
+        App.Shell.Level GetLevel(out uint code);
+
+        bool GetScanOptions(out bool enabled, out bool scanAll, out bool cleanAll);
+
+        void SetOptions(int shortcuts, bool blockScan, bool shredderPrompt);
+
+        Commands.LogLevel GetLogLevel();
+
+        bool Save();
+
+        void Reset();
+    }
+
+    public enum Priority
+    {
+        Priority0,
+        Priority1,
+        Priority2,
+        Priority3,
+        Priority4
+    }
+
+    public enum ExitCode
+    {
+        Code0,
+        Code1,
+        Code2,
+        Code3,
+        Code4,
+        Code5,
+        Code6,
+        Code7,
+        Code8,
+        Code9,
+        Code10,
+        Code11,
+        Code12,
+        Code13,
+        Code14,
+        Code15,
+        Code16,
+        Code17,
+        Code18,
+        Code19,
+        Code20,
+        Code21,
+        Code22,
+        Code23,
+        Code24,
+        Code25,
+        Code26,
+        Code27,
+        Code28,
+        Code29,
+        Code30,
+        Code31,
+        Code32,
+        Code33,
+        Code34,
+        Code35,
+        Code36
+    }
+}
+
+namespace MessageQueue
+{
+    internal interface IStatusReporter
+    {
+        App.Platform.ScanKind Kind { get; }
+
+        bool IsRunning();
+
+        Platform2.ItemKind GetLastResult(out DateTime time);
+    }
+
+    public enum Stage
+    {
+        Stage0,
+        Stage1,
+        Stage2,
+        Stage3
+    }
+}
+
+namespace JalviBex.Mobile.AntiVirus
+{
+    public enum UpdateMode
+    {
+        Mode0,
+        Mode1
+    }
+
+    internal interface IFormFactory
+    {
+        object CreateFactoryObject(ResultCode kind, IScanSession session);
+    }
+
+    internal interface IScanListener
+    {
+        void Apply(IScanSession session);
+    }
+
+    internal interface IScanService : IDisposable
+    {
+        event EventHandler ScanStateChanged;
+
+        void Start();
+
+        void ChangeSubscriptionNumber(string number);
+
+        void Record(string text, App.Platform.ScanKind kind, DateTime time);
+
+        void CancelSubscription(string number);
+
+        bool LastOperationSucceeded();
+
+        string ReadSubscriptionNumber();
+
+        void Stop();
+
+        bool FilterMessage(ref Microsoft.WindowsCE.Forms.Message message);
+
+        bool IsImsiInRange(string imsi);
+
+        string GetStringValue(App.Platform.PluginProperty property);
+
+        void SetStringValue(App.Platform.PluginProperty property, string value);
+
+        int GetIntegerValue(App.Platform.PluginProperty property);
+
+        void SetIntegerValue(App.Platform.PluginProperty property, int value);
+
+        bool GetBooleanValue(App.Platform.PluginProperty property);
+
+        void SetBooleanValue(App.Platform.PluginProperty property, bool value);
+    }
+}

@@ -1,0 +1,827 @@
+namespace JalviBex.Mobile.AntiVirus
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Windows.Forms;
+    using App.Platform;
+
+    public interface IScanSource
+    {
+        ProtectionFeature Kind { get; }
+    }
+
+    internal enum ScanState
+    {
+        ScanFailed = 0x3e8,
+        UpdateFailed = 0x3e9,
+        CleanFailed = 0x3ea,
+        DeleteFailed = 0x3eb,
+        QuarantineFailed = 0x3ec,
+        RestoreFailed = 0x3ed,
+        LicenseFailed = 0x3ee,
+        ActivationFailed = 0x3ef,
+        ConnectionFailed = 0x3f0,
+        StorageFull = 0x3f1,
+        Unknown = 0x3f2
+    }
+
+    internal interface IScanSession : IDisposable
+    {
+        void StatusChanged(EventHandler handler);
+        void StatusChanged2(EventHandler handler);
+        IAlertDialogHost DialogHost { get; }
+        IProtectionService ProtectionService { get; }
+        IDataVerifier DataVerifier { get; }
+        int ItemCount { get; }
+        string StatusText { get; }
+        int ScannedCount { get; }
+        bool IsBusy { get; set; }
+        void SetRealTimeScanning(bool enabled);
+        void Start();
+        bool IsRunning();
+        void Stop();
+        bool CanScan();
+        bool CanUpdate();
+        bool HasThreats();
+        void ScanNow();
+        void ScanItem(uint itemId);
+        void ScanFiles(ArrayList files);
+        void ScanPath(string path);
+        void UpdateNow();
+        void CancelScan();
+        void CancelUpdate();
+        void Refresh();
+        bool IsUpdating();
+        bool IsScanning();
+        bool TryStart(bool silent);
+        bool TryActivate(bool force, bool silent);
+        bool IsLicenseValid();
+        bool IsActivated();
+        bool IsExpired();
+        bool ProcessMessage(ref Microsoft.WindowsCE.Forms.Message message);
+    }
+
+    public enum ProtectionFeature
+    {
+        None,
+        Main,
+        VirusScan,
+        Settings,
+        Quarantine,
+        ScanReport,
+        Restore,
+        Update,
+        About,
+        Help,
+        License,
+        Activation,
+        Firewall,
+        FirewallRules,
+        AntiTheft,
+        Alert,
+        BrowsingProtection,
+        ParentalControl,
+        Statistics,
+        Events,
+        ScanSettings,
+        UpdateSettings,
+        Enabled,
+        Infection,
+        Progress,
+        Subscription,
+        Welcome,
+        Exit
+    }
+
+    public interface IProtectionService : IDisposable
+    {
+        void AddRefreshed(EventHandler handler);
+        void RemoveRefreshed(EventHandler handler);
+        void AddItemsChanged(EventHandler handler);
+        void RemoveItemsChanged(EventHandler handler);
+        void AddScanCompleted(EventHandler handler);
+        void RemoveScanCompleted(EventHandler handler);
+        void AddScanStarted(EventHandler handler);
+        void RemoveScanStarted(EventHandler handler);
+        int GetItemCount();
+        int GetUnresolvedCount();
+        Collection<uint> GetItemIds();
+        void AddOrUpdate(uint itemId, uint status);
+        bool CanRemove(uint itemId);
+        void Remove2(uint itemId);
+        bool TryClean(uint itemId);
+        bool TryRestore(uint itemId);
+        bool GetItemAt(int index, out uint itemId, out string name, out UpdateMode mode, out bool resolved, bool includeDetails, out string[] details, out bool infected);
+        bool TryGetItem(uint itemId, int index, out string name, out UpdateMode mode, out bool resolved, out bool infected, bool includeDetails, out string[] details);
+        void EvaluateItems(IList<uint> itemIds, out bool canClean, out bool canRemove);
+        void RefreshFirst(int count);
+        void RefreshItem(uint itemId, int index);
+    }
+
+    public enum ResultCode
+    {
+        Success
+    }
+
+    internal interface IAlertDialogHost : IDisposable
+    {
+        IRenderer Storage { get; }
+        IImageSource Updater { get; }
+        IThemeColors Configuration { get; }
+        ILayoutMetrics LicenseInfo { get; }
+        Form TopForm { get; }
+        void BringToFront();
+        bool ConfirmExit();
+        bool ConfirmProductActivation();
+        bool ConfirmUpdate();
+        DialogResult ShowMessage(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton);
+        void ReportError(ScanState state);
+        bool Open(ProtectionFeature feature, object argument);
+        bool OpenForm(ProtectionFeature feature, object argument, EventHandler closedHandler);
+        bool IsOpen(ProtectionFeature feature);
+        void CloseFormsAbove(ProtectionFeature feature);
+        void CloseAll();
+        void DismissDialog();
+        void CloseForm(ProtectionFeature feature);
+    }
+
+    public interface IRefreshable
+    {
+        void Activate();
+        void Refresh();
+        bool Subscribe();
+    }
+
+    public interface IDataVerifier
+    {
+        bool Activate(bool force, bool silent);
+        bool CheckPreconditions();
+        bool InstallLicense(byte[] license);
+        bool TryRecoverFiles(out bool recovered);
+        void ShowAutomaticUpdatesInfo();
+        void SetDecodedProperty();
+    }
+}
+
+namespace ActionHandlers
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Windows.Forms;
+    using App.Device;
+    using App.Platform;
+    using JalviBex.Controls.MobileSecurity;
+    using MessageQueue;
+    using Model;
+
+    internal interface ISettingsValues
+    {
+        string ProductName { get; set; }
+        string ProductVersion { get; set; }
+        string DatabaseVersion { get; set; }
+        string LicenseKey { get; set; }
+        string SubscriptionEnd { get; set; }
+        string UpdateServer { get; set; }
+        string Language { get; set; }
+        void Save();
+    }
+
+    internal interface IStartable
+    {
+        void Start();
+        void Stop();
+    }
+
+    internal interface IMessageSink
+    {
+        void GetEngine();
+        void ShowMessage(string message);
+    }
+
+    internal interface IDismissable
+    {
+        void Dismiss();
+    }
+
+    internal interface IPageNavigator
+    {
+        void GetEngine();
+        void CheckWindow();
+        void Stop();
+    }
+
+    internal interface IConfigurationView
+    {
+        bool IsDirty { get; }
+        bool IsValid { get; }
+        bool RealTimeEnabled { set; }
+        ScanDepth Depth { set; }
+        ThemeStyle HeaderStyle { set; }
+        ThemeStyle ListStyle { set; }
+        ThemeStyle FooterStyle { set; }
+        bool ScanArchives { set; }
+        ScanMode RealTimeMode { set; }
+        bool ScanOnStartup { set; }
+        ScanMode ManualMode { set; }
+        bool AutomaticUpdates { set; }
+        void AddCategory(ThreatCategory category);
+        void SetCategoryEnabled(ThreatCategory category, bool enabled);
+        void SetCategories(IList<ThreatCategory> categories);
+        void Close();
+        void Save();
+        void Reset();
+    }
+
+    internal interface IScanSettings
+    {
+        string ScanPath { get; set; }
+        string Extensions { get; set; }
+        string ExcludedPaths { get; set; }
+        string ExcludedExtensions { get; set; }
+        string QuarantinePath { get; set; }
+        string LastScanResult { get; }
+        bool ScanArchives { get; set; }
+        bool ScanMemory { get; set; }
+        bool ScanMemoryCards { get; set; }
+        bool ScanOnInsert { get; set; }
+        bool ScanAllFiles { get; set; }
+        bool IsModified { get; }
+        IntPtr WindowHandle { get; }
+        void Apply();
+        void Cancel();
+        void Load();
+        void Save();
+        void Close();
+        DialogResult ShowDialog();
+    }
+
+    public enum ScanMode
+    {
+        Off,
+        Manual,
+        Automatic,
+        RealTime
+    }
+
+    internal interface IFileScanner
+    {
+        void Start();
+        void Stop();
+        void Pause();
+        bool IsRunning();
+        bool IsPaused();
+        bool IsCompleted();
+        void Resume();
+        bool HasErrors();
+        bool ScanFile(string path);
+    }
+
+    internal interface IRevealable
+    {
+        void Reveal();
+    }
+
+    internal interface IViewController
+    {
+        void GetEngine();
+        void ShowPrimary();
+        void ShowSecondary();
+        void LaunchBrowser();
+    }
+
+    internal interface IRetryable
+    {
+        void SaveEnabledState();
+        void RequestClose();
+    }
+
+    internal interface IEventNotifier
+    {
+        int Progress { set; }
+        void Notify(string message, Stage stage);
+        void Clear();
+    }
+
+    internal interface ICancellable
+    {
+        void Cancel();
+    }
+
+    internal interface IProgressReporter
+    {
+        void GetEngine();
+        void ShowVirusProtection();
+        void ShowAntiTheft();
+        void ShowBrowsingProtection();
+    }
+
+    internal interface IPauseable
+    {
+        void Pause();
+        void Resume();
+        void Stop();
+    }
+
+    internal interface IScanProfile
+    {
+        bool IsNew { set; }
+        bool IsEnabled { get; set; }
+        string Name { get; set; }
+        ErrorState LocalState { get; set; }
+        string LocalAddress { get; set; }
+        string RemoteAddress { get; set; }
+        ErrorState RemoteState { get; set; }
+        FirewallDirection Direction { get; set; }
+        string LocalPorts { get; set; }
+        string RemotePorts { get; set; }
+        bool IsModified { get; }
+        void Save();
+        void Cancel();
+    }
+
+    public interface IRecordMatcher
+    {
+        int RecordCount { get; }
+        int MatchCount { get; }
+        void Reset();
+        bool HasMatches();
+        bool Matches(string name, string value);
+    }
+
+    public interface ILifecycle
+    {
+        void GetEngine();
+        void Refresh();
+    }
+
+    internal interface IDateTracker
+    {
+        DateTime? GetLastScanDate();
+        void SetLastScanDate(DateTime? date);
+        DateTime? GetLastUpdateDate();
+        void SetLastUpdateDate(DateTime? date);
+        void Save();
+    }
+
+    internal interface IStatusProvider
+    {
+        InfectedFileModel GetEngine();
+        void Refresh();
+        void Close();
+        bool CanRelease();
+        bool IsInfected();
+        void RemoveFile();
+    }
+
+    internal interface IEngineSelector
+    {
+        bool GetRealTimeEnabled();
+        void SetRealTimeEnabled(bool enabled);
+        bool GetUpdatesEnabled();
+        void SetUpdatesEnabled(bool enabled);
+        bool GetRealTimeChecked();
+        void SetRealTimeChecked(bool isChecked);
+        AutomaticUpdatesMode GetSelectedMode();
+        void SetSelectedMode(AutomaticUpdatesMode mode);
+        void Save();
+    }
+
+    internal interface IFilterView
+    {
+        void SetItemCount(int count);
+        int GetItemCount();
+        DialogResult ConfirmDelete();
+        void ShowDeleteFailed(string message);
+        void UpdateEmptyState();
+        void Close();
+    }
+
+    internal interface IStartupHook
+    {
+        void Run();
+    }
+
+    public enum ThreatCategory
+    {
+        Virus,
+        Trojan,
+        Worm,
+        Spyware,
+        Adware,
+        Riskware,
+        Dialer,
+        Joke,
+        Other
+    }
+
+    internal interface IVirusSignatureLoader : IDisposable
+    {
+        void Load();
+        void Unload();
+        void Reload();
+        void SetCategoryEnabled(ThreatCategory category, bool enabled);
+        bool IsCategoryEnabled(ThreatCategory category);
+        void Save();
+        void Apply();
+        void Reset();
+        void Close();
+        bool IsModified();
+    }
+
+    public enum ScanDepth
+    {
+        Quick,
+        Normal,
+        Full
+    }
+
+    public interface IEnablable
+    {
+        bool IsEnabled();
+        void SetEnabled(bool enabled);
+        void Apply();
+    }
+
+    internal interface IStateMonitor
+    {
+        bool IsRealTimeEnabled { get; set; }
+        bool IsFirewallEnabled { get; set; }
+        bool IsAntiTheftEnabled { get; set; }
+        void Refresh();
+        void Close();
+    }
+
+    internal interface IQueueProcessor
+    {
+        void Start();
+        void Stop();
+        void Process();
+        bool IsEmpty();
+        bool IsRunning();
+        bool HasPending();
+        bool CanProcess();
+        void Clear();
+    }
+
+    internal interface IHistoryReader : IDisposable
+    {
+        Priority Priority { get; }
+        int EntryCount { get; }
+        bool ReadNext();
+        void Open();
+        void Close();
+        void Clear();
+    }
+
+    public interface IStatusPanelHost
+    {
+        string Title { get; set; }
+        void Clear();
+        void ShowItems(IList<StatusPanelItem> items);
+    }
+
+    public interface IFocusable
+    {
+        void Initialize();
+        void ReloadRules();
+        bool Focused { get; }
+        DialogResult ConfirmSaveChanges();
+        DialogResult ConfirmResetChanges();
+    }
+
+    internal interface IBackgroundWorker : IDisposable
+    {
+        void RequestClose();
+        bool EnsureRulesExist();
+        void PromptDiscardChanges();
+        void ResetProfile();
+        void RemoveRule(int index);
+        void RequestAddRule();
+        void RequestAddTriggerRule();
+        void RequestEditRule(int index);
+        bool SetRuleEnabled(int index, bool enabled);
+    }
+
+    internal interface IRulesProvider
+    {
+        ProtectionLevel SelectedLevel { get; set; }
+        bool ComboEnabled { get; set; }
+        void ShowDenyAllWarning();
+        DialogResult AskAllowAll();
+        void Close();
+    }
+
+    internal interface IPathResolver
+    {
+        void GetEngine();
+        void ShowLink(string link);
+        void Close();
+        bool ConfirmDiscard();
+    }
+
+    internal interface IServiceRunner
+    {
+        bool IsRunning { get; }
+        void Start();
+        void Stop();
+        void Pause();
+        void Resume();
+        void Restart();
+        void Refresh();
+        void Install();
+        void Uninstall();
+        void Close();
+    }
+
+    internal interface IPolicyHolder
+    {
+        PositionPair State { get; set; }
+        void Apply();
+        void RefreshDetails();
+    }
+
+    internal interface IRequestHandler
+    {
+        void GetEngine();
+        void Stop();
+        void Evaluate();
+    }
+
+    internal interface IScanCache : IDisposable
+    {
+        void GetEngine();
+        void Start();
+        List<uint> ConfirmAndDelete(List<uint> itemIds);
+        void ReleaseItems(IList<uint> itemIds);
+        void QuarantineItems(IList<uint> itemIds);
+        void ShowItemDetails(uint itemId);
+        void LoadItem(int index, out uint itemId, out string name, out string threat, out bool infected);
+        uint GetItemId(int index);
+        void GetActionAvailability(IList<uint> itemIds, out bool canRelease, out bool canDelete);
+        List<uint> GetIds();
+    }
+
+    internal interface IUpdateHandler
+    {
+        void Update();
+        void SetAutomatic(bool enabled);
+    }
+}
+
+namespace App.Process
+{
+    using App.Platform;
+
+    internal enum ProbeResult
+    {
+        None,
+        Success,
+        Failure
+    }
+
+    internal interface IFilterRule
+    {
+        void Reset();
+        void Refresh();
+        bool TrySetMode(StatusCode code, out bool value);
+        bool TryGetCount(StatusCode code, out int value);
+        bool TryGetText(StatusCode code, out string value, uint maxLength);
+        bool ReadBlock(StatusCode code, ref byte[] buffer, out int length);
+        bool WriteFlag(StatusCode code, bool value);
+        bool WriteValue(StatusCode code, int value);
+        bool WriteText(StatusCode code, string value);
+        bool WriteBlock(StatusCode code, byte[] value);
+        bool TryWriteCheck(StatusCode code, string name, out bool value);
+        bool TryWriteCount(StatusCode code, string name, out int value);
+        bool ReadText(StatusCode code, string name, out string value, uint maxLength);
+        bool ReadBlockWithName(StatusCode code, string name, ref byte[] buffer, ref uint length);
+    }
+}
+
+namespace Platform2
+{
+    using System;
+    using Model;
+
+    internal interface IDeviceQuery
+    {
+        bool IsRunning { get; }
+        bool Register(string name);
+        bool RefreshList(string name, byte flags);
+        bool PushEntries(string name, byte flags);
+        bool GetVersion(out uint major, out uint minor, out uint build);
+        bool GetStatistics(out uint scanned, out uint infected, out uint cleaned, out uint deleted, out uint quarantined, out uint skipped, out uint errors, out uint total);
+        bool Close();
+        bool SetFlag(bool value);
+        bool GetFlag(out bool value);
+    }
+
+    [Flags]
+    public enum ScanFlags
+    {
+        Files = 1,
+        None = 0,
+        Archives = 2,
+        Memory = 4,
+        Registry = 8,
+        Email = 0x10,
+        Cards = 0x20,
+        Default = 0,
+        Removable = 0x40,
+        Network = 0x80,
+        Compressed = 0x100
+    }
+
+    internal interface IFileExclusions
+    {
+        bool Add(ExitCode code, params string[] values);
+        void Remove(params ExitCode[] codes);
+        void Enable(params ExitCode[] codes);
+        void Disable(params ExitCode[] codes);
+        void Clear();
+        bool Contains(ExitCode code);
+    }
+
+    public enum ItemKind
+    {
+        File,
+        Folder,
+        Archive,
+        Memory,
+        Message,
+        Other
+    }
+}
+
+namespace App.Device
+{
+    using System;
+
+    [Flags]
+    public enum AccessFlags
+    {
+        None = 0,
+        Read = 1,
+        Write = 2
+    }
+}
+
+namespace App.Crypto
+{
+    using System;
+    using System.Collections.Generic;
+    using App.Device;
+    using App.Platform;
+    using App.Shell;
+
+    internal interface IScanReport
+    {
+        bool SetEnabled(bool enabled);
+        bool HasLicense();
+        bool SetVisible(bool visible);
+        bool IsActivated();
+        bool IsWindowsXpOrLater();
+        bool TryGetServerTime(out DateTime? time, out uint year, out uint month, out uint day);
+    }
+
+    internal interface IServiceControl
+    {
+        bool IsConnected { get; }
+        ProtectionLevel Level { get; }
+        void Connect();
+        bool HasFeature();
+        bool GetStates(out bool enabled, out bool active);
+        bool IsSupported();
+        bool Enable();
+        bool SetMode(bool value);
+        bool SetPower(bool value);
+        bool Detect();
+        bool IsActive();
+        void Start();
+        bool IsOnline();
+        bool IsPresent();
+    }
+
+    internal interface IScanController : IDisposable
+    {
+        void AddStarted(EventHandler handler);
+        void RemoveStarted(EventHandler handler);
+        void AddCompleted(EventHandler handler);
+        void RemoveCompleted(EventHandler handler);
+        void AddIdle(EventHandler handler);
+        void RemoveIdle(EventHandler handler);
+        void AddItemScanned(EventHandler handler);
+        void RemoveItemScanned(EventHandler handler);
+        bool QueryRunning();
+        void Pause();
+        void Resume();
+        bool SetEnabledFlag(bool enabled);
+        bool RunNativeScan(string path, bool recursive, string include, string exclude);
+        void BeginScanAsync(string path, bool recursive);
+        void Abort();
+        void SetCapture(bool capture);
+        bool IsAvailable();
+        bool GetLimit(out uint limit);
+        bool GetPosition(out uint position);
+        bool GetPathInfo(uint index, uint subIndex, out string path, out bool isFolder, out bool exists);
+        bool GetSize(uint index, uint subIndex, out uint size, out bool exact);
+        bool GetLinkTarget(uint index, uint subIndex, uint linkIndex, out string target);
+        bool SetTimes(uint index, uint subIndex);
+        bool ListEntries(List<FileEntry> entries);
+        void GetVolumeInfo(out uint total, out uint free, out uint used, out uint clusterSize);
+        bool SetFlags(uint index, Channel channel);
+    }
+
+    public enum ScanAction
+    {
+        Report,
+        Clean,
+        Delete
+    }
+}
+
+namespace Commands
+{
+    using System.Collections;
+    using System.Collections.Generic;
+    using App.Shell;
+
+    public class ItemCollection : IList<IConfiguration>, ICollection<IConfiguration>, IEnumerable<IConfiguration>, IEnumerable
+    {
+        private IList<IConfiguration> items;
+        private bool isModified;
+        private string name;
+        private byte version;
+
+        public bool IsModified
+        {
+            get { return this.isModified; }
+            set { this.isModified = value; }
+        }
+
+        public string Name
+        {
+            get { return this.name; }
+            set { this.name = value; }
+        }
+
+        public byte Version
+        {
+            get { return this.version; }
+            set { this.version = value; }
+        }
+
+        public IConfiguration this[int index]
+        {
+            get { return this.items[index]; }
+            set { this.items[index] = value; }
+        }
+
+        public ItemCollection()
+        {
+            this.items = new List<IConfiguration>();
+            this.Name = "";
+        }
+
+        public int Count => this.items.Count;
+
+        public bool IsReadOnly => this.items.IsReadOnly;
+
+        public int IndexOf(IConfiguration item) => this.items.IndexOf(item);
+
+        public void Insert(int index, IConfiguration item)
+        {
+            this.items.Insert(index, item);
+        }
+
+        public void RemoveAt(int index)
+        {
+            this.items.RemoveAt(index);
+        }
+
+        public void Add(IConfiguration item)
+        {
+            this.items.Add(item);
+        }
+
+        public void Clear()
+        {
+            this.items.Clear();
+        }
+
+        public bool Contains(IConfiguration item) => this.items.Contains(item);
+
+        public void CopyTo(IConfiguration[] array, int arrayIndex)
+        {
+            this.items.CopyTo(array, arrayIndex);
+        }
+
+        public bool Remove(IConfiguration item) => this.items.Remove(item);
+
+        public IEnumerator<IConfiguration> GetEnumerator() => this.items.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => this.items.GetEnumerator();
+    }
+}

@@ -1,0 +1,44 @@
+namespace Crypto
+{
+    using System;
+
+    internal interface IScanHistory
+    {
+        bool SetVisibility(bool visible);
+
+        bool IsSupported();
+
+        bool SetLocked(bool locked);
+
+        bool CheckStatus();
+
+        bool Refresh();
+
+        bool QueryTimestamp(out DateTime? timestamp, out uint first, out uint second, out uint third);
+    }
+
+    internal enum ScanState
+    {
+        State0 = 0,
+        State1 = 1,
+        State2 = 2,
+        State3 = 3,
+        State4 = 4,
+        State5 = 5,
+    }
+
+    public enum ScanResult
+    {
+        Result0 = 0,
+        Result1 = 1,
+        Result2 = 2,
+    }
+
+    internal enum ScanMode
+    {
+        Mode0 = 0,
+        Mode1 = 1,
+        Mode2 = 2,
+        Mode3 = 3,
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Windows.Forms;
+using Common;
+
+namespace JalviBex.Mobile.AntiVirus.Updater
+{
+	public sealed class AppLauncher
+	{
+		private static void Main()
+		{
+			UpdateController2 updaterBase = null;
+			try
+			{
+				try
+				{
+					updaterBase = new UpdateController2();
+					updaterBase.RunWithRetry();
+				}
+				catch (Exception)
+				{
+					string caption;
+					try
+					{
+						caption = updaterBase.GetLocalization().Get("ShortApplicationName");
+					}
+					catch
+					{
+						caption = string.Concat(AppPaths.GetExecutableFolder(), "\\", AppPaths.GetExecutableName());
+					}
+					MessageBox.Show("Application terminated abnormally", caption);
+				}
+			}
+			finally
+			{
+				if (updaterBase != null)
+				{
+					updaterBase.Dispose();
+					updaterBase = null;
+				}
+			}
+		}
+
+		private AppLauncher()
+		{
+		}
+	}
+}

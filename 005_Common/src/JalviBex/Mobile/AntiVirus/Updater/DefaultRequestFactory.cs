@@ -1,0 +1,258 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Net;
+using System.IO;
+using System.Globalization;
+using Common;
+
+namespace JalviBex.Mobile.AntiVirus.Updater
+{
+  internal class DefaultRequestFactory : RequestFactoryBase
+  {
+    private UpdateController controller;
+    private Boolean clientTypeEnabled;
+
+    public DefaultRequestFactory(UpdateController l)
+    {
+      this.ClientTypeEnabled = FeatureFlags.LoggingFlags.IsTracingEnabled();
+      this.controller = l;
+    }
+
+    protected UpdateController Controller
+    {
+      get { return this.controller; }
+    }
+
+    protected override HttpWebRequest CreatePrimaryRequest()
+    {
+      HttpWebRequest result = this.BuildRequestUrl(this.controller.GetUpdateInfo().ToString());
+      return result;
+    }
+
+    protected HttpWebRequest BuildRequestUrl(String s)
+    {
+      UpdateInfo platform = this.controller.GetUpdateInfo();
+      SettingsStore settings = SettingsStore.GetInstance();
+      String queryString = "";
+      queryString = queryString + "PLATFORM=" + this.controller.GetUpdateInfo().Platform();
+      queryString = queryString + "&KEY=" + settings.LastCheckTime();
+      queryString = queryString + "&OLD_KEY=" + settings.AutoDownload();
+      queryString = queryString + "&NEW_KEY=" + platform.NewKey();
+      queryString = queryString + "&IMEI=" + PhoneIdentity.DeviceId();
+      queryString = queryString + "&AVS_ID_CODE=" + settings.Region();
+      if (this.ClientTypeEnabled)
+      {
+        queryString += "&CLIENT_TYPE=" + 1;
+      }
+      Uri theUri = new Uri(s + "?" + queryString);
+      HttpWebRequest response = (HttpWebRequest)HttpWebRequest.Create(theUri);
+      response.MaximumAutomaticRedirections = 5;
+      response.KeepAlive = false;
+      response.Method = "POST";
+      response.ContentType = "application/x-www-form-urlencoded";
+      response.AllowWriteStreamBuffering = true;
+      return response;
+    }
+
+    protected override HttpWebRequest CreateSecondaryRequest()
+    {
+      HttpWebRequest result = this.BuildSecondaryUrl(this.controller.GetUpdateInfo().SecondaryUrl());
+      return result;
+    }
+
+    protected HttpWebRequest BuildSecondaryUrl(String s)
+    {
+      String queryString = "";
+      queryString = queryString + "?PLATFORM=" + this.controller.GetUpdateInfo().Platform();
+      queryString = queryString + "&KEY=" + SettingsStore.GetInstance().LastCheckTime();
+      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().AutoDownload();
+      queryString = queryString + "&IMEI=" + PhoneIdentity.DeviceId();
+      queryString = queryString + "&AVS_ID_CODE=" + SettingsStore.GetInstance().Region();
+      if (this.ClientTypeEnabled)
+      {
+        queryString += "&CLIENT_TYPE=" + 1;
+      }
+      Uri theUri = new Uri(s + queryString);
+      HttpWebRequest response = (HttpWebRequest)HttpWebRequest.Create(theUri);
+      response.MaximumAutomaticRedirections = 5;
+      response.KeepAlive = false;
+      return response;;
+    }
+
+    protected override HttpWebRequest CreateImsiRequest()
+    {
+      String s = this.controller.GetUpdateInfo().Platform().ToString();
+      HttpWebRequest result = this.BuildImsiUrl(s);
+      return result;
+    }
+
+    protected HttpWebRequest BuildImsiUrl(String s)
+    {
+      String queryString = "";
+      queryString = queryString + "?KEY=" + SettingsStore.GetInstance().LastCheckTime();
+      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().AutoDownload();
+      queryString = queryString + "&PLATFORM=" + this.controller.GetUpdateInfo().Platform();
+      queryString = queryString + "&IMSI=" + SystemIdentity.IsEvaluation();
+      if (this.ClientTypeEnabled)
+      {
+        queryString += "&CLIENT_TYPE=" + 1;
+      }
+      Uri theUri = new Uri(s + queryString);
+      HttpWebRequest response = (HttpWebRequest)HttpWebRequest.Create(theUri);
+      response.MaximumAutomaticRedirections = 5;
+      response.KeepAlive = false;
+      return response;
+    }
+
+    protected override HttpWebRequest CreatePostImsiRequest()
+    {
+      String s = this.controller.GetUpdateInfo().Platform().ToString();
+      HttpWebRequest result = this.BuildPostImsiUrl(s);
+      return result;
+    }
+
+    protected HttpWebRequest BuildPostImsiUrl(String s)
+    {
+      String queryString = "";
+      queryString = queryString + "?PLATFORM=" + this.controller.GetUpdateInfo().Platform();
+      queryString = queryString + "&KEY=" + SettingsStore.GetInstance().LastCheckTime();
+      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().AutoDownload();
+      queryString = queryString + "&IMSI=" + SystemIdentity.IsEvaluation();
+      if (this.ClientTypeEnabled)
+      {
+        queryString += "&CLIENT_TYPE=" + 1;
+      }
+      Uri theUri = new Uri(s + queryString);
+      HttpWebRequest response = (HttpWebRequest)HttpWebRequest.Create(theUri);
+      response.MaximumAutomaticRedirections = 5;
+      response.KeepAlive = false;
+      response.Method = "POST";
+      response.ContentType = "application/x-www-form-urlencoded";
+      response.AllowWriteStreamBuffering = true;
+      return response;
+    }
+
+    protected override HttpWebRequest CreateImeiRequest()
+    {
+      String s = this.controller.GetUpdateInfo().ImeiUrl();
+      HttpWebRequest result = this.BuildImeiUrl(s);
+      return result;
+    }
+
+    protected HttpWebRequest BuildImeiUrl(String s)
+    {
+      String queryString = "";
+      queryString = queryString + "?PLATFORM=" + this.controller.GetUpdateInfo().Platform();
+      queryString = queryString + "&KEY=" + SettingsStore.GetInstance().LastCheckTime();
+      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().AutoDownload();
+      queryString = queryString + "&IMEI=" + PhoneIdentity.DeviceId();
+      queryString = queryString + "&AVS_ID_CODE=" + SettingsStore.GetInstance().Region();
+      if (this.ClientTypeEnabled)
+      {
+        queryString += "&CLIENT_TYPE=" + 1;
+      }
+      Uri theUri = new Uri(s + queryString);
+      HttpWebRequest response = (HttpWebRequest)HttpWebRequest.Create(theUri);
+      response.MaximumAutomaticRedirections = 5;
+      response.KeepAlive = false;
+      return response;;
+    }
+
+    protected override HttpWebRequest CreateCombinedRequest()
+    {
+      HttpWebRequest result = this.BuildDeviceRequest(DefaultRequestFactory.GetImsiOrThrow(), DefaultRequestFactory.GetImeiOrThrow(), this.controller.GetUpdateInfo().ToString());
+      return result;
+    }
+
+    protected HttpWebRequest BuildDeviceRequest(String s, String imei, String s1)
+    {
+      SettingsStore settings = SettingsStore.GetInstance();
+      String queryString = "";
+      queryString = queryString + "PLATFORM=" + this.controller.GetUpdateInfo().Platform();
+      queryString = queryString + "&KEY=" + settings.LastCheckTime();
+      queryString = queryString + "&OLD_KEY=" + settings.AutoDownload();
+      queryString = queryString + "&IMEI=" + imei;
+      queryString = queryString + "&AVS_ID_CODE=" + settings.Region();
+      queryString = queryString + "&IMSI=" + s;
+      String result;
+      try
+      {
+        result = SystemIdentity.GetMachineInfo();
+      }
+      catch (Exception)
+      {
+        if (imei != null && imei.Length > 0)
+        {
+          result = "";
+        }
+        else
+        {
+          throw;
+        }
+      }
+      catch
+      {
+        if (imei != null && imei.Length > 0)
+        {
+          result = "";
+        }
+        else
+        {
+          throw;
+        }
+      }
+      queryString = queryString + "&DEVICE_ID=" + result;
+      queryString = queryString + "&OS=" + SystemIdentity.GetOsVersion();
+      queryString = queryString + "&FIRMW=" + SystemIdentity.GetOrganization();
+      queryString = queryString + "&VENDOR=" + SystemIdentity.GetOwnerName();
+      queryString = queryString + "&DEV_LANG=" + CultureInfo.CurrentUICulture.Name;
+      queryString = queryString + "&AV_LANG=" + LanguageSettings.GetLanguage().Name;
+      queryString = queryString + "&AV_VER=" + this.controller.GetUpdateInfo().ProductVersion();
+      queryString = queryString + "&DB_VER=" + this.controller.GetUpdateInfo().Platform();
+      queryString = queryString + "&HYD_VER=" + this.controller.GetUpdateInfo().EngineVersion();
+      if (this.ClientTypeEnabled)
+      {
+        queryString += "&CLIENT_TYPE=" + 1;
+      }
+      Uri theUri = new Uri(s1 + "?" + queryString);
+      HttpWebRequest response = (HttpWebRequest)HttpWebRequest.Create(theUri);
+      response.MaximumAutomaticRedirections = 5;
+      response.KeepAlive = false;
+      response.Method = "POST";
+      response.ContentType = "application/x-www-form-urlencoded";
+      response.AllowWriteStreamBuffering = true;
+      return response;;
+    }
+
+    protected static String GetImeiOrThrow()
+    {
+      String imei = PhoneIdentity.DeviceId();
+      if (imei == null || imei.Length == 0)
+      {
+        throw new DeviceInfoException(LocalizedText.GetText("M.Error.UnableToGetDeviceInformation"));
+      }
+      return imei;
+    }
+
+    protected static String GetImsiOrThrow()
+    {
+      String result = "";
+      if (SystemIdentity.IsLicensed())
+      {
+        result = SystemIdentity.IsEvaluation();
+        if (!NetworkState.IsNetworkAvailable() || result == null || result.Length == 0)
+        {
+          throw new DeviceInfoException(LocalizedText.GetText("M.Error.UnableToGetDeviceInformation"));
+        }
+      }
+      return result;
+    }
+
+    private Boolean ClientTypeEnabled
+    {
+      get { return this.clientTypeEnabled; }
+      set { this.clientTypeEnabled = value; }
+    }
+  }
+}
