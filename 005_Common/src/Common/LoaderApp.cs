@@ -192,7 +192,7 @@ namespace Common
                 m_parent = parent;
             }
 
-            protected override void WndProc(ref Message msg)
+            protected override void WndProc(ref Microsoft.WindowsCE.Forms.Message msg)
             {
                 if (msg.Msg == WM_COMMAND)
                 {

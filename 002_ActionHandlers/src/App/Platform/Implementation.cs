@@ -4,32 +4,6 @@ using System.IO;
 
 namespace App.Platform
 {
-    /// <summary>
-    /// FileSystemIconLibrary class internal interface
-    /// </summary>
-    internal interface IImageSource : IDisposable
-    {
-        /// <summary>
-        /// Gets an icon from directory by reasource ID.
-        /// </summary>
-        /// <param name="icon">Resource ID for icon, as int</param>
-        /// <param name="size">Size for icon</param> 
-        System.IO.Stream LoadStyleStream(ScanPhase icon, Size size);
-
-        /// <summary>
-        /// Gets an icon from internal icon library.
-        /// </summary>
-        /// <param name="img">Document icon ID</param>
-        /// <param name="size">Size for icon</param>
-        Stream LoadTypeStream(ImageKind img, Size size);
-
-        /// <summary>
-        /// Gets an icon from internal icon library as bitmap. Uses the internal cache.
-        /// </summary>
-        /// <param name="img">Document icon ID</param>
-        Bitmap GetBitmap(ImageKind img, Size size);
-    }
-
     public sealed class RegistrySettings
     {
         const string SHELL = @"Software\JalviBex\Mobile Security";

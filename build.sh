@@ -1,0 +1,17 @@
+#!/usr/bin/env bash
+# Builds every part into bin/ and runs the tests under Mono.
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build Security.sln -v q -nologo
+runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+set +e
+MONO_IOMAP=all mono "$runner" bin/Security.Tests.dll | tee bin/test-output.txt
+status=${PIPESTATUS[0]}
+set -e
+summary=$(grep -E 'Total: [0-9]+' bin/test-output.txt | tail -n 1)
+total=$(echo "$summary" | sed -E 's/.*Total: ([0-9]+).*/\1/')
+failed=$(echo "$summary" | sed -E 's/.*Failed: ([0-9]+).*/\1/')
+errors=$(echo "$summary" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
+skipped=$(echo "$summary" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
+echo "$((total - failed - skipped)) passed, $((failed + errors)) failed"
+exit "$status"
