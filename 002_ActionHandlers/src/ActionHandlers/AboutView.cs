@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using App.Device;
 using App.Platform;
 using JalviBex.Mobile.AntiVirus;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -162,12 +163,12 @@ namespace ActionHandlers
 			if( ! PlatformInfo.IsPdaDevice())
 			{
 				this.doneMenu = new MenuItem();
-				this.doneMenu.Text=Localizer.Get("SP.Menu.Done");
+				this.doneMenu.Text=Localizer.GetText("SP.Menu.Done");
 				this.mainMenu.MenuItems.Add( this.doneMenu );
 				this.doneMenu.Click+=new System.EventHandler(this.DoneView);
 			}
 
-			Localizer.Localize("F.About", this);
+			Localizer.LocalizeControls("F.About", this);
 
 			// Must run before InitializeLabels2, which reads every value this call sets.
 			this.viewBehavior.GetEngine();
@@ -302,28 +303,28 @@ namespace ActionHandlers
 
 		void InitializeLabels2()
 		{
-			this.aboutViewLabel.Text=string.Format(Localizer.get_CultureInfo(),Localizer.Get("F.About.Version"), this.GetMajorMinorVersion(), this.GetBuildNumber())
+			this.aboutViewLabel.Text=string.Format(Localizer.Culture,Localizer.GetText("F.About.Version"), this.GetMajorMinorVersion(), this.GetBuildNumber())
 						+ "\r\n" + this.GetRevisionLabel()
 						+ "\r\n" + this.GetScannerBuild()
-						+ "\r\n" + Localizer.Get("F.About.Owner") + this.GetOwnerName()
-						+ "\r\n" + Localizer.Get("F.About.SubscriptionNumber")
+						+ "\r\n" + Localizer.GetText("F.About.Owner") + this.GetOwnerName()
+						+ "\r\n" + Localizer.GetText("F.About.SubscriptionNumber")
 						+ "\r\n" + this.GetSubscriptionNumber()
-						+ "\r\n\r\n" + Localizer.Get("F.About.Copyright")
-						+ "\r\n" + Localizer.Get("F.About.AllRightsReserved")
-						+ "\r\n" + Localizer.Get("F.About.Hyperlink", this.fileClass);
+						+ "\r\n\r\n" + Localizer.GetText("F.About.Copyright")
+						+ "\r\n" + Localizer.GetText("F.About.AllRightsReserved")
+						+ "\r\n" + (this.fileClass.GetString("F.About.Hyperlink") ?? Localizer.GetText("F.About.Hyperlink"));
 
-			System.String extraLinks=Localizer.Get("F.About.Hyperlink2", this.fileClass);
+			System.String extraLinks=(this.fileClass.GetString("F.About.Hyperlink2") ?? Localizer.GetText("F.About.Hyperlink2"));
 			// The second link line is added only when it is non-null and not empty.
 			if (extraLinks!=null && extraLinks.Length > 0)
 			{
 				this.aboutViewLabel.Text	+= "\r\n" + extraLinks;
 			}
-			this.aboutViewLabel.Text +=	"\r\n\r\n" + Localizer.Get("F.About.OtherCopyrights");
+			this.aboutViewLabel.Text +=	"\r\n\r\n" + Localizer.GetText("F.About.OtherCopyrights");
 			// The extra line appears only when a value was set, which the presenter does only for
 			// Alpha builds.
 			if (this.GetImsiNumber() != null && this.GetImsiNumber().Length>0)
 			{
-				this.aboutViewLabel.Text +="\r\n\r\n"+Localizer.Get("F.About.Imsi")+this.GetImsiNumber();
+				this.aboutViewLabel.Text +="\r\n\r\n"+Localizer.GetText("F.About.Imsi")+this.GetImsiNumber();
 			}
 
 		}
@@ -517,12 +518,12 @@ namespace ActionHandlers
 					// The not-activated text appears only when protection is not activated and the
 					// product username is empty. A non-empty username is shown in parentheses, and
 					// anything else leaves the label empty.
-					if (RuleStore.GetInstance().GetProtectionState() == ScanKind.NotActivated && EngineHolder.GetEngine().GetProductUsername().Length==0)
+					if (RuleStore.GetInstance().GetProtectionState() == ScanKind.NotActivated && EngineHolder.GetEngine().GetAppName().Length==0)
 					{
-						this.view.SetRevisionLabel("("+Localizer.Get("F.Main.NotActivated")+")");
+						this.view.SetRevisionLabel("("+Localizer.GetText("F.Main.NotActivated")+")");
 					}
-					else if (EngineHolder.GetEngine().GetProductUsername().Length>0)
-						this.view.SetRevisionLabel("("+EngineHolder.GetEngine().GetProductUsername()+")");
+					else if (EngineHolder.GetEngine().GetAppName().Length>0)
+						this.view.SetRevisionLabel("("+EngineHolder.GetEngine().GetAppName()+")");
 					else
 						this.view.SetRevisionLabel(string.Empty);
 					break;
@@ -537,7 +538,7 @@ namespace ActionHandlers
 			RuleStore.GetInstance().GetDatabaseVersion(out major, out minor, out build, out revisionNumber);
 
 			System.String fullVersion=major+ "."+minor+"."+build;
-			this.view.SetScannerBuild(string.Format(Localizer.get_CultureInfo(), Localizer.Get("F.About.ScannerBuild"), fullVersion, revisionNumber.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+			this.view.SetScannerBuild(string.Format(Localizer.Culture, Localizer.GetText("F.About.ScannerBuild"), fullVersion, revisionNumber.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 
 			this.view.SetOwnerName(PlatformInfo.GetOwnerName());
 			ScanKind state=RuleStore.GetInstance().GetProtectionState();

@@ -9,6 +9,7 @@ using System;
 using System.Windows.Forms;
 using App.Platform;
 using JalviBex.Controls;
+using Localizer = Common.LocalizedText;
 
 
 namespace ActionHandlers
@@ -155,7 +156,7 @@ namespace ActionHandlers
 			if( !PlatformInfo.IsPdaDevice())
 			{
 				this.doneMenu = new MenuItem();
-				this.doneMenu.Text = Localizer.Get("F.Settings.VirusProtection.Done");
+				this.doneMenu.Text = Localizer.GetText("F.Settings.VirusProtection.Done");
 				this.doneMenu.Click += new EventHandler(DoneView);
 				this.mainMenu.MenuItems.Add( this.doneMenu );
 			}
@@ -197,7 +198,7 @@ namespace ActionHandlers
 
 			this.listView.ItemHeight = this.metricsProvider.get_CommandFieldHeight();
 
-			this.formHeader.Text = Localizer.Get("F.Main.AntiTheft.Title");
+			this.formHeader.Text = Localizer.GetText("F.Main.AntiTheft.Title");
 			this.formHeader.ForeColor = this.colorProvider.LightTextColor();
 
 			this.listView.Font = this.metricsProvider.get_TextFont();
@@ -233,15 +234,15 @@ namespace ActionHandlers
 			this.listView.Items.Add(new JalviBex.Controls.ListViewItem(
 				((int)AntiTheftItemKind.Status), 
 				null,
-				Localizer.Get("F.Main.AntiTheft.Status"),
-				Localizer.Get("F.Main.AntiTheft.ViewDetails")));
+				Localizer.GetText("F.Main.AntiTheft.Status"),
+				Localizer.GetText("F.Main.AntiTheft.ViewDetails")));
 
 			// Item for anti-theft settings.
 			this.listView.Items.Add(new JalviBex.Controls.ListViewItem(
 				((int)AntiTheftItemKind.Settings), 
 				null,
-				Localizer.Get("F.Main.AntiTheft.Settings"),
-				Localizer.Get("F.Main.AntiTheft.ViewSettings")));
+				Localizer.GetText("F.Main.AntiTheft.Settings"),
+				Localizer.GetText("F.Main.AntiTheft.ViewSettings")));
 		}
 		/// <summary>
 		/// Calculates the list item layout orientation depending on the

@@ -5,6 +5,7 @@ using JalviBex.Controls.MobileSecurity;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -15,7 +16,7 @@ namespace ActionHandlers
     public AntiTheftStatusPresenter(IStatusPanelHost view)
     {
       this.m_view = view;
-      view.Title = Localizer.A("F.Status.AntiTheft.Title");
+      view.Title = Localizer.GetText("F.Status.AntiTheft.Title");
     }
 
     public void GetEngine()
@@ -26,17 +27,17 @@ namespace ActionHandlers
     public void Refresh()
     {
       IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.AntiTheft.RemoteLock"), AntiTheftStatusPresenter.getEnabledStatusString()));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.AntiTheft.RemoteWipe"), AntiTheftStatusPresenter.getWipeStatusString()));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.RemoteLock"), AntiTheftStatusPresenter.getEnabledStatusString()));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.RemoteWipe"), AntiTheftStatusPresenter.getWipeStatusString()));
       string str1;
       string str2;
       string lastSecureLockTimeStr;
       string str3;
       AntiTheftStatusPresenter.getAntiTheftProperties(out str1, out str2, out lastSecureLockTimeStr, out str3);
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.AntiTheft.LastLockTime"), str1));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.AntiTheft.LastLockType"), str2));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.AntiTheft.LastUnlock"), lastSecureLockTimeStr));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.AntiTheft.PreviousUnLock"), str3));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.LastLockTime"), str1));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.LastLockType"), str2));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.LastUnlock"), lastSecureLockTimeStr));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.PreviousUnLock"), str3));
       this.m_view.ShowItems(statusPanelItemList);
     }
 
@@ -44,9 +45,9 @@ namespace ActionHandlers
     {
       string str = "";
       if (AppSettings.bab().g())
-        str = Localizer.A("F.Status.AntiTheft.ON");
+        str = Localizer.GetText("F.Status.AntiTheft.ON");
       else
-        str = Localizer.A("F.Status.AntiTheft.OFF");
+        str = Localizer.GetText("F.Status.AntiTheft.OFF");
       return str;
     }
 
@@ -54,18 +55,18 @@ namespace ActionHandlers
     {
       string str = "";
       if (AppSettings.bab().fo())
-        str = Localizer.A("F.Status.AntiTheft.ON");
+        str = Localizer.GetText("F.Status.AntiTheft.ON");
       else
-        str = Localizer.A("F.Status.AntiTheft.OFF");
+        str = Localizer.GetText("F.Status.AntiTheft.OFF");
       return str;
     }
 
     private static void getAntiTheftProperties(out string lastLockTimeStr, out string lastLockTypeStr, out string lastSecureLockTimeStr, out string lastNonSecureLockTimeStr)
     {
-      lastLockTimeStr = Localizer.A("F.Status.AntiTheft.Never");
-      lastLockTypeStr = Localizer.A("F.Status.AntiTheft.LockTypeNone");
-      lastSecureLockTimeStr = Localizer.A("F.Status.AntiTheft.Never");
-      lastNonSecureLockTimeStr = Localizer.A("F.Status.AntiTheft.Never");
+      lastLockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
+      lastLockTypeStr = Localizer.GetText("F.Status.AntiTheft.LockTypeNone");
+      lastSecureLockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
+      lastNonSecureLockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
       DateTime? nullable1 = new DateTime?();
       ScanAction lockType = ScanAction.A;
       DateTime? nullable2 = new DateTime?();
@@ -77,10 +78,10 @@ namespace ActionHandlers
       switch (lockType)
       {
         case ScanAction.a:
-          lastLockTypeStr = Localizer.A("F.Status.AntiTheft.LockTypeLocal");
+          lastLockTypeStr = Localizer.GetText("F.Status.AntiTheft.LockTypeLocal");
           break;
         case ScanAction.B:
-          lastLockTypeStr = Localizer.A("F.Status.AntiTheft.LockTypeRemote");
+          lastLockTypeStr = Localizer.GetText("F.Status.AntiTheft.LockTypeRemote");
           break;
       }
       if (nullable2.HasValue)

@@ -10,6 +10,7 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using JalviBex.Controls;
+using Localizer = Common.LocalizedText;
 
 
 #region O.B.cs
@@ -39,7 +40,7 @@ namespace ActionHandlers
         {
             if (this.LoadDetails())
             {
-                EngineHolder.GetEngine().b().K(this.fileId, -1);
+                EngineHolder.GetEngine().GetResourceGuard().RefreshItem(this.fileId, -1);
             }
             else
             {
@@ -54,7 +55,7 @@ namespace ActionHandlers
 
         public bool IsInfected()
         {
-            return EngineHolder.GetEngine().b().H(this.fileId);
+            return EngineHolder.GetEngine().GetResourceGuard().TryClean(this.fileId);
         }
 
         public void RemoveFile()
@@ -73,8 +74,8 @@ namespace ActionHandlers
             this.fileId = fileId;
             this.SetModel(new InfectedFileModel());
             holder.State(AppSettings.bab().A());
-            EngineHolder.GetEngine().b().A(new EventHandler(this.OnInfectedFilesChanged));
-            EngineHolder.GetEngine().b().B(new EventHandler(this.OnInfectedFilesChanged));
+            EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(new EventHandler(this.OnInfectedFilesChanged));
+            EngineHolder.GetEngine().GetResourceGuard().AddItemsChanged(new EventHandler(this.OnInfectedFilesChanged));
         }
 
         public void Dispose()
@@ -89,8 +90,8 @@ namespace ActionHandlers
             {
                 if (disposing)
                 {
-                    EngineHolder.GetEngine().b().a(new EventHandler(this.OnInfectedFilesChanged));
-                    EngineHolder.GetEngine().b().b(new EventHandler(this.OnInfectedFilesChanged));
+                    EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(new EventHandler(this.OnInfectedFilesChanged));
+                    EngineHolder.GetEngine().GetResourceGuard().RemoveItemsChanged(new EventHandler(this.OnInfectedFilesChanged));
                 }
                 this.disposed = true;
             }
@@ -111,7 +112,7 @@ namespace ActionHandlers
             bool removed;
             bool flag;
             string[] signatures;
-            if (EngineHolder.GetEngine().b().i(this.fileId, -1, out fileName, out threat, out removed, out flag, true, out signatures))
+            if (EngineHolder.GetEngine().GetResourceGuard().TryGetItem(this.fileId, -1, out fileName, out threat, out removed, out flag, true, out signatures))
             {
                 this.GetEngine().FilePath(fileName);
                 this.GetEngine().Threat(threat);
@@ -218,16 +219,16 @@ namespace ActionHandlers
             this.presenter = new InfectedFilesPresenter(this);
             this.presenter.Start();
             this.ApplyTheme();
-            Localizer.A("F.InfectedFiles", this);
-            Localizer.A("F.InfectedFiles", this.menuMenuItem);
-            this.menuMenuItem.Text = Localizer.A("F.Main.MI.Menu");
+            Localizer.LocalizeControls("F.InfectedFiles", this);
+            Localizer.LocalizeMenus("F.InfectedFiles", this.menuMenuItem);
+            this.menuMenuItem.Text = Localizer.GetText("F.Main.MI.Menu");
             this.initialized = true;
         }
 
         public DialogResult ConfirmDelete()
         {
             string value = this.renderer.GetString("FormTitle");
-            string value2 = Localizer.A("M.ConfirmDelete.DeleteSelectedInfectedFiles");
+            string value2 = Localizer.GetText("M.ConfirmDelete.DeleteSelectedInfectedFiles");
             return MessageBox.Show(value2, value, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
         }
 
@@ -237,15 +238,15 @@ namespace ActionHandlers
             string text;
             if (fileName != null)
             {
-                CultureInfo culture = Localizer.A();
-                string format = Localizer.A("M.DeleteFailed.UnableToDeleteFile");
+                CultureInfo culture = Localizer.Culture;
+                string format = Localizer.GetText("M.DeleteFailed.UnableToDeleteFile");
                 object[] args = new object[1];
                 args[0] = fileName;
                 text = string.Format(culture, format, args);
             }
             else
             {
-                text = Localizer.A("M.DeleteFailed.UnableToDeleteSomeOfTheSelectedFiles");
+                text = Localizer.GetText("M.DeleteFailed.UnableToDeleteSomeOfTheSelectedFiles");
             }
             MessageBox.Show(text, value, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
         }
@@ -368,18 +369,18 @@ namespace ActionHandlers
             if (PlatformInfo.b())
             {
                 this.menuMenuItem.MenuItems.Remove(this.showDetailsMenuItem);
-                this.leftMenuItem.Text = Localizer.A("F.InfectedFiles.ShowDetails");
+                this.leftMenuItem.Text = Localizer.GetText("F.InfectedFiles.ShowDetails");
                 this.leftMenuItem.Click += new EventHandler(this.OnShowDetailsClick);
                 this.contextMenu = new ContextMenu();
                 this.contextMenu.Popup += new EventHandler(this.OnMenuPopup);
                 this.contextMenu.MenuItems.Add(this.contextDeleteMenuItem);
                 this.contextMenu.MenuItems.Add(this.contextReleaseMenuItem);
                 this.contextMenu.MenuItems.Add(this.contextQuarantineMenuItem);
-                Localizer.A("F.InfectedFiles", this.contextMenu);
+                Localizer.LocalizeMenus("F.InfectedFiles", this.contextMenu);
                 this.listView.ContextMenu = this.contextMenu;
                 return;
             }
-            this.leftMenuItem.Text = Localizer.A("F.Settings.VirusProtection.Done");
+            this.leftMenuItem.Text = Localizer.GetText("F.Settings.VirusProtection.Done");
             this.leftMenuItem.Click += new EventHandler(this.OnDoneClick);
         }
 
@@ -388,7 +389,7 @@ namespace ActionHandlers
             if (this.emptyLabel == null)
             {
                 this.emptyLabel = new TransparentLabel();
-                this.emptyLabel.Text = Localizer.A("F.InfectedFiles.NoInfectedFiles");
+                this.emptyLabel.Text = Localizer.GetText("F.InfectedFiles.NoInfectedFiles");
                 this.emptyLabel.Font = this.metrics.I();
                 this.emptyLabel.Opacity = ((byte)this.colors.Opacity());
                 this.emptyLabel.BackColor = this.colors.PanelColor();
@@ -461,11 +462,11 @@ namespace ActionHandlers
             Bitmap bitmap = null;
             if (flag)
             {
-                bitmap = this.images.GetBitmap(ImageKind.g, this.metrics.G());
+                bitmap = this.images.GetBitmap(ImageKind.InfectedFile, this.metrics.G());
             }
             else
             {
-                bitmap = this.images.GetBitmap(ImageKind.H, this.metrics.G());
+                bitmap = this.images.GetBitmap(ImageKind.QuarantinedFile, this.metrics.G());
             }
             item = new JalviBex.Controls.ListViewItem(0, bitmap, name, subItem);
         }
@@ -654,13 +655,13 @@ namespace ActionHandlers
             canQuarantine = false;
             if (ids.Count != 0)
             {
-                EngineHolder.GetEngine().b().J(ids, out canRelease, out canQuarantine);
+                EngineHolder.GetEngine().GetResourceGuard().EvaluateItems(ids, out canRelease, out canQuarantine);
             }
         }
 
         public List<uint> GetIds()
         {
-            Collection<uint> linkedReadOnlyCollection = EngineHolder.GetEngine().b().F();
+            Collection<uint> linkedReadOnlyCollection = EngineHolder.GetEngine().GetResourceGuard().GetItemIds();
             List<uint> list = new List<uint>(linkedReadOnlyCollection.Count);
             for (int i = linkedReadOnlyCollection.Count - 1; i >= 0; i--)
             {
@@ -671,11 +672,11 @@ namespace ActionHandlers
 
         public void LoadItem(int position, out uint id, out string fileName, out string state, out bool canBeReleasedOrDeleted)
         {
-            int index = EngineHolder.GetEngine().b().E();
+            int index = EngineHolder.GetEngine().GetResourceGuard().GetItemCount();
             UpdateMode h;
             bool flag;
             string[] array;
-            if (!EngineHolder.GetEngine().b().I(index - 1 - position, out id, out fileName, out h, out flag, false, out array, out canBeReleasedOrDeleted))
+            if (!EngineHolder.GetEngine().GetResourceGuard().GetItemAt(index - 1 - position, out id, out fileName, out h, out flag, false, out array, out canBeReleasedOrDeleted))
             {
                 state = "";
                 fileName = "";
@@ -684,10 +685,10 @@ namespace ActionHandlers
             fileName = Path.GetFileName(fileName);
             if (h == UpdateMode.F)
             {
-                state = Localizer.A("F.InfectedFiles.Quarantined");
+                state = Localizer.GetText("F.InfectedFiles.Quarantined");
                 return;
             }
-            state = Localizer.A("F.InfectedFiles.Released");
+            state = Localizer.GetText("F.InfectedFiles.Released");
         }
 
         public uint GetItemId(int position)
@@ -706,7 +707,7 @@ namespace ActionHandlers
             {
                 return ids;
             }
-            EngineHolder.GetEngine().b().b(new EventHandler(OnCountChanged));
+            EngineHolder.GetEngine().GetResourceGuard().RemoveItemsChanged(new EventHandler(OnCountChanged));
             List<uint> list = AntiVirusApi.A(EngineHolder.GetEngine(), ids);
             if (list.Count > 0)
             {
@@ -717,33 +718,33 @@ namespace ActionHandlers
                 }
                 this.view.ShowDeleteFailed(fileName);
             }
-            EngineHolder.GetEngine().b().B(new EventHandler(OnCountChanged));
+            EngineHolder.GetEngine().GetResourceGuard().AddItemsChanged(new EventHandler(OnCountChanged));
             this.OnCountChanged(null, EventArgs.Empty);
             return list;
         }
 
         public void ReleaseItems(IList<uint> ids)
         {
-            EngineHolder.GetEngine().b().a(new EventHandler(OnStateChanged));
+            EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(new EventHandler(OnStateChanged));
             foreach (uint num in ids)
             {
-                EngineHolder.GetEngine().b().H(num);
+                EngineHolder.GetEngine().GetResourceGuard().TryClean(num);
             }
-            EngineHolder.GetEngine().b().A(new EventHandler(OnStateChanged));
+            EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(new EventHandler(OnStateChanged));
             this.OnStateChanged(null, EventArgs.Empty);
         }
 
         public void QuarantineItems(IList<uint> ids)
         {
-            EngineHolder.GetEngine().b().a(new EventHandler(OnStateChanged));
+            EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(new EventHandler(OnStateChanged));
             AntiVirusApi.bck(EngineHolder.GetEngine(), ids);
-            EngineHolder.GetEngine().b().A(new EventHandler(OnStateChanged));
+            EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(new EventHandler(OnStateChanged));
             this.OnStateChanged(null, EventArgs.Empty);
         }
 
         public void ShowItemDetails(uint id)
         {
-            EngineHolder.GetEngine().B().f(ProtectionFeature.e, id);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.e, id);
         }
 
         public void GetEngine()
@@ -753,9 +754,9 @@ namespace ActionHandlers
 
         public void Start()
         {
-            this.view.SetItemCount(EngineHolder.GetEngine().b().E());
-            EngineHolder.GetEngine().b().A(new EventHandler(OnStateChanged));
-            EngineHolder.GetEngine().b().B(new EventHandler(OnCountChanged));
+            this.view.SetItemCount(EngineHolder.GetEngine().GetResourceGuard().GetItemCount());
+            EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(new EventHandler(OnStateChanged));
+            EngineHolder.GetEngine().GetResourceGuard().AddItemsChanged(new EventHandler(OnCountChanged));
         }
 
         protected void DisposeCore(bool disposing)
@@ -764,8 +765,8 @@ namespace ActionHandlers
             {
                 if (disposing)
                 {
-                    EngineHolder.GetEngine().b().a(new EventHandler(OnStateChanged));
-                    EngineHolder.GetEngine().b().b(new EventHandler(OnCountChanged));
+                    EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(new EventHandler(OnStateChanged));
+                    EngineHolder.GetEngine().GetResourceGuard().RemoveItemsChanged(new EventHandler(OnCountChanged));
                 }
                 this.disposed = true;
             }
@@ -778,7 +779,7 @@ namespace ActionHandlers
             bool flag;
             bool flag2;
             string[] array;
-            EngineHolder.GetEngine().b().i(id, -1, out result, out h, out flag, out flag2, false, out array);
+            EngineHolder.GetEngine().GetResourceGuard().TryGetItem(id, -1, out result, out h, out flag, out flag2, false, out array);
             return Path.GetFileName(result);
         }
 
@@ -789,7 +790,7 @@ namespace ActionHandlers
 
         private void OnCountChanged(object sender, EventArgs e)
         {
-            this.view.SetItemCount(EngineHolder.GetEngine().b().E());
+            this.view.SetItemCount(EngineHolder.GetEngine().GetResourceGuard().GetItemCount());
         }
     }
 }

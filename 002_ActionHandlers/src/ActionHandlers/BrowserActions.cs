@@ -25,12 +25,12 @@ namespace ActionHandlers
 
         public void ShowPrimary()
         {
-            EngineHolder.GetEngine().B().f(ProtectionFeature.m, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.m, null);
         }
 
         public void ShowSecondary()
         {
-            EngineHolder.GetEngine().B().f(ProtectionFeature.N, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.N, null);
         }
 
         public void LaunchBrowser()
@@ -43,7 +43,7 @@ namespace ActionHandlers
             }
             catch (LaunchFailedException)
             {
-                EngineHolder.GetEngine().B().F(ScanState.F);
+                EngineHolder.GetEngine().GetSession().ReportError(ScanState.F);
             }
         }
 

@@ -152,7 +152,7 @@ namespace ActionHandlers
 
 			if (false == status)
 			{
-				EngineHolder.GetEngine().GetFeatureHandler().ButtonPopupActivate(
+				EngineHolder.GetEngine().GetSession().ButtonPopupActivate(
 					ScanState.CouldntCompleteOperationError);
 			}
 		}

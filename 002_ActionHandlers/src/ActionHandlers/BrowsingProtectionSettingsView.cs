@@ -16,6 +16,7 @@ using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
 using App.Platform;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -146,10 +147,10 @@ namespace ActionHandlers
 			if (!PlatformInfo.IsSmartphone())
 			{
 				this.doneMenuItem = new MenuItem();
-				this.doneMenuItem.Text = Localizer.GetString("SP.Menu.Done");
+				this.doneMenuItem.Text = Localizer.GetText("SP.Menu.Done");
 				this.mainMenu.MenuItems.Add(this.doneMenuItem);
 				this.doneMenuItem.Click += new EventHandler(this.OnDoneMenuItemClick);
-				Localizer.AddMenuMapping("F.Settings.BrowsingProtection", this.mainMenu);
+				Localizer.LocalizeMenus("F.Settings.BrowsingProtection", this.mainMenu);
 			}
 
 			// Settings are loaded into the controls only when DefaultBrowser.IsIExploreDefault
@@ -164,7 +165,7 @@ namespace ActionHandlers
             // MyOperatorSelected.
             this.SetColors();
 
-            Localizer.AddControlMapping("F.Settings.BrowsingProtection", this);
+            Localizer.LocalizeControls("F.Settings.BrowsingProtection", this);
 
             this.ResizeAllControls();
 			// Set only after this first layout, so resize events raised while the form is being
@@ -179,7 +180,7 @@ namespace ActionHandlers
 		{
 			// Called by the presenter when applying the default browser fails. The text comes from
 			// Localizer, but the title comes from the injected string table.
-			string contents = Localizer.GetString("F.Settings.BrowsingProtection.CouldNotCompleteOperation");
+			string contents = Localizer.GetText("F.Settings.BrowsingProtection.CouldNotCompleteOperation");
 			string title =
 				this.stringTable.GetString("FormTitle");
 			MessageBox.Show(
@@ -352,25 +353,25 @@ namespace ActionHandlers
 			this.networkToUseComboBox.Font = commonSettingsTable.GetMainFont();
 			// My operator is added first and all operators second; the selection and
 			// OnComboBoxTextChanged match entries by localized text, not by index.
-			this.networkToUseComboBox.Items.Add(Localizer.GetString("F.Settings.BrowsingProtection.NetworkTypeMyOperator"));
-			this.networkToUseComboBox.Items.Add(Localizer.GetString("F.Settings.BrowsingProtection.NetworkTypeAllOperators"));
+			this.networkToUseComboBox.Items.Add(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator"));
+			this.networkToUseComboBox.Items.Add(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeAllOperators"));
 
 			// Set the size of the comboBox to fit the longer of the possible
 			// strings (English, etc.)
-			if (TextMeasure.GetStringSize(Localizer.GetString("F.Settings.BrowsingProtection.NetworkTypeMyOperator"), this.Font).Width >
-				TextMeasure.GetStringSize(Localizer.GetString("F.Settings.BrowsingProtection.NetworkTypeAllOperators"), this.Font).Width)
+			if (TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator"), this.Font).Width >
+				TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeAllOperators"), this.Font).Width)
 
 			{
 				// Example: if the two strings measure 150 and 120 pixels and the minimum margin is
 				// 10, the width becomes 160. The text is measured with the form's font.
 				this.networkToUseComboBox.Width =
-					TextMeasure.GetStringSize(Localizer.GetString("F.Settings.BrowsingProtection.NetworkTypeMyOperator"), this.Font).Width
+					TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator"), this.Font).Width
 					+ commonSettingsTable.GetTextBoxMinMargin();
 			}
 			else
 			{
 				this.networkToUseComboBox.Width =
-					TextMeasure.GetStringSize(Localizer.GetString("F.Settings.BrowsingProtection.NetworkTypeAllOperators"), this.Font).Width
+					TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeAllOperators"), this.Font).Width
 					+ commonSettingsTable.GetTextBoxMinMargin();
 			}
 
@@ -392,13 +393,13 @@ namespace ActionHandlers
 				// Matched by the same localized strings that were added above, so both places must
 				// use the same keys.
 				this.networkToUseComboBox.SelectedItem =
-					Localizer.GetString(
+					Localizer.GetText(
                     "F.Settings.BrowsingProtection.NetworkTypeMyOperator");
 			}
 			else
 			{
 				this.networkToUseComboBox.SelectedItem =
-					Localizer.GetString(
+					Localizer.GetText(
 					"F.Settings.BrowsingProtection.NetworkTypeAllOperators");
 			}
 
@@ -544,7 +545,7 @@ namespace ActionHandlers
 		private void ReplaceInFormHeader()
 		{
 			string stringContent =
-				Localizer.GetString("F.Main.BrowsingProtection.Title");
+				Localizer.GetText("F.Main.BrowsingProtection.Title");
 
 			// Centering is computed from the header's current text and font, before the new title
 			// replaces that text; a null result leaves the header with no text.
@@ -623,7 +624,7 @@ namespace ActionHandlers
 			if (this.networkToUseComboBox.SelectedItem != null)
 			{
 				if (this.networkToUseComboBox.SelectedItem.ToString().CompareTo(
-					Localizer.GetString("F.Settings.BrowsingProtection.NetworkTypeMyOperator")) == 0)
+					Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator")) == 0)
 				{
 					this.MyOperatorSelected = true;
 					return;
@@ -669,7 +670,7 @@ namespace ActionHandlers
 			// never saved.
 			if (!this.presenter.IsAntiVirusEnabled())
 			{
-				this.browserInfoLabel.Text = Localizer.GetString("F.Settings.BrowsingProtection.BrowsingProtectionWarning");
+				this.browserInfoLabel.Text = Localizer.GetText("F.Settings.BrowsingProtection.BrowsingProtectionWarning");
 				this.setIEDefaultLinkLabel.Visible = true;
 				this.browsingProtectionCheckBox.Enabled = false;
 				this.browsingProtectionCheckBox.Checked = false;
@@ -677,7 +678,7 @@ namespace ActionHandlers
 			else
 			{
 				this.setIEDefaultLinkLabel.Visible = false;
-				this.browserInfoLabel.Text = Localizer.GetString("F.Settings.BrowsingProtection.IEDefaultBrowser");
+				this.browserInfoLabel.Text = Localizer.GetText("F.Settings.BrowsingProtection.IEDefaultBrowser");
 				this.BrowsingProtectionChecked = this.presenter.IsBrowsingProtectionEnabled();
 				this.browsingProtectionCheckBox.Enabled = true;
 			}

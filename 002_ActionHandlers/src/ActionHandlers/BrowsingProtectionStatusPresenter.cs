@@ -4,6 +4,7 @@ using JalviBex.Controls.MobileSecurity;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -14,7 +15,7 @@ namespace ActionHandlers
     public BrowsingProtectionStatusPresenter(IStatusPanelHost view)
     {
       this.m_view = view;
-      view.Title = Localizer.A("F.Status.BrowsingProtection.Title");
+      view.Title = Localizer.GetText("F.Status.BrowsingProtection.Title");
     }
 
     public void GetEngine()
@@ -25,19 +26,19 @@ namespace ActionHandlers
     public void Refresh()
     {
       IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.BrowsingProtection.Title"), BrowsingProtectionStatusPresenter.getEnabledStatusString()));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.BrowsingProtection.Title"), BrowsingProtectionStatusPresenter.getEnabledStatusString()));
       string lastVerificationTimeString;
       string blockedUrlCountString;
       string verifiedUrlCountString;
       BrowsingProtectionStatusPresenter.getBrowserSecurityStatistics(out lastVerificationTimeString, out verifiedUrlCountString, out blockedUrlCountString);
-      string str1 = Localizer.A("F.Status.BrowsingProtection.VerifiedWebAddresses") + " " + verifiedUrlCountString;
-      string str2 = Localizer.A("F.Status.BrowsingProtection.BlockedWebAddresses") + " " + blockedUrlCountString;
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.BrowsingProtection.NetworkToUse"), BrowsingProtectionStatusPresenter.getVerificationNetworkStatus()));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.BrowsingProtection.LastVerification"), lastVerificationTimeString));
+      string str1 = Localizer.GetText("F.Status.BrowsingProtection.VerifiedWebAddresses") + " " + verifiedUrlCountString;
+      string str2 = Localizer.GetText("F.Status.BrowsingProtection.BlockedWebAddresses") + " " + blockedUrlCountString;
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.BrowsingProtection.NetworkToUse"), BrowsingProtectionStatusPresenter.getVerificationNetworkStatus()));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.BrowsingProtection.LastVerification"), lastVerificationTimeString));
       List<string> stringList = new List<string>();
       stringList.Add(str1);
       stringList.Add(str2);
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.BrowsingProtection.Statistics"), (IList<string>) stringList));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.BrowsingProtection.Statistics"), (IList<string>) stringList));
       this.m_view.ShowItems(statusPanelItemList);
     }
 
@@ -45,9 +46,9 @@ namespace ActionHandlers
     {
       string str = "";
       if (RuleStore.A().a())
-        str = Localizer.A("F.Status.BrowsingProtection.ON");
+        str = Localizer.GetText("F.Status.BrowsingProtection.ON");
       else
-        str = Localizer.A("F.Status.BrowsingProtection.OFF");
+        str = Localizer.GetText("F.Status.BrowsingProtection.OFF");
       return str;
     }
 
@@ -55,17 +56,17 @@ namespace ActionHandlers
     {
       string str = "";
       if (!RuleStore.A().a())
-        str = Localizer.A("F.Status.BrowsingProtection.None");
+        str = Localizer.GetText("F.Status.BrowsingProtection.None");
       else if (AppSettings.bab().i())
-        str = Localizer.A("F.Status.BrowsingProtection.MyOperator");
+        str = Localizer.GetText("F.Status.BrowsingProtection.MyOperator");
       else
-        str = Localizer.A("F.Status.BrowsingProtection.AllOperators");
+        str = Localizer.GetText("F.Status.BrowsingProtection.AllOperators");
       return str;
     }
 
     private static void getBrowserSecurityStatistics(out string lastVerificationTimeString, out string queryCountString, out string blockedCountString)
     {
-      lastVerificationTimeString = Localizer.A("F.Status.BrowsingProtection.Never");
+      lastVerificationTimeString = Localizer.GetText("F.Status.BrowsingProtection.Never");
       queryCountString = "0";
       blockedCountString = "0";
       DateTime? nullable = new DateTime?();

@@ -21,6 +21,8 @@ using JalviBex.Mobile.AntiVirus;
 
 using App.Device;
 using App.Platform;
+using Localizer = Common.LocalizedText;
+using RegistryHelper = Common.RegistryHelper;
 
 namespace ActionHandlers
 {
@@ -171,7 +173,7 @@ namespace ActionHandlers
 		{
 			bool flag = false;
 			uint num = 0;
-			ConfigStore.ReadValue(ConfigStore.LocalMachine, "Comm\\Security\\LASSD\\AE\\{50C13377-C66D-400C-889E-C316FC4AB374}", "AEFrequencyType", ref num);
+			RegistryHelper.GetDwordValue(RegistryHelper.DefaultRootKey, "Comm\\Security\\LASSD\\AE\\{50C13377-C66D-400C-889E-C316FC4AB374}", "AEFrequencyType", ref num);
 			flag = (num == 0 ? false : true);
 			return flag;
 		}
@@ -244,7 +246,7 @@ namespace ActionHandlers
 			// A failed write is reported only through the engine status, not through the view.
 			if (!flag)
 			{
-				EngineHolder.GetEngine().GetStatus().SetState(ScanState.Error);
+				EngineHolder.GetEngine().GetSession().ReportError(ScanState.Error);
 			}
 		}
 
@@ -315,7 +317,7 @@ namespace ActionHandlers
 		if (!PlatformInfo.IsSmartphone())
 		{
 			this.doneMenuItem = new MenuItem();
-			this.doneMenuItem.Text = Localizer.GetString("F.Settings.VirusProtection.Done");
+			this.doneMenuItem.Text = Localizer.GetText("F.Settings.VirusProtection.Done");
 			this.doneMenuItem.Click += new EventHandler(this.OnDoneClick);
 			this.mainMenu.MenuItems.Add(this.doneMenuItem);
 		}
@@ -403,7 +405,7 @@ namespace ActionHandlers
 		this.AddItems();
 		this.listView.ItemHeight = this.metrics.ItemHeight();
 		this.listView.ForeColor = this.colors.ShadowColor();
-		this.formHeader.Text = Localizer.GetString("F.Main.BrowsingProtection.Title");
+		this.formHeader.Text = Localizer.GetText("F.Main.BrowsingProtection.Title");
 		this.formHeader.ForeColor = this.colors.LightTextColor();
 		this.listView.Font = this.metrics.RegularFont();
 		this.listView.BoldFont = this.metrics.BoldFont();
@@ -415,14 +417,14 @@ namespace ActionHandlers
 	{
 		// Each entry's id and position both come from ItemIndex, which keeps clicks and enabling
 		// in step.
-		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.Status, null, Localizer.GetString("F.Main.BrowsingProtection.Status"), Localizer.GetString("F.Main.BrowsingProtection.ViewDetails")));
-		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.Settings, null, Localizer.GetString("F.Main.BrowsingProtection.Settings"), Localizer.GetString("F.Main.BrowsingProtection.ViewSettings")));
-		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.SafeBrowser, null, Localizer.GetString("F.Main.BrowsingProtection.SafeBrowser"), Localizer.GetString("F.Main.BrowsingProtection.StartHere")));
+		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.Status, null, Localizer.GetText("F.Main.BrowsingProtection.Status"), Localizer.GetText("F.Main.BrowsingProtection.ViewDetails")));
+		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.Settings, null, Localizer.GetText("F.Main.BrowsingProtection.Settings"), Localizer.GetText("F.Main.BrowsingProtection.ViewSettings")));
+		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.SafeBrowser, null, Localizer.GetText("F.Main.BrowsingProtection.SafeBrowser"), Localizer.GetText("F.Main.BrowsingProtection.StartHere")));
 	}
 	
 	private void UpdateHeaderText()
 	{
-		string str = Localizer.GetString("F.Main.BrowsingProtection.Title");
+		string str = Localizer.GetText("F.Main.BrowsingProtection.Title");
 		// When no title position is returned, the header text is cleared rather than drawn at a
 		// stale position.
 		Point? point = this.metrics.GetTitlePosition(this.formHeader.Text, this.formHeader.Font);

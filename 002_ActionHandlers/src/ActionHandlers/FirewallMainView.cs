@@ -16,6 +16,7 @@ using App.Platform;
 using JalviBex.Mobile.AntiVirus;
 using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -191,7 +192,7 @@ namespace ActionHandlers
             if (!PlatformInfo.CheckPdaBuild())
             {
                 menuItemExit = new MenuItem();
-                menuItemExit.Text = Localizer.GetResource("F.Settings.VirusProtection.Done");
+                menuItemExit.Text = Localizer.GetText("F.Settings.VirusProtection.Done");
                 menuItemExit.Click += new EventHandler(this.ExitClick);
                 mainMenu.MenuItems.Add(menuItemExit);
             }
@@ -199,7 +200,7 @@ namespace ActionHandlers
 
         private void AdjustHeaderText()
         {
-            string title = Localizer.GetResource("F.Main.Firewall.Title");
+            string title = Localizer.GetText("F.Main.Firewall.Title");
             Point? newTextPosition = uiResourceProvider.GetTitleTextPosition(title, formHeader.Font);
             // With no position returned, the header text is cleared rather than left at an old
             // position.
@@ -234,8 +235,8 @@ namespace ActionHandlers
         {
             // The first argument, 0 or 1, is the index that ListViewItemClicked maps to
             // FirewallAction.
-            firewallItemList.Items.Add(new JalviBex.Controls.ListViewItem(0, null, Localizer.GetResource("F.Main.Firewall.Status"), Localizer.GetResource("F.Main.Firewall.ViewDetails")));
-            firewallItemList.Items.Add(new JalviBex.Controls.ListViewItem(1, null, Localizer.GetResource("F.Main.Firewall.Settings"), Localizer.GetResource("F.Main.Firewall.ViewSettings")));
+            firewallItemList.Items.Add(new JalviBex.Controls.ListViewItem(0, null, Localizer.GetText("F.Main.Firewall.Status"), Localizer.GetText("F.Main.Firewall.ViewDetails")));
+            firewallItemList.Items.Add(new JalviBex.Controls.ListViewItem(1, null, Localizer.GetText("F.Main.Firewall.Settings"), Localizer.GetText("F.Main.Firewall.ViewSettings")));
         }
 
         private void ListViewItemClicked(object sender, int itemIndex)

@@ -9,6 +9,7 @@ using App.Shell;
 using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
+using Localizer = Common.LocalizedText;
 using Platform2;
 
 namespace ActionHandlers
@@ -152,7 +153,7 @@ namespace ActionHandlers
             if (!PlatformInfo.HasBackKey())
             {
                 this.doneMenuItem = new System.Windows.Forms.MenuItem();
-                this.doneMenuItem.Text = Localizer.GetString("F.Settings.Firewall.Done");
+                this.doneMenuItem.Text = Localizer.GetText("F.Settings.Firewall.Done");
                 this.mainMenu.MenuItems.Add(doneMenuItem);
                 this.doneMenuItem.Click += new System.EventHandler(this.DoneMenuItem_Click);
             }
@@ -256,7 +257,7 @@ namespace ActionHandlers
         {
             this.formHeader.Font = this.layoutMetrics.TextFont;
             this.formHeader.ForeColor = this.themeColors.LightTextColor;
-            this.formHeader.Text = Localizer.GetString("F.FirewallRuleEdit.FirewallRuleEdit");
+            this.formHeader.Text = Localizer.GetText("F.FirewallRuleEdit.FirewallRuleEdit");
             this.backgroundPanel.BackColor = this.themeColors.PanelColor;
             this.backgroundPanel.Opacity = (byte)this.themeColors.Opacity;
             this.textLabel.Opacity = (byte)this.themeColors.Opacity;
@@ -268,7 +269,7 @@ namespace ActionHandlers
             this.checkBox.BackColor = this.themeColors.PanelColor;
             this.checkBox.Font = this.layoutMetrics.TextFont;
             this.checkBox.ForeColor = this.themeColors.ShadowColor;
-            this.checkBox.Text = Localizer.GetString("F.FirewallRuleEdit.EnableRule");
+            this.checkBox.Text = Localizer.GetText("F.FirewallRuleEdit.EnableRule");
         }
 
         /// <summary>
@@ -337,14 +338,14 @@ namespace ActionHandlers
         private static String FormatProtocolText(IConfiguration rule)
         {
             StringBuilder text = new StringBuilder();
-            text.Append(Localizer.GetString("F.FirewallRuleEdit.Protocol"));
+            text.Append(Localizer.GetText("F.FirewallRuleEdit.Protocol"));
             text.Append(": ");
             text.Append(rule.Kind);
             text.Append(" ");
             text.Append("\r\n");
             text.Append(FormatPort((DeviceInfo)rule));
             text.Append("\r\n");
-            text.Append(Localizer.GetString("F.FirewallRuleEdit.Direction"));
+            text.Append(Localizer.GetText("F.FirewallRuleEdit.Direction"));
             text.Append(": ");
             text.Append(rule.Tier);
             return text.ToString();
@@ -356,16 +357,16 @@ namespace ActionHandlers
         private static String FormatConditionText(IConfiguration localRule)
         {
             StringBuilder str = new StringBuilder();
-            str.Append(Localizer.GetString("F.FirewallRuleEdit.IfConnectionExists"));
+            str.Append(Localizer.GetText("F.FirewallRuleEdit.IfConnectionExists"));
             str.Append("\r\n");
-            str.Append(Localizer.GetString("F.FirewallRuleEdit.Protocol"));
+            str.Append(Localizer.GetText("F.FirewallRuleEdit.Protocol"));
             str.Append(": ");
             str.Append(localRule.BackupKind);
             str.Append("\r\n");
             str.Append(FormatConditionPort(localRule));
             str.Append("\r\n");
             str.Append("\r\n");
-            str.Append(Localizer.GetString("F.FirewallRuleEdit.ThenAllowConnection"));
+            str.Append(Localizer.GetText("F.FirewallRuleEdit.ThenAllowConnection"));
             str.Append("\r\n");
             return str.ToString();
         }
@@ -375,27 +376,27 @@ namespace ActionHandlers
         {
             if (localFilter.Handle == 4)
             {
-                return Localizer.GetString("F.FirewallCustomRules.Port") + String.Format(Localizer.GetCulture(), Localizer.GetString("F.FirewallCustomRules.PortRange"),
+                return Localizer.GetText("F.FirewallCustomRules.Port") + String.Format(Localizer.Culture, Localizer.GetText("F.FirewallCustomRules.PortRange"),
                         new object[] {
                             localFilter.Version.ToString("D", CultureInfo.InvariantCulture),
                             localFilter.Revision.ToString("D", CultureInfo.InvariantCulture)});
             }
 
-            if (localFilter.Version == 0) return Localizer.GetString("F.FirewallCustomRules.Port") + Localizer.GetString("F.FirewallCustomRules.All");
-            return Localizer.GetString("F.FirewallCustomRules.Port") + localFilter.Version.ToString("D", CultureInfo.InvariantCulture);
+            if (localFilter.Version == 0) return Localizer.GetText("F.FirewallCustomRules.Port") + Localizer.GetText("F.FirewallCustomRules.All");
+            return Localizer.GetText("F.FirewallCustomRules.Port") + localFilter.Version.ToString("D", CultureInfo.InvariantCulture);
         }
 
         private static String FormatConditionPort(IConfiguration localFilter)
         {
             if (localFilter.Handle == 4)
             {
-                return Localizer.GetString("F.FirewallCustomRules.Port") + String.Format(Localizer.GetCulture(), Localizer.GetString("F.FirewallCustomRules.PortRange"),
+                return Localizer.GetText("F.FirewallCustomRules.Port") + String.Format(Localizer.Culture, Localizer.GetText("F.FirewallCustomRules.PortRange"),
                         new object[] {
                             localFilter.Depth.ToString("D", CultureInfo.InvariantCulture),
                             localFilter.Width.ToString("D", CultureInfo.InvariantCulture)});
             }
 
-            return Localizer.GetString("F.FirewallCustomRules.Port") + localFilter.Depth.ToString("D", CultureInfo.InvariantCulture);
+            return Localizer.GetText("F.FirewallCustomRules.Port") + localFilter.Depth.ToString("D", CultureInfo.InvariantCulture);
         }
         #endregion
 

@@ -7,6 +7,8 @@
  * and corrected as a pair when focus leaves them. UpdateLayout chooses a side-by-side or stacked
  * arrangement from label widths and shrinks the scrolling panel above the on-screen keyboard.
  */
+using Localizer = Common.LocalizedText;
+
 namespace ActionHandlers
 {
     using JalviBex.Controls;
@@ -276,12 +278,12 @@ namespace ActionHandlers
         }
 
         public void ShowRuleNameError() {
-            MessageBox.Show(Localizer.GetString("F.FirewallRuleEdit.SpecifyRuleName"), this.renderer.GetString("FormTitle"));
+            MessageBox.Show(Localizer.GetText("F.FirewallRuleEdit.SpecifyRuleName"), this.renderer.GetString("FormTitle"));
         }
 
         public void ShowPortsError()
         {
-            MessageBox.Show(Localizer.GetString("F.FirewallRuleEdit.SpecifyRulePorts"), this.renderer.GetString("FormTitle"));
+            MessageBox.Show(Localizer.GetText("F.FirewallRuleEdit.SpecifyRulePorts"), this.renderer.GetString("FormTitle"));
         }
 
         /// <summary>
@@ -748,16 +750,16 @@ namespace ActionHandlers
         {
             if (PlatformInfo.IsPocketPc())
             {
-                this.leftMenuItem.Text = Localizer.GetString("B.Cancel");
+                this.leftMenuItem.Text = Localizer.GetText("B.Cancel");
                 this.leftMenuItem.Click += new EventHandler(this.OnCancelClick);
                 this.rightMenuItem.Text = string.Empty;
                 this.rightMenuItem.Enabled = false;
             }
             else
             {
-                this.leftMenuItem.Text = Localizer.GetString("SP.Menu.Done");
+                this.leftMenuItem.Text = Localizer.GetText("SP.Menu.Done");
                 this.leftMenuItem.Click += new EventHandler(this.OnDoneClick);
-                this.rightMenuItem.Text = Localizer.GetString("B.Cancel");
+                this.rightMenuItem.Text = Localizer.GetText("B.Cancel");
                 this.rightMenuItem.Click += new EventHandler(this.OnCancelClick);
             }
         }
@@ -770,13 +772,13 @@ namespace ActionHandlers
         private void SetupTexts()
         {
             this.formHeader.Font = this.enableRuleCheckBox.Font = this.ruleNameLabel.Font = this.ifConnectionExistsLabel.Font = this.existingProtocolLabel.Font = this.existingPortsLabel.Font = this.existingHyphenLabel.Font = this.thenAllowConnectionLabel.Font = this.protocolLabel.Font = this.directionLabel.Font = this.portsLabel.Font = this.hyphenLabel.Font = this.ruleNameTextBox.Font = this.existingProtocolComboBox.Font = this.existingStartPortTextBox.Font = this.existingEndPortTextBox.Font = this.protocolComboBox.Font = this.directionComboBox.Font = this.startPortTextBox.Font = this.endPortTextBox.Font = this.metrics.DefaultFont();
-            this.enableRuleCheckBox.Text = Localizer.GetString("F.FirewallRuleEdit.EnableRule");
-            this.ruleNameLabel.Text = Localizer.GetString("F.FirewallRuleEdit.RuleName");
-            this.ifConnectionExistsLabel.Text = Localizer.GetString("F.FirewallRuleEdit.IfConnectionExists");
-            this.thenAllowConnectionLabel.Text = Localizer.GetString("F.FirewallRuleEdit.ThenAllowConnection");
-            this.existingProtocolLabel.Text = this.protocolLabel.Text = Localizer.GetString("F.FirewallRuleEdit.Protocol");
-            this.directionLabel.Text = Localizer.GetString("F.FirewallRuleEdit.Direction");
-            this.existingPortsLabel.Text = this.portsLabel.Text = Localizer.GetString("F.FirewallRuleEdit.Ports");
+            this.enableRuleCheckBox.Text = Localizer.GetText("F.FirewallRuleEdit.EnableRule");
+            this.ruleNameLabel.Text = Localizer.GetText("F.FirewallRuleEdit.RuleName");
+            this.ifConnectionExistsLabel.Text = Localizer.GetText("F.FirewallRuleEdit.IfConnectionExists");
+            this.thenAllowConnectionLabel.Text = Localizer.GetText("F.FirewallRuleEdit.ThenAllowConnection");
+            this.existingProtocolLabel.Text = this.protocolLabel.Text = Localizer.GetText("F.FirewallRuleEdit.Protocol");
+            this.directionLabel.Text = Localizer.GetText("F.FirewallRuleEdit.Direction");
+            this.existingPortsLabel.Text = this.portsLabel.Text = Localizer.GetText("F.FirewallRuleEdit.Ports");
             this.existingProtocolComboBox.SelectedIndex = this.existingProtocolComboBox.Items.Add(new ProtocolSelection(ErrorState.Tcp));
             this.existingProtocolComboBox.Items.Add(new ProtocolSelection(ErrorState.Udp));
             this.protocolComboBox.SelectedIndex = this.protocolComboBox.Items.Add(new ProtocolSelection(ErrorState.Tcp));
@@ -792,7 +794,7 @@ namespace ActionHandlers
         /// </summary>
         private void UpdateHeaderText()
         {
-            string text = Localizer.GetString("F.FirewallRuleEdit.FirewallTriggerRuleEdit");
+            string text = Localizer.GetText("F.FirewallRuleEdit.FirewallTriggerRuleEdit");
             Point? nullable = this.metrics.GetHeaderTextPosition(text, this.formHeader.Font);
             if (nullable.HasValue)
             {

@@ -22,6 +22,7 @@ using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
 using Microsoft.WindowsCE.Forms;
 using Model;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -222,13 +223,13 @@ namespace ActionHandlers
 
         public void ShowRuleNameRequired()
         {
-            MessageBox.Show(Localizer.GetString("F.FirewallRuleEdit.SpecifyRuleName"),
+            MessageBox.Show(Localizer.GetText("F.FirewallRuleEdit.SpecifyRuleName"),
                 renderer.GetString("FormTitle"));
         }
 
         public void ShowPortsRequired()
         {
-            MessageBox.Show(Localizer.GetString("F.FirewallRuleEdit.SpecifyRulePorts"),
+            MessageBox.Show(Localizer.GetText("F.FirewallRuleEdit.SpecifyRulePorts"),
                 renderer.GetString("FormTitle"));
         }
 
@@ -544,7 +545,7 @@ namespace ActionHandlers
         {
             if (PlatformInfo.IsSmartphone())
             {
-                menuItemDone.Text = Localizer.GetString("B.Cancel");
+                menuItemDone.Text = Localizer.GetText("B.Cancel");
                 menuItemDone.Click += OnMenuItemCancelClick;
 
                 menuItemCancel.Text = string.Empty;
@@ -552,10 +553,10 @@ namespace ActionHandlers
             }
             else
             {
-                menuItemDone.Text = Localizer.GetString("SP.Menu.Done");
+                menuItemDone.Text = Localizer.GetText("SP.Menu.Done");
                 menuItemDone.Click += OnMenuDoneClick;
 
-                menuItemCancel.Text = Localizer.GetString("B.Cancel");
+                menuItemCancel.Text = Localizer.GetText("B.Cancel");
                 menuItemCancel.Click += OnMenuItemCancelClick;
             }
         }
@@ -567,11 +568,11 @@ namespace ActionHandlers
                 ruleNameTextBox.Font = protocolComboBox.Font = directionComboBox.Font =
                 startPortTextBox.Font = endPortTextBox.Font = layoutMetrics.ControlFont();
 
-            enableRuleCheckBox.Text = Localizer.GetString("F.FirewallRuleEdit.EnableRule");
-            ruleNameLabel.Text = Localizer.GetString("F.FirewallRuleEdit.RuleName");
-            protocoLabel.Text = Localizer.GetString("F.FirewallRuleEdit.Protocol");
-            directionLabel.Text = Localizer.GetString("F.FirewallRuleEdit.Direction");
-            portsLabel.Text = Localizer.GetString("F.FirewallRuleEdit.Ports");
+            enableRuleCheckBox.Text = Localizer.GetText("F.FirewallRuleEdit.EnableRule");
+            ruleNameLabel.Text = Localizer.GetText("F.FirewallRuleEdit.RuleName");
+            protocoLabel.Text = Localizer.GetText("F.FirewallRuleEdit.Protocol");
+            directionLabel.Text = Localizer.GetText("F.FirewallRuleEdit.Direction");
+            portsLabel.Text = Localizer.GetText("F.FirewallRuleEdit.Ports");
 
             // Items.Add returns the new index, so the first item added, UDP and TCP, becomes the
             // selected default. The direction combo uses the same pattern to select the value from
@@ -729,7 +730,7 @@ namespace ActionHandlers
         /// </summary>
         private void SetHeaderProductNameTextPosition()
         {
-            string headerText = Localizer.GetString("F.FirewallRuleEdit.FirewallRuleEdit");
+            string headerText = Localizer.GetText("F.FirewallRuleEdit.FirewallRuleEdit");
             Point? location = layoutMetrics.GetTextPositionAndTrimText(headerText, formHeader.Font);
             if (location != null)
             {

@@ -4,6 +4,8 @@ using App.Platform;
 using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
+using Localizer = Common.LocalizedText;
+using RegistryHelper = Common.RegistryHelper;
 
 namespace ActionHandlers
 {
@@ -109,14 +111,14 @@ namespace ActionHandlers
             if (!PlatformInfo.b())	// Check wheter we are running on Smartphone
             {
                 this.internalDoneButton = new MenuItem();
-                this.internalDoneButton.Text = Localizer.A("SP.Menu.Done");
+                this.internalDoneButton.Text = Localizer.GetText("SP.Menu.Done");
                 this.internalMainMenu.MenuItems.Add(this.internalDoneButton);
                 this.internalDoneButton.Click += new System.EventHandler(this.CloseButton_Click);
 
-                Localizer.A("F.Settings.Firewall", this.internalMainMenu);
+                Localizer.LocalizeMenus("F.Settings.Firewall", this.internalMainMenu);
             }
 
-            Localizer.A("F.Settings.Firewall", this);
+            Localizer.LocalizeControls("F.Settings.Firewall", this);
 
             this.UpdateStyles();
 
@@ -128,12 +130,12 @@ namespace ActionHandlers
 
         public void ShowDenyAllWarning()
         {
-            MessageBox.Show(Localizer.A("M.ConfirmRulesetDenyAll"), Localizer.A("SP.MessageBox.Alert"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+            MessageBox.Show(Localizer.GetText("M.ConfirmRulesetDenyAll"), Localizer.GetText("SP.MessageBox.Alert"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
         }
 
         public DialogResult AskAllowAll()
         {
-            return MessageBox.Show(Localizer.A("M.ConfirmRulesetAllowAll"), Localizer.A("SP.MessageBox.Confirm"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+            return MessageBox.Show(Localizer.GetText("M.ConfirmRulesetAllowAll"), Localizer.GetText("SP.MessageBox.Confirm"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
         }
 
         protected override void OnLoad(System.EventArgs e)
@@ -183,7 +185,7 @@ namespace ActionHandlers
             {
                 if (this.enablePacketLogCheckBox.Visible)
                 {
-                    ConfigStore.A(ConfigStore.tu, RegistrySettings.RootKey, "EnablePacketFilterLog", (uint)(this.enablePacketLogCheckBox.Checked ? 1 : 0));
+                    RegistryHelper.SetDwordValue(RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), "EnablePacketFilterLog", (uint)(this.enablePacketLogCheckBox.Checked ? 1 : 0));
                     App.Device.E.A().E(this.enablePacketLogCheckBox.Checked);
                 }
 
@@ -238,7 +240,7 @@ namespace ActionHandlers
                 this.enablePacketLogCheckBox.Font = this.internalStyle.I();
 
                 uint value = 0;
-                if (ConfigStore.A(ConfigStore.tu, RegistrySettings.RootKey, "EnablePacketFilterLog", ref value))
+                if (RegistryHelper.GetDwordValue(RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), "EnablePacketFilterLog", ref value))
                 {
                     this.enablePacketLogCheckBox.Checked = value == 1;
                 }

@@ -42,7 +42,7 @@ namespace ActionHandlers
 
         public void ShowLink(string ruleSetPath)
         {
-            EngineHolder.GetEngine().B().f(ProtectionFeature.j, ruleSetPath);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.j, ruleSetPath);
         }
 
         public void Close()

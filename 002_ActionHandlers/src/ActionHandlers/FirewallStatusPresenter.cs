@@ -4,6 +4,7 @@ using JalviBex.Controls.MobileSecurity;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -14,7 +15,7 @@ namespace ActionHandlers
     public FirewallStatusPresenter(IStatusPanelHost view)
     {
       this.m_view = view;
-      view.Title = Localizer.A("F.Status.Firewall.Title");
+      view.Title = Localizer.GetText("F.Status.Firewall.Title");
     }
 
     public void GetEngine()
@@ -25,7 +26,7 @@ namespace ActionHandlers
     public void Refresh()
     {
       IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.Firewall.SecurityLevel"), this.getFirewallSecurityLevel()));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.SecurityLevel"), this.getFirewallSecurityLevel()));
       uint localAppsOpened;
       uint connectionsOpened;
       uint localAppsBlocked;
@@ -35,8 +36,8 @@ namespace ActionHandlers
       uint deniedVpn;
       uint connectionsWarned;
       RuleStore.A().D(out localAppsOpened, out connectionsOpened, out localAppsBlocked, out connectionsBlocked, out localAppsWarned, out deniedVpn, out unverifiedVpn, out connectionsWarned);
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.Firewall.OpenedConnections"), (localAppsOpened + connectionsOpened).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.Firewall.BlockedConnections"), (localAppsBlocked + connectionsBlocked).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.OpenedConnections"), (localAppsOpened + connectionsOpened).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.BlockedConnections"), (localAppsBlocked + connectionsBlocked).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
       this.m_view.ShowItems(statusPanelItemList);
     }
 

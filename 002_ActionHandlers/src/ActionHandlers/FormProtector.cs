@@ -24,13 +24,13 @@ namespace ActionHandlers
 			uint dwFlags = (Environment.OSVersion.Version.Build >= 21234) ? 16u : 0u;
 			if (global::Platform.NativeMethods.A(global::Platform.NativeMethods.Signature.ToByteArray(), "", (this.target as Form).Handle, dwFlags, IntPtr.Zero) != 0)
 			{
-				EngineHolder.GetEngine().B().f(ProtectionFeature.Alert, null);
+				EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.Alert, null);
 			}
 		}
 
 		public void Stop()
 		{
-			EngineHolder.GetEngine().B().f(ProtectionFeature.Restore, null);
+			EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.Restore, null);
 		}
 	}
 }

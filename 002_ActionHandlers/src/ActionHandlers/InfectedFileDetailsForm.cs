@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using App.Platform;
 using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -61,29 +62,29 @@ namespace ActionHandlers
 
             IList<StatusPanelItem> statusItems = new List<StatusPanelItem>()
             {
-                new StatusPanelItem(Localizer.A("F.InfectedFileDetails.FileName"), internalPresenter.GetEngine().FilePath)
+                new StatusPanelItem(Localizer.GetText("F.InfectedFileDetails.FileName"), internalPresenter.GetEngine().FilePath)
             };
 
             string status;
             if ((int)internalPresenter.GetEngine().Threat == 0)
             {
-                status = Localizer.A("F.InfectedFiles.Quarantined");
+                status = Localizer.GetText("F.InfectedFiles.Quarantined");
 
-                internalReleaseMenuItem.Text = Localizer.A("F.InfectedFiles.Release");
+                internalReleaseMenuItem.Text = Localizer.GetText("F.InfectedFiles.Release");
                 internalReleaseMenuItem.Enabled = (this.State.X & ScanOptions.B) == ScanOptions.B;
             }
             else
             {
-                status = Localizer.A("F.InfectedFiles.Released");
+                status = Localizer.GetText("F.InfectedFiles.Released");
 
-                internalReleaseMenuItem.Text = Localizer.A("F.InfectedFiles.Quarantine");
+                internalReleaseMenuItem.Text = Localizer.GetText("F.InfectedFiles.Quarantine");
                 internalReleaseMenuItem.Enabled = (this.State.X & ScanOptions.a) == ScanOptions.a;
             }
 
-            statusItems.Add(new StatusPanelItem(Localizer.A("F.InfectedFileDetails.Status"), status));
+            statusItems.Add(new StatusPanelItem(Localizer.GetText("F.InfectedFileDetails.Status"), status));
 
-            statusItems.Add(new StatusPanelItem(Localizer.A("F.NotScannedFileDetails.Size"), string.Format(Localizer.A(), Localizer.A("F.NotScannedFileDetails.Xkb"), fileSize.ToString("N2", System.Globalization.CultureInfo.CurrentUICulture)) + " (" + string.Format(Localizer.A(), Localizer.A("F.NotScannedFileDetails.Xbytes"), fileLength.ToString("N0", System.Globalization.CultureInfo.CurrentUICulture)) + ")"));
-            statusItems.Add(new StatusPanelItem(Localizer.A("F.NotScannedFileDetails.Created"), fileInfo.CreationTime.ToString(System.Globalization.CultureInfo.CurrentCulture)));
+            statusItems.Add(new StatusPanelItem(Localizer.GetText("F.NotScannedFileDetails.Size"), string.Format(Localizer.Culture, Localizer.GetText("F.NotScannedFileDetails.Xkb"), fileSize.ToString("N2", System.Globalization.CultureInfo.CurrentUICulture)) + " (" + string.Format(Localizer.Culture, Localizer.GetText("F.NotScannedFileDetails.Xbytes"), fileLength.ToString("N0", System.Globalization.CultureInfo.CurrentUICulture)) + ")"));
+            statusItems.Add(new StatusPanelItem(Localizer.GetText("F.NotScannedFileDetails.Created"), fileInfo.CreationTime.ToString(System.Globalization.CultureInfo.CurrentCulture)));
 
             string infection = null;
             int index = 1;
@@ -93,7 +94,7 @@ namespace ActionHandlers
                 index++;
             }
 
-            statusItems.Add(new StatusPanelItem(Localizer.A("F.InfectedFileDetails.InfectionsDetected"), infection));
+            statusItems.Add(new StatusPanelItem(Localizer.GetText("F.InfectedFileDetails.InfectionsDetected"), infection));
 
             this.statusPanelInfectedFileDetails.SetStatusItems(statusItems);
         }
@@ -215,9 +216,9 @@ namespace ActionHandlers
             else
             {
                 this.menuButton = new MenuItem();
-                this.menuButton.Text = Localizer.A("B.Menu");
+                this.menuButton.Text = Localizer.GetText("B.Menu");
                 this.doneButton = new MenuItem();
-                this.doneButton.Text = Localizer.A("SP.Menu.Done");
+                this.doneButton.Text = Localizer.GetText("SP.Menu.Done");
                 this.doneButton.Click += new System.EventHandler(this.CloseButton_Click);
                 this.menuButton.MenuItems.Add(this.deleteButton);
                 this.menuButton.MenuItems.Add(this.internalReleaseMenuItem);
@@ -225,7 +226,7 @@ namespace ActionHandlers
                 this.mainMenu.MenuItems.Add(this.menuButton);
             }
 
-            this.deleteButton.Text = Localizer.A("F.InfectedFiles.Delete");
+            this.deleteButton.Text = Localizer.GetText("F.InfectedFiles.Delete");
             this.deleteButton.Click += new System.EventHandler(this.DeleteButton_Click);
             this.internalReleaseMenuItem.Click += new System.EventHandler(this.ReleaseOrQuarantineMenuItem_Click);
             this.deleteButton.Enabled = (this.State.X & ScanOptions.B) == ScanOptions.B;
@@ -233,7 +234,7 @@ namespace ActionHandlers
 
         private void UpdateHeaderTexts()
         {
-            string headerText = Localizer.A("F.InfectedFileDetails.InfectedFileDetails");
+            string headerText = Localizer.GetText("F.InfectedFileDetails.InfectedFileDetails");
             System.Nullable<System.Drawing.Point> textPosition = this.style.H(headerText, this.formHeader.Font);
 
             if (textPosition != null)

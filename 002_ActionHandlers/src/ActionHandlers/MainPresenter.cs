@@ -39,22 +39,22 @@ namespace ActionHandlers
 
         public void OpenScanner()
         {
-            EngineHolder.GetEngine().B().f(ProtectionFeature.B, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.B, null);
         }
 
         public void OpenQuarantine()
         {
-            EngineHolder.GetEngine().B().f(ProtectionFeature.d, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.d, null);
         }
 
         public void ExitApplication()
         {
-            EngineHolder.GetEngine().p();
+            EngineHolder.GetEngine().IsMonitoring();
         }
 
         public void OpenSettings()
         {
-            EngineHolder.GetEngine().B().f(ProtectionFeature.E, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.E, null);
         }
 
         public void ShowNotImplemented()
@@ -63,12 +63,12 @@ namespace ActionHandlers
             // after the user closes the message.
             MessageBox.Show( "Not yet implemented." );
             
-            EngineHolder.GetEngine().B().f(ProtectionFeature.I, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.I, null);
         }
 
         public void OpenUpdates()
         {
-            EngineHolder.GetEngine().B().f(ProtectionFeature.H, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.H, null);
         }
 
         public void RefreshStatus()

@@ -18,6 +18,7 @@ using App.Platform;
 using JalviBex.Controls;
 using JalviBex.Controls.Drawing;
 using JalviBex.Controls.MobileSecurity;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -152,10 +153,10 @@ namespace ActionHandlers
             // before the first RefreshStatus.
             this.LoadActionTexts();
 
-            statusPanel.Title = Localizer.GetString("F.Main.SecurityOverview");
-            menuMenuItem.Text = Localizer.GetString("F.Main.MI.Menu");
-            exitMenuItem.Text = Localizer.GetString("F.Main.MI.Exit");
-            aboutMenuItem.Text = Localizer.GetString("F.Main.MI.About");
+            statusPanel.Title = Localizer.GetText("F.Main.SecurityOverview");
+            menuMenuItem.Text = Localizer.GetText("F.Main.MI.Menu");
+            exitMenuItem.Text = Localizer.GetText("F.Main.MI.Exit");
+            aboutMenuItem.Text = Localizer.GetText("F.Main.MI.About");
             // Setting the flag last keeps RefreshStatus and SelectItem inert until every item and
             // text exists.
             SetInitialized(true);
@@ -224,14 +225,14 @@ namespace ActionHandlers
         /// </summary>
         public void ShowAntiTheftNotSupported()
         {
-            string message = Localizer.GetString("M.AntiTheftNotSupported");
+            string message = Localizer.GetText("M.AntiTheftNotSupported");
             string caption = renderer.GetString("FormTitle");
             MessageBox.Show(message, caption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
         }
 
         public void ShowAntiTheftSettingsNotSupported()
         {
-            string message = Localizer.GetString("M.AntiTheftNotSupported");
+            string message = Localizer.GetText("M.AntiTheftNotSupported");
             string caption = renderer.GetString("FormTitle");
             MessageBox.Show(message, caption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
         }
@@ -563,14 +564,14 @@ namespace ActionHandlers
         /// </summary>
         private void LoadItemTexts()
         {
-            itemTexts.Add(ThreatCategory.VirusProtection, Localizer.GetString("F.Main.Carousel.VirusProtection", renderer));
-            itemTexts.Add(ThreatCategory.Firewall, Localizer.GetString("F.Main.Carousel.Firewall", renderer));
-            itemTexts.Add(ThreatCategory.AntiTheft, Localizer.GetString("F.Main.Carousel.AntiTheft", renderer));
-            itemTexts.Add(ThreatCategory.BrowsingProtection, Localizer.GetString("F.Main.Carousel.BrowsingProtection", renderer));
-            itemTexts.Add(ThreatCategory.Backup, Localizer.GetString("F.Main.Carousel.Backup", renderer));
-            itemTexts.Add(ThreatCategory.Settings, Localizer.GetString("F.Main.Carousel.Settings", renderer));
-            itemTexts.Add(ThreatCategory.Buy, Localizer.GetString("F.Main.Carousel.Buy", renderer));
-            itemTexts.Add(ThreatCategory.LearnMore, Localizer.GetString("F.Main.Carousel.LearnMore", renderer));
+            itemTexts.Add(ThreatCategory.VirusProtection, (renderer.GetString("F.Main.Carousel.VirusProtection") ?? Localizer.GetText("F.Main.Carousel.VirusProtection")));
+            itemTexts.Add(ThreatCategory.Firewall, (renderer.GetString("F.Main.Carousel.Firewall") ?? Localizer.GetText("F.Main.Carousel.Firewall")));
+            itemTexts.Add(ThreatCategory.AntiTheft, (renderer.GetString("F.Main.Carousel.AntiTheft") ?? Localizer.GetText("F.Main.Carousel.AntiTheft")));
+            itemTexts.Add(ThreatCategory.BrowsingProtection, (renderer.GetString("F.Main.Carousel.BrowsingProtection") ?? Localizer.GetText("F.Main.Carousel.BrowsingProtection")));
+            itemTexts.Add(ThreatCategory.Backup, (renderer.GetString("F.Main.Carousel.Backup") ?? Localizer.GetText("F.Main.Carousel.Backup")));
+            itemTexts.Add(ThreatCategory.Settings, (renderer.GetString("F.Main.Carousel.Settings") ?? Localizer.GetText("F.Main.Carousel.Settings")));
+            itemTexts.Add(ThreatCategory.Buy, (renderer.GetString("F.Main.Carousel.Buy") ?? Localizer.GetText("F.Main.Carousel.Buy")));
+            itemTexts.Add(ThreatCategory.LearnMore, (renderer.GetString("F.Main.Carousel.LearnMore") ?? Localizer.GetText("F.Main.Carousel.LearnMore")));
         }
 
 
@@ -581,9 +582,9 @@ namespace ActionHandlers
         /// </summary>
         private void LoadActionTexts()
         {
-            actionTexts.Add(ScanMode.Activate, Localizer.GetString("F.Main.MI.Activate"));
-            actionTexts.Add(ScanMode.Update, Localizer.GetString("F.Main.MI.Update"));
-            actionTexts.Add(ScanMode.ScanAll, Localizer.GetString("F.Main.MI.ScanAll"));
+            actionTexts.Add(ScanMode.Activate, Localizer.GetText("F.Main.MI.Activate"));
+            actionTexts.Add(ScanMode.Update, Localizer.GetText("F.Main.MI.Update"));
+            actionTexts.Add(ScanMode.ScanAll, Localizer.GetText("F.Main.MI.ScanAll"));
         }
 
         /// <summary>

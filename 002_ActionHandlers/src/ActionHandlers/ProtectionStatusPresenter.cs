@@ -16,6 +16,7 @@ using App.Platform;
 using App.Shell;
 using JalviBex.Mobile.AntiVirus;
 using Model;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -39,7 +40,7 @@ namespace ActionHandlers
         private System.EventHandler settingsHandler;
         private System.EventHandler engineHandler;
         /// <summary>
-        /// One delegate is attached to two events on EngineHolder.GetEngine().b(), through B and A,
+        /// One delegate is attached to two events on EngineHolder.GetEngine().GetResourceGuard(), through B and A,
         /// and is removed from both through b and a.
         /// </summary>
         private System.EventHandler engineStateHandler;
@@ -58,9 +59,9 @@ namespace ActionHandlers
             // EngineHolder.GetEngine() must return an instance at construction, because these
             // calls dereference it without a check.
             AppSettings.GetInstance().AddChanged(settingsHandler);
-            EngineHolder.GetEngine().A(engineHandler);
-            EngineHolder.GetEngine().b().B(engineStateHandler);
-            EngineHolder.GetEngine().b().A(engineStateHandler);
+            EngineHolder.GetEngine().StatusChanged(engineHandler);
+            EngineHolder.GetEngine().GetResourceGuard().AddItemsChanged(engineStateHandler);
+            EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(engineStateHandler);
             ProtectionMonitor.GetInstance().AddLicenseChanged(licenseHandler);
             ProtectionMonitor.GetInstance().AddUpdateFinished(updateHandler);
         }
@@ -113,7 +114,7 @@ namespace ActionHandlers
             if (!detached)
             {
                 // Forwards the engine's current m() value straight to view.B.
-                view.B(EngineHolder.GetEngine().m());
+                view.B(EngineHolder.GetEngine().HasActiveLicense());
             }
         }
 
@@ -196,7 +197,7 @@ namespace ActionHandlers
                     ScanKind gC = E.A().A();
                     if (gC == ScanKind.D)
                     {
-                        EngineHolder.GetEngine().n(true);
+                        EngineHolder.GetEngine().StartProtection(true);
                         return;
                     }
                     // In state ScanKind.g, with flag false and flag1 true, two calls with
@@ -219,21 +220,21 @@ namespace ActionHandlers
                     case ThreatCategory.A:
                         if (isSubscribeSelected)
                         {
-                            EngineHolder.GetEngine().B().Open(ProtectionFeature.a, null);
+                            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.a, null);
                             return;
                         }
                         else if (flag)
                         {
-                            IAlertDialogHost dialogHost = EngineHolder.GetEngine().B();
+                            IAlertDialogHost dialogHost = EngineHolder.GetEngine().GetSession();
                             object[] dialogArgs = new object[4];
                             // The four dialog arguments are the message, the button set and the
                             // two button labels. The message fills the localized format from
-                            // Localizer.A() with the feature's info text and the stored short
+                            // Localizer.Culture with the feature's info text and the stored short
                             // application name.
-                            dialogArgs[0] = string.Format(Localizer.A(), Localizer.A("F.Main.VirusProtectionInfo"), EngineHolder.GetEngine().B().Storage().b("ShortApplicationName"));
+                            dialogArgs[0] = string.Format(Localizer.Culture, Localizer.GetText("F.Main.VirusProtectionInfo"), EngineHolder.GetEngine().GetSession().Storage.GetString("ShortApplicationName"));
                             dialogArgs[1] = AboutView.DialogButtons.YesNo;
-                            dialogArgs[2] = Localizer.A("B.Buy");
-                            dialogArgs[3] = Localizer.A("B.Cancel");
+                            dialogArgs[2] = Localizer.GetText("B.Buy");
+                            dialogArgs[3] = Localizer.GetText("B.Cancel");
                             // The dialog reports back through OnPurchaseDialogClosed, which acts
                             // only on a Yes answer.
                             dialogHost.OpenForm(ProtectionFeature.PurchaseInfo, dialogArgs, new EventHandler(OnPurchaseDialogClosed));
@@ -246,17 +247,17 @@ namespace ActionHandlers
                     case ThreatCategory.a:
                         if (isSubscribeSelected)
                         {
-                            EngineHolder.GetEngine().B().Open(ProtectionFeature.b, null);
+                            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.b, null);
                             return;
                         }
                         else if (flag)
                         {
-                            IAlertDialogHost dialogHost = EngineHolder.GetEngine().B();
+                            IAlertDialogHost dialogHost = EngineHolder.GetEngine().GetSession();
                             object[] dialogArgs = new object[4];
-                            dialogArgs[0] = string.Format(Localizer.A(), Localizer.A("F.Main.FirewallInfo"), EngineHolder.GetEngine().B().Storage().b("ShortApplicationName"));
+                            dialogArgs[0] = string.Format(Localizer.Culture, Localizer.GetText("F.Main.FirewallInfo"), EngineHolder.GetEngine().GetSession().Storage.GetString("ShortApplicationName"));
                             dialogArgs[1] = AboutView.DialogButtons.YesNo;
-                            dialogArgs[2] = Localizer.A("B.Buy");
-                            dialogArgs[3] = Localizer.A("B.Cancel");
+                            dialogArgs[2] = Localizer.GetText("B.Buy");
+                            dialogArgs[3] = Localizer.GetText("B.Cancel");
                             dialogHost.OpenForm(ProtectionFeature.PurchaseInfo, dialogArgs, new EventHandler(OnPurchaseDialogClosed));
                             return;
                         }
@@ -269,7 +270,7 @@ namespace ActionHandlers
                     case ThreatCategory.B:
                         if (E.A().A())
                         {
-                            EngineHolder.GetEngine().B().Open(ProtectionFeature.c, null);
+                            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.c, null);
                             return;
                         }
                         else
@@ -287,17 +288,17 @@ namespace ActionHandlers
                         }
                         else if (isSubscribeSelected)
                         {
-                            EngineHolder.GetEngine().B().Open(ProtectionFeature.M, null);
+                            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.M, null);
                             return;
                         }
                         else if (flag)
                         {
-                            IAlertDialogHost dialogHost = EngineHolder.GetEngine().B();
+                            IAlertDialogHost dialogHost = EngineHolder.GetEngine().GetSession();
                             object[] dialogArgs = new object[4];
-                            dialogArgs[0] = string.Format(Localizer.A(), Localizer.A("F.Main.BrowsingProtectionInfo"), EngineHolder.GetEngine().B().Storage().b("ShortApplicationName"));
+                            dialogArgs[0] = string.Format(Localizer.Culture, Localizer.GetText("F.Main.BrowsingProtectionInfo"), EngineHolder.GetEngine().GetSession().Storage.GetString("ShortApplicationName"));
                             dialogArgs[1] = AboutView.DialogButtons.YesNo;
-                            dialogArgs[2] = Localizer.A("B.Buy");
-                            dialogArgs[3] = Localizer.A("B.Cancel");
+                            dialogArgs[2] = Localizer.GetText("B.Buy");
+                            dialogArgs[3] = Localizer.GetText("B.Cancel");
                             dialogHost.OpenForm(ProtectionFeature.PurchaseInfo, dialogArgs, new EventHandler(OnPurchaseDialogClosed));
                             return;
                         }
@@ -311,7 +312,7 @@ namespace ActionHandlers
                         // Otherwise only a subscribe tap opens ProtectionFeature.G.
                         if (E.A().A() == ScanKind.A && flag1)
                         {
-                            EngineHolder.GetEngine().B().Open(ProtectionFeature.c, null);
+                            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.c, null);
                             return;
                         }
                         if (!isSubscribeSelected)
@@ -320,21 +321,21 @@ namespace ActionHandlers
                         }
                         else
                         {
-                            EngineHolder.GetEngine().B().Open(ProtectionFeature.G, null);
+                            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.G, null);
                             return;
                         }
                     case ThreatCategory.D:
                         // Case D makes the same engine call k() that a Yes in the purchase dialog
                         // makes.
-                        EngineHolder.GetEngine().k();
+                        EngineHolder.GetEngine().StartBackgroundScan();
                         return;
                     case ThreatCategory.d:
                         // The message box defaults to Yes (Button1). Only a Yes opens the link,
                         // whose text comes from a localized key resolved against the engine's
                         // storage.
-                        if (MessageBox.Show(Localizer.A("M.ConfirmConnection"), Localizer.A("M.ConfirmConnection.Caption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
+                        if (MessageBox.Show(Localizer.GetText("M.ConfirmConnection"), Localizer.GetText("M.ConfirmConnection.Caption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
                         {
-                            OpenLink(Localizer.A("F.Main.Carousel.LearnMore.Link", EngineHolder.GetEngine().B().Storage()));
+                            OpenLink(Localizer.A("F.Main.Carousel.LearnMore.Link", EngineHolder.GetEngine().GetSession().Storage));
                             return;
                         }
                         else {
@@ -350,7 +351,7 @@ namespace ActionHandlers
             // answer other than Yes does nothing.
             if ((sender as JalviBex.Mobile.AntiVirus.D).DialogResult == DialogResult.Yes)
             {
-                EngineHolder.GetEngine().k();
+                EngineHolder.GetEngine().StartBackgroundScan();
             }
         }
 
@@ -392,22 +393,22 @@ namespace ActionHandlers
 
         public void RunDeviceCommand()
         {
-            EngineHolder.GetEngine().B().Open(ProtectionFeature.i, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.i, null);
         }
 
         public void EnableProtection()
         {
-            EngineHolder.GetEngine().n(true);
+            EngineHolder.GetEngine().StartProtection(true);
         }
 
         public void RequestSync()
         {
-            EngineHolder.GetEngine().p();
+            EngineHolder.GetEngine().IsMonitoring();
         }
 
         public void RunSecondaryCommand()
         {
-            EngineHolder.GetEngine().B().Open(ProtectionFeature.d, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.d, null);
         }
 
         /// <summary>
@@ -415,9 +416,9 @@ namespace ActionHandlers
         /// </summary>
         public bool TryEnableDeviceProtection()
         {
-            if (EngineHolder.GetEngine().G())
+            if (EngineHolder.GetEngine().IsSessionRunning())
             {
-                EngineHolder.GetEngine().F(true);
+                EngineHolder.GetEngine().Shutdown(true);
                 return true;
             }
             else {
@@ -448,9 +449,9 @@ namespace ActionHandlers
                     // delegate. The engine-state delegate is removed from both events it was added
                     // to.
                     AppSettings.GetInstance().RemoveChanged(settingsHandler);
-                    EngineHolder.GetEngine().a(engineHandler);
-                    EngineHolder.GetEngine().b().b(engineStateHandler);
-                    EngineHolder.GetEngine().b().a(engineStateHandler);
+                    EngineHolder.GetEngine().StatusChanged2(engineHandler);
+                    EngineHolder.GetEngine().GetResourceGuard().RemoveItemsChanged(engineStateHandler);
+                    EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(engineStateHandler);
                     ProtectionMonitor.GetInstance().RemoveLicenseChanged(licenseHandler);
                     ProtectionMonitor.GetInstance().RemoveUpdateFinished(updateHandler);
                 }
@@ -469,7 +470,7 @@ namespace ActionHandlers
             E.A().B(out num);
             ScanKind gC = E.A().A();
             bool flag = LicenseState.IntegrityChecker.Count() || LicenseState.IntegrityChecker.Visible();
-            int num1 = EngineHolder.GetEngine().b().E();
+            int num1 = EngineHolder.GetEngine().GetResourceGuard().GetItemCount();
             bool flag1 = (!E.A() ? false : E.A().I());
             // The first branch covers no E.A(), E() false, and states D and g. Here the result is
             // ScanDepth.B unless flag is set in state g. In that case it is ScanDepth.a when none
@@ -500,7 +501,7 @@ namespace ActionHandlers
                 {
                     gY = ScanDepth.a;
                 }
-                else if (EngineHolder.GetEngine().b().e() > 0 || (E.A().a() == ProtectionLevel.b() && LicenseState.TextGroupE.TextGroupB.TextFlagAh.Exported()) || (!E.A().A() || num > AppSettings.GetInstance().B() || days < AppSettings.GetInstance().A() || num1 > 0 || AppSettings.GetInstance().A() && !flag1 || LicenseState.FlagLower.Locked() && E.A().C() && !E.A().a()))
+                else if (EngineHolder.GetEngine().GetResourceGuard().GetUnresolvedCount() > 0 || (E.A().a() == ProtectionLevel.b() && LicenseState.TextGroupE.TextGroupB.TextFlagAh.Exported()) || (!E.A().A() || num > AppSettings.GetInstance().B() || days < AppSettings.GetInstance().A() || num1 > 0 || AppSettings.GetInstance().A() && !flag1 || LicenseState.FlagLower.Locked() && E.A().C() && !E.A().a()))
                 {
                     gY = ScanDepth.a;
                 }
@@ -528,23 +529,23 @@ namespace ActionHandlers
                     bool browsingOff = LicenseState.FlagLower.Locked() && E.A().C() && !E.A().a();
                     if (firewallOff && virusOff && browsingOff)
                     {
-                        fd1.SetCaption(Localizer.A("F.Main.DeviceIsNotProtected"));
+                        fd1.SetCaption(Localizer.GetText("F.Main.DeviceIsNotProtected"));
                     }
                     else if (virusOff)
                     {
-                        fd1.SetCaption(Localizer.A("F.Main.VirusProtectionDisabled"));
+                        fd1.SetCaption(Localizer.GetText("F.Main.VirusProtectionDisabled"));
                     }
                     else if (firewallOff)
                     {
-                        fd1.SetCaption(Localizer.A("F.Main.FirewallDisabled"));
+                        fd1.SetCaption(Localizer.GetText("F.Main.FirewallDisabled"));
                     }
                     else if (browsingOff)
                     {
-                        fd1.SetCaption(Localizer.A("F.Main.BrowsingProtectionDisabled"));
+                        fd1.SetCaption(Localizer.GetText("F.Main.BrowsingProtectionDisabled"));
                     }
                     else
                     {
-                        fd1.SetCaption(Localizer.A("F.Main.DeviceIsProtected"));
+                        fd1.SetCaption(Localizer.GetText("F.Main.DeviceIsProtected"));
                     }
                 }
                 else if (gC == ScanKind.g)
@@ -553,11 +554,11 @@ namespace ActionHandlers
                     {
                         if (modeFullUpdateThreshold.g() || modeFullUpdateThreshold.fo() || modeFullUpdateThreshold.h())
                         {
-                            fd1.SetCaption(Localizer.A("F.Main.AntiTheftEnabled"));
+                            fd1.SetCaption(Localizer.GetText("F.Main.AntiTheftEnabled"));
                         }
                         else
                         {
-                            fd1.SetCaption(Localizer.A("F.Main.AntiTheftNotConfigured"));
+                            fd1.SetCaption(Localizer.GetText("F.Main.AntiTheftNotConfigured"));
                         }
                     }
                 }
@@ -567,7 +568,7 @@ namespace ActionHandlers
             // supplies the not-protected text.
             if (fd1.A() == null)
             {
-                fd1.SetCaption(Localizer.A("F.Main.DeviceIsNotProtected"));
+                fd1.SetCaption(Localizer.GetText("F.Main.DeviceIsNotProtected"));
             }
             return fd1;
         }
@@ -587,16 +588,16 @@ namespace ActionHandlers
                 if (AppSettings.GetInstance().a().HasValue)
                 {
                     value = AppSettings.GetInstance().a().Value;
-                    fd1.SetCaption(string.Format(Localizer.A(), Localizer.A("F.Main.UpdatedX"), value.ToString(CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern, CultureInfo.CurrentCulture)));
+                    fd1.SetCaption(string.Format(Localizer.Culture, Localizer.GetText("F.Main.UpdatedX"), value.ToString(CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern, CultureInfo.CurrentCulture)));
                 }
                 else
                 {
-                    fd1.SetCaption(Localizer.A("F.Main.VirusProtection.NotUpdated"));
+                    fd1.SetCaption(Localizer.GetText("F.Main.VirusProtection.NotUpdated"));
                 }
             }
             else
             {
-                fd1.SetCaption(string.Format(Localizer.A(), Localizer.A("F.Main.UpdatedX"), Localizer.A("F.Main.UpdatedNever")));
+                fd1.SetCaption(string.Format(Localizer.Culture, Localizer.GetText("F.Main.UpdatedX"), Localizer.GetText("F.Main.UpdatedNever")));
             }
             return fd1;
         }
@@ -612,7 +613,7 @@ namespace ActionHandlers
             // remaining days.
             if (gC == ScanKind.D)
             {
-                fd1.SetCaption(Localizer.A("F.Main.NotActivated"));
+                fd1.SetCaption(Localizer.GetText("F.Main.NotActivated"));
             }
             else if (gC != ScanKind.g)
             {
@@ -621,11 +622,11 @@ namespace ActionHandlers
                 // example, 4000 days left shows no date.
                 if (gC == ScanKind.b || LicenseState.IntegrityChecker.FlagAccessorAe.Active() || days > 3650)
                 {
-                    fd1.SetCaption(Localizer.A("F.Main.Valid"));
+                    fd1.SetCaption(Localizer.GetText("F.Main.Valid"));
                 }
                 else if (days <= 365)
                 {
-                    fd1.SetCaption(string.Format(CultureInfo.InvariantCulture, Localizer.A("F.Main.SubscribedXDaysLeft"), days));
+                    fd1.SetCaption(string.Format(CultureInfo.InvariantCulture, Localizer.GetText("F.Main.SubscribedXDaysLeft"), days));
                 }
                 else
                 {
@@ -633,16 +634,16 @@ namespace ActionHandlers
                     // For example, 400 days gives today's date moved 400 days ahead.
                     DateTime value = System.DateTime.Now;
                     value = value.AddDays((double)days);
-                    fd1.SetCaption(string.Format(Localizer.A(), Localizer.A("F.Main.ValidUntil"), value.ToString(CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern, CultureInfo.CurrentCulture)));
+                    fd1.SetCaption(string.Format(Localizer.Culture, Localizer.GetText("F.Main.ValidUntil"), value.ToString(CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern, CultureInfo.CurrentCulture)));
                 }
             }
             else if (flag)
             {
-                fd1.SetCaption(Localizer.A("F.Main.AntiTheftOnly"));
+                fd1.SetCaption(Localizer.GetText("F.Main.AntiTheftOnly"));
             }
             else
             {
-                fd1.SetCaption(Localizer.A("F.Main.Expired"));
+                fd1.SetCaption(Localizer.GetText("F.Main.Expired"));
             }
             return fd1;
         }

@@ -50,7 +50,7 @@ namespace ActionHandlers
         public bool EnsureRulesExist()
         {
             if (GetEngine.Count == 0) {
-                EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.NoRules);
+                EngineHolder.GetEngine().GetSession().ReportError(ScanState.NoRules);
                 view.CloseView();
                 return false;
             }
@@ -72,7 +72,7 @@ namespace ActionHandlers
                     GetEngine.SetModified(true);
                     view.ReloadRules();
                 } catch {
-                    EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.ResetFailed);
+                    EngineHolder.GetEngine().GetSession().ReportError(ScanState.ResetFailed);
                 }
             }
         }
@@ -87,13 +87,13 @@ namespace ActionHandlers
         public void RequestAddRule()
         {
             object[] args = new object[] { null, profileName };
-            EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallRule, args);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallRule, args);
         }
 
         public void RequestAddTriggerRule()
         {
             object[] args = new object[] { null, profileName };
-            EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallTriggerRule, args);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallTriggerRule, args);
         }
 
         public void RequestEditRule(int id)
@@ -104,14 +104,14 @@ namespace ActionHandlers
                 return;
             }
             if ((rule.Station() & AccessFlags.Predefined) == AccessFlags.Predefined) {
-                EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.Enabled, args);
+                EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.Enabled, args);
                 return;
             }
             if ((rule.Zone() & ScanFlags.Triggered) == ScanFlags.Triggered) {
-                EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallTriggerRule, args);
+                EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallTriggerRule, args);
                 return;
             }
-            EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallRule, args);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallRule, args);
         }
 
         public bool SetRuleEnabled(int id, bool enabled)
@@ -161,14 +161,14 @@ namespace ActionHandlers
                 FirewallStore.Instance().SaveRules(profileName, (byte)ruleSetId);
                 GetEngine.SetModified(false);
             } catch {
-                EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.SaveFailed);
+                EngineHolder.GetEngine().GetSession().ReportError(ScanState.SaveFailed);
             }
             AppSettings settings = AppSettings.Current();
             if (settings.Level() == ProtectionLevel.Custom()) {
                 try {
                     FirewallStore.Instance().ApplyRules(profileName);
                 } catch {
-                    EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.SaveFailed);
+                    EngineHolder.GetEngine().GetSession().ReportError(ScanState.SaveFailed);
                 }
             }
         }

@@ -11,6 +11,7 @@ using App.Platform;
 using App.Shell;
 using App.Device;
 using Model;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -46,8 +47,8 @@ namespace ActionHandlers
             InitializeComponent();
             presenter = new RulesPresenter(this, profileName, metrics.RuleSetId());
             Methods();
-            Localizer.Localize("F.FirewallCustomRules", this);
-            Localizer.Localize("F.FirewallCustomRules", menuMenuItem);
+            Localizer.LocalizeControls("F.FirewallCustomRules", this);
+            Localizer.LocalizeMenus("F.FirewallCustomRules", menuMenuItem);
             isInitialized = true;
         }
 
@@ -64,7 +65,7 @@ namespace ActionHandlers
 
         public DialogResult ConfirmSaveChanges()
         {
-            string message = Localizer.GetString("F.FirewallCustomRules.Save.Changes.Confirmation");
+            string message = Localizer.GetText("F.FirewallCustomRules.Save.Changes.Confirmation");
             string caption = this.renderer.GetString("FormTitle");
             DialogResult result = MessageBox.Show(message, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
             return result;
@@ -72,7 +73,7 @@ namespace ActionHandlers
 
         public DialogResult ConfirmResetChanges()
         {
-            string message = Localizer.GetString("F.FirewallCustomRules.Reset.Confirmation");
+            string message = Localizer.GetText("F.FirewallCustomRules.Reset.Confirmation");
             string caption = this.renderer.GetString("FormTitle");
             DialogResult result = MessageBox.Show(message, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
             return result;
@@ -173,7 +174,7 @@ namespace ActionHandlers
         private void Methods()
         {
             MinimizeBox = false;
-            menuMenuItem.Text = Localizer.GetString("B.Menu");
+            menuMenuItem.Text = Localizer.GetText("B.Menu");
             listView.SelectedItemColor = colors.AccentColor();
             listView.SelectedItemTextColor = colors.HighlightColor();
             listView.UnselectedItemColor = colors.FrameColor();
@@ -194,15 +195,15 @@ namespace ActionHandlers
             if (listView.Items.Count != 0)
             {
                 if (listView.Items[0].Enabled) {
-                    toggleMenuItem.Text = Localizer.GetString("F.FirewallCustomRules.Disable");
+                    toggleMenuItem.Text = Localizer.GetText("F.FirewallCustomRules.Disable");
                 }else {
-                    toggleMenuItem.Text = Localizer.GetString("F.FirewallCustomRules.Enable");
+                    toggleMenuItem.Text = Localizer.GetText("F.FirewallCustomRules.Enable");
                 }
             }
 
             // Set menu for device
             if (!PlatformInfo.IsPocketPC()) {
-                doneMenuItem.Text = Localizer.GetString("F.Settings.Firewall.Done");
+                doneMenuItem.Text = Localizer.GetText("F.Settings.Firewall.Done");
                 doneMenuItem.Click += new EventHandler(OnDoneClick);
             }else{
                 menuMenuItem.MenuItems.Remove(toggleMenuItem);
@@ -256,14 +257,14 @@ namespace ActionHandlers
             if ((rule.Station() & AccessFlags.Predefined) != AccessFlags.Predefined) {
                 if ((rule.Kind() != ErrorState.NotSet) || (rule.Kind() != ErrorState.Invalid)) {
                     if (rule.Handle() == 4) {
-                        string portLabel = Localizer.GetString("F.FirewallCustomRules.Port");
-                        CultureInfo culture = Localizer.GetCulture();
-                        string rangeFormat = Localizer.GetString("F.FirewallCustomRules.PortRange");
+                        string portLabel = Localizer.GetText("F.FirewallCustomRules.Port");
+                        CultureInfo culture = Localizer.Culture;
+                        string rangeFormat = Localizer.GetText("F.FirewallCustomRules.PortRange");
                         object[] ports = new object[] {rule.Version().ToString("D", CultureInfo.InvariantCulture) , rule.Revision().ToString("D", CultureInfo.InvariantCulture)
                         };
                         return portLabel + string.Format(culture, rangeFormat, ports);
                     }else {
-                        return Localizer.GetString("F.FirewallCustomRules.Port") + rule.Version().ToString("D", CultureInfo.InvariantCulture);
+                        return Localizer.GetText("F.FirewallCustomRules.Port") + rule.Version().ToString("D", CultureInfo.InvariantCulture);
                     }
                 }
             } return "";
@@ -310,12 +311,12 @@ namespace ActionHandlers
             if (listView.Items[listView.FocusedItemIndex].Enabled) {
                 if (presenter.SetRuleEnabled(listView.Items[listView.FocusedItemIndex].Id, false)) {
                     listView.Items[listView.FocusedItemIndex].Enabled = false;
-                    toggleMenuItem.Text = Localizer.GetString("F.FirewallCustomRules.Enable");
+                    toggleMenuItem.Text = Localizer.GetText("F.FirewallCustomRules.Enable");
                 }
             } else {
                 if (presenter.SetRuleEnabled(listView.Items[listView.FocusedItemIndex].Id, true)) {
                     listView.Items[listView.FocusedItemIndex].Enabled = true;
-                    toggleMenuItem.Text = Localizer.GetString("F.FirewallCustomRules.Disable");
+                    toggleMenuItem.Text = Localizer.GetText("F.FirewallCustomRules.Disable");
                 }
             } this.listView.Refresh();
         }
@@ -334,9 +335,9 @@ namespace ActionHandlers
                             this.removeRuleMenuItem.Enabled = true;
                         }
                         if (((DeviceInfo)config).IsEnabled()) {
-                            toggleMenuItem.Text = Localizer.GetString("F.FirewallCustomRules.Disable");
+                            toggleMenuItem.Text = Localizer.GetText("F.FirewallCustomRules.Disable");
                         }else {
-                            toggleMenuItem.Text = Localizer.GetString("F.FirewallCustomRules.Enable");
+                            toggleMenuItem.Text = Localizer.GetText("F.FirewallCustomRules.Enable");
                         }
                         return;
                     }

@@ -20,7 +20,7 @@ namespace ActionHandlers
 
 		public void ShowMessage(string message)
 		{
-			EngineHolder.GetEngine().GetNotifications().Show(JalviBex.Mobile.AntiVirus.ProtectionFeature.Scanner, message);
+			EngineHolder.GetEngine().GetSession().Open(JalviBex.Mobile.AntiVirus.ProtectionFeature.Scanner, message);
 		}
 	}
 }

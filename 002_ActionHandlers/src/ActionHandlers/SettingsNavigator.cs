@@ -3,6 +3,7 @@ using App.Platform;
 using JalviBex.Mobile.AntiVirus;
 using System;
 using System.Windows.Forms;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -17,12 +18,12 @@ namespace ActionHandlers
 
     public void GetEngine()
     {
-      EngineHolder.GetEngine().B().f(ProtectionFeature.g, null);
+      EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.g, null);
     }
 
     public void ShowVirusProtection()
     {
-      EngineHolder.GetEngine().B().f(ProtectionFeature.H, null);
+      EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.H, null);
     }
 
     public void ShowAntiTheft()
@@ -31,13 +32,13 @@ namespace ActionHandlers
       {
         if (Platform.NativeMethods.A(Platform.NativeMethods.Signature.ToByteArray(), "", this.m_ownerView.Handle, (uint) ((Environment.OSVersion.Version.Build >= 21234 ? 1 : 0) << 4), IntPtr.Zero) == 0)
           return;
-        EngineHolder.GetEngine().B().f(ProtectionFeature.Alert, null);
+        EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.Alert, null);
       }
       else
       {
-        string text = Localizer.A("M.AntiTheftNotSupported");
-        string title = EngineHolder.GetEngine().B().A().b("FormTitle");
-        EngineHolder.GetEngine().B().e(text, title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+        string text = Localizer.GetText("M.AntiTheftNotSupported");
+        string title = EngineHolder.GetEngine().GetSession().Storage.GetString("FormTitle");
+        EngineHolder.GetEngine().GetSession().ShowMessage(text, title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
       }
     }
 
@@ -45,13 +46,13 @@ namespace ActionHandlers
     {
       if (RuleStore.A().C())
       {
-        EngineHolder.GetEngine().B().f(ProtectionFeature.m, null);
+        EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.m, null);
       }
       else
       {
-        string text = Localizer.A("M.AntiTheftNotSupported");
-        string title = EngineHolder.GetEngine().B().A().b("FormTitle");
-        EngineHolder.GetEngine().B().e(text, title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+        string text = Localizer.GetText("M.AntiTheftNotSupported");
+        string title = EngineHolder.GetEngine().GetSession().Storage.GetString("FormTitle");
+        EngineHolder.GetEngine().GetSession().ShowMessage(text, title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
       }
     }
   }

@@ -8,6 +8,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -118,22 +119,22 @@ namespace ActionHandlers
       this.settingsItemList.Font = this.m_layout.I();
       this.settingsItemList.BoldFont = this.m_layout.i();
       this.settingsItemList.ItemType = ItemType.TYPE2;
-      this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(0, this.m_imageSource.GetBitmap(ImageKind.a, this.m_layout.G()), Localizer.A("F.Main.Carousel.VirusProtection"), ""));
+      this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(0, this.m_imageSource.GetBitmap(ImageKind.VirusProtectionIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.VirusProtection"), ""));
       if (!this.m_exclude)
-        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(1, this.m_imageSource.GetBitmap(ImageKind.B, this.m_layout.G()), Localizer.A("F.Main.Carousel.Firewall"), ""));
+        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(1, this.m_imageSource.GetBitmap(ImageKind.FirewallIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.Firewall"), ""));
       if (LicenseState.C.A())
-        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(2, this.m_imageSource.GetBitmap(ImageKind.b, this.m_layout.G()), Localizer.A("F.Main.Carousel.AntiTheft"), ""));
+        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(2, this.m_imageSource.GetBitmap(ImageKind.AntiTheftIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.AntiTheft"), ""));
       if (LicenseState.c.A() && !this.m_exclude)
-        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(3, this.m_imageSource.GetBitmap(ImageKind.E, this.m_layout.G()), Localizer.A("F.Main.Carousel.BrowsingProtection"), ""));
+        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(3, this.m_imageSource.GetBitmap(ImageKind.BrowsingProtectionIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.BrowsingProtection"), ""));
       if (LicenseState.D.A())
-        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(4, this.m_imageSource.GetBitmap(ImageKind.e, this.m_layout.G()), Localizer.A("F.Main.Carousel.Backup"), ""));
+        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(4, this.m_imageSource.GetBitmap(ImageKind.BackupIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.Backup"), ""));
       this.headerPanel.ForeColor = this.m_appearance.LightTextColor();
       this.headerPanel.Font = this.m_layout.I();
       this.Text = this.m_textSource.GetString("FormTitle");
       if (!PlatformInfo.b())
       {
         this.m_menuItemDone = new MenuItem();
-        this.m_menuItemDone.Text = Localizer.A("SP.Menu.Done");
+        this.m_menuItemDone.Text = Localizer.GetText("SP.Menu.Done");
         this.m_menuItemDone.Click += new EventHandler(this.m_menuItemDone_Click);
         this.mainMenu1.MenuItems.Add(this.m_menuItemDone);
       }
@@ -141,7 +142,7 @@ namespace ActionHandlers
 
     private void drawTitle()
     {
-      string key = Localizer.A("F.Settings.Settings");
+      string key = Localizer.GetText("F.Settings.Settings");
       Point? textPosition = this.m_layout.H(key, this.headerPanel.Font);
       if (textPosition.HasValue)
       {

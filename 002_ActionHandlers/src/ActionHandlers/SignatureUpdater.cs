@@ -211,7 +211,7 @@ namespace ActionHandlers
             {
                 // Any failure in the lookup or append ends here, and ApplyAndSchedule still
                 // returns true.
-                EngineHolder.GetEngine().B().F(ScanState.D);
+                EngineHolder.GetEngine().GetSession().ReportError(ScanState.D);
             }
 	    }
     }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -68,7 +69,7 @@ namespace ActionHandlers
       if (!PlatformInfo.b())
       {
         this.m_menuItemDone = new MenuItem();
-        this.m_menuItemDone.Text = Localizer.A("F.Settings.VirusProtection.Done");
+        this.m_menuItemDone.Text = Localizer.GetText("F.Settings.VirusProtection.Done");
         this.m_menuItemDone.Click += new EventHandler(this.OnDoneClicked);
         this.mainMenu1.MenuItems.Add(this.m_menuItemDone);
       }

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using App.Platform;
 using JalviBex.Controls;
 using GalroMex.AntiVirus;
+using Localizer = Common.LocalizedText;
 
 using ListViewItem = JalviBex.Controls.ListViewItem;
 
@@ -164,7 +165,7 @@ namespace ActionHandlers
 			if ( !PlatformInfo.IsPocketPC )
 			{
 				_doneMenuItem = new MenuItem();
-				_doneMenuItem.Text = Localizer.GetString( "F.Settings.VirusProtection.Done" );
+				_doneMenuItem.Text = Localizer.GetText( "F.Settings.VirusProtection.Done" );
 				_doneMenuItem.Click += new EventHandler( _doneMenuItem_Click );
 				_mainMenu.MenuItems.Add( _doneMenuItem );
 			}
@@ -180,7 +181,7 @@ namespace ActionHandlers
 			{
 				_VirusProtectionItemList.ItemHeight = _measurements.PortraitItemHeight;
 			}
-			SetMobileHeaderTitle( Localizer.GetString( "F.Main.VirusProtection.Title" ) );
+			SetMobileHeaderTitle( Localizer.GetText( "F.Main.VirusProtection.Title" ) );
 		}
 
 		private void SetMobileHeaderTitle( string title )
@@ -220,39 +221,39 @@ namespace ActionHandlers
 			_VirusProtectionItemList.ItemType = GetListItemType();
 
 			// Real Protection status -----------------------------------
-			_VirusProtectionItemList.Items.Add( new ListViewItem( (int) ItemAction.ScanNow, null, ( Localizer.GetString( "F.Main.VirusProtection.Status" ) ), ( Localizer.GetString( "F.Main.VirusProtection.ViewDetails" ) ) ) );
+			_VirusProtectionItemList.Items.Add( new ListViewItem( (int) ItemAction.ScanNow, null, ( Localizer.GetText( "F.Main.VirusProtection.Status" ) ), ( Localizer.GetText( "F.Main.VirusProtection.ViewDetails" ) ) ) );
 
 			// ScanNow -----------------------------------
 			if ( _lastScannedDate != null )
 			{
-				lastScanString = string.Format( Localizer.CultureInfo, Localizer.GetString( "F.Main.VirusProtection.LastScan" ), _lastScannedDate.Value.ToString( System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern, System.Globalization.CultureInfo.CurrentCulture ) );
+				lastScanString = string.Format( Localizer.Culture, Localizer.GetText( "F.Main.VirusProtection.LastScan" ), _lastScannedDate.Value.ToString( System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern, System.Globalization.CultureInfo.CurrentCulture ) );
 			}
 			else
 			{
-				lastScanString = Localizer.GetString( "F.Main.VirusProtection.NotScanned" );
+				lastScanString = Localizer.GetText( "F.Main.VirusProtection.NotScanned" );
 			}
-			ListViewItem scanNowItem = new ListViewItem( (int) ItemAction.Update, null, ( Localizer.GetString( "F.Main.VirusProtection.ScanNow" ) ), lastScanString );
+			ListViewItem scanNowItem = new ListViewItem( (int) ItemAction.Update, null, ( Localizer.GetText( "F.Main.VirusProtection.ScanNow" ) ), lastScanString );
 			scanNowItem.Enabled = _presenter.CanStartScan();
 			_VirusProtectionItemList.Items.Add( scanNowItem );
 
 			// Update -----------------------------------
 			if ( _lastUpdatedDate != null )
 			{
-				lastScanString = string.Format( Localizer.CultureInfo, Localizer.GetString( "F.Main.VirusProtection.Updated" ), _lastUpdatedDate.Value.ToString( System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern, System.Globalization.CultureInfo.CurrentCulture ) );
+				lastScanString = string.Format( Localizer.Culture, Localizer.GetText( "F.Main.VirusProtection.Updated" ), _lastUpdatedDate.Value.ToString( System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern, System.Globalization.CultureInfo.CurrentCulture ) );
 			}
 			else
 			{
-				lastScanString = Localizer.GetString( "F.Main.VirusProtection.NotUpdated" );
+				lastScanString = Localizer.GetText( "F.Main.VirusProtection.NotUpdated" );
 			}
 			// always allow update
-			ListViewItem updateItem = new ListViewItem( (int) ItemAction.ViewDetails, null, ( Localizer.GetString( "F.Main.VirusProtection.Update" ) ), lastScanString );
+			ListViewItem updateItem = new ListViewItem( (int) ItemAction.ViewDetails, null, ( Localizer.GetText( "F.Main.VirusProtection.Update" ) ), lastScanString );
 			_VirusProtectionItemList.Items.Add( updateItem );
 
 			// InfectedFiles -----------------------------------
-			_VirusProtectionItemList.Items.Add( new ListViewItem( (int) ItemAction.ViewInfections, null, ( Localizer.GetString( "F.Main.VirusProtection.InfectedFiles" ) ), ( Localizer.GetString( "F.Main.VirusProtection.ViewInfections" ) ) ) );
+			_VirusProtectionItemList.Items.Add( new ListViewItem( (int) ItemAction.ViewInfections, null, ( Localizer.GetText( "F.Main.VirusProtection.InfectedFiles" ) ), ( Localizer.GetText( "F.Main.VirusProtection.ViewInfections" ) ) ) );
 
 			// Settings -----------------------------------
-			_VirusProtectionItemList.Items.Add( new ListViewItem( (int) ItemAction.ViewSettings, null, ( Localizer.GetString( "F.Main.VirusProtection.Settings" ) ), ( Localizer.GetString( "F.Main.VirusProtection.ViewSettings" ) ) ) );
+			_VirusProtectionItemList.Items.Add( new ListViewItem( (int) ItemAction.ViewSettings, null, ( Localizer.GetText( "F.Main.VirusProtection.Settings" ) ), ( Localizer.GetText( "F.Main.VirusProtection.ViewSettings" ) ) ) );
 		}
 
 

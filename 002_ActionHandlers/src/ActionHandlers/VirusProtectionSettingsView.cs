@@ -9,6 +9,7 @@ using App.Platform;
 using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
 using GalroMex.AntiVirus;
+using Localizer = Common.LocalizedText;
 
 
 namespace ActionHandlers
@@ -90,13 +91,13 @@ namespace ActionHandlers
 			if ( !PlatformInfo.IsPocketPC )
 			{
 				_doneMenuItem = new MenuItem();
-				_doneMenuItem.Text = Localizer.GetString( "SP.Menu.Done" );
+				_doneMenuItem.Text = Localizer.GetText( "SP.Menu.Done" );
 				_mainMenu.MenuItems.Add( _doneMenuItem );
 				_doneMenuItem.Click += new EventHandler( _doneMenuItem_Click );
 			}
 
-			Localizer.SetTexts( "F.Settings.VirusProtection", this );
-			Localizer.SetTexts( "F.Settings.VirusProtection", this._mainMenu );
+			Localizer.LocalizeControls( "F.Settings.VirusProtection", this );
+			Localizer.LocalizeMenus( "F.Settings.VirusProtection", this._mainMenu );
 
 			_presenter.GetEngine();
 

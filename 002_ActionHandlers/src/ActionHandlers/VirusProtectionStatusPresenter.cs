@@ -4,6 +4,7 @@ using JalviBex.Controls.MobileSecurity;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -14,7 +15,7 @@ namespace ActionHandlers
     public VirusProtectionStatusPresenter(IStatusPanelHost view)
     {
       this.m_view = view;
-      view.Title = Localizer.A("F.Status.VirusProtection.Title");
+      view.Title = Localizer.GetText("F.Status.VirusProtection.Title");
     }
 
     public void GetEngine()
@@ -26,27 +27,27 @@ namespace ActionHandlers
     {
       IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
       IList<StatusPanelItem> statusPanelItems = statusPanelItemList;
-      string key = Localizer.A("F.Status.VirusProtection.InfectedFiles");
-      CultureInfo culture = Localizer.A();
-      string str = Localizer.A("F.Status.VirusProtection.FileCount");
+      string key = Localizer.GetText("F.Status.VirusProtection.InfectedFiles");
+      CultureInfo culture = Localizer.Culture;
+      string str = Localizer.GetText("F.Status.VirusProtection.FileCount");
       object[] objArray = new object[1]{ (object) this.getInfectedFilesCount() };
       string format = string.Format((IFormatProvider) culture, str, objArray);
       statusPanelItems.Add(new StatusPanelItem(key, format));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.VirusProtection.VirusProtection"), this.getUpdateStatus()));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.A("F.Status.VirusProtection.LastUpdated"), this.getLastUpdateTime()));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.VirusProtection.VirusProtection"), this.getUpdateStatus()));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.VirusProtection.LastUpdated"), this.getLastUpdateTime()));
       this.m_view.ShowItems(statusPanelItemList);
     }
 
     private string getInfectedFilesCount()
     {
-      return EngineHolder.GetEngine().b().E().ToString((IFormatProvider) CultureInfo.CurrentUICulture);
+      return EngineHolder.GetEngine().GetResourceGuard().GetItemCount().ToString((IFormatProvider) CultureInfo.CurrentUICulture);
     }
 
     private string getUpdateStatus()
     {
       if (RuleStore.A().E() && RuleStore.A().A())
-        return Localizer.A("F.Status.VirusProtection.RealTimeProtectionOn");
-      return Localizer.A("F.Status.VirusProtection.RealTimeProtectionOff");
+        return Localizer.GetText("F.Status.VirusProtection.RealTimeProtectionOn");
+      return Localizer.GetText("F.Status.VirusProtection.RealTimeProtectionOff");
     }
 
     private string getLastUpdateTime()
@@ -55,7 +56,7 @@ namespace ActionHandlers
       if (lastUpdateTime.HasValue)
         return AppSettings.bab().a().Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
       else
-        return Localizer.A("F.Main.VirusProtection.NotUpdated");
+        return Localizer.GetText("F.Main.VirusProtection.NotUpdated");
     }
   }
 }

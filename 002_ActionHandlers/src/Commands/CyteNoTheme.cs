@@ -5,9 +5,9 @@ namespace Commands
 
   internal class CyteNoTheme : ColorScheme
   {
-    public override Color AccentColor
+    public override Color AccentColor()
     {
-      get { return Color.FromArgb(173, 187, 194); }
+      return Color.FromArgb(173, 187, 194);
     }
   }
 }

@@ -5,9 +5,9 @@ namespace Platform
 
   internal class GalrotroTheme : ColorScheme
   {
-    public override Color AccentColor
+    public override Color AccentColor()
     {
-      get { return Color.FromArgb(230, 0, 0); }
+      return Color.FromArgb(230, 0, 0);
     }
   }
 }

@@ -9,7 +9,7 @@ using DeviceState;
 
 namespace Common
 {
-	class GdiCanvas : IDisposable
+	public class GdiCanvas : IDisposable
 	{
 		public const int InvalidResult = 0xFFFF;
 		private bool disposed;

@@ -3,7 +3,7 @@ namespace Common {
 	using System.Resources;
 	using System.Windows.Forms;
 
-	internal sealed class LocalizedText {
+	public sealed class LocalizedText {
 
 		private static System.Resources.ResourceManager resourceMan;
 
@@ -12,7 +12,7 @@ namespace Common {
 		private LocalizedText() {
 		}
 
-		internal static System.Resources.ResourceManager ResourceManager {
+		public static System.Resources.ResourceManager ResourceManager {
 			get {
 				return resourceMan;
 			}
@@ -25,7 +25,7 @@ namespace Common {
 		///   Overrides the current thread's CurrentUICulture property for all
 		///   resource lookups using this strongly typed resource class.
 		/// </summary>
-		internal static System.Globalization.CultureInfo Culture {
+		public static System.Globalization.CultureInfo Culture {
 			get {
 				if ((resourceCulture == null)) {
 					Language curLang = Language.GetCurrentLanguage();

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 namespace Crypto {
-    internal sealed class CryptoApi {
+    public sealed class CryptoApi {
 
         [DllImport("coredll.dll", EntryPoint="CryptAcquireContext", SetLastError=true)]
         public static extern bool CryptAcquireContext(out uint provider, string container, string providerName, uint providerType, uint flags);

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 namespace DeviceState {
-    internal sealed class Kernel {
+    public sealed class Kernel {
 
         // Fields
         public const uint DebugOnlyThisProcess = 2;

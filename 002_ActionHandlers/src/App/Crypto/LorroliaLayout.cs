@@ -1,24 +1,25 @@
 using System.Drawing;
 using System.Windows.Forms;
 using App.Platform;
+using TextHelper = Common.GdiCanvas;
 
 namespace App.Crypto
 {
 	/// <summary>
 	/// Operator customization of the header layout.
 	/// </summary>
-	internal class LorroliaLayout : StandardLayout
+	internal class LorroliaLayout : MessageLayout
 	{
 		public LorroliaLayout() :
             base()
         {
         }
 
-        public override Point? GetLogoPosition(string text, Font font)
+        public override Point? CalculateTextPosition(string text, Font font)
         {
             Point? point = null;
 
-            Size headerSize = new Size(Screen.PrimaryScreen.Bounds.Width, this.HeaderHeight());
+            Size headerSize = new Size(Screen.PrimaryScreen.Bounds.Width, this.BarHeight);
             Size textSize = TextHelper.MeasureText(text, font);
 
             if (headerSize == new Size(240, 50))
@@ -31,7 +32,7 @@ namespace App.Crypto
             }
             else
             {
-                return base.GetLogoPosition(text, font);
+                return base.CalculateTextPosition(text, font);
             }
 
             return point;

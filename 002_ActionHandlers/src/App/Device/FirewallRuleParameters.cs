@@ -8,6 +8,7 @@ using System;
 using System.Collections;
 using App.Platform;
 using Model;
+using Localizer = Common.LocalizedText;
 namespace App.Device
 {
     /// <summary>
@@ -63,11 +64,11 @@ namespace App.Device
             switch(kind)
             {
                 case DirectionKind.Outgoing:
-                    return Localizer.A("F.FirewallRuleEdit.Outgoing");
+                    return Localizer.GetText("F.FirewallRuleEdit.Outgoing");
                 case DirectionKind.Incoming:
-                    return Localizer.A("F.FirewallRuleEdit.Incoming");
+                    return Localizer.GetText("F.FirewallRuleEdit.Incoming");
                 case DirectionKind.Both:
-                    return Localizer.A("F.FirewallRuleEdit.Both");
+                    return Localizer.GetText("F.FirewallRuleEdit.Both");
             }
             // Reached only for a kind outside the three cases, giving an empty label.
             return "";
@@ -91,9 +92,9 @@ namespace App.Device
             // Any other value gets an empty label.
             switch(Value)
             {
-                case ErrorState.B:
+                case ErrorState.Tcp:
                     return "TCP";
-                case ErrorState.b:
+                case ErrorState.Udp:
                     return "UDP";
             }
             return "";

@@ -24,9 +24,9 @@ namespace App.Device
 
 			public unsafe char* Message;
 
-			public App.Crypto.NativeTypes.SystemTime StartTime;
+			public DeviceState.Kernel.SystemTime StartTime;
 
-			public App.Crypto.NativeTypes.SystemTime Duration;
+			public DeviceState.Kernel.SystemTime Duration;
 		}
 
 		public struct NotificationInfo

@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+	using RegistryHelper = global::Common.RegistryHelper;
 	using System;
 	using System.IO;
 	using System.Text;
@@ -483,7 +484,7 @@ namespace App.Platform
 		{
 			string path = "\\JalviBex\\Mobile Security";
 
-			L1.A(L1.tu, RegistrySettings.ApplicationsKeyPath(), RegistrySettings.AppPath(), ref path);
+			RegistryHelper.GetStringValue(RegistryHelper.DefaultRootKey, RegistrySettings.ApplicationsKeyPath(), RegistrySettings.AppPath(), ref path);
 
 			string storedPath = path;
 			char[] trimChars = new char[1];
@@ -499,8 +500,8 @@ namespace App.Platform
 			string provider = "JalviBex";
 			string name = "Mobile Security";
 
-			L1.A(L1.tu, RegistrySettings.ApplicationsKeyPath(), RegistrySettings.Provider(), ref provider);
-			L1.A(L1.tu, RegistrySettings.ApplicationsKeyPath(), RegistrySettings.AppName(), ref name);
+			RegistryHelper.GetStringValue(RegistryHelper.DefaultRootKey, RegistrySettings.ApplicationsKeyPath(), RegistrySettings.Provider(), ref provider);
+			RegistryHelper.GetStringValue(RegistryHelper.DefaultRootKey, RegistrySettings.ApplicationsKeyPath(), RegistrySettings.AppName(), ref name);
 
 			string storedProvider = provider;
 			char[] providerTrimChars = new char[1];

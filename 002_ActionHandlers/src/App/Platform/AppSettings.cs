@@ -35,7 +35,7 @@ namespace App.Platform
         /// Built once and reused by the Revision getter, both as its return value and as what it
         /// writes back when the stored text cannot be parsed.
         /// </summary>
-        private static readonly ProtectionLevel defaultRevision = ProtectionLevel.CreateDefault();
+        private static readonly ProtectionLevel defaultRevision = ProtectionLevel.Normal();
         /// <summary>
         /// The single shared object handed out by GetInstance; ResetInstance sets it back to null.
         /// </summary>
@@ -164,7 +164,7 @@ namespace App.Platform
         private String ReadString(StatusCode key, uint maxLength)
         {
             String text;
-            if (!this.store.TryReadText(key, out text, maxLength))
+            if (!this.store.ReadName(key, out text, maxLength))
             {
                 return "";
             }
@@ -611,9 +611,9 @@ namespace App.Platform
                     return defaultRevision;
                 }
             }
-            // Writes the text from ToText, which the getter later passes to Parse; reads cap it at
+            // Writes the text from Name, which the getter later passes to Parse; reads cap it at
             // 0x10.
-            set { this.WriteString(StatusCode.Revision, value.ToText()); }
+            set { this.WriteString(StatusCode.Revision, value.Name()); }
         }
 
         public bool Sticky
@@ -759,12 +759,12 @@ namespace App.Platform
         /// <summary>
         /// Token text is capped at 0x10 and handed to PositionPair.Parse with no fallback, unlike
         /// Revision, so whatever Parse does with empty or malformed text reaches the caller. Writes
-        /// store the text from ToText.
+        /// store the text from Setting.
         /// </summary>
         public PositionPair Token
         {
             get { return PositionPair.Parse(this.ReadString(StatusCode.Token, 0x10)); }
-            set { this.WriteString(StatusCode.Token, value.ToText()); }
+            set { this.WriteString(StatusCode.Token, value.Setting()); }
         }
 
         public bool Encrypted

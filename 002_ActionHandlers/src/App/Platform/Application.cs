@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using JalviBex.Controls;
+using Localizer = Common.LocalizedText;
 
 
 namespace App.Platform
@@ -71,7 +72,7 @@ namespace App.Platform
                     break;
 
                 default:
-                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetString("M.Error.InternalError"), new object[] {"9"}));
+                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetText("M.Error.InternalError"), new object[] {"9"}));
             }
         }
         public System.Drawing.Size GetHeaderSize(bool isStatusbar)
@@ -86,7 +87,7 @@ namespace App.Platform
                     break;
 
                 default:
-                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetString("M.Error.InternalError"), new object[] {"9"}));
+                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetText("M.Error.InternalError"), new object[] {"9"}));
             }
             return size;
         }
@@ -101,7 +102,7 @@ namespace App.Platform
                     break;
 
                 default:
-                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetString("M.Error.InternalError"), new object[] {"9"}));
+                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetText("M.Error.InternalError"), new object[] {"9"}));
             }
             return rectangle;
         }
@@ -116,7 +117,7 @@ namespace App.Platform
                     break;
 
                 default:
-                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetString("M.Error.InternalError"), new object[] {"9"}));
+                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetText("M.Error.InternalError"), new object[] {"9"}));
             }
             return tempString;
         }
@@ -131,7 +132,7 @@ namespace App.Platform
                     break;
 
                 default:
-                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetString("M.Error.InternalError"), new object[] {"9"}));
+                    throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetText("M.Error.InternalError"), new object[] {"9"}));
             }
             return tempIcon;
         }
@@ -145,11 +146,11 @@ namespace App.Platform
             }
             catch (System.Exception e)
             {
-                throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetString("M.Error.InternalError"), new object[] {"2"}), e);
+                throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetText("M.Error.InternalError"), new object[] {"2"}), e);
             }
             catch
             {
-                throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetString("M.Error.InternalError"), new object[] {"2"}));
+                throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetText("M.Error.InternalError"), new object[] {"2"}));
             }
         }
         private System.Reflection.MethodInfo GetPluginMethod(string mn)
@@ -161,7 +162,7 @@ namespace App.Platform
             System.Reflection.MethodInfo methodInfo = this.pluginType.GetMethod(mn);
             if (methodInfo == null)
             {
-                throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetString("M.Error.InternalError"), new object[] {"3"}));
+                throw new System.Exception(string.Format(System.Globalization.CultureInfo.InvariantCulture, Localizer.GetText("M.Error.InternalError"), new object[] {"3"}));
             }
             return methodInfo;
         }
@@ -256,7 +257,7 @@ namespace App.Platform
         public override string ToString()
         {
             string to = "Common.FP." + this.Name();
-            string ti = Localizer.GetString(to);
+            string ti = Localizer.GetText(to);
             return ti;
         }
         private static System.Collections.ArrayList values = CreateValues();
@@ -307,11 +308,11 @@ namespace App.Platform
             switch (operatorSetting)
             {
                 case "ElviRex":
-                    return new StandardLayout();
+                    return new MessageLayout();
                 case "Lorrolia":
                     return new App.Crypto.LorroliaLayout();
                 default:
-                    return new StandardLayout();
+                    return new MessageLayout();
             }
         }
     }

@@ -1,3 +1,5 @@
+using Localizer = Common.LocalizedText;
+
 namespace App.Platform
 {
     using System;
@@ -74,7 +76,7 @@ namespace App.Platform
 
             if (result == null)
             {
-                throw new B1();
+                throw new SettingParseException();
             }
 
             return result;
@@ -83,7 +85,7 @@ namespace App.Platform
         public override string ToString()
         {
             string key = "Common.AutomaticUpdatesMode." + Name();
-            string text = Localizer.A(key);
+            string text = Localizer.GetText(key);
             return text;
         }
 

@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+	using CryptoNative = global::Crypto.CryptoApi;
 	using System;
 	using System.Collections;
 	using System.Net;
@@ -82,7 +83,7 @@ namespace App.Platform
 			// Create a context to the certificate.
 			// This takes all X509Certificate info and creates a native CERT_CONTEXT block.
 			IntPtr context =
-				CryptoNative.qx(X509AsnEncoding, certificate.GetRawCertData(), (uint)certificate.GetRawCertData().Length);
+				CryptoNative.CertCreateCertificateContext(X509AsnEncoding, certificate.GetRawCertData(), (uint)certificate.GetRawCertData().Length);
 
 			if (context != IntPtr.Zero)
 			{
@@ -90,7 +91,7 @@ namespace App.Platform
 				{
 					// Make sure we have enough space to contain the name
 					uint length =
-						CryptoNative.qx(context, CertNameRdnType, 0, BitConverter.GetBytes(CertX500NameStr),
+						CryptoNative.CertGetNameString(context, CertNameRdnType, 0, BitConverter.GetBytes(CertX500NameStr),
 							null, 0);
 
 					if (length != 1)
@@ -99,7 +100,7 @@ namespace App.Platform
 
 						uint copied =
 							CryptoNative.
-								qx(context, CertNameRdnType, 0,
+								CertGetNameString(context, CertNameRdnType, 0,
 									BitConverter.GetBytes(CertX500NameStr),
 									buffer, (uint)buffer.Length);
 
@@ -113,7 +114,7 @@ namespace App.Platform
 				finally
 				{
 					// Free resources
-					CryptoNative.qx(context);
+					CryptoNative.CertFreeCertificateContext(context);
 					context = IntPtr.Zero;
 				}
 			}

@@ -7,9 +7,9 @@ namespace App.Platform
     public static string GetDeviceId()
     {
       string id;
-      if (EnvironmentCheck.IsDevice())
+      if (DeviceEnvironment.IsDevice())
       {
-        id = EnvironmentCheck.GetHardwareId() ?? GetDummyId();
+        id = DeviceEnvironment.GetHardwareId() ?? GetDummyId();
       }
       else
       {
@@ -20,8 +20,8 @@ namespace App.Platform
 
     static string GetDummyId()
     {
-      UniqueIdGenerator testId = new UniqueIdGenerator();
-      string id = testId.GetString();
+      Common.ProtectedKey testId = new Common.ProtectedKey();
+      string id = testId.GetBase64();
       id = id.Replace("=", "");
       id = id.Replace("+", "@");
       return id;

@@ -1,5 +1,7 @@
 namespace App.Platform
 {
+  using GdiNative = global::DeviceState.NativeMethods;
+  using GdiSurface = global::Common.GdiCanvas;
   using System;
   using System.Drawing;
 
@@ -32,7 +34,7 @@ namespace App.Platform
 
     public static void DrawLabel(GdiSurface myGdi, Rectangle bounds, string text, Color color, Color background, Font controlFont)
     {
-      Size txtwh = GdiSurface.GetTextHeight(text, controlFont);
+      Size txtwh = GdiSurface.MeasureText(text, controlFont);
 
       Point imgPt = new Point(bounds.Left + CornerSize + ItemMargin + txtwh.Width + ItemMargin,
           bounds.Top + txtwh.Height / 2);
@@ -63,7 +65,7 @@ namespace App.Platform
     public static int GetFontHeightPixels(Font font)
     {
       IntPtr hdc = GdiNative.GetDC(IntPtr.Zero);
-      int dpi = global::Model.Nativecall.GetDeviceCaps(hdc, LogPixelsY);
+      int dpi = GdiNative.GetDeviceCaps(hdc, LogPixelsY);
       GdiNative.ReleaseDC(IntPtr.Zero, hdc);
 
       float pt = font.Size * dpi / 72;

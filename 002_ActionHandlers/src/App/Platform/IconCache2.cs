@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+  using GdiNative = global::DeviceState.NativeMethods;
   using System;
   using System.Collections;
   using System.IO;

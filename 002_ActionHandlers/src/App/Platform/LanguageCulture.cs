@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+	using RegistryHelper = global::Common.RegistryHelper;
 	using System;
 	using System.Globalization;
 	using System.IO;
@@ -85,7 +86,7 @@ namespace App.Platform
 				// Save entries
 				if (this.Name.Length != 0)
 				{
-					L1.A(L1.tu, RegistrySettings.RootKey(), RegistrySettings.CultureName(), this.Name);
+					RegistryHelper.SetStringValue(RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), RegistrySettings.CultureName(), this.Name);
 				}
 			}
 		}
@@ -171,7 +172,7 @@ namespace App.Platform
 			uint forceValue = 0;
 
 			// If language configured
-			if (L1.A(L1.tu, rootKey, RegistrySettings.ForceCulture(), ref forceValue))
+			if (RegistryHelper.GetDwordValue(RegistryHelper.DefaultRootKey, rootKey, RegistrySettings.ForceCulture(), ref forceValue))
 			{
 				isForced = forceValue == 1 ? true : false;
 
@@ -180,7 +181,7 @@ namespace App.Platform
 				{
 					string storedName = "";
 					// Store language
-					if (L1.A(L1.tu, rootKey, RegistrySettings.CultureName(), ref storedName))
+					if (RegistryHelper.GetStringValue(RegistryHelper.DefaultRootKey, rootKey, RegistrySettings.CultureName(), ref storedName))
 					{
 						// Only if set
 						if (storedName.Length != 0)
@@ -203,12 +204,12 @@ namespace App.Platform
 			bool success = true;
 			string rootKey = RegistrySettings.RootKey();
 
-			if (!L1.A(L1.tu, rootKey, RegistrySettings.CultureName()))
+			if (!RegistryHelper.DeleteValue(RegistryHelper.DefaultRootKey, rootKey, RegistrySettings.CultureName()))
 			{
 				success = false;
 			}
 
-			if (!L1.A(L1.tu, rootKey, RegistrySettings.ForceCulture()))
+			if (!RegistryHelper.DeleteValue(RegistryHelper.DefaultRootKey, rootKey, RegistrySettings.ForceCulture()))
 			{
 				success = false;
 			}

@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+  using GdiNative = global::DeviceState.NativeMethods;
   using System;
   using System.Windows.Forms;
   using System.Drawing;

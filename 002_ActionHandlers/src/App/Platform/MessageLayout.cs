@@ -8,6 +8,7 @@
  */
 using System.Drawing;
 using System.Windows.Forms;
+using GdiGraphics = Common.GdiCanvas;
 
 namespace App.Platform
 {
@@ -50,7 +51,7 @@ namespace App.Platform
             {
                 // This is checked before orientation, so a non-desktop 96 DPI screen gets 18 in
                 // either orientation, with no scaling.
-                if (!EnvironmentCheck.IsDesktop() && DrawingHelper.GetLogicalDpiX() == 96)
+                if (!DeviceEnvironment.IsDesktop() && DrawingHelper.GetLogicalDpiX() == 96)
                 {
                     return 18; 
                 }
@@ -135,7 +136,7 @@ namespace App.Platform
             {
                 // This is the same fixed small-screen case as BarHeight, kept so buttons match the
                 // 18-pixel bar.
-                if (!EnvironmentCheck.IsDesktop() && DrawingHelper.GetLogicalDpiX() == 96)
+                if (!DeviceEnvironment.IsDesktop() && DrawingHelper.GetLogicalDpiX() == 96)
                     return new Size(24, 24); 
                 else
                     return new Size(Policy(IconButtonSize), Policy(IconButtonSize));
@@ -189,7 +190,7 @@ namespace App.Platform
         {
             // Wraps the text to two pixels less than maxWidth, then adds those two pixels back to
             // both dimensions as slack.
-            Size size = GdiGraphics.MeasureText(label.Text, label.Font, maxWidth - 2);
+            Size size = GdiGraphics.MeasureWrappedText(label.Text, label.Font, maxWidth - 2);
             size.Width += 2;
             size.Height += 2;
             return size;
@@ -212,7 +213,7 @@ namespace App.Platform
             // Null keeps the default form font size; only a non-desktop 320x240 screen forces size
             // 8.
             int? fontSize = null;
-            if (!EnvironmentCheck.IsDesktop())
+            if (!DeviceEnvironment.IsDesktop())
             {
                 Rectangle rect = Screen.PrimaryScreen.Bounds;
                 if (rect.Width == 320 && Screen.PrimaryScreen.Bounds.Height == 240)
@@ -250,7 +251,7 @@ namespace App.Platform
         private static int ScalingFactor()
         {
             // On the desktop the divisor is 96, so values stay unchanged at 96 DPI.
-            if (!EnvironmentCheck.IsDesktop())
+            if (!DeviceEnvironment.IsDesktop())
                 return 131;
             else
                 return 96;

@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+  using GdiNative = global::DeviceState.NativeMethods;
   using System;
 
 
@@ -11,7 +12,7 @@ namespace App.Platform
     public static bool RunDialog(IntPtr hicon, IntPtr hDC, int x, int y)
     {
       IntPtr hDCIn = GdiNative.GetDC(hDC);
-      bool result = GdiNative.DrawIconEx(hDCIn, x, y, hicon, 0, 0, 0, IntPtr.Zero, 3);
+      bool result = GdiNative.DrawIconEx(hDCIn, x, y, hicon, 0, 0, 0, 0, 3);
       GdiNative.ReleaseDC(hDC, hDCIn);
       return result;
     }

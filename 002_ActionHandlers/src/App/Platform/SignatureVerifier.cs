@@ -1,3 +1,4 @@
+using CryptoNative = Crypto.CryptoApi;
 using System;
 using System.IO;
 using App.Crypto;
@@ -38,22 +39,22 @@ namespace App.Platform
 					keyBlob = reader.ReadBytes((int)stream.Length);
 				}
 
-				if (!CryptoNative.qx(out provider, null, ProviderName, ProvDssDh, CryptVerifyContext))
+				if (!CryptoNative.CryptAcquireContext(out provider, null, ProviderName, ProvDssDh, CryptVerifyContext))
 				{
 					return false;
 				}
 
-				if (!CryptoNative.qx(new IntPtr(provider), keyBlob, (uint)keyBlob.Length, IntPtr.Zero, 0, out key))
+				if (!CryptoNative.CryptImportKey(new IntPtr(provider), keyBlob, (uint)keyBlob.Length, IntPtr.Zero, 0, out key))
 				{
 					return false;
 				}
 
-				if (!CryptoNative.qx(provider, CalgSha1, 0, 0, out hash))
+				if (!CryptoNative.CryptCreateHash(provider, CalgSha1, 0, 0, out hash))
 				{
 					return false;
 				}
 
-				if (!CryptoNative.qx(hash, data, (uint)data.Length, 0))
+				if (!CryptoNative.CryptHashData(hash, data, (uint)data.Length, 0))
 				{
 					return false;
 				}
@@ -63,7 +64,7 @@ namespace App.Platform
 				ReverseBytes(signature, 0, signature.Length / 2);
 				ReverseBytes(signature, signature.Length / 2, signature.Length / 2);
 				// Check using the signature
-				if (!CryptoNative.qx(new IntPtr(hash), signature, (uint)signature.Length, key, null, 0))
+				if (!CryptoNative.CryptVerifySignature(new IntPtr(hash), signature, (uint)signature.Length, key, null, 0))
 				{
 					return false;
 				}
@@ -74,19 +75,19 @@ namespace App.Platform
 				// Free resources.
 				if (hash != 0)
 				{
-					CryptoNative.a(hash);
+					CryptoNative.CryptDestroyHash(hash);
 					hash = 0;
 				}
 
 				if (key != IntPtr.Zero)
 				{
-					CryptoNative.qx((uint)key.ToInt32());
+					CryptoNative.CryptDestroyKey((uint)key.ToInt32());
 					key = IntPtr.Zero;
 				}
 
 				if (provider != 0)
 				{
-					CryptoNative.qx(provider, 0);
+					CryptoNative.CryptReleaseContext(provider, 0);
 					provider = 0;
 				}
 			}

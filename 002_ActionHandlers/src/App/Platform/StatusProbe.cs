@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+    using RegistryHelper = global::Common.RegistryHelper;
     using System;
 
     internal static class StatusProbe
@@ -17,7 +18,7 @@ namespace App.Platform
             bool result = false;
             UInt32 value = 0;
 
-            if (L1.A(L1.tu, RegistrySettings.RootKey(), RegistrySettings.AutsEnabled(), ref value))
+            if (RegistryHelper.GetDwordValue(RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), RegistrySettings.AutsEnabled(), ref value))
             {
                 if (value != 0)
                 {

@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+	using RegistryHelper = global::Common.RegistryHelper;
 	using System;
 	using System.Runtime.InteropServices;
 	using App.Device;
@@ -83,7 +84,7 @@ namespace App.Platform
 		/// <param name="lineApp">On exit, contains the telephony application handle.</param>
 		/// <param name="line">On exit, contains the opened line handle.</param>
 		/// <returns>Zero if successful, an error code otherwise.</returns>			
-		private static int InitializeTelephony(ref IntPtr lineApp, ref IntPtr line)
+		internal static int InitializeTelephony(ref IntPtr lineApp, ref IntPtr line)
 		{
 			// Initialize the telephony API
 			TapiLineApi.LineInitParams initParams;
@@ -136,7 +137,7 @@ namespace App.Platform
 		{
 			uint value = 0;
 
-			if (L1.A(LocalMachine, HardwareStateKey, "Cradled", ref value) && value != 0)
+			if (RegistryHelper.GetDwordValue(LocalMachine, HardwareStateKey, "Cradled", ref value) && value != 0)
 			{
 				return (true);
 			}
@@ -152,7 +153,7 @@ namespace App.Platform
 		{
 			uint value = 0;
 
-			if (L1.A(LocalMachine, HardwareStateKey, "WiFi", ref value) &&
+			if (RegistryHelper.GetDwordValue(LocalMachine, HardwareStateKey, "WiFi", ref value) &&
 				(value & 0x00000010) == 0x00000010)
 			{
 				return (true);
@@ -170,7 +171,7 @@ namespace App.Platform
 			uint value = 0;
 			bool inCall = false;
 
-			if (L1.A(LocalMachine,
+			if (RegistryHelper.GetDwordValue(LocalMachine,
 				PhoneStateKey, "Status", ref value) &&
 				(value & 0x00000200) == 0x00000200)
 			{

@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+  using CryptoNative = global::Crypto.CryptoApi;
   using System.Security.Cryptography;
 
   internal sealed class Transport
@@ -29,7 +30,7 @@ namespace App.Platform
           }
         default:
           {
-            throw new CKeyException();
+            throw new PlatformException();
           }
       }
 
@@ -39,22 +40,22 @@ namespace App.Platform
       // try to acquire default keyset
       if (!CryptoNative.CryptAcquireContext(out hCryptProv, null, null, ProvRsaFull, 0))
       {
-        throw new CKeyException();
+        throw new PlatformException();
       }
 
       if (!CryptoNative.CryptCreateHash(hCryptProv, nHashAlg, 0, 0, out hHash))
       {
-        throw new CKeyException();
+        throw new PlatformException();
       }
 
       if (!CryptoNative.CryptHashData(hHash, data, (uint)data.Length, 0))
       {
-        throw new CKeyException();
+        throw new PlatformException();
       }
 
       if (!CryptoNative.CryptGetHashParam(hHash, HashValueParam, key, ref nKeyLen, 0))
       {
-        throw new CKeyException();
+        throw new PlatformException();
       }
 
       if (hHash != 0)

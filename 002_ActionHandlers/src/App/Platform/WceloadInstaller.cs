@@ -1,5 +1,6 @@
 namespace App.Platform
 {
+  using HandleNative = global::DeviceState.Kernel;
   using System;
   using System.Runtime.InteropServices;
   using System.Security;

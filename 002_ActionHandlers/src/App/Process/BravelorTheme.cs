@@ -5,19 +5,19 @@ namespace App.Process
 
   internal class BravelorTheme : ColorScheme
   {
-    public override Color AccentColor
+    public override Color AccentColor()
     {
-      get { return Color.FromArgb(88, 139, 196); }
+      return Color.FromArgb(88, 139, 196);
     }
 
-    public override Color HighlightColor
+    public override Color HighlightColor()
     {
-      get { return Color.FromArgb(255, 255, 255); }
+      return Color.FromArgb(255, 255, 255);
     }
 
-    public override Color LightTextColor
+    public override Color LightTextColor()
     {
-      get { return Color.FromArgb(26, 35, 77); }
+      return Color.FromArgb(26, 35, 77);
     }
   }
 }

@@ -5,6 +5,7 @@ using App.Device;
 using App.Platform;
 using Commands;
 using Model;
+using Localizer = Common.LocalizedText;
 
 namespace JalviBex.Mobile.AntiVirus
 {
@@ -27,14 +28,14 @@ namespace JalviBex.Mobile.AntiVirus
 
             try
             {
-                if (m_session.Dialogs().TopForm() != null)
+                if (m_session.GetSession().TopForm() != null)
                 {
-                    m_session.Dialogs().TopForm().Text = string.Empty;
+                    m_session.GetSession().TopForm().Text = string.Empty;
                 }
 
                 if (CheckLicenseFile() == LogLevel.Invalid)
                 {
-                    m_session.Dialogs().ShowMessage(Localizer.Get("M.Error.LicenseFileIsInvalid"), m_session.Dialogs().Storage().GetString("LongApplicationName"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                    m_session.GetSession().ShowMessage(Localizer.GetText("M.Error.LicenseFileIsInvalid"), m_session.GetSession().Storage.GetString("LongApplicationName"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 }
 
                 bool registeringNeeded = (SubscriptionPluginHost.Flags & 16) == 16;
@@ -50,14 +51,14 @@ namespace JalviBex.Mobile.AntiVirus
                     }
                 }
 
-                if (confirm && !noSubscriptionData && !m_session.Dialogs().ConfirmProductActivation())
+                if (confirm && !noSubscriptionData && !m_session.GetSession().ConfirmProductActivation())
                 {
                     return false;
                 }
 
                 if (noSubscriptionData)
                 {
-                    m_session.SetBusy(true);
+                    m_session.SetEnabled(true);
                     SubscriptionPluginHost.GetInstance().ScanStateChanged += RefreshLicense;
                     SubscriptionPluginHost.GetInstance().Start();
                     return true;
@@ -72,14 +73,14 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception)
             {
-                m_session.SetBusy(false);
-                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                m_session.SetEnabled(false);
+                m_session.GetSession().ReportError(ScanState.ActivationError);
                 return false;
             }
             catch
             {
-                m_session.SetBusy(false);
-                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                m_session.SetEnabled(false);
+                m_session.GetSession().ReportError(ScanState.ActivationError);
                 return false;
             }
             finally
@@ -90,21 +91,21 @@ namespace JalviBex.Mobile.AntiVirus
 
         public bool CheckPreconditions()
         {
-            if (!m_session.EnsureReady())
+            if (!m_session.IsReady())
             {
                 return false;
             }
 
             try
             {
-                if (!m_session.Dialogs().ConfirmUpdate())
+                if (!m_session.GetSession().ConfirmUpdate())
                 {
                     return false;
                 }
 
-                if (m_session.Dialogs().TopForm() != null)
+                if (m_session.GetSession().TopForm() != null)
                 {
-                    m_session.Dialogs().TopForm().Text = string.Empty;
+                    m_session.GetSession().TopForm().Text = string.Empty;
                 }
 
                 if (!DeviceContext.Current().PrepareActivation())
@@ -114,12 +115,12 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception)
             {
-                m_session.Dialogs().ReportError(ScanState.UpdateError);
+                m_session.GetSession().ReportError(ScanState.UpdateError);
                 return false;
             }
             catch
             {
-                m_session.Dialogs().ReportError(ScanState.UpdateError);
+                m_session.GetSession().ReportError(ScanState.UpdateError);
                 return false;
             }
 
@@ -184,15 +185,15 @@ namespace JalviBex.Mobile.AntiVirus
 
             if (LicenseState.Features.AutomaticUpdates.UserSetting.IsSupported() && AppSettings.GetInstance().IsAutoUpdateUserSettingEnabled())
             {
-                message = string.Format(Localizer.GetProvider(), Localizer.Get("N.AutomaticUpdatesInfoWithUserSetting", pluginHost), pluginHost.GetString("LongApplicationName"));
+                message = string.Format(Localizer.Culture, (pluginHost.GetString("N.AutomaticUpdatesInfoWithUserSetting") ?? Localizer.GetText("N.AutomaticUpdatesInfoWithUserSetting")), pluginHost.GetString("LongApplicationName"));
             }
             else
             {
-                message = string.Format(Localizer.GetProvider(), Localizer.Get("N.AutomaticUpdatesInfo", pluginHost), pluginHost.GetString("ShortApplicationName"));
+                message = string.Format(Localizer.Culture, (pluginHost.GetString("N.AutomaticUpdatesInfo") ?? Localizer.GetText("N.AutomaticUpdatesInfo")), pluginHost.GetString("ShortApplicationName"));
             }
 
             object[] arguments = new object[4] { message, AboutView.DialogButtons.Ok, null, null };
-            m_session.Dialogs().OpenForm(ProtectionFeature.AutomaticUpdatesInfo, arguments, OnAutomaticUpdatesInfoClosed);
+            m_session.GetSession().OpenForm(ProtectionFeature.AutomaticUpdatesInfo, arguments, OnAutomaticUpdatesInfoClosed);
         }
 
         public void SetDecodedProperty()
@@ -214,7 +215,7 @@ namespace JalviBex.Mobile.AntiVirus
         {
             SubscriptionPluginHost.GetInstance().ScanStateChanged -= RefreshLicense;
 
-            m_session.SetBusy(false);
+            m_session.SetEnabled(false);
 
             bool io = false;
 
@@ -247,11 +248,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception)
             {
-                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                m_session.GetSession().ReportError(ScanState.ActivationError);
             }
             catch
             {
-                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                m_session.GetSession().ReportError(ScanState.ActivationError);
             }
             finally
             {

@@ -154,7 +154,113 @@ namespace App.Platform
         Code111,
         Code112,
         Code113,
-        Invalid = 4294967295U
+        Invalid = 4294967295U,
+
+        // The names the settings callers use for the keys above.
+        Host = Code1,
+        LastSync = Code2,
+        LastUpdate = Code3,
+        Expiry = Code4,
+        Enabled = Code5,
+        Visible = Code6,
+        Timeout = Code7,
+        HomePage = Code8,
+        Title = Code9,
+        Subtitle = Code10,
+        Author = Code11,
+        Description = Code12,
+        Dirty = Code13,
+        Tag = Code14,
+        Link = Code15,
+        Label = Code16,
+        IconUri = Code17,
+        Subject = Code18,
+        Banner = Code19,
+        Category = Code20,
+        Keyword = Code21,
+        Footer = Code22,
+        Locked = Code23,
+        Hidden = Code24,
+        Archived = Code25,
+        Pinned = Code26,
+        Body = Code27,
+        MaxItems = Code28,
+        MinItems = Code29,
+        PageSize = Code30,
+        PageCount = Code31,
+        Locale = Code32,
+        Region = Code33,
+        Website = Code34,
+        Owner = Code35,
+        Selected = Code36,
+        Expanded = Code37,
+        Revision = Code38,
+        Sticky = Code39,
+        Bookmarked = Code40,
+        Starred = Code41,
+        Muted = Code42,
+        Compact = Code43,
+        Rounded = Code44,
+        Shadowed = Code45,
+        Nickname = Code46,
+        Alias = Code47,
+        Flagged = Code48,
+        Marked = Code49,
+        Rank = Code50,
+        Tracked = Code51,
+        Synced = Code52,
+        Shared = Code53,
+        Frozen = Code54,
+        Queued = Code55,
+        Paused = Code56,
+        Cached = Code57,
+        Prefetched = Code58,
+        Endpoint = Code59,
+        Logged = Code60,
+        Token = Code61,
+        Encrypted = Code62,
+        Compressed = Code63,
+        Exported = Code64,
+        A = Code0,
+        j1 = Code71,
+        K1 = Code72,
+        k1 = Code73,
+        L1 = Code74,
+        l1 = Code75,
+        M1 = Code76,
+        m1 = Code77,
+        N1 = Code78,
+        n1 = Code79,
+        O1 = Code80,
+        o1 = Code81,
+        P1 = Code82,
+        p1 = Code83,
+        Q1 = Code84,
+        q1 = Code85,
+        R1 = Code86,
+        r1 = Code87,
+        S1 = Code88,
+        s1 = Code89,
+        T1 = Code90,
+        t1 = Code91,
+        U1 = Code92,
+        u1 = Code93,
+        V1 = Code94,
+        v1 = Code95,
+        W1 = Code96,
+        w1 = Code97,
+        X1 = Code98,
+        x1 = Code99,
+        Y1 = Code100,
+        y1 = Code101,
+        A2 = Code104,
+        a2 = Code105,
+        B2 = Code106,
+        b2 = Code107,
+        C2 = Code108,
+        c2 = Code109,
+        D2 = Code110,
+        E2 = Code112
     }
 
     public interface IMessageFilter
@@ -171,7 +277,15 @@ namespace App.Platform
         Phase2,
         Phase3,
         Phase4,
-        Phase5
+        Phase5,
+
+        // The images the screens ask for.
+        StatusAlert = Phase0,
+        Logo = Phase1,
+        EnabledBy = Phase2,
+        TwoLineEnabledBy = Phase3,
+        StatusOk = Phase4,
+        StatusWarning = Phase5
     }
 
     public enum ScanKind
@@ -183,7 +297,22 @@ namespace App.Platform
         Kind4,
         Kind5,
         Kind6,
-        Kind7
+        Kind7,
+
+        // The names the callers use for the licence states.
+        A = Kind0,
+        a = Kind1,
+        B = Kind2,
+        b = Kind3,
+        C = Kind4,
+        c = Kind5,
+        D = Kind6,
+        d = Kind7,
+        g = 13,
+        NotActivated = D,
+        Default = A,
+        Update = B,
+        ChoosingUpdate = b
     }
 
     public interface IImageSource : IDisposable
@@ -215,7 +344,24 @@ namespace App.Platform
         Image15,
         Image16,
         Image17,
-        Image18
+        Image18,
+
+        // The images the screens ask for.
+        VirusProtectionIcon = Image0,
+        FirewallIcon = Image1,
+        AntiTheftIcon = Image2,
+        BrowsingProtectionIcon = Image3,
+        BackupIcon = Image4,
+        SettingsIcon = Image5,
+        BuyIcon = Image6,
+        LearnMoreIcon = Image7,
+        Header = Image9,
+        Background = Image10,
+        InfectedFile = Image11,
+        QuarantinedFile = Image12,
+        IncomingRule = Image15,
+        OutgoingRule = Image16,
+        BidirectionalRule = Image17
     }
 
     public interface IThemeColors
@@ -274,41 +420,41 @@ namespace App.Platform
 
     public interface ILayoutMetrics
     {
-        int LeftMargin();
+        int BarHeight { get; }
 
-        int RightMargin();
+        int HeaderPadding { get; }
 
-        int TopMargin();
+        int ContentPadding { get; }
 
-        int BottomMargin();
+        int ButtonSpacing { get; }
 
-        int RowHeight();
+        int VerticalChromeHeight { get; }
 
-        int RowSpacing();
+        int SideMargin { get; }
 
-        int IconWidth();
+        int OuterBorder { get; }
 
-        int IconHeight();
+        int TextInset { get; }
 
-        int HeaderHeight();
+        int MicroGap { get; }
 
-        int FooterHeight();
+        int InnerBorder { get; }
 
-        int ScrollBarWidth();
+        int EdgeGap { get; }
 
-        Size ButtonSize();
+        Size IconSize { get; }
 
-        Size IconSize();
+        Size ButtonSize { get; }
 
-        int LineHeight();
+        int MaxTextWidth { get; }
 
-        Point? MeasureText(string text, Font font);
+        Point? CalculateTextPosition(string text, Font font);
 
-        Size MeasureLabel(Label label, int labelWidth);
+        Size MeasureLabel(Label label, int maxWidth);
 
-        Font RegularFont();
+        Font GetRegularFont { get; }
 
-        Font BoldFont();
+        Font GetBoldFont { get; }
     }
 
     internal interface IDialogHost
@@ -348,7 +494,8 @@ namespace Commands
     {
         Level0,
         Level1,
-        Level2
+        Level2,
+        Invalid = Level2
     }
 }
 

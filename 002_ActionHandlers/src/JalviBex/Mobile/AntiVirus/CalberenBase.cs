@@ -31,68 +31,116 @@ namespace JalviBex.Mobile.AntiVirus
     {
         void StatusChanged(EventHandler handler);
         void StatusChanged2(EventHandler handler);
-        IAlertDialogHost DialogHost { get; }
-        IProtectionService ProtectionService { get; }
-        IDataVerifier DataVerifier { get; }
-        int ItemCount { get; }
-        string StatusText { get; }
-        int ScannedCount { get; }
-        bool IsBusy { get; set; }
-        void SetRealTimeScanning(bool enabled);
-        void Start();
-        bool IsRunning();
-        void Stop();
-        bool CanScan();
-        bool CanUpdate();
-        bool HasThreats();
-        void ScanNow();
-        void ScanItem(uint itemId);
-        void ScanFiles(ArrayList files);
-        void ScanPath(string path);
-        void UpdateNow();
-        void CancelScan();
-        void CancelUpdate();
-        void Refresh();
-        bool IsUpdating();
-        bool IsScanning();
-        bool TryStart(bool silent);
-        bool TryActivate(bool force, bool silent);
-        bool IsLicenseValid();
-        bool IsActivated();
-        bool IsExpired();
-        bool ProcessMessage(ref Microsoft.WindowsCE.Forms.Message message);
+        IAlertDialogHost GetSession();
+        IProtectionService GetResourceGuard();
+        IDataVerifier GetMonitor();
+        int GetSecurityFlags();
+        string GetAppName();
+        int GetStatusCode();
+        bool IsEnabled();
+        void SetEnabled(bool enabled);
+        void Shutdown(bool fullShutdown);
+        void ShowWelcome();
+        bool IsSessionRunning();
+        void TryResume();
+        bool TryActivate();
+        bool IsReady();
+        bool StartScan();
+        void DisableSecurity();
+        void ReportProgress(uint pairingMethod);
+        void ReportDetections(ArrayList smsList);
+        void ReportMessage(string pairingCode);
+        void StartBackgroundScan();
+        void StopBackgroundScan();
+        void NotifyScanComplete();
+        void NotifyStatusChanged();
+        bool HasActiveLicense();
+        bool CheckLicense();
+        bool StartProtection(bool quickScanRequested);
+        bool StartMonitoring(bool quickScanRequested, bool fromSilentSigUpdate);
+        bool IsScanScheduled();
+        bool IsUpToDate();
+        bool IsMonitoring();
+        bool VerifyAssemblyVersion();
+        bool FilterWindowMessage(ref Microsoft.WindowsCE.Forms.Message message);
     }
 
+    /// <summary>
+    /// The screens, in the order of their ids; a screen of a higher level closes over lower ones.
+    /// </summary>
     public enum ProtectionFeature
     {
-        None,
-        Main,
-        VirusScan,
-        Settings,
-        Quarantine,
-        ScanReport,
+        A,
+        a,
+        B,
+        b,
+        C,
+        c,
         Restore,
-        Update,
-        About,
-        Help,
-        License,
-        Activation,
-        Firewall,
-        FirewallRules,
-        AntiTheft,
+        d,
+        E,
+        e,
+        F,
+        f,
+        G,
+        g,
+        H,
         Alert,
-        BrowsingProtection,
-        ParentalControl,
-        Statistics,
-        Events,
-        ScanSettings,
-        UpdateSettings,
+        I,
+        i,
+        J,
+        j,
+        K,
+        k,
         Enabled,
-        Infection,
-        Progress,
-        Subscription,
-        Welcome,
-        Exit
+        l,
+        M,
+        m,
+        N,
+        n,
+
+        // The names the callers use for the same screens.
+        Home = A,
+        Overview = A,
+        VirusProtection = a,
+        VirusProtectionMainView = a,
+        VirusProtectionStatus = B,
+        Firewall = b,
+        FirewallStatus = C,
+        FirewallDetails = C,
+        AntiTheft = c,
+        Scan = d,
+        Scanner = d,
+        InfectedFiles = E,
+        InfectedFileDetails = e,
+        ScanResults = F,
+        Settings = G,
+        FirewallSettings = g,
+        VirusProtectionSettings = H,
+        VirusProtectionSettingsView = H,
+        AntiTheftSettings = Alert,
+        About = i,
+        Help = i,
+        Message = J,
+        WelcomeDialog = J,
+        PurchaseInfo = J,
+        AutomaticUpdatesInfo = J,
+        Rules = j,
+        FirewallRules = j,
+        AddRule = K,
+        FirewallRule = K,
+        EditRule = k,
+        FirewallTriggerRule = k,
+        BrowsingProtection = M,
+        BrowsingProtectionStatus = N,
+        Info = n,
+        ActionCenter = f,
+        SignatureUpdate = I,
+        Pairing = l,
+        PairingByCode = l,
+        SmsSending = l,
+        Unpairing = l,
+        StatusRefresh = l
     }
 
     public interface IProtectionService : IDisposable
@@ -587,7 +635,7 @@ namespace App.Process
         void Refresh();
         bool TrySetMode(StatusCode code, out bool value);
         bool TryGetCount(StatusCode code, out int value);
-        bool TryGetText(StatusCode code, out string value, uint maxLength);
+        bool ReadName(StatusCode code, out string value, uint maxLength);
         bool ReadBlock(StatusCode code, ref byte[] buffer, out int length);
         bool WriteFlag(StatusCode code, bool value);
         bool WriteValue(StatusCode code, int value);
@@ -607,8 +655,9 @@ namespace Platform2
 
     internal interface IDeviceQuery
     {
-        bool IsRunning { get; }
+        bool IsRunning();
         bool Register(string name);
+        Commands.ItemCollection GetList(string name, byte nameLength);
         bool RefreshList(string name, byte flags);
         bool PushEntries(string name, byte flags);
         bool GetVersion(out uint major, out uint minor, out uint build);
@@ -688,8 +737,8 @@ namespace App.Crypto
 
     internal interface IServiceControl
     {
-        bool IsConnected { get; }
-        ProtectionLevel Level { get; }
+        bool IsConnected();
+        ProtectionLevel GetInfo();
         void Connect();
         bool HasFeature();
         bool GetStates(out bool enabled, out bool active);

@@ -1,6 +1,7 @@
 using System;
 
 using App.Platform;
+using Localizer = Common.LocalizedText;
 
 namespace JalviBex.Mobile.AntiVirus
 {
@@ -49,7 +50,7 @@ namespace JalviBex.Mobile.AntiVirus
         }
 
 
-        public void Start(IResponseTarget dm, ProtectionMonitor ipcServer)
+        public void Start(ProtectionService dm, ProtectionMonitor ipcServer)
         {
             Stop();
 
@@ -107,12 +108,12 @@ namespace JalviBex.Mobile.AntiVirus
             catch (Exception)
             {
                 throw new Exception(String.Format(
-                    Localizer.A(), Localizer.A("M.Error.InternalError"), "6"));
+                    Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "6"));
             }
             catch
             {
                 throw new Exception(String.Format(
-                    Localizer.A(), Localizer.A("M.Error.InternalError"), "6"));
+                    Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "6"));
             }
             return ret;
         }

@@ -1,3 +1,4 @@
+using CoreDll = DeviceState.Kernel;
 using System;
 using System.Globalization;
 using System.IO;

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using App.Device;
 using App.Platform;
 using Model;
+using Localizer = Common.LocalizedText;
 
 
 namespace JalviBex.Mobile.AntiVirus
@@ -54,7 +55,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 if (_notifierLib == null)
                 {
-                    _notifierLib = new cr(AppPaths.GraphicsDllName());
+                    _notifierLib = new IconCache(AppPaths.GraphicsDllName());
                 }
                 return _notifierLib;
             }
@@ -105,7 +106,7 @@ namespace JalviBex.Mobile.AntiVirus
             PluginHost messager = new PluginHost();
             string appname = messager.GetString("ShortApplicationName");
             DialogResult result = MessageBox.Show(
-                string.Format(Localizer.A(), Localizer.A("M.ConfirmDeviceRestart"), appname),
+                string.Format(Localizer.Culture, Localizer.GetText("M.ConfirmDeviceRestart"), appname),
                 appname,
                 MessageBoxButtons.YesNo,
                 MessageBoxIcon.Exclamation,
@@ -138,7 +139,7 @@ namespace JalviBex.Mobile.AntiVirus
                 else
                 {
                     Form form = (Form)_forms[_forms.Count - 1];    //The visible form on the top of the z-order
-                    App.Crypto.D.A((IntPtr)((int)form.Handle | 1));
+                    DeviceState.NativeMethods.SetForegroundWindow((IntPtr)((int)form.Handle | 1));
                 }
             }
             else
@@ -150,10 +151,10 @@ namespace JalviBex.Mobile.AntiVirus
         public bool ConfirmExit()
         {
             string text;
-            string shortAppName = appLogic.B().Storage.GetString("ShortApplicationName");
+            string shortAppName = appLogic.GetSession().Storage.GetString("ShortApplicationName");
 
             // true if device has infected items
-            bool infections = appLogic.b().E() > 0;
+            bool infections = appLogic.GetResourceGuard().GetItemCount() > 0;
             bool oldUdaDatabase = Dispatcher.A().A();
             bool oldDbWhileRoaming = 
                 (Dispatcher.A().A() && Dispatcher.A().A() && (object)Dispatcher.A().a() != (object)ProtectionLevel.b());
@@ -161,23 +162,23 @@ namespace JalviBex.Mobile.AntiVirus
             if (oldDbWhileRoaming || oldUdaDatabase)
             {
                 text = infections ? 
-                    Localizer.A("M.ConfirmExit.Infections") : 
-                    Localizer.A("M.ConfirmExit.Protection");
+                    Localizer.GetText("M.ConfirmExit.Infections") : 
+                    Localizer.GetText("M.ConfirmExit.Protection");
             }
             else if (infections)
             {
-                text = Localizer.A("M.ConfirmExit.Infections");
+                text = Localizer.GetText("M.ConfirmExit.Infections");
             }
             else
             {
                 return true;
             }
             
-            text = string.Format(Localizer.A(), text, shortAppName, shortAppName);
+            text = string.Format(Localizer.Culture, text, shortAppName, shortAppName);
             
             DialogResult result = this.ShowMessage(
                 text,
-                Localizer.A("M.ConfirmExit.Caption"),
+                Localizer.GetText("M.ConfirmExit.Caption"),
                 MessageBoxButtons.YesNo,
                 MessageBoxIcon.Asterisk,
                 MessageBoxDefaultButton.Button2);
@@ -187,13 +188,13 @@ namespace JalviBex.Mobile.AntiVirus
 
         public virtual bool ConfirmProductActivation()
         {
-            return ShowMessage(Localizer.A("M.ConfirmUpdate"), Localizer.A("M.ConfirmProductActivation.Caption"),
+            return ShowMessage(Localizer.GetText("M.ConfirmUpdate"), Localizer.GetText("M.ConfirmProductActivation.Caption"),
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes;
         }
 
         public bool ConfirmUpdate()
         {
-            return ShowMessage(Localizer.A("M.ConfirmUpdate"), Localizer.A("M.ConfirmUpdate.Caption"),
+            return ShowMessage(Localizer.GetText("M.ConfirmUpdate"), Localizer.GetText("M.ConfirmUpdate.Caption"),
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes;
         }
 
@@ -203,7 +204,7 @@ namespace JalviBex.Mobile.AntiVirus
             try
             {
                 Cursor.Current = Cursors.Default;
-                appLogic.g();
+                appLogic.TryResume();
                 return MessageBox.Show(infoText, caption, buttons, icon, defaultButton);
             }
             finally
@@ -302,7 +303,7 @@ namespace JalviBex.Mobile.AntiVirus
             for (int i = _forms.Count - 1; i >= 0; i--)
             {
                 IScanSource win = (IScanSource)_forms[i];
-                if ((int)_windowPriorities[win.Kind()] > w)
+                if ((int)_windowPriorities[win.Kind] > w)
                 { // Close the window with lower priority.
 
                     RemoveForm((Form)win);
@@ -339,27 +340,27 @@ namespace JalviBex.Mobile.AntiVirus
 
             // Some level dialog may be open - close it if so
             StringBuilder str = new StringBuilder(255);
-            IntPtr hwndPopup = App.Crypto.D.A(TopForm.Handle, App.Crypto.D.bq.A);
+            IntPtr hwndPopup = DeviceState.NativeMethods.GetWindow(TopForm.Handle, DeviceState.NativeMethods.WindowRelation.First);
 
             while (hwndPopup != IntPtr.Zero)
             {
                 // Get the class name of the window.
-                int len = App.Crypto.D.A(hwndPopup, str, 255);
+                int len = DeviceState.NativeMethods.GetClassName(hwndPopup, str, 255);
                 if (len > 0)
                 {
                     // Is it a dialog window
                     if (string.Compare(str.ToString(), "Dialog", StringComparison.Ordinal) == 0)
                     {
                         // Is it the subwindow of the form
-                        if (App.Crypto.D.bbu(hwndPopup).Equals(TopForm.Handle))
+                        if (DeviceState.NativeMethods.GetParent(hwndPopup).Equals(TopForm.Handle))
                         {
                             // Close the dialog                        
-                            App.Crypto.D.a(hwndPopup);
+                            DeviceState.NativeMethods.DestroyWindow(hwndPopup);
                             break;
                         }
                     }
                 }
-                hwndPopup = App.Crypto.D.A(hwndPopup, App.Crypto.D.bq.B);
+                hwndPopup = DeviceState.NativeMethods.GetWindow(hwndPopup, DeviceState.NativeMethods.WindowRelation.Next);
             }
         }
 
@@ -371,7 +372,7 @@ namespace JalviBex.Mobile.AntiVirus
                 for (int k = _forms.Count - 1; k >= 0; k--)
                 {
                     IScanSource win = (IScanSource)_forms[k];
-                    if (win.Kind() == type)
+                    if (win.Kind == type)
                     { // Close the window with lower priority.
                         RemoveForm((Form)win);
                     }
@@ -488,12 +489,12 @@ namespace JalviBex.Mobile.AntiVirus
             // Remove the window from the app window list.
             _forms.Remove(sender);
             // Close all the windows which have lower priority than this
-            CloseFormsAbove(form.Kind());
+            CloseFormsAbove(form.Kind);
 
             // Activate the visible window which is now on top.
             bool formSakuClosed = (sender == activeForm);
 
-            if (formSakuClosed && _forms.Count > 0 && form.Kind() != ProtectionFeature.J)
+            if (formSakuClosed && _forms.Count > 0 && form.Kind != ProtectionFeature.J)
             {
                 BringToFront();
             }
@@ -519,10 +520,10 @@ namespace JalviBex.Mobile.AntiVirus
                     _forms.Remove(activeForm);
                     _forms.Add(activeForm);
                 }
-                CloseFormsAbove(((IScanSource)activeForm).Kind());
+                CloseFormsAbove(((IScanSource)activeForm).Kind);
             }
 
-            appLogic.H();
+            appLogic.TryActivate();
         }
 
 
@@ -550,7 +551,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 foreach (IScanSource win in _forms)
                 {
-                    if (win.Kind() == type)
+                    if (win.Kind == type)
                         return (Form)win;
                 }
             }
@@ -563,7 +564,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 foreach (Form win in _forms)
                 {
-                    if (((IScanSource)win).Kind() == type)
+                    if (((IScanSource)win).Kind == type)
                     {
                         win.Close();
                         // Found it. No need to look for more.

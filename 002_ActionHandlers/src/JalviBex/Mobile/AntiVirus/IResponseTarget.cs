@@ -8,6 +8,8 @@
  * resets the dispatcher whenever it refuses. Dialogs go through the alert host from GetSession,
  * and closing the welcome dialog leads to TryResume.
  */
+using Localizer = Common.LocalizedText;
+
 namespace JalviBex.Mobile.AntiVirus
 {
     using System;
@@ -22,7 +24,7 @@ namespace JalviBex.Mobile.AntiVirus
     using System.IO;
     using App.Device;
 
-    internal class IResponseTarget : IScanSession, System.IDisposable
+    internal class ProtectionService : IScanSession, System.IDisposable
     {
         /// <summary>
         /// Control code passed to KernelIoApi.IoControl in CheckPrerequisites once the user accepts
@@ -119,7 +121,7 @@ namespace JalviBex.Mobile.AntiVirus
         }
 
         /// <exception cref="System.Exception">(startup failed)</exception>
-        public IResponseTarget( IFormFactory aFactory )
+        public ProtectionService( IFormFactory aFactory )
         {
             // Stays false unless the whole try block completes, so the finally block releases
             // partly built parts on every failure path, including the rethrows below.
@@ -191,13 +193,13 @@ namespace JalviBex.Mobile.AntiVirus
                 // The error code is cast to uint and formatted with the invariant culture, so a
                 // negative code prints as its unsigned value, without a minus sign. The original
                 // exception is kept as the inner exception.
-                throw new Exception( string.Format( global::App.Platform.Localizer.Culture(), global::App.Platform.Localizer.GetString( "M.Error.StartingAvFailed" ), lReferenceObj.GetString( "ShortApplicationName" ), ((uint)lException.ErrorCode()).ToString( CultureInfo.InvariantCulture ) ), lException );
+                throw new Exception( string.Format( Localizer.Culture, Localizer.GetText( "M.Error.StartingAvFailed" ), lReferenceObj.GetString( "ShortApplicationName" ), ((uint)lException.ErrorCode()).ToString( CultureInfo.InvariantCulture ) ), lException );
             }
             catch( System.OutOfMemoryException )
             {
                 global::App.Platform.PluginHost lReferenceObj = new global::App.Platform.PluginHost();
                 // Out of memory gets its own message, with no error code and no inner exception.
-                throw new Exception( string.Format( global::App.Platform.Localizer.Culture(), global::App.Platform.Localizer.GetString( "M.Error.NotEnoughMemoryToStartAv" ), lReferenceObj.GetString( "ShortApplicationName" ) ) );
+                throw new Exception( string.Format( Localizer.Culture, Localizer.GetText( "M.Error.NotEnoughMemoryToStartAv" ), lReferenceObj.GetString( "ShortApplicationName" ) ) );
             }
             // Catch errors, may fail due to the device resources are exhausted
             catch( System.Exception lException )
@@ -205,14 +207,14 @@ namespace JalviBex.Mobile.AntiVirus
                 global::App.Platform.PluginHost lReferenceObj = new global::App.Platform.PluginHost();
                 // Any other failure uses the startup message with the literal code -1 and keeps
                 // the cause as the inner exception.
-                throw new Exception( string.Format( global::App.Platform.Localizer.Culture(), global::App.Platform.Localizer.GetString( "M.Error.StartingAvFailed" ), lReferenceObj.GetString( "ShortApplicationName" ), "-1" ), lException );
+                throw new Exception( string.Format( Localizer.Culture, Localizer.GetText( "M.Error.StartingAvFailed" ), lReferenceObj.GetString( "ShortApplicationName" ), "-1" ), lException );
             }
             catch
             {
                 global::App.Platform.PluginHost lReferenceObj = new global::App.Platform.PluginHost();
                 // Non-CLS exceptions get the same message, but there is no exception object to
                 // attach.
-                throw new Exception( string.Format( global::App.Platform.Localizer.Culture(), global::App.Platform.Localizer.GetString( "M.Error.StartingAvFailed" ), lReferenceObj.GetString( "ShortApplicationName" ), "-1" ) );
+                throw new Exception( string.Format( Localizer.Culture, Localizer.GetText( "M.Error.StartingAvFailed" ), lReferenceObj.GetString( "ShortApplicationName" ), "-1" ) );
             }
             finally
             {
@@ -300,7 +302,7 @@ namespace JalviBex.Mobile.AntiVirus
                 return;
             }
 
-            if ( global::App.Platform.MemoryStatus.IsSufficient() )
+            if ( global::Common.MemoryHelper.HasEnoughMemory() )
             {
                 if ( !this.TryActivate() )
                 {
@@ -313,8 +315,8 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 // With low memory, the user is only warned and no activation is attempted; the
                 // message title comes from the session's storage strings.
-                this.GetSession().ShowMessage( global::App.Platform.Localizer.GetString( "M.Error.NotEnoughMemoryToCompleteTheOperation" ),
-                                               this.GetSession().Storage().GetString( "ShortApplicationName" ),
+                this.GetSession().ShowMessage( Localizer.GetText( "M.Error.NotEnoughMemoryToCompleteTheOperation" ),
+                                               this.GetSession().Storage.GetString( "ShortApplicationName" ),
                                                MessageBoxButtons.OK,
                                                MessageBoxIcon.Hand,
                                                MessageBoxDefaultButton.Button1 );
@@ -466,11 +468,11 @@ namespace JalviBex.Mobile.AntiVirus
             bool lResult = true;
             System.Version lVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 
-            lResult = global::App.Platform.RegistryStore.SetValue( global::App.Platform.RegistryStore.LocalMachine, global::App.Platform.RegistrySettings.RootKey(), global::App.Platform.RegistrySettings.AppVerMajor(), (uint)lVersion.Major );
-            lResult = lResult && global::App.Platform.RegistryStore.SetValue( global::App.Platform.RegistryStore.LocalMachine, global::App.Platform.RegistrySettings.RootKey(), global::App.Platform.RegistrySettings.AppVerMinor(), (uint)lVersion.Minor );
-            lResult = lResult && global::App.Platform.RegistryStore.SetValue( global::App.Platform.RegistryStore.LocalMachine, global::App.Platform.RegistrySettings.RootKey(), global::App.Platform.RegistrySettings.AppVerBuild(), (uint)lVersion.Build );
-            lResult = lResult && global::App.Platform.RegistryStore.SetValue( global::App.Platform.RegistryStore.LocalMachine, global::App.Platform.RegistrySettings.RootKey(), global::App.Platform.RegistrySettings.AppCustomerName(), this.GetAppName() );
-            global::App.Platform.RegistryStore.Flush( global::App.Platform.RegistryStore.LocalMachine );
+            lResult = global::Common.RegistryHelper.SetDwordValue( global::Common.RegistryHelper.DefaultRootKey, global::App.Platform.RegistrySettings.RootKey(), global::App.Platform.RegistrySettings.AppVerMajor(), (uint)lVersion.Major );
+            lResult = lResult && global::Common.RegistryHelper.SetDwordValue( global::Common.RegistryHelper.DefaultRootKey, global::App.Platform.RegistrySettings.RootKey(), global::App.Platform.RegistrySettings.AppVerMinor(), (uint)lVersion.Minor );
+            lResult = lResult && global::Common.RegistryHelper.SetDwordValue( global::Common.RegistryHelper.DefaultRootKey, global::App.Platform.RegistrySettings.RootKey(), global::App.Platform.RegistrySettings.AppVerBuild(), (uint)lVersion.Build );
+            lResult = lResult && global::Common.RegistryHelper.SetStringValue( global::Common.RegistryHelper.DefaultRootKey, global::App.Platform.RegistrySettings.RootKey(), global::App.Platform.RegistrySettings.AppCustomerName(), this.GetAppName() );
+            global::Common.RegistryHelper.FlushKey( global::Common.RegistryHelper.DefaultRootKey );
             return lResult;
         }
 
@@ -491,7 +493,7 @@ namespace JalviBex.Mobile.AntiVirus
 
             // Only a stored value of exactly 1 counts as pending; a failed read leaves the
             // condition false.
-            if ( ( global::App.Platform.RegistryStore.TryGetValue( global::App.Platform.RegistryStore.LocalMachine , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Disclaimer() , ref lDisclaimerPending ) ) &&
+            if ( ( global::Common.RegistryHelper.GetDwordValue( global::Common.RegistryHelper.DefaultRootKey , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Disclaimer() , ref lDisclaimerPending ) ) &&
                     ( 1 == lDisclaimerPending ) )
             {
                 // The plugin host, graphics library and dialog are disposed on leaving their using
@@ -510,8 +512,8 @@ namespace JalviBex.Mobile.AntiVirus
                             // this method return false.
                             if ( lDisclaimerDialog.ShowDialog() == System.Windows.Forms.DialogResult.Yes )
                             {
-                                global::App.Platform.RegistryStore.DeleteValue( global::App.Platform.RegistryStore.LocalMachine , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Disclaimer() );
-                                global::App.Platform.RegistryStore.Flush( global::App.Platform.RegistryStore.LocalMachine );
+                                global::Common.RegistryHelper.DeleteValue( global::Common.RegistryHelper.DefaultRootKey , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Disclaimer() );
+                                global::Common.RegistryHelper.FlushKey( global::Common.RegistryHelper.DefaultRootKey );
                             }
                             else
                             {
@@ -553,7 +555,7 @@ namespace JalviBex.Mobile.AntiVirus
                 uint lDmBuild = 0;
                 // A DmBuild value of exactly 1 allows the start without ShowConsentDialog being
                 // called, since || short-circuits.
-                bool lIsDmBuild = (global::App.Platform.RegistryStore.TryGetValue( global::App.Platform.RegistryStore.LocalMachine , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.DmBuild() , ref lDmBuild ) && lDmBuild == 1);
+                bool lIsDmBuild = (global::Common.RegistryHelper.GetDwordValue( global::Common.RegistryHelper.DefaultRootKey , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.DmBuild() , ref lDmBuild ) && lDmBuild == 1);
 
                 lAllowAppStart = lIsDmBuild || ShowConsentDialog();
 
@@ -562,16 +564,16 @@ namespace JalviBex.Mobile.AntiVirus
                 // is exactly 1. Whether or not the user accepts the restart prompt, the app does
                 // not start.
                 if ( lAllowAppStart &&
-                     global::App.Platform.RegistryStore.TryGetValue( global::App.Platform.RegistryStore.LocalMachine , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Reboot() , ref lRebootPending ) && lRebootPending == 1)
+                     global::Common.RegistryHelper.GetDwordValue( global::Common.RegistryHelper.DefaultRootKey , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Reboot() , ref lRebootPending ) && lRebootPending == 1)
                 {
                     if ( JalviBex.Mobile.AntiVirus.FormManagerBase.PromptRestart() )
                     {
                         // UserInitiatedRestart is set to 1 and Reboot is deleted and flushed
                         // before the reboot request, so the pending state is persisted before the
                         // device goes down.
-                        global::App.Platform.RegistryStore.SetValue( global::App.Platform.RegistryStore.LocalMachine , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.UserInitiatedRestart() , 0x1u );
-                        global::App.Platform.RegistryStore.DeleteValue( global::App.Platform.RegistryStore.LocalMachine , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Reboot() );
-                        global::App.Platform.RegistryStore.Flush( global::App.Platform.RegistryStore.LocalMachine );
+                        global::Common.RegistryHelper.SetDwordValue( global::Common.RegistryHelper.DefaultRootKey , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.UserInitiatedRestart() , 0x1u );
+                        global::Common.RegistryHelper.DeleteValue( global::Common.RegistryHelper.DefaultRootKey , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Reboot() );
+                        global::Common.RegistryHelper.FlushKey( global::Common.RegistryHelper.DefaultRootKey );
                         // Collecting and waiting for pending finalizers lets finalizers run before
                         // the reboot request.
                         GC.Collect();
@@ -593,7 +595,7 @@ namespace JalviBex.Mobile.AntiVirus
                     {
                         lAllowAppStart = false;
                         global::App.Platform.PluginHost lReferenceObj = new global::App.Platform.PluginHost();
-                        MessageBox.Show( string.Format( global::App.Platform.Localizer.Culture(), global::App.Platform.Localizer.GetString( "M.Error.NotSupportedImsi" ), lReferenceObj.GetString( "ShortApplicationName" ) ), lReferenceObj.GetString( "LongApplicationName" ) , MessageBoxButtons.OK , MessageBoxIcon.Warning , MessageBoxDefaultButton.Button1 );
+                        MessageBox.Show( string.Format( Localizer.Culture, Localizer.GetText( "M.Error.NotSupportedImsi" ), lReferenceObj.GetString( "ShortApplicationName" ) ), lReferenceObj.GetString( "LongApplicationName" ) , MessageBoxButtons.OK , MessageBoxIcon.Warning , MessageBoxDefaultButton.Button1 );
                     }
                 }
             }
@@ -624,7 +626,7 @@ namespace JalviBex.Mobile.AntiVirus
                 uint lDisclaimerPending = 0;
                 // Returns true only when the disclaimer value exists and equals 1, the same test
                 // ShowConsentDialog uses; any read error gives false.
-                if ( ( global::App.Platform.RegistryStore.TryGetValue( global::App.Platform.RegistryStore.LocalMachine , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Disclaimer() , ref lDisclaimerPending ) &&
+                if ( ( global::Common.RegistryHelper.GetDwordValue( global::Common.RegistryHelper.DefaultRootKey , global::App.Platform.RegistrySettings.RootKey() , global::App.Platform.RegistrySettings.Disclaimer() , ref lDisclaimerPending ) &&
                       ( 1 == lDisclaimerPending ) ) )
                 {
                     lIsRunning = true;

@@ -16,7 +16,7 @@ namespace JalviBex.Mobile.AntiVirus
         private const int UPDATE_INSTALL_INFO = 12;
         private const int UPDATE_CANCEL_INSTALL = 13;
 
-        private static IResponseTarget s_keyViewerMonitor;
+        private static ProtectionService s_keyViewerMonitor;
         private static ProtectionMonitor s_keyViewerHandler;
         private static EventHandler s_keyViewerEventHandler;
 
@@ -26,7 +26,7 @@ namespace JalviBex.Mobile.AntiVirus
 
         // Public Methods (2)
 
-        public static void Attach(IResponseTarget keyViewerMonitor, ProtectionMonitor keyViewerHandler)
+        public static void Attach(ProtectionService keyViewerMonitor, ProtectionMonitor keyViewerHandler)
         {
             s_keyViewerMonitor = keyViewerMonitor;
             s_keyViewerHandler = keyViewerHandler;
@@ -68,8 +68,8 @@ namespace JalviBex.Mobile.AntiVirus
                     if (eventArgs.FromOperation == 6)
                     {
                         App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.n((s_keyViewerMonitor.c() & 16) == 16);
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartProtection((s_keyViewerMonitor.GetSecurityFlags() & 16) == 16);
                     }
                     break;
 
@@ -77,8 +77,8 @@ namespace JalviBex.Mobile.AntiVirus
                     if (eventArgs.FromOperation == 6)
                     {
                         App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.i();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.DisableSecurity();
                     }
                     break;
 
@@ -88,8 +88,8 @@ namespace JalviBex.Mobile.AntiVirus
                     if (eventArgs.FromOperation == 6)
                     {
                         App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.I();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartScan();
                     }
                     break;
 
@@ -101,8 +101,8 @@ namespace JalviBex.Mobile.AntiVirus
                     if (eventArgs.FromOperation == 6)
                     {
                         App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.p();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.IsMonitoring();
                     }
                     break;
 
@@ -110,8 +110,8 @@ namespace JalviBex.Mobile.AntiVirus
                     if (eventArgs.FromOperation == UPDATE_INSTALL_INFO)
                     {
                         App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.l();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.NotifyScanComplete();
                     }
                     break;
 
@@ -119,8 +119,8 @@ namespace JalviBex.Mobile.AntiVirus
                     if (eventArgs.FromOperation == UPDATE_CANCEL_INSTALL && AppSettings.bab().o())
                     {
                         App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.k();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartBackgroundScan();
                     }
                     break;
 
@@ -128,8 +128,8 @@ namespace JalviBex.Mobile.AntiVirus
                     if (eventArgs.FromOperation == 6 && AppSettings.bab().o())
                     {
                         App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.k();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartBackgroundScan();
                     }
                     else if (eventArgs.FromOperation == 7)
                     {
@@ -145,8 +145,8 @@ namespace JalviBex.Mobile.AntiVirus
                     App.Device.E.A().d();
                     if (eventArgs.FromOperation == 1)
                     {
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.B().Open(ProtectionFeature.Alert, null);
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.GetSession().Open(ProtectionFeature.Alert, null);
                     }
                     break;
 
@@ -154,8 +154,8 @@ namespace JalviBex.Mobile.AntiVirus
                     if (eventArgs.FromOperation == 6)
                     {
                         App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.k();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartBackgroundScan();
                     }
                     break;
 

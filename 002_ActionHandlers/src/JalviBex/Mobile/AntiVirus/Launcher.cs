@@ -1,3 +1,4 @@
+using CoreDll = DeviceState.Kernel;
 using System;
 using System.Diagnostics;
 using System.Reflection;
@@ -9,6 +10,8 @@ using App.Device;
 using App.Platform;
 using App.Shell;
 using Model;
+using Localizer = Common.LocalizedText;
+using MemoryCheck = Common.MemoryHelper;
 
 namespace JalviBex.Mobile.AntiVirus
 {
@@ -42,7 +45,7 @@ namespace JalviBex.Mobile.AntiVirus
                     {
                         try
                         {
-                            Localizer.Initialize(new ResourceManager("JalviBex.Mobile.AntiVirus.Calberen.Resource.Common.strings", Assembly.GetExecutingAssembly()));
+                            Localizer.ResourceManager = (new ResourceManager("JalviBex.Mobile.AntiVirus.Calberen.Resource.Common.strings", Assembly.GetExecutingAssembly()));
                         }
                         catch (OutOfMemoryException)
                         {
@@ -50,7 +53,7 @@ namespace JalviBex.Mobile.AntiVirus
                         }
                         LanguageCulture language = LanguageCulture.GetCurrent();
                         language.PersistLanguage();
-                        Localizer.SetCulture(null);
+                        Localizer.Culture = null;
                         if (ProtectionService.NeedsCleanup())
                         {
                             ProtectionService.Cleanup();
@@ -70,7 +73,7 @@ namespace JalviBex.Mobile.AntiVirus
                         {
                             var host = new PluginHost();
                             string text3 = host.GetString("ShortApplicationName");
-                            MessageBox.Show(string.Format(Localizer.Culture(), Localizer.GetString("M.Error.NotEnoughMemoryToStartAv"), text3), text3, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+                            MessageBox.Show(string.Format(Localizer.Culture, Localizer.GetText("M.Error.NotEnoughMemoryToStartAv"), text3), text3, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
                             CoreDll.CloseHandle(instanceEvent);
                             instanceEvent = IntPtr.Zero;
                             return;
@@ -79,7 +82,7 @@ namespace JalviBex.Mobile.AntiVirus
                     catch (OutOfMemoryException ex)
                     {
                         text2 = ex.ToString();
-                        text = Localizer.GetString("M.Error.NotEnoughMemoryToCompleteTheOperation");
+                        text = Localizer.GetText("M.Error.NotEnoughMemoryToCompleteTheOperation");
                     }
                     catch (Exception ex2)
                     {
@@ -130,9 +133,9 @@ namespace JalviBex.Mobile.AntiVirus
                 return false;
             }
             IntPtr service = ServiceApi.GetServiceHandle("FSS0:", IntPtr.Zero, 0U);
-            if (service == CoreDll.InvalidHandleValue)
+            if (service == CoreDll.InvalidHandle)
             {
-                throw new Exception(string.Format(Localizer.Culture(), Localizer.GetString("M.Error.InternalError"), new object[]
+                throw new Exception(string.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), new object[]
                 {
                     "66"
                 }));
@@ -145,9 +148,9 @@ namespace JalviBex.Mobile.AntiVirus
             bool flag2 = AppSettings.Instance().LaunchMode() == 6;
             if (!flag && (!flag2 || !LicenseState.Startup.Silent.IsRequested()))
             {
-                Launcher.session.Show();
+                Launcher.session.TryResume();
             }
-            Launcher.session.Activate();
+            Launcher.session.ShowWelcome();
             DeviceSettings.Instance().Register(new ExitCode[] { ExitCode.Code23 });
             MessagePump.AddFilter(new WindowMessageHook());
             return true;

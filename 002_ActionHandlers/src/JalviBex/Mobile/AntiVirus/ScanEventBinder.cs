@@ -44,7 +44,7 @@ namespace JalviBex.Mobile.AntiVirus
         {
             if (session != null)
             {
-                session.Close(false);
+                session.Shutdown(false);
             }
             else
             {
@@ -56,7 +56,7 @@ namespace JalviBex.Mobile.AntiVirus
         {
             if (session != null)
             {
-                session.Refresh();
+                session.TryResume();
             }
         }
     }

@@ -24,7 +24,7 @@ namespace JalviBex.Mobile.AntiVirus
 
         protected override Form CreateForm(ProtectionFeature feature, object argument)
         {
-            var theme = session.Theme();
+            var theme = session.GetSession();
             object[] values;
             switch (feature)
             {

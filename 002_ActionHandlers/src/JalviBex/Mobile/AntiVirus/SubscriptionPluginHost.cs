@@ -6,6 +6,7 @@ using Microsoft.WindowsCE.Forms;
 using JalviBex.Mobile.AntiVirus;
 using App.Device;
 using App.Platform;
+using Localizer = Common.LocalizedText;
 
 namespace JalviBex.Mobile.AntiVirus
 {
@@ -30,16 +31,16 @@ namespace JalviBex.Mobile.AntiVirus
         
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
 
 	        if (s_nInterfaceVersion != 1)
 	        {
-	            throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "1"));
+	            throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "1"));
 	        }
         }
         
@@ -188,11 +189,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
         }
 
@@ -204,11 +205,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
         }
         
@@ -220,11 +221,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
         }
 
@@ -238,11 +239,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
         }
         
@@ -256,11 +257,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
         }
 
@@ -274,11 +275,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
         }
         
@@ -291,11 +292,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
         }
         
@@ -309,11 +310,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }            
         }
 
@@ -326,11 +327,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }      
         }
 
@@ -344,11 +345,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
         }
         
@@ -361,11 +362,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }      
         }
 
@@ -408,11 +409,11 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception e)
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"), e);
             }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "104"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "104"));
             }
         }
         
@@ -434,11 +435,11 @@ namespace JalviBex.Mobile.AntiVirus
 		    }
 		    catch (Exception e)
 		    {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "2"), e);
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "2"), e);
 		    }
             catch
             {
-                throw new Exception(String.Format(Localizer.GetProvider(), Localizer.Get("M.Error.InternalError"), "2"));
+                throw new Exception(String.Format(Localizer.Culture, Localizer.GetText("M.Error.InternalError"), "2"));
             }
         }
 

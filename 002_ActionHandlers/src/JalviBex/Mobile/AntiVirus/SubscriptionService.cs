@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 using App.Device;
 using App.Platform;
+using Localizer = Common.LocalizedText;
 
 namespace JalviBex.Mobile.AntiVirus
 {
@@ -49,7 +50,7 @@ namespace JalviBex.Mobile.AntiVirus
                 // Do not allow this operation unless subsciption URL is present
                 if (AppSettings.bab().C() == (Uri)null)
                 {
-                    _session.B().ShowMessage(Localizer.A("M.UpdateRequiredBeforeSubscription.Msg"), _session.B().Storage.GetString("FormTitle"), MessageBoxButtons.OK,
+                    _session.GetSession().ShowMessage(Localizer.GetText("M.UpdateRequiredBeforeSubscription.Msg"), _session.GetSession().Storage.GetString("FormTitle"), MessageBoxButtons.OK,
                         MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 
                     Reset();
@@ -57,11 +58,11 @@ namespace JalviBex.Mobile.AntiVirus
                 }
 
                 // Clear the title of the current form
-                if (_session.B().TopForm != null)
-                    _session.B().TopForm.Text = String.Empty;
+                if (_session.GetSession().TopForm != null)
+                    _session.GetSession().TopForm.Text = String.Empty;
                     
                 SubscriptionPluginHost.GetInstance().ScanStateChanged += new EventHandler(OnOperationCompleted);
-                _session.g();
+                _session.TryResume();
                 AppSettings s = AppSettings.bab();
                 if (type == SubscriptionOperation.Subscribe)
                 {
@@ -76,20 +77,20 @@ namespace JalviBex.Mobile.AntiVirus
                 {
                     SubscriptionPluginHost.GetInstance().CancelSubscription(s.E());
                 }
-                _session.e(true);
+                _session.SetEnabled(true);
 
                 return true;
 
             }
             catch (Exception)
             {
-                _session.B().ReportError(ScanState.B);
+                _session.GetSession().ReportError(ScanState.B);
                 Reset();
                 return false;
             }
             catch
             {
-                _session.B().ReportError(ScanState.B);
+                _session.GetSession().ReportError(ScanState.B);
                 Reset();
                 return false;
             }
@@ -102,7 +103,7 @@ namespace JalviBex.Mobile.AntiVirus
         // Called when the requested operation has completed.
         private void OnOperationCompleted(Object sender, EventArgs e)
         {
-            _session.e(false);
+            _session.SetEnabled(false);
 
             bool isRestartNeeded = true;
 
@@ -119,7 +120,7 @@ namespace JalviBex.Mobile.AntiVirus
                 if (xmlText != null)
                 {
                     AppSettings.bab().e(xmlText);
-                    if (_session.O(false, true))
+                    if (_session.StartMonitoring(false, true))
                     {
                         isRestartNeeded = false;
                     }
@@ -137,7 +138,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 if (SubscriptionPluginHost.GetInstance().GetBooleanValue(PluginProperty.g))
                 {
-                    _session.g();
+                    _session.TryResume();
                 }
                 
                 Reset();
@@ -149,7 +150,7 @@ namespace JalviBex.Mobile.AntiVirus
 
         private void Reset()
         {
-            _session.e(false);
+            _session.SetEnabled(false);
             SubscriptionPluginHost.ReleaseInstance();
             Dispatcher.A().f();
         }

@@ -81,7 +81,7 @@ namespace JalviBex.Mobile.AntiVirus
                 {
                     if (updateAfterActivation)
                     {
-                        session.StartUpdate(false, true);
+                        session.StartMonitoring(false, true);
                         return;
                     }
                 }
@@ -126,7 +126,7 @@ namespace JalviBex.Mobile.AntiVirus
 
         public override void Apply(IScanSession session)
         {
-            session.Verifier().InstallLicense(license);
+            session.GetMonitor().InstallLicense(license);
         }
 
         private HydiLicense(byte[] license)

@@ -1,0 +1,44 @@
+namespace JalviBex.Mobile.AntiVirus
+{
+    using System;
+    using System.Runtime.InteropServices;
+    using App.Shell;
+
+    /// <summary>
+    /// Base of the presenters: holds the running session they act on and opens web addresses.
+    /// </summary>
+    internal abstract class EngineHolder
+    {
+        private const int SwShow = 5;
+        private static IScanSession engine;
+
+        protected EngineHolder()
+        {
+        }
+
+        public static IScanSession GetEngine()
+        {
+            return engine;
+        }
+
+        public static void SetEngine(IScanSession session)
+        {
+            engine = session;
+        }
+
+        /// <summary>
+        /// Opens the address in the device's browser through the shell.
+        /// </summary>
+        protected static unsafe void OpenLink(string url)
+        {
+            ShellFileApi.ShellExecuteInfo info = new ShellFileApi.ShellExecuteInfo();
+            fixed (char* file = (url + '\0').ToCharArray())
+            {
+                info.ExecuteSize = (uint)Marshal.SizeOf(info);
+                info.ExecuteFile = (IntPtr)file;
+                info.ExecuteShowCmd = SwShow;
+                ShellFileApi.ExecuteShell(ref info);
+            }
+        }
+    }
+}
