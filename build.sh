@@ -2,6 +2,7 @@
 # Builds every part into bin/ and runs the tests under Mono.
 set -euo pipefail
 cd "$(dirname "$0")"
+make -s -C stubs/device
 dotnet build Security.sln -v q -nologo
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 set +e

@@ -1,7 +1,9 @@
 // Stand-in for the Compact Framework's Microsoft.WindowsCE.Forms.MessageWindow: a hidden window that receives
-// messages in WndProc. Each window gets a handle of its own; messages reach it through Dispatch.
+// messages in WndProc. Each window gets a handle of its own; messages reach it through Dispatch, which the
+// device stand-in (libcoredll) calls for PostMessage/SendMessage.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace Microsoft.WindowsCE.Forms
@@ -12,6 +14,17 @@ namespace Microsoft.WindowsCE.Forms
         private static int lastHandle = 0x10000;
         private readonly SynchronizationContext context;
         private IntPtr hwnd;
+
+        private delegate bool WindowProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, bool wait);
+        private static readonly WindowProc windowProc = Dispatch;
+
+        [DllImport("coredll")]
+        private static extern void DeviceRegisterWindowProc(WindowProc proc);
+
+        static MessageWindow()
+        {
+            DeviceRegisterWindowProc(windowProc);
+        }
 
         public MessageWindow()
         {

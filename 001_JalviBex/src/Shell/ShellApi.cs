@@ -1,6 +1,7 @@
 using System;
 
 using System.Runtime.InteropServices;
+[module: DefaultCharSet(CharSet.Unicode)]
 
 namespace Shell
 {

@@ -365,7 +365,7 @@ namespace App.Process {
                     if ((entries.Capacity < count)) {
                         entries.Capacity = ((int)(count));
                     }
-                    int address = ((int)(request.Buffer));
+                    long address = ((long)(request.Buffer));
                     int offset = 0;
                     for (int i = 0; (i < count); i = (i + 1)) {
                         entries.Add(((global::App.Device.FileEntry)(global::System.Runtime.InteropServices.Marshal.PtrToStructure(((global::System.IntPtr)((address + offset))), typeof(global::App.Device.FileEntry)))));

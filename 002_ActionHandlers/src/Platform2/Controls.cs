@@ -246,7 +246,7 @@ namespace App.Process
                 data.Entries = Marshal.AllocHGlobal(entrySize * nativeEntries.Count);
 
                 int offset = 0;
-                int buffer = (int)data.Entries;
+                long buffer = (long)data.Entries;
                 foreach (IConfiguration entry in this.entries)
                 {
                     NativeDeviceEntry nativeEntry = ToNative(entry);
@@ -350,7 +350,7 @@ namespace App.Process
                 if (result.Result != 0)
                 {
                     count = result.Count;
-                    int buffer = (int)result.Entries;
+                    long buffer = (long)result.Entries;
                     int offset = 0;
                     for (uint i = 0; i < count; i++)
                     {

@@ -169,7 +169,7 @@ namespace FirewallInterop
                 processesStruct.RuleCount = (uint)processesByteList.Count;
                 processesStruct.Rules = Marshal.AllocHGlobal(ifiSize * processesByteList.Count);
                 int offset = 0;
-                Int32 basePtr = (Int32)processesStruct.Rules;
+                Int64 basePtr = (Int64)processesStruct.Rules;
                 foreach (IDeviceSettings Proc in rules)
                 {
                     // marshal the managed struct into the unmanaged memory
@@ -279,7 +279,7 @@ namespace FirewallInterop
                 if (procListed.Result != 0)
                 {
                     count = procListed.Count;
-                    Int32 basePtr = (Int32)procListed.Buffer;
+                    Int64 basePtr = (Int64)procListed.Buffer;
                     int offset = 0;
                     for (int i = 0; i < count; i++)
                     {

@@ -370,7 +370,7 @@ namespace Interop.Shell
                     {
                         items.Capacity = (int)count;
                     }
-                    int address = (int)request.Buffer;
+                    long address = (long)request.Buffer;
                     int offset = 0;
                     for (int i = 0; i < count; i++)
                     {

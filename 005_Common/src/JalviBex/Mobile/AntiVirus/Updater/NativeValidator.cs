@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+[module: DefaultCharSet(CharSet.Unicode)]
 
 namespace JalviBex.Mobile.AntiVirus.Updater
 {
