@@ -25,18 +25,25 @@ static void make_dirs(const char *path)
     mkdir(buf, 0755);
 }
 
+const char *dev_bin_dir(void)
+{
+    static char dir[PATH_MAX];
+    if (!dir[0]) {
+        Dl_info info;
+        char real[PATH_MAX];
+        dladdr((void *)dev_bin_dir, &info);
+        snprintf(dir, sizeof dir, "%s", realpath(info.dli_fname, real) ? real : info.dli_fname);
+        char *slash = strrchr(dir, '/');
+        if (slash) *slash = 0; else strcpy(dir, ".");
+    }
+    return dir;
+}
+
 static void init_root(void)
 {
     const char *env = getenv("CE_ROOT");
-    if (env && *env) {
-        snprintf(root, sizeof root, "%s", env);
-    } else {
-        Dl_info info;
-        dladdr((void *)init_root, &info);
-        snprintf(root, sizeof root, "%s", info.dli_fname);
-        char *slash = strrchr(root, '/');
-        if (slash) strcpy(slash, "/device"); else strcpy(root, "device");
-    }
+    if (env && *env) snprintf(root, sizeof root, "%s", env);
+    else snprintf(root, sizeof root, "%s/device", dev_bin_dir());
     char real[PATH_MAX];
     make_dirs(root);
     if (realpath(root, real)) snprintf(root, sizeof root, "%s", real);
@@ -44,7 +51,7 @@ static void init_root(void)
     static const char *folders[] = { "Windows", "Windows/Start Menu/Programs", "Windows/StartUp", "My Documents",
                                      "Program Files", "Temp", "Application Data", ".kernel" };
     for (size_t i = 0; i < sizeof folders / sizeof *folders; i++) {
-        char path[PATH_MAX];
+        char path[PATH_MAX + 32];
         snprintf(path, sizeof path, "%s/%s", root, folders[i]);
         make_dirs(path);
     }
@@ -180,7 +187,7 @@ char *dev_host_path(const WCHAR *path)
 
 void dev_record(const char *file, const char *fmt, ...)
 {
-    char path[PATH_MAX];
+    char path[PATH_MAX + 64];
     snprintf(path, sizeof path, "%s/%s", dev_root(), file);
     FILE *f = fopen(path, "a");
     if (!f) return;
