@@ -25,6 +25,29 @@ int dev_queue_readable(void *queue);
 
 /* ---- named objects ---- */
 
+static int global_lock(void)
+{
+    char path[PATH_MAX + 16];
+    snprintf(path, sizeof path, "%s/.kernel/lock", dev_root());
+    int lock = open(path, O_RDWR | O_CREAT | O_CLOEXEC, 0644);
+    flock(lock, LOCK_EX);
+    return lock;
+}
+
+/* Lets go of a named object; the last handle of all removes its files (path, and path + suffix if given). */
+void dev_named_close(int fd, const char *path, const char *suffix)
+{
+    int lock = global_lock();
+    if (flock(fd, LOCK_EX | LOCK_NB) == 0) {
+        char other[PATH_MAX + 16];
+        snprintf(other, sizeof other, "%s%s", path, suffix ? suffix : "");
+        if (suffix) unlink(other);
+        unlink(path);
+    }
+    close(fd);
+    close(lock);
+}
+
 /* Opens the file of a named object in .kernel (its path into path, PATH_MAX long) and holds it; *existed
  * tells whether a live handle of any process held it already. A new object is first reset by reset(fd, path, arg). */
 int dev_named_open(const char *kind, const char *name, int *existed, char *path,
@@ -41,10 +64,7 @@ int dev_named_open(const char *kind, const char *name, int *existed, char *path,
     }
     *p = 0;
     /* one lock for every creation, so "exists" and "hold" are one step for all processes */
-    char lockpath[PATH_MAX + 16];
-    snprintf(lockpath, sizeof lockpath, "%s/.kernel/lock", dev_root());
-    int lock = open(lockpath, O_RDWR | O_CREAT | O_CLOEXEC, 0644);
-    flock(lock, LOCK_EX);
+    int lock = global_lock();
     int fd = open(path, O_RDWR | O_CREAT | O_CLOEXEC, 0644);
     /* a live handle anywhere holds a shared lock on the file */
     *existed = flock(fd, LOCK_EX | LOCK_NB) != 0;
@@ -57,12 +77,12 @@ int dev_named_open(const char *kind, const char *name, int *existed, char *path,
 /* ---- events ---- */
 
 struct ev_state { int32_t signaled, manual; uint32_t data; };
-struct event { struct ev_state *st; int fd; };
+struct event { struct ev_state *st; int fd; char path[PATH_MAX]; };
 
 static void event_close(void *obj)
 {
     struct event *ev = obj;
-    if (ev->fd >= 0) { munmap(ev->st, sizeof *ev->st); close(ev->fd); } else free(ev->st);
+    if (ev->fd >= 0) { munmap(ev->st, sizeof *ev->st); dev_named_close(ev->fd, ev->path, NULL); } else free(ev->st);
     free(ev);
 }
 
@@ -79,9 +99,9 @@ HANDLE CreateEvent(void *attributes, BOOL manualReset, BOOL initialState, const 
     int existed = 0;
     ev->fd = -1;
     if (name && name[0]) {
-        char *n = dev_utf8(name), path[PATH_MAX];
+        char *n = dev_utf8(name);
         struct ev_state init = { initialState != 0, manualReset != 0, 0 };
-        ev->fd = dev_named_open("event", n, &existed, path, event_reset, &init);
+        ev->fd = dev_named_open("event", n, &existed, ev->path, event_reset, &init);
         free(n);
         ev->st = mmap(NULL, sizeof *ev->st, PROT_READ | PROT_WRITE, MAP_SHARED, ev->fd, 0);
     } else {

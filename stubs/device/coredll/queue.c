@@ -16,6 +16,7 @@
 
 int dev_named_open(const char *kind, const char *name, int *existed, char *path,
                    void (*reset)(int fd, const char *path, void *arg), void *arg);
+void dev_named_close(int fd, const char *path, const char *suffix);
 
 typedef struct { DWORD size, flags, maxMessages, maxMessage; BOOL readAccess; } MSGQUEUEOPTIONS;
 typedef struct {
@@ -25,7 +26,7 @@ typedef struct {
 
 /* The file: this header, then records {DWORD length; DWORD flags; bytes} from readOffset on. */
 struct header { DWORD flags, maxMessages, maxMessage, readOffset, count, peak, readers, writers; };
-struct queue { int ref, data, read; };
+struct queue { int ref, data, read; char path[PATH_MAX]; };
 
 #define DEFAULT_MAX_MESSAGE 4096
 #define MSGQUEUE_MSGALERT 1
@@ -50,7 +51,7 @@ static void queue_close(void *obj)
     if (q->read) { if (h.readers) h.readers--; } else if (h.writers) h.writers--;
     unlock_data(q, &h);
     close(q->data);
-    close(q->ref);
+    dev_named_close(q->ref, q->path, ".data");
     free(q);
 }
 
@@ -71,8 +72,8 @@ static struct queue *queue_open(const char *name, const MSGQUEUEOPTIONS *options
 {
     char path[PATH_MAX + 8];
     struct queue *q = calloc(1, sizeof *q);
-    q->ref = dev_named_open("queue", name, existed, path, queue_reset, (void *)options);
-    strcat(path, ".data");
+    q->ref = dev_named_open("queue", name, existed, q->path, queue_reset, (void *)options);
+    snprintf(path, sizeof path, "%s.data", q->path);
     q->data = open(path, O_RDWR | O_CREAT | O_CLOEXEC, 0644);
     q->read = options->readAccess != 0;
     struct header h;
