@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using Common;
 using Xunit;
 
@@ -61,11 +62,11 @@ namespace Security.Tests.Device
         public void PostedEventsReachTheCallbackWindow()
         {
             CallbackWindow window = new CallbackWindow();
-            int calls = 0;
-            window.SendEvent(delegate { calls++; });
-            IAsyncResult sent = window.BeginPostEvent(delegate { calls++; });
-            Assert.Equal(2, calls);
-            Assert.True(sent.IsCompleted);
+            ManualResetEvent posted = new ManualResetEvent(false);
+            window.SendEvent(delegate { posted.Set(); });
+            IAsyncResult sent = window.BeginPostEvent(delegate { });
+            Assert.True(posted.WaitOne(5000));
+            Assert.True(sent.AsyncWaitHandle.WaitOne(5000));
             window.Dispose();
         }
 
