@@ -45,12 +45,44 @@ BOOL CertFreeCertificateContext(CERT_CONTEXT *c)
     return 1;
 }
 
-/* The name as text: "CN=..., O=..." for CERT_X500_NAME_STR, else the common name (or the first attribute). */
+/* An attribute's name as the device writes it in X.500 strings. */
+static const char *attribute_name(int nid)
+{
+    switch (nid) {
+    case NID_commonName: return "CN";
+    case NID_organizationName: return "O";
+    case NID_organizationalUnitName: return "OU";
+    case NID_countryName: return "C";
+    case NID_localityName: return "L";
+    case NID_stateOrProvinceName: return "S";
+    case NID_streetAddress: return "STREET";
+    case NID_pkcs9_emailAddress: return "E";
+    case NID_domainComponent: return "DC";
+    default: return "OID.";
+    }
+}
+
+/* "CN=..., O=..." (CERT_X500_NAME_STR, in the certificate's order; values with separators are quoted), or one
+ * attribute: the common name, the asked one, or for the display name the first there is. */
 static char *name_text(X509_NAME *name, DWORD type, const void *param)
 {
+    int count = X509_NAME_entry_count(name);
     if (type == CERT_NAME_RDN_TYPE) {
         BIO *bio = BIO_new(BIO_s_mem());
-        X509_NAME_print_ex(bio, name, 0, XN_FLAG_SEP_COMMA_PLUS | XN_FLAG_FN_SN | ASN1_STRFLGS_UTF8_CONVERT);
+        for (int i = 0; i < count; i++) {
+            X509_NAME_ENTRY *e = X509_NAME_get_entry(name, i);
+            ASN1_OBJECT *obj = X509_NAME_ENTRY_get_object(e);
+            char oid[80];
+            OBJ_obj2txt(oid, sizeof oid, obj, 1);
+            const char *label = attribute_name(OBJ_obj2nid(obj));
+            unsigned char *value = NULL;
+            ASN1_STRING_to_UTF8(&value, X509_NAME_ENTRY_get_data(e));
+            const char *v = value ? (const char *)value : "";
+            int quote = strpbrk(v, ",+=\"\n<>#;") || v[0] == ' ' || (v[0] && v[strlen(v) - 1] == ' ');
+            if (i > 0) BIO_puts(bio, X509_NAME_ENTRY_set(e) == X509_NAME_ENTRY_set(X509_NAME_get_entry(name, i - 1)) ? " + " : ", ");
+            BIO_printf(bio, "%s%s=%s%s%s", label, strcmp(label, "OID.") ? "" : oid, quote ? "\"" : "", v, quote ? "\"" : "");
+            OPENSSL_free(value);
+        }
         char *text = calloc(1, (size_t)BIO_pending(bio) + 1);
         BIO_read(bio, text, BIO_pending(bio));
         BIO_free(bio);
@@ -59,7 +91,7 @@ static char *name_text(X509_NAME *name, DWORD type, const void *param)
     int nid = NID_commonName;
     if (type == CERT_NAME_ATTR_TYPE && param) nid = OBJ_txt2nid(param);
     int i = X509_NAME_get_index_by_NID(name, nid, -1);
-    if (i < 0 && type == CERT_NAME_SIMPLE_DISPLAY_TYPE) i = X509_NAME_entry_count(name) > 0 ? 0 : -1;
+    if (i < 0 && type == CERT_NAME_SIMPLE_DISPLAY_TYPE) i = count > 0 ? 0 : -1;
     unsigned char *utf8 = NULL;
     if (i >= 0) ASN1_STRING_to_UTF8(&utf8, X509_NAME_ENTRY_get_data(X509_NAME_get_entry(name, i)));
     char *text = strdup(utf8 ? (char *)utf8 : "");

@@ -141,6 +141,8 @@ BOOL SetEventData(HANDLE h, DWORD data)
 
 struct proc { pid_t pid; int child, done, refs; DWORD code; };
 static pthread_mutex_t procs_lock = PTHREAD_MUTEX_INITIALIZER;
+static struct { pid_t pid; DWORD code; } terminated[16]; /* the exit codes TerminateProcess gave */
+static int next_terminated;
 
 static void proc_release(void *obj)
 {
@@ -160,7 +162,8 @@ static int proc_done(struct proc *p)
         if (r == p->pid) {
             p->done = 1;
             if (WIFEXITED(status)) p->code = (DWORD)WEXITSTATUS(status);
-            else if (p->code == 0x103) p->code = 1;
+            for (int i = 0; !WIFEXITED(status) && i < 16; i++)
+                if (terminated[i].pid == p->pid) p->code = terminated[i].code;
         } else if (r == 0 || !p->child) {
             /* not ours to reap: it has ended when it is gone or a zombie */
             char path[64], state = 0;
@@ -312,6 +315,8 @@ BOOL TerminateProcess(HANDLE h, DWORD code)
     if (!proc_done(p)) {
         pthread_mutex_lock(&procs_lock);
         p->code = code;
+        terminated[next_terminated % 16].pid = p->pid;
+        terminated[next_terminated++ % 16].code = code;
         pthread_mutex_unlock(&procs_lock);
         kill(p->pid, SIGKILL);
     }
