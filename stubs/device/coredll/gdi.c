@@ -116,7 +116,7 @@ HANDLE SelectObject(HANDLE hdc, HANDLE obj)
     return old;
 }
 
-BOOL DeleteObject(HANDLE obj)
+uintptr_t DeleteObject(HANDLE obj)
 {
     int type = dev_handle_type(obj);
     if (type != H_FONT && type != H_PEN && type != H_BRUSH && type != H_BITMAP) return 0;

@@ -235,7 +235,11 @@ static int split_args(const char *line, char **argv, int max)
 static pid_t start_program(const char *image, const char *args)
 {
     char *program = find_program(image);
-    if (!program) { dev_error(ERROR_FILE_NOT_FOUND); return 0; }
+    if (!program) {
+        dev_record("device.log", "start %s %s: not on this device", image, args ? args : "");
+        dev_error(ERROR_FILE_NOT_FOUND);
+        return 0;
+    }
     char mono[PATH_MAX];
     ssize_t len = readlink("/proc/self/exe", mono, sizeof mono - 1);
     mono[len > 0 ? len : 0] = 0;

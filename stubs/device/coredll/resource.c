@@ -20,7 +20,7 @@ HANDLE LoadLibraryEx(const WCHAR *name, HANDLE file, DWORD flags)
     return dev_handle_new(H_MODULE, dev_utf8(name), free);
 }
 
-BOOL FreeLibrary(HANDLE module)
+uintptr_t FreeLibrary(HANDLE module)
 {
     return dev_handle_get(module, H_MODULE) && dev_handle_close(module);
 }
