@@ -6,6 +6,7 @@ namespace JalviBex.Controls
     using System.Drawing;
     using App.Rendering.Com;
     using App.Rendering.Flags;
+    using NativeGdi = Devices.Gdi32;
 
     /// <summary>
     /// Panel that paints a semi-transparent rounded rectangle over the
@@ -323,12 +324,12 @@ namespace JalviBex.Controls
 
                 IntPtr penPixel = NativeGdi.CreatePen(0,
                     EdgeWidth,
-                    DpiHelper.ConvertToNativeColor(ForeColor));
+                    DpiHelper.ToColorRef(ForeColor));
 
                 clipPenHdc = NativeGdi.SelectObject(srcHdc, penPixel);
 
                 IntPtr clipBrushPixel = NativeGdi.CreateSolidBrush(
-                    DpiHelper.ConvertToNativeColor(BackColor));
+                    DpiHelper.ToColorRef(BackColor));
 
                 clipBrushHdc = NativeGdi.SelectObject(srcHdc, clipBrushPixel);
 
@@ -342,8 +343,8 @@ namespace JalviBex.Controls
 
                 if (Opacity < 255)
                 {
-                    NativeGdi.BlendFunction bf =
-                        new NativeGdi.BlendFunction(0, 0, Opacity, 0);
+                    NativeGdi.Color4 bf =
+                        new NativeGdi.Color4(0, 0, Opacity, 0);
 
                     NativeGdi.AlphaBlend(
                         bitmapHdc, 0, 0, this.Width, this.Height,
@@ -380,7 +381,7 @@ namespace JalviBex.Controls
         {
             if (!IsChildWindow())
             {
-                return DpiHelper.Adjust(value);
+                return DpiHelper.ScaleX(value);
             }
 
             return value;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using App.Rendering.Com;
 using App.Rendering.Flags;
+using NativeGdi = Devices.Gdi32;
 
 namespace JalviBex.Controls
 {
@@ -25,7 +26,7 @@ namespace JalviBex.Controls
 		private Size itemSize;
 		private Font font;
 		private Image parentControlBackgroundImage;
-        private NativeGdi.BlendFunction blendFunction;
+        private NativeGdi.Color4 blendFunction;
 
 		private Color selectedItemBackgroundColor;
 		private Color unselectedItemBackgroundColor;
@@ -292,7 +293,6 @@ namespace JalviBex.Controls
 			try
 			{
 				itemBufferGraphics = Graphics.FromImage(item.Image);
-				targetHandle = target.GetHdc();
 
 				// Calculate item text and position it under the icon
 				textSize = target.MeasureString(item.Text, font);
@@ -300,6 +300,7 @@ namespace JalviBex.Controls
 					itemX + (itemSize.Width - item.Image.Size.Width) / 2 + itemSpacing/2 + selectedItemBorderWidth, 
 					(carouselMenu.Height - item.Image.Size.Height - (int)textSize.Height) / 2 + selectedItemBorderWidth);
 				CalculateTextArea(item, itemX, ref textSize, ref iconPosition, ref textArea);
+				targetHandle = target.GetHdc();
 
 				// Draw item background and border lines
 				oldPen = NativeGdi.SelectObject(targetHandle, borderPen);
@@ -440,7 +441,6 @@ namespace JalviBex.Controls
                 try
                 {
                     background          = Graphics.FromImage(parentControlBackground);
-                    backgroundHandle    = background.GetHdc();
                     using (Graphics dippedBackgroundGraphics = Graphics.FromImage(dippedBackground))
                     {
                         dippedBackgroundGraphics.DrawImage(parentControlBackgroundImage, 0, 0, 
@@ -451,6 +451,7 @@ namespace JalviBex.Controls
                             new SolidBrush(dipColor),
                             new Rectangle(0, 0, carouselMenu.Width, 
                             carouselMenu.Height));
+                        backgroundHandle = background.GetHdc();
 
                         NativeGdi.AlphaBlend(dippedBackgroundHandle, 0, 0, carouselMenu.Width, 
                             carouselMenu.Height, backgroundHandle, 
@@ -496,7 +497,7 @@ namespace JalviBex.Controls
         {
             if (opacity < 255)
             {
-                blendFunction = new NativeGdi.BlendFunction(0, 0, (byte)opacity, 0);
+                blendFunction = new NativeGdi.Color4(0, 0, (byte)opacity, 0);
 
                 if (unselectedItemBrush == System.IntPtr.Zero)
                 {

@@ -7,6 +7,7 @@ using App.Rendering.Flags;
 using App.Rendering.Interop;
 using App.Rendering.Native;
 using App.Rendering.Scaling;
+using NativeGdi = Devices.Gdi32;
 
 
 namespace JalviBex.Controls
@@ -456,7 +457,7 @@ namespace JalviBex.Controls
             IntPtr backBufferHDC            = IntPtr.Zero;
             IntPtr oldPen                   = IntPtr.Zero;
             IntPtr oldBrush                 = IntPtr.Zero;
-			NativeGdi.BlendFunction blendFunction = new NativeGdi.BlendFunction(0, 0, opacity, 0);
+			NativeGdi.Color4 blendFunction = new NativeGdi.Color4(0, 0, opacity, 0);
 
             try
             {
@@ -514,7 +515,7 @@ namespace JalviBex.Controls
             try
             {
                 int inputTopOffsetToCheckBox = ToTopOffset + LineThickness();
-                GdiTypes.Rect inputRectangle = new GdiTypes.Rect(0, inputTopOffsetToCheckBox,
+                DeviceState.Geometry.Quad inputRectangle = new DeviceState.Geometry.Quad(0, inputTopOffsetToCheckBox,
                     CheckBoxSize, inputTopOffsetToCheckBox + CheckBoxSize);
                 
                 // On key navigation devices a disabled control draws its check box as inactive.
@@ -522,13 +523,13 @@ namespace JalviBex.Controls
 
                 if (forceChecked)
                 {
-                    NativeMethods.DrawFrameControl(graphicsBufferHandle, ref inputRectangle,
+                    DeviceState.NativeMethods.DrawFrameControl(graphicsBufferHandle, ref inputRectangle,
                         DFC_BUTTON,
                         DFCS_BUTTONCHECK | DFCS_CHECKED | inactiveState);
                 }
                 else
                 {
-                    NativeMethods.DrawFrameControl(graphicsBufferHandle, ref inputRectangle,
+                    DeviceState.NativeMethods.DrawFrameControl(graphicsBufferHandle, ref inputRectangle,
                         DFC_BUTTON,
                         DFCS_BUTTONCHECK | inactiveState);
                 }

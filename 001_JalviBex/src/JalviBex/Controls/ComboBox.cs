@@ -15,7 +15,7 @@ namespace JalviBex.Controls
         {
             get
             {
-                return (NativeMethods.SendMessage(this.Handle, CB_GETDROPPEDSTATE, 0, 0) != 0);
+                return (DeviceState.NativeMethods.SendMessage(this.Handle, CB_GETDROPPEDSTATE, 0, 0) != 0);
             }
         }
         

@@ -239,7 +239,7 @@ namespace JalviBex.Controls
             uint count = 0;
 
             // Get cursor location
-            if (NativeMethods.A(p, 1, ref count) && count > 0)
+            if (DeviceState.NativeMethods.GetMouseMovePoints(p, 1, ref count) && count > 0)
             {
                p[0].Y /= 4;
                p[0].X /= 4;
@@ -1116,7 +1116,7 @@ namespace JalviBex.Controls
       protected int ScaleToDevice(int original)
       {
          if (!this.IsDesignerModeOn)
-            return DpiHelper.A(original);
+            return DpiHelper.ScaleX(original);
          return original;
       }
 
@@ -1127,7 +1127,7 @@ namespace JalviBex.Controls
       /// </summary>
       protected virtual void UpdateAccessibleText()
       {
-         if (!AccessibilityHelper.A())
+         if (!AccessibilityHelper.IsEnabled())
             return;
 
          string focused_text = string.Empty;
@@ -1184,13 +1184,13 @@ namespace JalviBex.Controls
       /// Whether the control key is pressed.
       /// </summary>
       /// <returns>True if the control key is pressed.</returns>
-      private static bool IsCtrlPressed() { return (NativeMethods.qu((int)System.Windows.Forms.Keys.ControlKey) & 0x800) > 0; }
+      private static bool IsCtrlPressed() { return (DeviceState.NativeMethods.GetKeyState((int)System.Windows.Forms.Keys.ControlKey) & 0x800) > 0; }
 
       /// <summary>
       /// Whether the shift key is pressed.
       /// </summary>
       /// <returns>True if the shift key is pressed.</returns>
-      private static bool IsShiftPressed() { return (NativeMethods.qu((int)System.Windows.Forms.Keys.ShiftKey) & 0x800) > 0; }
+      private static bool IsShiftPressed() { return (DeviceState.NativeMethods.GetKeyState((int)System.Windows.Forms.Keys.ShiftKey) & 0x800) > 0; }
       /// <summary>
       /// Handles event when scrollbar value changes.
       /// </summary>

@@ -173,6 +173,7 @@ namespace JalviBex.Controls
       {
          // Set-up internal textbox control
          m_textbox = new TextBox();
+         m_textbox.Font = base.Font;
          this.m_textbox.KeyDown += new KeyEventHandler(m_textbox_KeyDown);
          this.m_textbox.GotFocus += new EventHandler(m_textbox_GotFocus);
          this.m_textbox.LostFocus += new EventHandler(m_textbox_LostFocus);
@@ -313,7 +314,7 @@ namespace JalviBex.Controls
       /// <param name="e">Event arguments.</param>
       void m_textbox_KeyDown(object sender, KeyEventArgs e)
       {
-         if (DpiScaling.b() == true)
+         if (DpiScaling.UsesKeyNavigation() == true)
          {
             if (e.KeyCode == System.Windows.Forms.Keys.Up)
             {

@@ -8,6 +8,7 @@ using System.Globalization;
 using App.Rendering.Com;
 using App.Rendering.Flags;
 using App.Rendering.Native;
+using NativeGdi = Devices.Gdi32;
 
 namespace JalviBex.Controls
 {
@@ -499,7 +500,7 @@ namespace JalviBex.Controls
             IntPtr targetHdc = IntPtr.Zero;
 
             Graphics targetGraphics = null; 
-            NativeGdi.BlendFunction blendFunction = new NativeGdi.BlendFunction(0, 0, this.Opacity, 0);
+            NativeGdi.Color4 blendFunction = new NativeGdi.Color4(0, 0, this.Opacity, 0);
                        
             try
             {
@@ -563,7 +564,7 @@ namespace JalviBex.Controls
             {
                 try
                 {
-                    output = DpiHelper.Scale(input);
+                    output = DpiHelper.ScaleX(input);
                 }
                 catch 
                 {

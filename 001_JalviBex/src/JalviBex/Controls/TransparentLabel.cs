@@ -5,6 +5,7 @@ using System.ComponentModel;
 using App.Rendering.Flags;
 using App.Rendering.Native;
 using App.Rendering.Com;
+using NativeGdi = Devices.Gdi32;
 
 namespace JalviBex.Controls
 {
@@ -32,7 +33,7 @@ namespace JalviBex.Controls
                 return new Size(0, 0);
             }
 
-            Size s = TextMetrics.MeasureText(Text, Font, maxWidth - 4);
+            Size s = TextMetrics.MeasureString(Text, Font, maxWidth - 4);
             s.Width += 4;
             s.Height += 4;
             if (s.Width > maxWidth)
@@ -321,7 +322,7 @@ namespace JalviBex.Controls
             IntPtr hdcBackground = IntPtr.Zero;
             IntPtr graphicsHdc = IntPtr.Zero;
             Graphics backgroundBitmapGraphics = null;
-            NativeGdi.BlendFunction bfs = new NativeGdi.BlendFunction(0, 0, Opacity, 0);
+            NativeGdi.Color4 bfs = new NativeGdi.Color4(0, 0, Opacity, 0);
             try
             {
                 backgroundBitmapGraphics = Graphics.FromImage(backgroundBitmap);

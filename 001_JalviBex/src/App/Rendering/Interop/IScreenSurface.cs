@@ -15,7 +15,7 @@ namespace App.Rendering.Interop
         void GetSize(out Size size);
         void GetInfo(out ImageInfo info);
         void SetFlags(uint flags);
-        void Draw(IntPtr hdc, ref NativeRect destination, IntPtr source);
+        void Draw(IntPtr hdc, ref DeviceState.Geometry.Quad destination, IntPtr source);
         void Reserved4();
         void GetThumbnail(uint width, uint height, out IScreenSurface thumbnail);
     }

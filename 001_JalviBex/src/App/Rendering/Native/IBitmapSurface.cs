@@ -13,7 +13,7 @@ namespace App.Rendering.Native
     {
         void GetSize(out Size size);
         void GetFormat(out LayoutFlags format);
-        void LockBits(ref NativeRect rect, uint flags, LayoutFlags format, out BitmapData lockedData);
+        void LockBits(ref DeviceState.Geometry.Quad rect, uint flags, LayoutFlags format, out BitmapData lockedData);
         void UnlockBits(ref BitmapData lockedData);
         void Reserved4();
         void Reserved5();

@@ -50,14 +50,14 @@ namespace JalviBex.Controls.Drawing
          try
          {
             renderer 
-               = (App.Rendering.Com.IDeviceContext)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("327ABDA8-072B-11D3-9D7B-0000F81EF32E")));
+               = (App.Rendering.Com.IDeviceContext)Activator.CreateInstance(Type.GetType("Imaging.ImagingFactory, Imaging", true));
 
             // Copy the stream to a byte array.
             byte[] data = new byte[stream.Length];
             stream.Read(data, 0, (int)stream.Length);
 
             // Create the renderer object from the stream.
-            renderer.A(data, (uint)data.Length, BitmapFormat.Unspecified, out m_renderer);
+            renderer.CreateFromBuffer(data, (uint)data.Length, BitmapFormat.Unspecified, out m_renderer);
 
          }
          finally
@@ -65,7 +65,7 @@ namespace JalviBex.Controls.Drawing
             if (renderer != null)
             {
                // Release resources from the factory
-               Marshal.ReleaseComObject(renderer);
+               if (Marshal.IsComObject(renderer)) Marshal.ReleaseComObject(renderer);
                renderer = null;
             }
          }
@@ -74,7 +74,7 @@ namespace JalviBex.Controls.Drawing
          if (m_renderer != null)
          {
             ImageInfo destination_size = new ImageInfo();
-            m_renderer.A(out destination_size);
+            m_renderer.GetInfo(out destination_size);
             m_size.Width = (int)destination_size.A();
             m_size.Height = (int)destination_size.a();
          }
@@ -105,7 +105,7 @@ namespace JalviBex.Controls.Drawing
          try
          {
             renderer
-               = (App.Rendering.Com.IDeviceContext)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("327ABDA8-072B-11D3-9D7B-0000F81EF32E")));
+               = (App.Rendering.Com.IDeviceContext)Activator.CreateInstance(Type.GetType("Imaging.ImagingFactory, Imaging", true));
             // Create stretched version of the original
             IBitmapSurface new_renderer;
             ScaleMode ra
@@ -113,7 +113,7 @@ namespace JalviBex.Controls.Drawing
                ScaleMode.Fast: 
                ScaleMode.HighQuality;
 
-            renderer.A(
+            renderer.CreateBitmapFromSurface(
                      m_renderer, 
                      (uint)destination_size.Width, 
                      (uint)destination_size.Height, 
@@ -121,14 +121,14 @@ namespace JalviBex.Controls.Drawing
                      ra,
                      out new_renderer);
 
-            Marshal.ReleaseComObject(m_renderer);
+            if (Marshal.IsComObject(m_renderer)) Marshal.ReleaseComObject(m_renderer);
             m_renderer = (IScreenSurface)new_renderer;
          }
          finally
          {
             if (renderer != null)
             {
-               Marshal.ReleaseComObject(renderer);
+               if (Marshal.IsComObject(renderer)) Marshal.ReleaseComObject(renderer);
                renderer = null;
             }
          }
@@ -136,7 +136,7 @@ namespace JalviBex.Controls.Drawing
          if (m_renderer != null)
          {
             ImageInfo s = new ImageInfo();
-            m_renderer.A(out s);
+            m_renderer.GetInfo(out s);
             m_size.Width = (int)s.A();
             m_size.Height = (int)s.a();
          }
@@ -170,14 +170,14 @@ namespace JalviBex.Controls.Drawing
       {
          // Draw the image to the destination HDC
          // Create the rectangle from the origin and size
-         NativeRect r = new NativeRect(
+         DeviceState.Geometry.Quad r = new DeviceState.Geometry.Quad(
             origin.X,
             origin.Y,
             origin.X + Size.Width,
             origin.Y + Size.Height);
 
          // Draw whole map
-         m_renderer.A(hDC, ref r, IntPtr.Zero);
+         m_renderer.Draw(hDC, ref r, IntPtr.Zero);
       }
 
 
@@ -206,7 +206,7 @@ namespace JalviBex.Controls.Drawing
             {
                if (m_renderer != null)
                {
-                  Marshal.ReleaseComObject(m_renderer);
+                  if (Marshal.IsComObject(m_renderer)) Marshal.ReleaseComObject(m_renderer);
                   m_renderer = null;
                }
             }

@@ -234,12 +234,12 @@ namespace JalviBex.Controls.MobileSecurity
             try
             {
                 g = Graphics.FromImage(buffer);
-                dc = g.GetHdc();
 
                 if (m_backgroundImage != null)
                 {
                     g.DrawImage(m_backgroundImage, 0, 0);
                 }
+                dc = g.GetHdc();
 
                 if (m_logo != null)
                 {
@@ -250,6 +250,8 @@ namespace JalviBex.Controls.MobileSecurity
                 {
                     m_productName.Draw(dc, m_productNamePosition);
                 }
+                g.ReleaseHdc(dc);
+                dc = IntPtr.Zero;
 
                 if (Text != null)
                 {

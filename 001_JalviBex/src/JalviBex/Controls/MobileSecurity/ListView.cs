@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using App.Rendering.Com;
 using App.Rendering.Flags;
+using NativeGdi = Devices.Gdi32;
 
 namespace JalviBex.Controls.MobileSecurity
 {
@@ -371,7 +372,7 @@ namespace JalviBex.Controls.MobileSecurity
         {
             get
             {
-                int width = ScrollBar.Visible ? Width - ScrollBar.Width : Width;
+                int width = VScrollBar.Visible ? Width - VScrollBar.Width : Width;
 
                 if (selectedItemsWithBackgroundGradient == null ||
                     selectedItemsWithBackgroundGradient.Width != width ||
@@ -388,7 +389,7 @@ namespace JalviBex.Controls.MobileSecurity
         {
             get
             {
-                int width = ScrollBar.Visible ? Width - ScrollBar.Width : Width;
+                int width = VScrollBar.Visible ? Width - VScrollBar.Width : Width;
 
                 if (selectedItemsWithoutBackgroundGradient == null ||
                     selectedItemsWithoutBackgroundGradient.Width != width ||
@@ -403,8 +404,8 @@ namespace JalviBex.Controls.MobileSecurity
 
         private void DrawSelectedItem(Graphics graphics, int itemIndex, bool drawBackgroundGradient)
         {
-            Rectangle selectedItemRectangle = new Rectangle(0, (itemIndex - ScrollOffset()) * (ItemHeight + ScaledPadding()),
-                ScrollBar.Visible ? Width - ScrollBar.Width : Width, ItemHeight + ScaledPadding());
+            Rectangle selectedItemRectangle = new Rectangle(0, (itemIndex - ScrollOffset) * (ItemHeight + ScaledPadding),
+                VScrollBar.Visible ? Width - VScrollBar.Width : Width, ItemHeight + ScaledPadding);
 
             if ( (!Selectable && itemIndex == FocusedItemIndex ) || ( Selectable && SelectedItems.Contains(itemIndex) ) )
             {
@@ -443,7 +444,7 @@ namespace JalviBex.Controls.MobileSecurity
                 bitmap = null;
             }
 
-            bitmap = ScrollBar.Visible ? new Bitmap(Width - ScrollBar.Width, Height) : new Bitmap(Width, Height);
+            bitmap = VScrollBar.Visible ? new Bitmap(Width - VScrollBar.Width, Height) : new Bitmap(Width, Height);
 
             Bitmap parentControlCopy = null;
             IntPtr bitmapHdc = IntPtr.Zero;
@@ -474,7 +475,7 @@ namespace JalviBex.Controls.MobileSecurity
                     DrawIconsWithBackgroundTransparency(parentControlCopyHdc, drawBackgroundGradient);
 
                     // Mix the transparent background image and the background image of the parent
-                    NativeGdi.BlendFunction blendFunction = new NativeGdi.BlendFunction(0x00, 0x00, Opacity, 0x00);
+                    NativeGdi.Color4 blendFunction = new NativeGdi.Color4(0x00, 0x00, Opacity, 0x00);
                     NativeGdi.AlphaBlend(bitmapHdc, 0, 0, bitmap.Width, bitmap.Height,
                                     parentControlCopyHdc, 0, 0, parentControlCopy.Width, parentControlCopy.Height, blendFunction);
                 }
@@ -533,15 +534,15 @@ namespace JalviBex.Controls.MobileSecurity
 
                 // Select gdi object to draw selected item
                 hdc = graphics.GetHdc();
-                IntPtr penTobeSelected = NativeGdi.CreatePen(0, 1, DpiHelper.ToCOLORREF(SelectedItemColor));
+                IntPtr penTobeSelected = NativeGdi.CreatePen(0, 1, DpiHelper.ToColorRef(SelectedItemColor));
                 previousPen = NativeGdi.SelectObject(hdc, penTobeSelected);
 
-                IntPtr brushTobeSelected = NativeGdi.CreateSolidBrush(DpiHelper.ToCOLORREF(SelectedItemColor));
+                IntPtr brushTobeSelected = NativeGdi.CreateSolidBrush(DpiHelper.ToColorRef(SelectedItemColor));
                 previousBrush = NativeGdi.SelectObject(hdc, brushTobeSelected);                
 
                 // Draw selecetd item background
-                NativeGdi.RoundRect(hdc, rectangle.Left + ScaledPadding(), rectangle.Top + ScaledPadding(),
-                    rectangle.Left + ScaledPadding() + ContentWidth(), rectangle.Top + ScaledPadding() + ItemHeight,
+                NativeGdi.RoundRect(hdc, rectangle.Left + ScaledPadding, rectangle.Top + ScaledPadding,
+                    rectangle.Left + ScaledPadding + ContentWidth, rectangle.Top + ScaledPadding + ItemHeight,
                     CornerEllipseWidth, CornerEllipseHeight);   
             }
             finally 
@@ -566,23 +567,23 @@ namespace JalviBex.Controls.MobileSecurity
             {
                 // Draw the background for the items.
                 // Note, the item background is drawn here because background drawing is very time consuming.
-                Point position = new Point(ScaledPadding(), ScaledPadding());
+                Point position = new Point(ScaledPadding, ScaledPadding);
 
-                IntPtr penTobeSelected = NativeGdi.CreatePen(0, 1, DpiHelper.ToCOLORREF(backgroundColor));
+                IntPtr penTobeSelected = NativeGdi.CreatePen(0, 1, DpiHelper.ToColorRef(backgroundColor));
                 previousPen = NativeGdi.SelectObject(hdc, penTobeSelected);
 
-                IntPtr brushTobeSelected = NativeGdi.CreateSolidBrush(DpiHelper.ToCOLORREF(backgroundColor));
+                IntPtr brushTobeSelected = NativeGdi.CreateSolidBrush(DpiHelper.ToColorRef(backgroundColor));
                 previousBrush = NativeGdi.SelectObject(hdc, brushTobeSelected);                
                 
-                for (int idx = 0; idx < NumberOfVisibleItems(); idx++)
+                for (int idx = 0; idx < ChildControlVisibleRows; idx++)
                 {
                     NativeGdi.RoundRect(
                         hdc,
                         position.X, position.Y,
-                        position.X + ContentWidth(), position.Y + ItemHeight,
+                        position.X + ContentWidth, position.Y + ItemHeight,
                         CornerEllipseWidth, CornerEllipseHeight);
 
-                    position.Y += ItemHeight + ScaledPadding();
+                    position.Y += ItemHeight + ScaledPadding;
                 }
             }
             finally
@@ -609,8 +610,8 @@ namespace JalviBex.Controls.MobileSecurity
                 dimmedNormalForeBrush = new SolidBrush(DimmedUnselectedItemTextColor);
                 dimmedSelectedForeBrush = new SolidBrush(DimmedSelectedItemTextColor);
 
-                int itemTopAnchorY = ScaledPadding();
-                for (int itemIndex = ScrollOffset(); itemIndex <= LastVisibleIndex(); itemIndex++)
+                int itemTopAnchorY = ScaledPadding;
+                for (int itemIndex = ScrollOffset; itemIndex <= LastVisibleIndex; itemIndex++)
                 {
                     ListViewItem listViewItem;
                     if (!TryGetItem(itemIndex, out listViewItem))
@@ -648,15 +649,15 @@ namespace JalviBex.Controls.MobileSecurity
                         DrawOneLineText(itemTopAnchorY, listViewItem.Image, listViewItem.Text1, listViewItem.Text2, backBufferGraphics, brushToUse, true);
                     }
                     
-                    itemTopAnchorY += (ItemHeight + ScaledPadding());
+                    itemTopAnchorY += (ItemHeight + ScaledPadding);
                 }
 
                 // If the last item does not cover the remaining parts of the ListView, cover it with the background image
-                itemTopAnchorY -= ScaledPadding();
+                itemTopAnchorY -= ScaledPadding;
                 if (itemTopAnchorY < Height)
                 {
                     Rectangle bounds = Bounds;
-                    Rectangle reservedRectangleParent = new Rectangle(bounds.Left, bounds.Top + itemTopAnchorY, ScrollBar.Visible ? Width - ScrollBar.Width : Width, Height - itemTopAnchorY);
+                    Rectangle reservedRectangleParent = new Rectangle(bounds.Left, bounds.Top + itemTopAnchorY, VScrollBar.Visible ? Width - VScrollBar.Width : Width, Height - itemTopAnchorY);
                     backBufferGraphics.DrawImage(ParentBackgroundImage, 0, itemTopAnchorY, reservedRectangleParent, GraphicsUnit.Pixel);
                 }
             }
@@ -685,7 +686,7 @@ namespace JalviBex.Controls.MobileSecurity
             Graphics backBufferGraphics, Brush brushToUse, bool drawSecondTextInSameLine)
         {
             Point textPosition = new Point();
-            textPosition.X = ScaledPadding() * 3;
+            textPosition.X = ScaledPadding * 3;
             textPosition.Y = drawSecondTextInSameLine 
                 ? itemTopPosition + ( ItemHeight / 2 - fontHeight ) 
                 : itemTopPosition + ( ItemHeight / 2  - fontHeight / 2 ); // Top position of the line
@@ -695,7 +696,7 @@ namespace JalviBex.Controls.MobileSecurity
 
             SizeF secondTextSizef = backBufferGraphics.MeasureString(secondLineText, font);
             float secondTextLength = secondTextSizef.Width;
-            int maximumTextRenderWidth = ContentWidth() - 4 * ScaledPadding();
+            int maximumTextRenderWidth = ContentWidth - 4 * ScaledPadding;
 
             // If we have two texts, and they do not fit into one line together, then we rendering each with a different font type
             if (!drawSecondTextInSameLine && secondLineText.Length > 0 && (firstTextLength + secondTextLength) > maximumTextRenderWidth)
@@ -721,7 +722,7 @@ namespace JalviBex.Controls.MobileSecurity
             }
             else
             {
-                textPosition.X = ContentWidth() - ScaledPadding() - (int)backBufferGraphics.MeasureString(text, font).Width;
+                textPosition.X = ContentWidth - ScaledPadding - (int)backBufferGraphics.MeasureString(text, font).Width;
             }
 
             backBufferGraphics.DrawString(text, font, brushToUse, textPosition.X, textPosition.Y);
@@ -731,17 +732,17 @@ namespace JalviBex.Controls.MobileSecurity
             Graphics backBufferGraphics, Brush brushToUse, bool twoLineText)
         {
             Point textPosition = new Point();
-            textPosition.X = ScaledPadding() * 3;
+            textPosition.X = ScaledPadding * 3;
             textPosition.Y = itemTopPosition + ItemHeight / 2 - iconImage.Size.Height / 2; // Top position of the line
 
             // First draw the icon
             DrawGraphicsOnItem(iconImage, backBufferGraphics, textPosition);
 
             // Then draw the text
-            textPosition.X = textPosition.X + ( iconImage.Size.Width + ScaledPadding() );
+            textPosition.X = textPosition.X + ( iconImage.Size.Width + ScaledPadding );
             textPosition.Y = itemTopPosition + ( ItemHeight / 2  - fontHeight / 2 ); // Top position of the line
 
-            int widthForText = ContentWidth() - 5 * ScaledPadding() - iconImage.Size.Width;
+            int widthForText = ContentWidth - 5 * ScaledPadding - iconImage.Size.Width;
 
             if (!twoLineText)
             {
@@ -773,7 +774,7 @@ namespace JalviBex.Controls.MobileSecurity
                     text = secondCharSize > widthForText ?
                         DpiHelper.GetText(backBufferGraphics, secondLineText, font, widthForText) :
                         secondLineText;
-                    textPosition.X = ContentWidth() - ScaledPadding() - (int)backBufferGraphics.MeasureString(text, font).Width;                    
+                    textPosition.X = ContentWidth - ScaledPadding - (int)backBufferGraphics.MeasureString(text, font).Width;                    
                     backBufferGraphics.DrawString(text, font, brushToUse, textPosition.X, textPosition.Y);
                 }
             }
@@ -781,7 +782,7 @@ namespace JalviBex.Controls.MobileSecurity
 
         private void DrawFocusRectangle(Graphics graphics)
         {
-            if (FocusedItemIndex < ScrollOffset() || FocusedItemIndex > LastVisibleIndex())
+            if (FocusedItemIndex < ScrollOffset || FocusedItemIndex > LastVisibleIndex)
             {
                 return;
             }
@@ -800,18 +801,18 @@ namespace JalviBex.Controls.MobileSecurity
             {
                 hdc = graphics.GetHdc();
 
-                int itemTopPosition = (FocusedItemIndex - ScrollOffset()) * (ItemHeight + ScaledPadding()) + ScaledPadding();
-                int itemLeftPosition = ScaledPadding();
+                int itemTopPosition = (FocusedItemIndex - ScrollOffset) * (ItemHeight + ScaledPadding) + ScaledPadding;
+                int itemLeftPosition = ScaledPadding;
 
 
                 IntPtr brushTobeSelected = NativeGdi.GetStockObject(NULL_BRUSH);
-                IntPtr penTobeSelected = NativeGdi.CreatePen(0, FocusPenWidth, DpiHelper.ToCOLORREF(focusRectangleColor));
+                IntPtr penTobeSelected = NativeGdi.CreatePen(0, FocusPenWidth, DpiHelper.ToColorRef(focusRectangleColor));
 
                 previousBrush = NativeGdi.SelectObject(hdc, brushTobeSelected);
                 previousPen = NativeGdi.SelectObject(hdc, penTobeSelected);                
 
                 // Draw focus rectangle around the item
-                NativeGdi.RoundRect(hdc, itemLeftPosition, itemTopPosition, ( itemLeftPosition + ContentWidth() ), ( itemTopPosition + ItemHeight ), 
+                NativeGdi.RoundRect(hdc, itemLeftPosition, itemTopPosition, ( itemLeftPosition + ContentWidth ), ( itemTopPosition + ItemHeight ), 
                     CornerEllipseWidth, CornerEllipseHeight);                               
             }
             finally
@@ -850,7 +851,7 @@ namespace JalviBex.Controls.MobileSecurity
 
         #region Helper methods
 
-        unsafe static private void DimImage(Bitmap bitmap, int brightness)
+        unsafe static internal void DimImage(Bitmap bitmap, int brightness)
         {
             if (bitmap == null)
             {

@@ -7,6 +7,7 @@ using App.Rendering.Com;
 using App.Rendering.Flags;
 using App.Rendering.Interop;
 using JalviBex.Controls.Drawing;
+using NativeGdi = Devices.Gdi32;
 
 namespace JalviBex.Controls.MobileSecurity
 {
@@ -423,7 +424,7 @@ namespace JalviBex.Controls.MobileSecurity
                     DrawTransparentMap(bitmapHdc, width, height);
 
                     // Combine the background image with the parent control's background iamge
-                    NativeGdi.BlendFunction bf = new NativeGdi.BlendFunction(0x00, 0x00, Opacity, 0x00);
+                    NativeGdi.Color4 bf = new NativeGdi.Color4(0x00, 0x00, Opacity, 0x00);
                     NativeGdi.AlphaBlend(bufferHdc, 0, 0, width, height,
                                              bitmapHdc, 0, 0, width, height, bf);
 
@@ -483,10 +484,10 @@ namespace JalviBex.Controls.MobileSecurity
             IntPtr previousBrush = IntPtr.Zero;
             try
             {
-                IntPtr penTobeSelected = NativeGdi.CreatePen(0, PixelSize(1), DpiHelper.ToCOLORREF(ForeColor));
+                IntPtr penTobeSelected = NativeGdi.CreatePen(0, PixelSize(1), DpiHelper.ToColorRef(ForeColor));
                 previousPen = NativeGdi.SelectObject(graphics, penTobeSelected);
 
-                IntPtr brushTobeSelected = NativeGdi.CreateSolidBrush(DpiHelper.ToCOLORREF(BackColor));
+                IntPtr brushTobeSelected = NativeGdi.CreateSolidBrush(DpiHelper.ToColorRef(BackColor));
                 previousBrush = NativeGdi.SelectObject(graphics, brushTobeSelected);
 
                 NativeGdi.RoundRect(graphics, 0, 0, width, height, PixelSize(TEXT_MARGIN), PixelSize(TEXT_MARGIN));
@@ -633,7 +634,7 @@ namespace JalviBex.Controls.MobileSecurity
         {
             if (!IsInDesignMode)
             {
-                return DpiHelper.ConvertToPixels_96(size);
+                return DpiHelper.ScaleX(size);
             }
             return size;
         }

@@ -7,6 +7,7 @@ namespace JalviBex.Controls.MobileSecurity
     using App.Rendering.Com;
     using App.Rendering.Flags;
     using App.Rendering.Interop;
+    using NativeGdi = Devices.Gdi32;
 
     /// <summary>
     /// Item that is shown in the <see cref="StatusPanel"/>.
@@ -1011,12 +1012,12 @@ namespace JalviBex.Controls.MobileSecurity
 
                 IntPtr penPixel = NativeGdi.CreatePen(0,
                     BorderWidth,
-                    DpiHelper.ConvertToNativeColor(ForeColor));
+                    DpiHelper.ToColorRef(ForeColor));
 
                 clipTextHdc = NativeGdi.SelectObject(srcHdc, penPixel);
 
                 IntPtr clipBrushPixel = NativeGdi.CreateSolidBrush(
-                    DpiHelper.ConvertToNativeColor(BackColor));
+                    DpiHelper.ToColorRef(BackColor));
 
                 clipBackHdc = NativeGdi.SelectObject(srcHdc, clipBrushPixel);
 
@@ -1031,8 +1032,8 @@ namespace JalviBex.Controls.MobileSecurity
                 // Needs to be last since it releases clipping hdc
                 if (this.m_Opacity < 255)
                 {
-                    NativeGdi.BlendFunction bf =
-                        new NativeGdi.BlendFunction(0, 0, this.m_Opacity, 0);
+                    NativeGdi.Color4 bf =
+                        new NativeGdi.Color4(0, 0, this.m_Opacity, 0);
 
                     NativeGdi.AlphaBlend(
                         bitmapDC, 0, 0, background.Width, background.Height,
@@ -1095,7 +1096,7 @@ namespace JalviBex.Controls.MobileSecurity
         {
             if (!IsChildWindow())
             {
-                return DpiHelper.Adjust(value);
+                return DpiHelper.ScaleX(value);
             }
 
             return value;
