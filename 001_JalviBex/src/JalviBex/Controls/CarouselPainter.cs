@@ -457,6 +457,7 @@ namespace JalviBex.Controls
                             carouselMenu.Height, backgroundHandle, 
                             0, 0,
                             carouselMenu.Width, carouselMenu.Height, blendFunction );
+                        dippedBackgroundGraphics.ReleaseHdc(dippedBackgroundHandle);
                     }
 
                     transparentBrushPtr = NativeGdi.CreatePatternBrush(dippedBackground.GetHbitmap());
