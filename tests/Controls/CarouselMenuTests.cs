@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using JalviBex.Controls;
+using Xunit;
+
+namespace Security.Tests.Controls
+{
+    public class CarouselMenuTests
+    {
+        private sealed class Menu : CarouselMenu
+        {
+            public void Press(Keys key)
+            {
+                OnKeyDown(new KeyEventArgs(key));
+            }
+        }
+
+        private static CarouselItem Item(Menu menu, string text)
+        {
+            CarouselItem item = new CarouselItem();
+            item.Text = text;
+            menu.CarouselItems.Add(item);
+            return item;
+        }
+
+        [Fact]
+        public void ArrowsTurnTheRingAndEnterClicksTheMiddleItem()
+        {
+            using (Menu menu = new Menu())
+            {
+                Item(menu, "a");
+                CarouselItem b = Item(menu, "b");
+                Item(menu, "c");
+                List<object> clicked = new List<object>();
+                b.Click += (sender, e) => clicked.Add(sender);
+
+                menu.Press(Keys.Left);
+                Assert.Equal(2, menu.SelectedItemIndex);
+                menu.Press(Keys.Right);
+                menu.Press(Keys.Right);
+                menu.Press(Keys.Enter);
+
+                Assert.Equal(1, menu.SelectedItemIndex);
+                Assert.Equal(new object[] { b }, clicked.ToArray());
+            }
+        }
+
+        [Fact]
+        public void SelectionFollowsTheItemsAsTheMainScreenEditsThem()
+        {
+            using (Menu menu = new Menu())
+            {
+                CarouselItem a = Item(menu, "a");
+                Item(menu, "b");
+                CarouselItem c = Item(menu, "c");
+
+                // The main screen removes the selected first item, then steps the selection back.
+                menu.CarouselItems.Remove(a);
+                menu.SelectedItemIndex -= 1;
+                Assert.Same(c, menu.CarouselItems[menu.SelectedItemIndex]);
+
+                // An item that is no longer shown leaves the selection where it is.
+                menu.SelectedItem = a;
+                Assert.Same(c, menu.CarouselItems[menu.SelectedItemIndex]);
+
+                menu.CarouselItems.Insert(0, a);
+                menu.SelectedItemIndex += 1;
+                Assert.Same(c, menu.CarouselItems[menu.SelectedItemIndex]);
+
+                menu.SelectedItem = a;
+                Assert.Equal(0, menu.SelectedItemIndex);
+                Assert.Equal(2, menu.NextItemIndex(0, -1));
+            }
+        }
+
+        [Fact]
+        public void DisabledItemShowsItsIconDimmed()
+        {
+            using (Bitmap icon = new Bitmap(4, 4))
+            using (CarouselItem item = new CarouselItem())
+            {
+                using (Graphics g = Graphics.FromImage(icon))
+                {
+                    g.Clear(Color.FromArgb(200, 100, 50));
+                }
+                item.Image = icon;
+                item.DisabledItemImageBrightness = 80;
+
+                item.Enabled = false;
+                Color dimmed = ((Bitmap)item.Image).GetPixel(1, 1);
+                item.Enabled = true;
+
+                Assert.Equal(Color.FromArgb(149, 49, 0).ToArgb(), dimmed.ToArgb());
+                Assert.Same(icon, item.Image);
+            }
+        }
+    }
+}
