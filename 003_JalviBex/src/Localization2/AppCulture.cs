@@ -4,6 +4,7 @@ using System.IO;
 
 using Localization;
 using PluginLayout;
+using Win32 = Common.RegistryHelper;
 
 namespace Localization2
 {
@@ -60,8 +61,8 @@ namespace Localization2
 
 				if (Name.Length > 0)
 				{
-					Win32.RegSetKeyValue(
-						Win32.HKEY_LOCAL_MACHINE,
+					Win32.SetStringValue(
+						Win32.DefaultRootKey,
 						RegistryKeys.RootKey(),
 						RegistryKeys.CultureNameValue(),
 						Name);
@@ -106,14 +107,14 @@ namespace Localization2
 
 			// read forceculture entry
 			uint lforceCulture = 0;
-			if (Win32.RegGetDWORD(Win32.HKEY_LOCAL_MACHINE, key, RegistryKeys.ForceCultureValue(), ref lforceCulture))
+			if (Win32.GetDwordValue(Win32.DefaultRootKey, key, RegistryKeys.ForceCultureValue(), ref lforceCulture))
 			{
 				forceCulture = (lforceCulture == 1);
 				if (forceCulture)
 				{
 					string cultureName = "";
-					if (Win32.RegGetString(
-						Win32.HKEY_LOCAL_MACHINE,
+					if (Win32.GetStringValue(
+						Win32.DefaultRootKey,
 						key,
 						RegistryKeys.CultureNameValue(),
 						ref cultureName) && cultureName.Length != 0)
@@ -129,16 +130,16 @@ namespace Localization2
 			// write registry value
 			bool status = true;
 			string key = RegistryKeys.RootKey();
-			if (!Win32.RegCreateValue(
-				Win32.HKEY_LOCAL_MACHINE,
+			if (!Win32.DeleteValue(
+				Win32.DefaultRootKey,
 				key,
 				RegistryKeys.CultureNameValue()))
 			{
 				status = false; 
 			}
 
-			if (!Win32.RegCreateValue(
-				Win32.HKEY_LOCAL_MACHINE,
+			if (!Win32.DeleteValue(
+				Win32.DefaultRootKey,
 				key,
 				RegistryKeys.ForceCultureValue()))
 			{

@@ -3,6 +3,7 @@ using System.Drawing;
 
 using Localization;
 using PluginLayout;
+using Win32 = DeviceState.NativeMethods;
 
 namespace Localization2
 {
@@ -13,7 +14,7 @@ namespace Localization2
 		public static int GetDpiX()
 		{
 			IntPtr hdc = Win32.GetDC(IntPtr.Zero);
-			int displayDPI = Win32.GetDeviceCaps(hdc, Win32.LOGPIXELSX);
+			int displayDPI = Win32.GetDeviceCaps(hdc, Win32.LogPixelsX);
 			Win32.ReleaseDC(IntPtr.Zero, hdc);
 			return displayDPI;
 		}
@@ -46,7 +47,7 @@ namespace Localization2
 		public static int ToPixelHeight(Font font)
 		{
 			IntPtr hdc = Win32.GetDC(IntPtr.Zero);
-			int displayDPI = Win32.GetDeviceCaps(hdc, Win32.LOGPIXELSY);
+			int displayDPI = Win32.GetDeviceCaps(hdc, Win32.LogPixelsY);
 			Win32.ReleaseDC(IntPtr.Zero, hdc);
 			float pixels = font.Size * displayDPI / 72f;
 			return (int)(pixels + 0.5);
@@ -103,8 +104,8 @@ namespace Localization2
 		{
 			DpiScale scale;
 			IntPtr hdc = Win32.GetDC(IntPtr.Zero);
-			scale.ScaleX = Win32.GetDeviceCaps(hdc, Win32.LOGPIXELSX) / 96d;
-			scale.ScaleY = Win32.GetDeviceCaps(hdc, Win32.LOGPIXELSY) / 96d;
+			scale.ScaleX = Win32.GetDeviceCaps(hdc, Win32.LogPixelsX) / 96d;
+			scale.ScaleY = Win32.GetDeviceCaps(hdc, Win32.LogPixelsY) / 96d;
 			Win32.ReleaseDC(IntPtr.Zero, hdc);
 			return scale;
 		}

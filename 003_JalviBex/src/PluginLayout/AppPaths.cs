@@ -4,6 +4,7 @@ using System.Text;
 
 using Localization;
 using Localization2;
+using Win32 = Common.RegistryHelper;
 
 namespace PluginLayout
 {
@@ -254,7 +255,7 @@ namespace PluginLayout
 		private static string GetAppDirectory()
 		{
 			string appPath = "\\JalviBex\\Mobile Security"; 
-			Win32.RegGetString(Win32.HKEY_LOCAL_MACHINE, RegistryKeys.AppsKeyPath(), 
+			Win32.GetStringValue(Win32.DefaultRootKey, RegistryKeys.AppsKeyPath(), 
 				RegistryKeys.AppPathValue(), ref appPath);
 			string strAppPath = appPath.Trim('\0');
 			return strAppPath;
@@ -264,9 +265,9 @@ namespace PluginLayout
 		{
 			string providerName = "JalviBex";
 			string productName = "Mobile Security";
-			Win32.RegGetString(Win32.HKEY_LOCAL_MACHINE, RegistryKeys.AppsKeyPath(), 
+			Win32.GetStringValue(Win32.DefaultRootKey, RegistryKeys.AppsKeyPath(), 
 				RegistryKeys.ProviderValue(), ref providerName);
-			Win32.RegGetString(Win32.HKEY_LOCAL_MACHINE, RegistryKeys.AppsKeyPath(), 
+			Win32.GetStringValue(Win32.DefaultRootKey, RegistryKeys.AppsKeyPath(), 
 				RegistryKeys.AppNameValue(), ref productName);
 			string strProductName = providerName.Trim('\0') + " " + productName.Trim('\0');
 			return strProductName;
@@ -279,8 +280,8 @@ namespace PluginLayout
 		/// <returns>Path of the folder</returns>
 		private static string GetWindowsFolderValue(int what)
 		{
-			StringBuilder sb = new StringBuilder(Win32.MAX_PATH);
-			Win32.GetWindowsFolder(IntPtr.Zero, sb, what, false);
+			StringBuilder sb = new StringBuilder(DeviceState.Geometry.MaxPath);
+			Catalog.ShellInterop.GetSpecialFolderPath(IntPtr.Zero, sb, what, false);
 			return sb.ToString();
 		}
 

@@ -5,6 +5,15 @@ using System.Drawing;
 
 using Localization;
 using Localization2;
+using Win32 = Devices.Gdi32;
+using NativeMethods = DeviceState.NativeMethods;
+using GdiApi = Catalog.GdiApi;
+using NativePoint = DeviceState.Geometry.Point2;
+using NativeRect = DeviceState.Geometry.Quad;
+using NativeSize = Devices.Gdi32.TextSize;
+using NativeTextMetric = Catalog.GdiApi.TextMetric;
+using NativeLogFont = Catalog.GdiApi.LogFont;
+using NativeBitmapInfo = Catalog.GdiApi.BitmapData;
 
 namespace PluginLayout
 {
@@ -18,7 +27,7 @@ namespace PluginLayout
 		{
 			this.width = width;
 			this.height = height;
-			IntPtr tempHdc = Win32.GetDC(hwnd);
+			IntPtr tempHdc = NativeMethods.GetDC(hwnd);
 
 			if (offscreen)
 			{
@@ -30,7 +39,7 @@ namespace PluginLayout
 				bitmap = Win32.SelectObject(bitmapHdc, buffer);
 				needCleanupBitmap = true;
 
-				Win32.ReleaseDC(hwnd, tempHdc);
+				NativeMethods.ReleaseDC(hwnd, tempHdc);
 			}
 			else
 			{
@@ -74,7 +83,7 @@ namespace PluginLayout
 			var sz = new NativeSize();
 			try
 			{
-				lpDraw = Win32.GetDC(IntPtr.Zero);
+				lpDraw = NativeMethods.GetDC(IntPtr.Zero);
 				if (lpDraw == IntPtr.Zero)
 				{
 					throw new Win32Exception(Marshal.GetLastWin32Error());
@@ -96,10 +105,10 @@ namespace PluginLayout
 					{
 						Win32.DeleteObject(Win32.SelectObject(lpDraw, oldXFont));
 					}
-					Win32.ReleaseDC(IntPtr.Zero, lpDraw);
+					NativeMethods.ReleaseDC(IntPtr.Zero, lpDraw);
 				}
 			}
-			return new Size(sz.cx, sz.cy);
+			return new Size(sz.Width, sz.Height);
 		}
 
 		public static Size MeasureTextWithWidth(string text, Font font, int cxMaxExtent)
@@ -110,7 +119,7 @@ namespace PluginLayout
 			var maxExtent = new NativeRect(0, 0, cxMaxExtent, 0);
 			try
 			{
-				lpDraw = Win32.GetDC(IntPtr.Zero);
+				lpDraw = NativeMethods.GetDC(IntPtr.Zero);
 				if (lpDraw == IntPtr.Zero)
 				{
 					throw new Win32Exception(Marshal.GetLastWin32Error());
@@ -122,7 +131,7 @@ namespace PluginLayout
 
 				// Get width and height of string using the selected font
 				Win32.DrawText(
-					lpDraw, text, text.Length, ref maxExtent, (uint)(Win32.WinDrawTextFormat.DT_CALCRECT | Win32.WinDrawTextFormat.DT_WORDBREAK));
+					lpDraw, text, text.Length, ref maxExtent, GdiApi.TextCalcRect | GdiApi.TextWordBreak);
 
 			}
 			finally
@@ -133,10 +142,10 @@ namespace PluginLayout
 					{
 						Win32.DeleteObject(Win32.SelectObject(lpDraw, oldXFont));
 					}
-					Win32.ReleaseDC(IntPtr.Zero, lpDraw);
+					NativeMethods.ReleaseDC(IntPtr.Zero, lpDraw);
 				}
 			}
-			return new Size(maxExtent.right, maxExtent.bottom);
+			return new Size(maxExtent.Right, maxExtent.Bottom);
 		}
 
 		public static bool GetFontMetrics(Font font, out int ascent, out int height)
@@ -149,7 +158,7 @@ namespace PluginLayout
 			tm = new NativeTextMetric();
 			try
 			{
-				lpDraw = Win32.GetDC(IntPtr.Zero);
+				lpDraw = NativeMethods.GetDC(IntPtr.Zero);
 				if (lpDraw == IntPtr.Zero)
 				{
 					throw new Win32Exception(Marshal.GetLastWin32Error());
@@ -164,8 +173,8 @@ namespace PluginLayout
 
 				if (retVal)
 				{
-					ascent = tm.tmAscent + tm.tmInternalLeading;
-					height = tm.tmHeight;
+					ascent = tm.Ascent + tm.InternalLeading;
+					height = tm.Height;
 				}
 				else
 				{
@@ -183,7 +192,7 @@ namespace PluginLayout
 					{
 						Win32.DeleteObject(Win32.SelectObject(lpDraw, oldXFont));
 					}
-					Win32.ReleaseDC(IntPtr.Zero, lpDraw);
+					NativeMethods.ReleaseDC(IntPtr.Zero, lpDraw);
 				}
 			}
 			return retVal;
@@ -204,7 +213,7 @@ namespace PluginLayout
 				drawBackColour = bkColour;
 			}
 			var rect = new NativeRect(r.Left, r.Top, r.Right, r.Bottom);
-			Win32.DrawText(bitmapHdc, text, text.Length, ref rect, (uint)Win32.WinDrawTextFormat.DT_WORDBREAK);
+			Win32.DrawText(bitmapHdc, text, text.Length, ref rect, GdiApi.TextWordBreak);
 
 			GC.KeepAlive(this);
 		}
@@ -223,11 +232,11 @@ namespace PluginLayout
 
 		public void CopyTo(IntPtr hwnd)
 		{
-			IntPtr tempHdc = Win32.GetDC(hwnd);
+			IntPtr tempHdc = NativeMethods.GetDC(hwnd);
 			if (tempHdc != IntPtr.Zero)
 			{
-				Win32.BitBlt(tempHdc, 0, 0, width, height, bitmapHdc, 0, 0, Win32.SRCCOPY);
-				Win32.ReleaseDC(hwnd, tempHdc);
+				Win32.BitBlt(tempHdc, 0, 0, width, height, bitmapHdc, 0, 0, GdiApi.SourceCopy);
+				NativeMethods.ReleaseDC(hwnd, tempHdc);
 			}
 			GC.KeepAlive(this);
 		}
@@ -356,11 +365,11 @@ namespace PluginLayout
 			IntPtr oldHdc = Win32.SelectObject(tempHdc, hBitmap);
 			if (bTransparent)
 			{
-				Win32.TransparentBlt(bitmapHdc, x, y, bitmapinfo.bmWidth, bitmapinfo.bmHeight, tempHdc, 0, 0, bitmapinfo.bmWidth, bitmapinfo.bmHeight, Win32.GetPixel(tempHdc, 0, 0));
+				Win32.TransparentImage(bitmapHdc, x, y, bitmapinfo.Width, bitmapinfo.Height, tempHdc, 0, 0, bitmapinfo.Width, bitmapinfo.Height, Win32.GetPixel(tempHdc, 0, 0));
 			}
 			else
 			{
-				Win32.BitBlt(bitmapHdc, x, y, bitmapinfo.bmWidth, bitmapinfo.bmHeight, tempHdc, 0, 0, Win32.SRCCOPY);
+				Win32.BitBlt(bitmapHdc, x, y, bitmapinfo.Width, bitmapinfo.Height, tempHdc, 0, 0, GdiApi.SourceCopy);
 			}
 			Win32.SelectObject(tempHdc, oldHdc);
 			Win32.DeleteDC(tempHdc);
@@ -370,7 +379,7 @@ namespace PluginLayout
 
 		public void PaintAt(IntPtr hLogo, int x, int y)
 		{
-			Win32.DrawIconEx(bitmapHdc, x, y, hLogo, 0, 0, 0, 0, Win32.DI_NORMAL);
+			NativeMethods.DrawIconEx(bitmapHdc, x, y, hLogo, 0, 0, 0, 0, NativeMethods.DrawNormal);
 			GC.KeepAlive(this);
 		}
 
@@ -413,7 +422,7 @@ namespace PluginLayout
 					}
 					else if (bitmapHdc != IntPtr.Zero)
 					{
-						Win32.ReleaseDC(drawHwnd, bitmapHdc);
+						NativeMethods.ReleaseDC(drawHwnd, bitmapHdc);
 					}
 
 					bitmapHdc = IntPtr.Zero;
@@ -512,7 +521,7 @@ namespace PluginLayout
 			{
 				return;
 			}
-			IntPtr brush = Win32.GetStockObject(Win32.NullBrush);
+			IntPtr brush = Win32.GetStockObject((int)Win32.StockObjects.NullBrush);
 			if (!needCleanupBrush)
 			{
 				this.brush = Win32.SelectObject(bitmapHdc, brush);
@@ -560,22 +569,22 @@ namespace PluginLayout
 
 			float flDV = font.Size * g_iCurDPI / 72;
 			int iDV = (int)Math.Ceiling(flDV); // convert to pixel value
-			tlf.lfHeight = -iDV;
-			tlf.lfWidth = 0;
-			tlf.lfEscapement = 0;
-			tlf.lfOrientation = 0;
-			tlf.lfWeight = ((font.Style == FontStyle.Bold) ? 700 : 400);
-			tlf.lfItalic = (System.Byte)((font.Style == FontStyle.Italic) ? 1 : 0);
-			tlf.lfUnderline = (System.Byte)((font.Style == FontStyle.Underline) ? 1 : 0);
-			tlf.lfStrikeOut = (System.Byte)((font.Style == FontStyle.Strikeout) ? 1 : 0);
-			tlf.lfCharSet = Win32.DEFAULT_CHARSET;
-			tlf.lfOutPrecision = 0;
-			tlf.lfClipPrecision = 0;
-			tlf.lfQuality = 0;
-			tlf.lfPitchAndFamily = 0;
-			tlf.lfFaceName = font.Name;
+			tlf.Height = -iDV;
+			tlf.Width = 0;
+			tlf.Escapement = 0;
+			tlf.Orientation = 0;
+			tlf.Weight = ((font.Style == FontStyle.Bold) ? 700 : 400);
+			tlf.Italic = (System.Byte)((font.Style == FontStyle.Italic) ? 1 : 0);
+			tlf.Underline = (System.Byte)((font.Style == FontStyle.Underline) ? 1 : 0);
+			tlf.StrikeOut = (System.Byte)((font.Style == FontStyle.Strikeout) ? 1 : 0);
+			tlf.CharSet = GdiApi.DefaultCharset;
+			tlf.OutPrecision = 0;
+			tlf.ClipPrecision = 0;
+			tlf.Quality = 0;
+			tlf.PitchAndFamily = 0;
+			tlf.FaceName = font.Name;
 
-			IntPtr newFont = Win32.CreateFontIndirect(tlf.ToArray());
+			IntPtr newFont = Win32.CreateFontIndirect(tlf.ToBytes());
 
 			return newFont;
 		}
@@ -583,9 +592,9 @@ namespace PluginLayout
 		private static int CalcDisplayDPI()
 		{
 			int displayDPI;
-			IntPtr hdc = Win32.GetDC(IntPtr.Zero);
-			displayDPI = Win32.GetDeviceCaps(hdc, Win32.LOGPIXELSY);
-			Win32.ReleaseDC(IntPtr.Zero, hdc);
+			IntPtr hdc = NativeMethods.GetDC(IntPtr.Zero);
+			displayDPI = Win32.GetDeviceCaps(hdc, NativeMethods.LogPixelsY);
+			NativeMethods.ReleaseDC(IntPtr.Zero, hdc);
 			return displayDPI;
 		}
 

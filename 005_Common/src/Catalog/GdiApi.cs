@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 
 namespace Catalog {
-    internal sealed class GdiApi {
+    public sealed class GdiApi {
 
         // Fields
         public const uint TextLeft = 0;

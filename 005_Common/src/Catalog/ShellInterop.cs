@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Catalog
 {
-  internal sealed class ShellInterop
+  public sealed class ShellInterop
   {
         // SHGetFileInfo Flags
         public const uint SHGFI_ICON = 0x00000100;

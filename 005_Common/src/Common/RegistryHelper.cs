@@ -4,7 +4,7 @@ namespace Common {
 	using System.Windows.Forms;
 	using System.Runtime.InteropServices;
 	
-	internal sealed class RegistryHelper {
+	public sealed class RegistryHelper {
 		public static readonly UIntPtr DefaultRootKey = NativeRegistry.LocalMachineKey;
 
 		private RegistryHelper() {

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 
 namespace Devices {
-    internal sealed class Gdi32 {
+    public sealed class Gdi32 {
 
         [DllImport("coredll", EntryPoint="GetObject")]
         public static extern int GetObject(IntPtr obj, int size, ref Catalog.GdiApi.BitmapData bitmap);

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Collections.Generic;
 using Localization;
 using PluginLayout;
+using NativeMethods = Devices.Gdi32;
 
 namespace JalviBex.Mobile.AntiVirus.CustomizationPlugin
 {
@@ -48,10 +49,10 @@ namespace JalviBex.Mobile.AntiVirus.CustomizationPlugin
 
 				try             
 				{               
-					NativeMethods.TriVertex[] vertex = new NativeMethods.TriVertex[2];     
-					vertex[0] = new NativeMethods.TriVertex(0, 0, StartColor);  
-					vertex[1] = new NativeMethods.TriVertex(ba.Width, ba.Height, EndColor);
-					NativeMethods.GradientRect[] mesh = new NativeMethods.GradientRect[]{ new NativeMethods.GradientRect(0u, 1u) };
+					NativeMethods.Vertex[] vertex = new NativeMethods.Vertex[2];     
+					vertex[0] = new NativeMethods.Vertex(0, 0, StartColor);  
+					vertex[1] = new NativeMethods.Vertex(ba.Width, ba.Height, EndColor);
+					NativeMethods.GradientTriangle[] mesh = new NativeMethods.GradientTriangle[]{ new NativeMethods.GradientTriangle(0u, 1u) };
 					hdc = gfx.GetHdc();
                 
 					NativeMethods.GradientFill(hdc, vertex, (uint)vertex.Length, mesh, (uint)mesh.Length, GradientFillRectVertical);
