@@ -1,0 +1,17 @@
+using System.IO;
+
+namespace Common
+{
+	// Where the program's files lie on the device: the customization plug-in sits beside the program.
+	internal sealed class Device
+	{
+		private Device()
+		{
+		}
+
+		public static string CustomizationPluginPath
+		{
+			get { return Path.Combine(Path.GetDirectoryName(typeof(Device).Assembly.Location), "fsmscpl.dll"); }
+		}
+	}
+}
