@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace Common
@@ -11,7 +12,7 @@ namespace Common
 
 		public static string CustomizationPluginPath
 		{
-			get { return Path.Combine(Path.GetDirectoryName(typeof(Device).Assembly.Location), "fsmscpl.dll"); }
+			get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(Device).Assembly.CodeBase).LocalPath), "fsmscpl.dll"); }
 		}
 	}
 }

@@ -389,7 +389,7 @@ namespace App.Platform
 		/// <returns>The file path of the control panel dll.</returns>
 		public static string ControlPanelDllPath()
 		{
-			return Path.Combine(Path.GetDirectoryName(typeof(AppPaths).Assembly.Location), AppPaths.ControlPanelDllName());
+			return Path.Combine(Path.GetDirectoryName(new Uri(typeof(AppPaths).Assembly.CodeBase).LocalPath), AppPaths.ControlPanelDllName());
 		}
 
 		/// <summary>
