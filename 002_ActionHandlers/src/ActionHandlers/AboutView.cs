@@ -518,7 +518,7 @@ namespace ActionHandlers
 					// The not-activated text appears only when protection is not activated and the
 					// product username is empty. A non-empty username is shown in parentheses, and
 					// anything else leaves the label empty.
-					if (RuleStore.GetInstance().GetProtectionState() == ScanKind.NotActivated && EngineHolder.GetEngine().GetAppName().Length==0)
+					if (Dispatcher.GetInstance().GetProtectionState() == ScanKind.NotActivated && EngineHolder.GetEngine().GetAppName().Length==0)
 					{
 						this.view.SetRevisionLabel("("+Localizer.GetText("F.Main.NotActivated")+")");
 					}
@@ -535,20 +535,20 @@ namespace ActionHandlers
 			uint revisionNumber;
 			// The first three parts form a "major.minor.build" string, and the revision number is
 			// passed to the format as a separate argument.
-			RuleStore.GetInstance().GetDatabaseVersion(out major, out minor, out build, out revisionNumber);
+			Dispatcher.GetInstance().GetDatabaseVersion(out major, out minor, out build, out revisionNumber);
 
 			System.String fullVersion=major+ "."+minor+"."+build;
 			this.view.SetScannerBuild(string.Format(Localizer.Culture, Localizer.GetText("F.About.ScannerBuild"), fullVersion, revisionNumber.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 
 			this.view.SetOwnerName(PlatformInfo.GetOwnerName());
-			ScanKind state=RuleStore.GetInstance().GetProtectionState();
+			ScanKind state=Dispatcher.GetInstance().GetProtectionState();
 			// A not-activated state shows "-". Otherwise the current IMSI is appended to the
 			// existing subscription value.
 			if( state == ScanKind.NotActivated)
 				this.view.SetSubscriptionNumber("-");
 			else
 			{
-				System.String imsi = AppSettings.GetInstance().GetCurrentImsi();
+				System.String imsi = AppSettings.GetInstance().Subtitle;
 				// A 12-character value is split into three groups of four, so "111122223333"
 				// becomes "1111-2222-3333". Any other length is appended unchanged.
 				if( imsi.Length == 12 )

@@ -44,7 +44,7 @@ namespace ActionHandlers
     private static string getEnabledStatusString()
     {
       string str = "";
-      if (AppSettings.bab().g())
+      if (AppSettings.GetInstance().Compact)
         str = Localizer.GetText("F.Status.AntiTheft.ON");
       else
         str = Localizer.GetText("F.Status.AntiTheft.OFF");
@@ -54,7 +54,7 @@ namespace ActionHandlers
     private static string getWipeStatusString()
     {
       string str = "";
-      if (AppSettings.bab().fo())
+      if (AppSettings.GetInstance().Frozen)
         str = Localizer.GetText("F.Status.AntiTheft.ON");
       else
         str = Localizer.GetText("F.Status.AntiTheft.OFF");
@@ -68,19 +68,19 @@ namespace ActionHandlers
       lastSecureLockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
       lastNonSecureLockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
       DateTime? nullable1 = new DateTime?();
-      ScanAction lockType = ScanAction.A;
+      ScanAction lockType = ScanAction.None;
       DateTime? nullable2 = new DateTime?();
       DateTime? nullable3 = new DateTime?();
-      if (!RuleStore.A().e(out nullable1, out lockType, out nullable2, out nullable3))
+      if (!Dispatcher.GetInstance().IsOnline(out nullable1, out lockType, out nullable2, out nullable3))
         return;
       if (nullable1.HasValue)
         lastLockTimeStr = nullable1.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
       switch (lockType)
       {
-        case ScanAction.a:
+        case ScanAction.Local:
           lastLockTypeStr = Localizer.GetText("F.Status.AntiTheft.LockTypeLocal");
           break;
-        case ScanAction.B:
+        case ScanAction.Remote:
           lastLockTypeStr = Localizer.GetText("F.Status.AntiTheft.LockTypeRemote");
           break;
       }

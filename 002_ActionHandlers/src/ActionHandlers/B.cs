@@ -73,7 +73,7 @@ namespace ActionHandlers
             this.holder = holder;
             this.fileId = fileId;
             this.SetModel(new InfectedFileModel());
-            holder.State(AppSettings.bab().A());
+            holder.State(AppSettings.GetInstance().Token);
             EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(new EventHandler(this.OnInfectedFilesChanged));
             EngineHolder.GetEngine().GetResourceGuard().AddItemsChanged(new EventHandler(this.OnInfectedFilesChanged));
         }

@@ -139,14 +139,14 @@ namespace ActionHandlers
             bool status = true;
 
 			if (EnableBrowsingProtectionChanged){
-				status = RuleStore.GetInstance().EnableDisableBrowsingProtection(
+				status = Dispatcher.GetInstance().EnableDisableBrowsingProtection(
 					this.view.BrowsingProtectionChecked);
 			}
 
 			if (OperatorChanged){
 				// The operator change is attempted even if the first call failed, because status
 				// is combined after this call returns. Any failure shows a single error popup.
-				status = RuleStore.GetInstance().ChangeNetworkSetting(
+				status = Dispatcher.GetInstance().ChangeNetworkSetting(
 					this.view.MyOperatorSelected) && status;
 			}
 

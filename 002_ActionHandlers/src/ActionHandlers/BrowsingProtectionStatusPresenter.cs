@@ -45,7 +45,7 @@ namespace ActionHandlers
     private static string getEnabledStatusString()
     {
       string str = "";
-      if (RuleStore.A().a())
+      if (Dispatcher.GetInstance().IsBrowsingProtectionEnabled())
         str = Localizer.GetText("F.Status.BrowsingProtection.ON");
       else
         str = Localizer.GetText("F.Status.BrowsingProtection.OFF");
@@ -55,9 +55,9 @@ namespace ActionHandlers
     private static string getVerificationNetworkStatus()
     {
       string str = "";
-      if (!RuleStore.A().a())
+      if (!Dispatcher.GetInstance().IsBrowsingProtectionEnabled())
         str = Localizer.GetText("F.Status.BrowsingProtection.None");
-      else if (AppSettings.bab().i())
+      else if (AppSettings.GetInstance().Marked)
         str = Localizer.GetText("F.Status.BrowsingProtection.MyOperator");
       else
         str = Localizer.GetText("F.Status.BrowsingProtection.AllOperators");
@@ -73,7 +73,7 @@ namespace ActionHandlers
       uint queryCount = 0;
       uint blockedCount = 0;
       uint verificationErrors = 0;
-      if (!RuleStore.A().c(out nullable, out queryCount, out blockedCount, out verificationErrors))
+      if (!Dispatcher.GetInstance().GetBrowsingStatistics(out nullable, out queryCount, out blockedCount, out verificationErrors))
         return;
       if (nullable.HasValue)
         lastVerificationTimeString = nullable.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);

@@ -60,12 +60,12 @@ namespace ActionHandlers
 		public void GetEngine()
 		{
 			AppSettings settings = AppSettings.GetInstance();
-			this.view.SetMuted(settings.Muted());
-			this.view.SetCompact(settings.Compact());
-			this.view.SetRounded(settings.Rounded());
-			this.view.SetShadowed(settings.Shadowed());
-			this.view.SetNickname(settings.Nickname());
-			this.view.SetLicense(RuleStore.GetInstance().GetLicense());
+			this.view.SetMuted(settings.Muted);
+			this.view.SetCompact(settings.Compact);
+			this.view.SetRounded(settings.Rounded);
+			this.view.SetShadowed(settings.Shadowed);
+			this.view.SetNickname(settings.Nickname);
+			this.view.SetLicense(Dispatcher.GetInstance().GetLicense());
 		}
 
 		public void SuspendPrompts()
@@ -101,13 +101,13 @@ namespace ActionHandlers
 				}
 
 				// Each flag is true when the view's value differs from the stored setting.
-				bool aHPCurrentMenu = !(AppSettings.GetInstance().Muted() == this.view.IsMuted());
-				bool aHONotification = !(AppSettings.GetInstance().Compact() == this.view.IsCompact());
-				bool aHPPopup = !(AppSettings.GetInstance().Rounded() == this.view.IsRounded());
+				bool aHPCurrentMenu = !(AppSettings.GetInstance().Muted == this.view.IsMuted());
+				bool aHONotification = !(AppSettings.GetInstance().Compact == this.view.IsCompact());
+				bool aHPPopup = !(AppSettings.GetInstance().Rounded == this.view.IsRounded());
 				bool aHPScanWinFile = false;
 				// Shadowed and nickname share one flag because ApplyChanges saves them together
 				// through SetShadowed.
-				if (AppSettings.GetInstance().Shadowed() != this.view.IsShadowed() || !AppSettings.GetInstance().Nickname().Equals(this.view.GetNickname()))
+				if (AppSettings.GetInstance().Shadowed != this.view.IsShadowed() || !AppSettings.GetInstance().Nickname.Equals(this.view.GetNickname()))
 				{
 					aHPScanWinFile = true;
 				}
@@ -202,7 +202,7 @@ namespace ActionHandlers
 
 		public bool ValidateKey(string key)
 		{
-			return RuleStore.GetInstance().VerifyPassword(key);
+			return Dispatcher.GetInstance().VerifyPassword(key);
 		}
 
 		private ProtectionPresenter()
@@ -220,27 +220,27 @@ namespace ActionHandlers
 			// The placeholder is never saved as a password, even if the changed flag is set.
 			if (this.view.IsPasswordChanged() && !this.view.GetPassword().Equals(this.view.GetPlaceholder()))
 			{
-				flag &= RuleStore.GetInstance().SetPassword(this.view.GetPassword());
+				flag &= Dispatcher.GetInstance().SetPassword(this.view.GetPassword());
 			}
 
 			if (aHONotification)
 			{
-				flag &= RuleStore.GetInstance().SetCompact(this.view.IsCompact());
+				flag &= Dispatcher.GetInstance().SetCompact(this.view.IsCompact());
 			}
 
 			if (aHPPopup)
 			{
-				flag &= RuleStore.GetInstance().SetRounded(this.view.IsRounded());
+				flag &= Dispatcher.GetInstance().SetRounded(this.view.IsRounded());
 			}
 
 			if (aHPCurrentMenu)
 			{
-				flag &= RuleStore.GetInstance().SetMuted(this.view.IsMuted());
+				flag &= Dispatcher.GetInstance().SetMuted(this.view.IsMuted());
 			}
 
 			if (aHPScanWinFile)
 			{
-				flag &= RuleStore.GetInstance().SetShadowed(this.view.IsShadowed(), this.view.GetNickname());
+				flag &= Dispatcher.GetInstance().SetShadowed(this.view.IsShadowed(), this.view.GetNickname());
 			}
 
 			// A failed write is reported only through the engine status, not through the view.
@@ -376,7 +376,7 @@ namespace ActionHandlers
 			{
 				// Availability is checked again on every activation, so returning from another
 				// screen refreshes the entry.
-				if (!RuleStore.GetInstance().IsSafeBrowserAvailable())
+				if (!Dispatcher.GetInstance().IsSafeBrowserAvailable())
 				{
 					// Indexing by ItemIndex works only because AddItems adds the entries in enum
 					// order.

@@ -76,7 +76,7 @@ namespace ActionHandlers
             set
             {
                 this.firewallSettingsLevelComboBox.Enabled = value;
-                if (!ComboEnabled && SelectedLevel != ProtectionLevel.C())
+                if (!ComboEnabled && SelectedLevel != ProtectionLevel.Custom())
                 {
                     //hide the Edit RuleSet link
                     this.editRulesetLinkLabel.Visible = false;
@@ -186,7 +186,7 @@ namespace ActionHandlers
                 if (this.enablePacketLogCheckBox.Visible)
                 {
                     RegistryHelper.SetDwordValue(RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), "EnablePacketFilterLog", (uint)(this.enablePacketLogCheckBox.Checked ? 1 : 0));
-                    App.Device.E.A().E(this.enablePacketLogCheckBox.Checked);
+                    App.Device.Dispatcher.GetInstance().IsRealTimeEnabled(this.enablePacketLogCheckBox.Checked);
                 }
 
                 e.Cancel = internalFirewallSettingsPresenter.ConfirmDiscard();
@@ -250,7 +250,7 @@ namespace ActionHandlers
 
             //ComboBox
             this.firewallSettingsLevelComboBox.Font = this.internalStyle.I();
-            foreach (ProtectionLevel option in ProtectionLevel.A())
+            foreach (ProtectionLevel option in ProtectionLevel.Normal())
             {
                 this.firewallSettingsLevelComboBox.Items.Add(option);
 
@@ -343,7 +343,7 @@ namespace ActionHandlers
 
         private void EditRulesetLinkLabel_Click(object sender, System.EventArgs e)
         {
-            this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.C().A());
+            this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.Custom().A());
         }
 
         private void FirewallSettingsView_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
@@ -351,7 +351,7 @@ namespace ActionHandlers
             if (e.KeyCode == System.Windows.Forms.Keys.Return)
             {
                 //Edit RuleSet
-                this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.C().A());
+                this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.Custom().A());
             }
 
             if (!PlatformInfo.b() && e.KeyCode == System.Windows.Forms.Keys.Down)

@@ -15,8 +15,8 @@ namespace ActionHandlers
 
         public void GetEngine()
         {
-            AppSettings protector = AppSettings.bab();
-            ScanKind securityState = App.Device.E.A().A();
+            AppSettings protector = AppSettings.GetInstance();
+            ScanKind securityState = App.Device.Dispatcher.GetInstance().GetProtectionState();
             switch (securityState)
             {
                 case ScanKind.A:
@@ -29,15 +29,15 @@ namespace ActionHandlers
                 case ScanKind.b:
                 case ScanKind.C:
                 case ScanKind.c:
-                    this.internalView.ComboEnabled = AppSettings.bab().L();
+                    this.internalView.ComboEnabled = AppSettings.GetInstance().Queued;
                     break;
                 default:
                     this.internalView.ComboEnabled = false;
                     break;
             }
 
-            this.internalView.ComboEnabled = this.internalView.ComboEnabled && AppSettings.bab().L();
-            this.internalView.SelectedLevel = protector.A();
+            this.internalView.ComboEnabled = this.internalView.ComboEnabled && AppSettings.GetInstance().Queued;
+            this.internalView.SelectedLevel = protector.Revision;
         }
 
         public void ShowLink(string ruleSetPath)
@@ -54,19 +54,19 @@ namespace ActionHandlers
         {
             ProtectionLevel selectedItem = this.internalView.SelectedLevel;
 
-            if (App.Device.E.A().a() != selectedItem)
+            if (App.Device.Dispatcher.GetInstance().GetFirewallLevel() != selectedItem)
             {
-                ScanKind state = App.Device.E.A().A();
+                ScanKind state = App.Device.Dispatcher.GetInstance().GetProtectionState();
                 if (state != ScanKind.A && state != ScanKind.D && state != ScanKind.d)
                 {
-                    if (this.internalView.SelectedLevel == ProtectionLevel.b())
+                    if (this.internalView.SelectedLevel == ProtectionLevel.AllowAll())
                     {
                         if (this.internalView.AskAllowAll() == DialogResult.No)
                         {
                             return true;
                         }
                     }
-                    else if (this.internalView.SelectedLevel == ProtectionLevel.B())
+                    else if (this.internalView.SelectedLevel == ProtectionLevel.DenyAll())
                     {
                         this.internalView.ShowDenyAllWarning();
                     }
@@ -79,16 +79,16 @@ namespace ActionHandlers
 
         private void UpdateSecurityLevel()
         {
-            AppSettings protector = AppSettings.bab();
+            AppSettings protector = AppSettings.GetInstance();
 
-            protector.bae();
+            protector.Open();
             try
             {
-                protector.A(this.internalView.SelectedLevel);
+                protector.Revision = this.internalView.SelectedLevel;
             }
             finally
             {
-                protector.baf();
+                protector.Close();
             }
         }
     }

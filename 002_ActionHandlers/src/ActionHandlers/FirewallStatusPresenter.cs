@@ -35,7 +35,7 @@ namespace ActionHandlers
       uint unverifiedVpn;
       uint deniedVpn;
       uint connectionsWarned;
-      RuleStore.A().D(out localAppsOpened, out connectionsOpened, out localAppsBlocked, out connectionsBlocked, out localAppsWarned, out deniedVpn, out unverifiedVpn, out connectionsWarned);
+      Dispatcher.GetInstance().GetStatistics(out localAppsOpened, out connectionsOpened, out localAppsBlocked, out connectionsBlocked, out localAppsWarned, out deniedVpn, out unverifiedVpn, out connectionsWarned);
       statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.OpenedConnections"), (localAppsOpened + connectionsOpened).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
       statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.BlockedConnections"), (localAppsBlocked + connectionsBlocked).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
       this.m_view.ShowItems(statusPanelItemList);
@@ -43,7 +43,7 @@ namespace ActionHandlers
 
     private string getFirewallSecurityLevel()
     {
-      return AppSettings.bab().A().ToString();
+      return AppSettings.GetInstance().Revision.ToString();
     }
   }
 }

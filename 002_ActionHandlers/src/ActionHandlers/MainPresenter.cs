@@ -18,7 +18,7 @@ namespace ActionHandlers
         {
             get 
             {
-                return App.Device.E.A().E();
+                return App.Device.Dispatcher.GetInstance().IsRealTimeEnabled();
             }
         }
 

@@ -168,12 +168,12 @@ namespace ActionHandlers
         }
 
         /// <summary>
-        /// When the state from E.A().A() is ScanKind.g, view.g is given ThreatCategory.D before the
+        /// When the state from Dispatcher.GetInstance().IsProtectionActive() is ScanKind.g, view.g is given ThreatCategory.D before the
         /// normal repaint.
         /// </summary>
         public void CheckSubscriptionState()
         {
-            ScanKind gC = E.A().A();
+            ScanKind gC = Dispatcher.GetInstance().GetProtectionState();
             if (gC == ScanKind.g)
                 view.g(ThreatCategory.D);
 
@@ -185,16 +185,16 @@ namespace ActionHandlers
             // flag comes from IntegrityChecker.Visible() and gates the purchase dialogs. flag1
             // comes from Count() and gates the ScanKind.g handling and case c.
             bool flag = LicenseState.IntegrityChecker.Visible();
-            bool flag1 = LicenseState.IntegrityChecker.Count();
+            bool flag1 = LicenseState.IntegrityChecker.Enabled();
             
-            // When E.A() is false, no tap is handled at all.
-            if (E.A())
+            // When Dispatcher.IsAvailable() is false, no tap is handled at all.
+            if (Dispatcher.IsAvailable())
             {
                 // This pre-step runs only for non-subscribe taps. In state ScanKind.D, every
                 // category collapses to n(true) and the switch is skipped.
                 if (!isSubscribeSelected)
                 {
-                    ScanKind gC = E.A().A();
+                    ScanKind gC = Dispatcher.GetInstance().GetProtectionState();
                     if (gC == ScanKind.D)
                     {
                         EngineHolder.GetEngine().StartProtection(true);
@@ -207,8 +207,8 @@ namespace ActionHandlers
                     {
                         if (flag1)
                         {
-                            E.A().A(ExitCode.p, null);
-                            E.A().b(new ExitCode[] { ExitCode.p });
+                            Dispatcher.GetInstance().Add(ExitCode.p, null);
+                            Dispatcher.GetInstance().Disable(new ExitCode[] { ExitCode.p });
                         }
                     }
                 }
@@ -266,9 +266,9 @@ namespace ActionHandlers
                             return;
                         }
                     // Case B ignores isSubscribeSelected. It opens ProtectionFeature.c when
-                    // E.A().A() is true; otherwise it asks the view through view.i().
+                    // Dispatcher.GetInstance().IsProtectionActive() is true; otherwise it asks the view through view.i().
                     case ThreatCategory.B:
-                        if (E.A().A())
+                        if (Dispatcher.GetInstance().IsProtectionActive())
                         {
                             EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.c, null);
                             return;
@@ -279,9 +279,9 @@ namespace ActionHandlers
                             return;
                         }
                     case ThreatCategory.b:
-                        // When E.A().C() is false, view.J() runs before the subscribe check, so
+                        // When Dispatcher.GetInstance().IsBrowsingProtectionSupported() is false, view.J() runs before the subscribe check, so
                         // neither the feature nor the dialog is reached.
-                        if (!E.A().C())
+                        if (!Dispatcher.GetInstance().IsBrowsingProtectionSupported())
                         {
                             view.J();
                             return;
@@ -310,7 +310,7 @@ namespace ActionHandlers
                         // In state ScanKind.A with flag1 true, case c opens the same
                         // ProtectionFeature.c as case B, whatever isSubscribeSelected is.
                         // Otherwise only a subscribe tap opens ProtectionFeature.G.
-                        if (E.A().A() == ScanKind.A && flag1)
+                        if (Dispatcher.GetInstance().GetProtectionState() == ScanKind.A && flag1)
                         {
                             EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.c, null);
                             return;
@@ -370,7 +370,7 @@ namespace ActionHandlers
                     }
                 case ThreatCategory.D:
                     {
-                        return AppSettings.GetInstance().o();
+                        return AppSettings.GetInstance().Exported;
                     }
                 case ThreatCategory.d:
                     {
@@ -467,15 +467,15 @@ namespace ActionHandlers
             uint num;
             // num is filled through the out parameter and compared against AppSettings thresholds
             // B() and b().
-            E.A().B(out num);
-            ScanKind gC = E.A().A();
-            bool flag = LicenseState.IntegrityChecker.Count() || LicenseState.IntegrityChecker.Visible();
+            Dispatcher.GetInstance().GetUpdateLevel(out num);
+            ScanKind gC = Dispatcher.GetInstance().GetProtectionState();
+            bool flag = LicenseState.IntegrityChecker.Enabled() || LicenseState.IntegrityChecker.Visible();
             int num1 = EngineHolder.GetEngine().GetResourceGuard().GetItemCount();
-            bool flag1 = (!E.A() ? false : E.A().I());
-            // The first branch covers no E.A(), E() false, and states D and g. Here the result is
+            bool flag1 = (!Dispatcher.IsAvailable() ? false : Dispatcher.GetInstance().IsUpToDate());
+            // The first branch covers no Dispatcher.IsAvailable(), E() false, and states D and g. Here the result is
             // ScanDepth.B unless flag is set in state g. In that case it is ScanDepth.a when none
             // of the four AppSettings checks holds, and ScanDepth.A otherwise.
-            if (!E.A() || !E.A().E() || gC == ScanKind.D || gC == ScanKind.g)
+            if (!Dispatcher.IsAvailable() || !Dispatcher.GetInstance().IsRealTimeEnabled() || gC == ScanKind.D || gC == ScanKind.g)
             {
                 if (!flag || gC != ScanKind.g)
                 {
@@ -484,7 +484,7 @@ namespace ActionHandlers
                 else
                 {
                     AppSettings modeFullUpdateThreshold = AppSettings.GetInstance();
-                    if (!(modeFullUpdateThreshold.g() || modeFullUpdateThreshold.fo()) && !modeFullUpdateThreshold.h() && !modeFullUpdateThreshold.G())
+                    if (!(modeFullUpdateThreshold.Compact || modeFullUpdateThreshold.Frozen) && !modeFullUpdateThreshold.Shadowed && !modeFullUpdateThreshold.Muted)
                     {
                         gY = ScanDepth.a;
                     }
@@ -494,14 +494,14 @@ namespace ActionHandlers
             {
                 // TimeSpan.Days truncates and Math.Max floors the result at 0. For example, a
                 // stored value 36 hours ahead gives days 1, and one already past gives 0.
-                int days = Math.Max((AppSettings.GetInstance().A().Value - DateTime.Now).Days, 0);
+                int days = Math.Max((AppSettings.GetInstance().LastSync.Value - DateTime.Now).Days, 0);
                 // Failing the first set of thresholds, or having fewer days than AppSettings a(),
                 // gives ScanDepth.a directly.
-                if (num > AppSettings.GetInstance().b() || AppSettings.GetInstance().C() || AppSettings.GetInstance().b() || days < AppSettings.GetInstance().a())
+                if (num > AppSettings.GetInstance().PageCount || AppSettings.GetInstance().Hidden || AppSettings.GetInstance().Locked || days < AppSettings.GetInstance().Rank)
                 {
                     gY = ScanDepth.a;
                 }
-                else if (EngineHolder.GetEngine().GetResourceGuard().GetUnresolvedCount() > 0 || (E.A().a() == ProtectionLevel.b() && LicenseState.TextGroupE.TextGroupB.TextFlagAh.Exported()) || (!E.A().A() || num > AppSettings.GetInstance().B() || days < AppSettings.GetInstance().A() || num1 > 0 || AppSettings.GetInstance().A() && !flag1 || LicenseState.FlagLower.Locked() && E.A().C() && !E.A().a()))
+                else if (EngineHolder.GetEngine().GetResourceGuard().GetUnresolvedCount() > 0 || (Dispatcher.GetInstance().GetFirewallLevel() == ProtectionLevel.AllowAll() && LicenseState.TextGroupE.TextGroupB.TextFlagAh.Exported()) || (!Dispatcher.GetInstance().IsProtectionActive() || num > AppSettings.GetInstance().PageSize || days < AppSettings.GetInstance().Timeout || num1 > 0 || AppSettings.GetInstance().Enabled && !flag1 || LicenseState.FlagLower.Locked() && Dispatcher.GetInstance().IsBrowsingProtectionSupported() && !Dispatcher.GetInstance().IsBrowsingProtectionEnabled()))
                 {
                     gY = ScanDepth.a;
                 }
@@ -514,19 +514,19 @@ namespace ActionHandlers
             // Every caption built here uses a black tint; only the text varies.
             ThemeStyle fd1 = new ThemeStyle();
             fd1.SetTint(System.Drawing.Color.Black);
-            if (E.A())
+            if (Dispatcher.IsAvailable())
             {
-                bool flag = LicenseState.IntegrityChecker.Count() || LicenseState.IntegrityChecker.Visible();
-                ScanKind gC = E.A().A();
+                bool flag = LicenseState.IntegrityChecker.Enabled() || LicenseState.IntegrityChecker.Visible();
+                ScanKind gC = Dispatcher.GetInstance().GetProtectionState();
                 AppSettings modeFullUpdateThreshold = AppSettings.GetInstance();
                 // In states other than D and g, three "off" conditions are computed. All three
                 // true gives the combined not-protected text. Otherwise the first true one wins,
                 // in the order virus, firewall, browsing.
                 if (gC != ScanKind.D && gC != ScanKind.g)
                 {
-                    bool firewallOff = E.A().a() == ProtectionLevel.b() && LicenseState.TextGroupE.TextGroupB.TextFlagAh.Exported();
-                    bool virusOff = !E.A().E() || !E.A().A();
-                    bool browsingOff = LicenseState.FlagLower.Locked() && E.A().C() && !E.A().a();
+                    bool firewallOff = Dispatcher.GetInstance().GetFirewallLevel() == ProtectionLevel.AllowAll() && LicenseState.TextGroupE.TextGroupB.TextFlagAh.Exported();
+                    bool virusOff = !Dispatcher.GetInstance().IsRealTimeEnabled() || !Dispatcher.GetInstance().IsProtectionActive();
+                    bool browsingOff = LicenseState.FlagLower.Locked() && Dispatcher.GetInstance().IsBrowsingProtectionSupported() && !Dispatcher.GetInstance().IsBrowsingProtectionEnabled();
                     if (firewallOff && virusOff && browsingOff)
                     {
                         fd1.SetCaption(Localizer.GetText("F.Main.DeviceIsNotProtected"));
@@ -552,7 +552,7 @@ namespace ActionHandlers
                 {
                     if (flag)
                     {
-                        if (modeFullUpdateThreshold.g() || modeFullUpdateThreshold.fo() || modeFullUpdateThreshold.h())
+                        if (modeFullUpdateThreshold.Compact || modeFullUpdateThreshold.Frozen || modeFullUpdateThreshold.Shadowed)
                         {
                             fd1.SetCaption(Localizer.GetText("F.Main.AntiTheftEnabled"));
                         }
@@ -578,16 +578,16 @@ namespace ActionHandlers
             ThemeStyle fd1 = new ThemeStyle();
             fd1.SetTint(System.Drawing.Color.Black);
             uint num;
-            Level level = E.A().B(out num);
+            Level level = Dispatcher.GetInstance().GetUpdateLevel(out num);
             // Level.a yields the "updated never" wording. Any other level shows the stored date in
             // the current culture's short date pattern, or a not-updated text when no date is
             // stored.
             if (level != Level.a)
             {
                 DateTime value = System.DateTime.Now;
-                if (AppSettings.GetInstance().a().HasValue)
+                if (AppSettings.GetInstance().LastUpdate.HasValue)
                 {
-                    value = AppSettings.GetInstance().a().Value;
+                    value = AppSettings.GetInstance().LastUpdate.Value;
                     fd1.SetCaption(string.Format(Localizer.Culture, Localizer.GetText("F.Main.UpdatedX"), value.ToString(CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern, CultureInfo.CurrentCulture)));
                 }
                 else
@@ -606,7 +606,7 @@ namespace ActionHandlers
         {
             ThemeStyle fd1 = new ThemeStyle();
             fd1.SetTint(System.Drawing.Color.Black);
-            ScanKind gC = E.A().A();
+            ScanKind gC = Dispatcher.GetInstance().GetProtectionState();
             bool flag = LicenseState.IntegrityChecker.Visible();
             // State D always reads as not activated, and state g reads anti-theft-only or expired
             // depending on IntegrityChecker.Visible(). Only the remaining states look at the
@@ -617,7 +617,7 @@ namespace ActionHandlers
             }
             else if (gC != ScanKind.g)
             {
-                int days = Math.Max((AppSettings.GetInstance().A().Value - System.DateTime.Now).Days, 0);
+                int days = Math.Max((AppSettings.GetInstance().LastSync.Value - System.DateTime.Now).Days, 0);
                 // More than 3650 days, state b, or the Active() flag all show plain "Valid". For
                 // example, 4000 days left shows no date.
                 if (gC == ScanKind.b || LicenseState.IntegrityChecker.FlagAccessorAe.Active() || days > 3650)
@@ -651,25 +651,25 @@ namespace ActionHandlers
         private void UpdateActionStates()
         {
             // flag is false only in state ScanKind.A, and flag1 is false only in state ScanKind.D.
-            // When E.A() is false, both end up false and every category below is disabled.
+            // When Dispatcher.IsAvailable() is false, both end up false and every category below is disabled.
             bool flag = true;
             bool flag1 = false;
             
-        if (!E.A())
+        if (!Dispatcher.IsAvailable())
             {
                 flag = false;
             }
             else
             {
-                flag = !(E.A().A() == ScanKind.A);
-                flag1 = !(E.A().A() == ScanKind.D);
+                flag = !(Dispatcher.GetInstance().GetProtectionState() == ScanKind.A);
+                flag1 = !(Dispatcher.GetInstance().GetProtectionState() == ScanKind.D);
             }
             
             // Most categories need both flags. For example, in state ScanKind.A, A, a, b and C are
             // disabled while D stays enabled.
             view.H(ThreatCategory.A, (!flag1 ? false : flag));
             view.H(ThreatCategory.a, (!flag1 ? false : flag));
-            bool flag2 = LicenseState.IntegrityChecker.Count() || LicenseState.IntegrityChecker.Visible();
+            bool flag2 = LicenseState.IntegrityChecker.Enabled() || LicenseState.IntegrityChecker.Visible();
             // When Count() or Visible() is true, B and c need only flag1, so in state ScanKind.A
             // they stay enabled alongside D.
             if (flag2)
@@ -691,8 +691,8 @@ namespace ActionHandlers
 
         private void UpdateScanModes()
         {
-            // flag is true only when E.A() holds and the state is not ScanKind.D.
-            bool flag = (!E.A() ? false : !(E.A().A() == ScanKind.D));
+            // flag is true only when Dispatcher.IsAvailable() holds and the state is not ScanKind.D.
+            bool flag = (!Dispatcher.IsAvailable() ? false : !(Dispatcher.GetInstance().GetProtectionState() == ScanKind.D));
             bool flag1 = LicenseState.IntegrityChecker.Visible();
             // When flag is false, view.e gets ScanMode.a and F(true). view.f gets B when Visible()
             // is true and b otherwise, and G is always set to false.
@@ -714,9 +714,9 @@ namespace ActionHandlers
                 }
             }
             else {
-                ScanKind eStatus = E.A().A();
+                ScanKind eStatus = Dispatcher.GetInstance().GetProtectionState();
                 uint num;
-                E.A().B(out num);
+                Dispatcher.GetInstance().GetUpdateLevel(out num);
                 // When Visible() is true, view.e gets B and view.f gets b. G is true only when E()
                 // holds and the state is not ScanKind.A.
                 if (flag1)
@@ -724,13 +724,13 @@ namespace ActionHandlers
                     this.view.e(ScanMode.B);
                     this.view.F(true);
                     this.view.f(ScanMode.b);
-                    this.view.G((!E.A().E() ? false : !(eStatus == ScanKind.A)));
+                    this.view.G((!Dispatcher.GetInstance().IsRealTimeEnabled() ? false : !(eStatus == ScanKind.A)));
                     return;
                 }
-                else if (num <= AppSettings.GetInstance().B() && !AppSettings.GetInstance().C() && !AppSettings.GetInstance().b())
+                else if (num <= AppSettings.GetInstance().PageSize && !AppSettings.GetInstance().Hidden && !AppSettings.GetInstance().Locked)
                 {
                     this.view.e(ScanMode.b);
-                    this.view.F((!E.A().E() ? false : !(eStatus == ScanKind.A)));
+                    this.view.F((!Dispatcher.GetInstance().IsRealTimeEnabled() ? false : !(eStatus == ScanKind.A)));
                     this.view.f(ScanMode.B);
                     this.view.G(true);
                     return;
@@ -742,7 +742,7 @@ namespace ActionHandlers
                     this.view.e(ScanMode.B);
                     this.view.F(true);
                     this.view.f(ScanMode.b);
-                    this.view.G((!E.A().E() ? false : !(eStatus == ScanKind.A)));
+                    this.view.G((!Dispatcher.GetInstance().IsRealTimeEnabled() ? false : !(eStatus == ScanKind.A)));
                     return;
                 }
             }

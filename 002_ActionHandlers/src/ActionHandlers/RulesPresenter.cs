@@ -35,7 +35,7 @@ namespace ActionHandlers
             get
             {
                 try {
-                    return FirewallStore.Instance().LoadRules(profileName, (byte)ruleSetId);
+                    return Dispatcher.GetInstance().GetRules(profileName, (byte)ruleSetId);
                 } catch {
                     return new ItemCollection();
                 }
@@ -68,7 +68,7 @@ namespace ActionHandlers
         {
             if (view.ConfirmResetChanges() == DialogResult.Yes) {
                 try {
-                    FirewallStore.Instance().ResetRules(profileName, (byte)ruleSetId);
+                    Dispatcher.GetInstance().ResetRules(profileName, (byte)ruleSetId);
                     GetEngine.SetModified(true);
                     view.ReloadRules();
                 } catch {
@@ -158,15 +158,15 @@ namespace ActionHandlers
         private void SaveRules()
         {
             try {
-                FirewallStore.Instance().SaveRules(profileName, (byte)ruleSetId);
+                Dispatcher.GetInstance().SaveRules(profileName, (byte)ruleSetId);
                 GetEngine.SetModified(false);
             } catch {
                 EngineHolder.GetEngine().GetSession().ReportError(ScanState.SaveFailed);
             }
-            AppSettings settings = AppSettings.Current();
-            if (settings.Level() == ProtectionLevel.Custom()) {
+            AppSettings settings = AppSettings.GetInstance();
+            if (settings.Revision == ProtectionLevel.Custom()) {
                 try {
-                    FirewallStore.Instance().ApplyRules(profileName);
+                    Dispatcher.GetInstance().ApplyRules(profileName);
                 } catch {
                     EngineHolder.GetEngine().GetSession().ReportError(ScanState.SaveFailed);
                 }

@@ -14,31 +14,31 @@ namespace ActionHandlers
 
         public void GetEngine()
         {
-            switch (DeviceSettings.Instance().Kind())
+            switch (Dispatcher.GetInstance().GetProtectionState())
             {
                 case ScanKind.Kind1:
                 case ScanKind.Kind2:
                 case ScanKind.Kind3:
                 case ScanKind.Kind4:
                 case ScanKind.Kind5:
-                    selector.SetRealTimeEnabled(AppSettings.Instance().RealTimeSupported());
+                    selector.SetRealTimeEnabled(AppSettings.GetInstance().Sticky);
                     break;
                 default:
                     selector.SetRealTimeEnabled(false);
                     break;
             }
-            selector.SetRealTimeChecked(DeviceSettings.Instance().RealTimeEnabled());
-            if (LicenseState.IntegrityChecker.IsActive() && DeviceSettings.Instance().Kind() == ScanKind.Kind0)
+            selector.SetRealTimeChecked(Dispatcher.GetInstance().IsRealTimeEnabled());
+            if (LicenseState.IntegrityChecker.Enabled() && Dispatcher.GetInstance().GetProtectionState() == ScanKind.Kind0)
             {
-                selector.SetUpdatesEnabled(AppSettings.Instance().UpdatesSupported());
+                selector.SetUpdatesEnabled(AppSettings.GetInstance().Bookmarked);
             }
             else
             {
-                selector.SetUpdatesEnabled(selector.GetRealTimeEnabled() && AppSettings.Instance().UpdatesSupported());
+                selector.SetUpdatesEnabled(selector.GetRealTimeEnabled() && AppSettings.GetInstance().Bookmarked);
             }
-            if (DeviceSettings.Instance().UpdatesEnabled())
+            if (Dispatcher.GetInstance().UpdatesEnabled())
             {
-                if (DeviceSettings.Instance().RoamingUpdatesEnabled())
+                if (Dispatcher.GetInstance().RoamingUpdatesEnabled())
                     selector.SetSelectedMode(AutomaticUpdatesMode.All());
                 else
                     selector.SetSelectedMode(AutomaticUpdatesMode.InHomeNetwork());
@@ -59,7 +59,7 @@ namespace ActionHandlers
             AutomaticUpdatesMode mode = selector.GetSelectedMode();
             if (mode == AutomaticUpdatesMode.Never())
             {
-                if (DeviceSettings.Instance().UpdatesEnabled() || DeviceSettings.Instance().RoamingUpdatesEnabled())
+                if (Dispatcher.GetInstance().UpdatesEnabled() || Dispatcher.GetInstance().RoamingUpdatesEnabled())
                 {
                     flag = true;
                 }
@@ -68,7 +68,7 @@ namespace ActionHandlers
             {
                 if (mode == AutomaticUpdatesMode.All())
                 {
-                    if (!DeviceSettings.Instance().UpdatesEnabled() || !DeviceSettings.Instance().RoamingUpdatesEnabled())
+                    if (!Dispatcher.GetInstance().UpdatesEnabled() || !Dispatcher.GetInstance().RoamingUpdatesEnabled())
                     {
                         flag = true;
                     }
@@ -77,17 +77,17 @@ namespace ActionHandlers
                 {
                     if (mode == AutomaticUpdatesMode.InHomeNetwork())
                     {
-                        if (!DeviceSettings.Instance().UpdatesEnabled() || DeviceSettings.Instance().RoamingUpdatesEnabled())
+                        if (!Dispatcher.GetInstance().UpdatesEnabled() || Dispatcher.GetInstance().RoamingUpdatesEnabled())
                         {
                             flag = true;
                         }
                     }
                 }
             }
-            if (DeviceSettings.Instance().RealTimeEnabled() != selector.GetRealTimeChecked() || flag)
+            if (Dispatcher.GetInstance().IsRealTimeEnabled() != selector.GetRealTimeChecked() || flag)
             {
-                ScanKind kind = DeviceSettings.Instance().Kind();
-                if (LicenseState.IntegrityChecker.IsActive() && kind == ScanKind.Kind0)
+                ScanKind kind = Dispatcher.GetInstance().GetProtectionState();
+                if (LicenseState.IntegrityChecker.Enabled() && kind == ScanKind.Kind0)
                 {
                     ApplySettings();
                 }
@@ -115,34 +115,34 @@ namespace ActionHandlers
 
         private void ApplySettings()
         {
-            AppSettings settings = AppSettings.Instance();
+            AppSettings settings = AppSettings.GetInstance();
 
-            settings.BeginUpdate();
+            settings.Open();
             try
             {
-                settings.SetRealTimeScan(selector.GetRealTimeChecked());
-                if (AppSettings.Instance().UpdatesSupported())
+                settings.Enabled = selector.GetRealTimeChecked();
+                if (AppSettings.GetInstance().Bookmarked)
                 {
                     if (selector.GetSelectedMode() == AutomaticUpdatesMode.All())
                     {
-                        settings.SetAutoUpdates(true);
-                        settings.SetRoamingUpdates(true);
+                        settings.Dirty = true;
+                        settings.Selected = true;
                     }
                     else if (selector.GetSelectedMode() == AutomaticUpdatesMode.InHomeNetwork())
                     {
-                        settings.SetAutoUpdates(true);
-                        settings.SetRoamingUpdates(false);
+                        settings.Dirty = true;
+                        settings.Selected = false;
                     }
                     else if (selector.GetSelectedMode() == AutomaticUpdatesMode.Never())
                     {
-                        settings.SetAutoUpdates(false);
-                        settings.SetRoamingUpdates(false);
+                        settings.Dirty = false;
+                        settings.Selected = false;
                     }
                 }
             }
             finally
             {
-                settings.EndUpdate();
+                settings.Close();
             }
         }
     }

@@ -28,7 +28,7 @@ namespace ActionHandlers
 
     public void ShowAntiTheft()
     {
-      if (RuleStore.A().A())
+      if (Dispatcher.GetInstance().IsProtectionActive())
       {
         if (Platform.NativeMethods.A(Platform.NativeMethods.Signature.ToByteArray(), "", this.m_ownerView.Handle, (uint) ((Environment.OSVersion.Version.Build >= 21234 ? 1 : 0) << 4), IntPtr.Zero) == 0)
           return;
@@ -44,7 +44,7 @@ namespace ActionHandlers
 
     public void ShowBrowsingProtection()
     {
-      if (RuleStore.A().C())
+      if (Dispatcher.GetInstance().IsBrowsingProtectionSupported())
       {
         EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.m, null);
       }

@@ -50,7 +50,7 @@ namespace ActionHandlers
       this.m_layout = layout;
       this.m_presenter = new SettingsNavigator(this);
       this.InitializeComponent();
-      this.m_exclude = IntegrityChecker.a() && RuleStore.A().A() == ScanKind.A;
+      this.m_exclude = IntegrityChecker.Visible() && Dispatcher.GetInstance().GetProtectionState() == ScanKind.A;
       this.initializeItems();
     }
 
@@ -122,11 +122,11 @@ namespace ActionHandlers
       this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(0, this.m_imageSource.GetBitmap(ImageKind.VirusProtectionIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.VirusProtection"), ""));
       if (!this.m_exclude)
         this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(1, this.m_imageSource.GetBitmap(ImageKind.FirewallIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.Firewall"), ""));
-      if (LicenseState.C.A())
+      if (LicenseState.FlagC.Ready())
         this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(2, this.m_imageSource.GetBitmap(ImageKind.AntiTheftIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.AntiTheft"), ""));
-      if (LicenseState.c.A() && !this.m_exclude)
+      if (LicenseState.FlagLower.Locked() && !this.m_exclude)
         this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(3, this.m_imageSource.GetBitmap(ImageKind.BrowsingProtectionIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.BrowsingProtection"), ""));
-      if (LicenseState.D.A())
+      if (LicenseState.FlagD.Hidden())
         this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(4, this.m_imageSource.GetBitmap(ImageKind.BackupIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.Backup"), ""));
       this.headerPanel.ForeColor = this.m_appearance.LightTextColor();
       this.headerPanel.Font = this.m_layout.I();

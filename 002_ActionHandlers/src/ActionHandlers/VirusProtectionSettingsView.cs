@@ -101,7 +101,7 @@ namespace ActionHandlers
 
 			_presenter.GetEngine();
 
-			_isMobileEdition = LicenseState.IntegrityChecker.IsMobileEdition() && DeviceProfile.GetCurrent().GetScanKind() == ScanKind.Default;
+			_isMobileEdition = LicenseState.IntegrityChecker.Visible() && Dispatcher.GetInstance().GetProtectionState() == ScanKind.Default;
 			if ( _isMobileEdition )
 			{
 				_realtimeScanningEnabledCheckBox.Visible = false;

@@ -45,16 +45,16 @@ namespace ActionHandlers
 
     private string getUpdateStatus()
     {
-      if (RuleStore.A().E() && RuleStore.A().A())
+      if (Dispatcher.GetInstance().IsRealTimeEnabled() && Dispatcher.GetInstance().IsProtectionActive())
         return Localizer.GetText("F.Status.VirusProtection.RealTimeProtectionOn");
       return Localizer.GetText("F.Status.VirusProtection.RealTimeProtectionOff");
     }
 
     private string getLastUpdateTime()
     {
-      DateTime? lastUpdateTime = AppSettings.bab().a();
+      DateTime? lastUpdateTime = AppSettings.GetInstance().LastUpdate;
       if (lastUpdateTime.HasValue)
-        return AppSettings.bab().a().Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
+        return AppSettings.GetInstance().LastUpdate.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
       else
         return Localizer.GetText("F.Main.VirusProtection.NotUpdated");
     }

@@ -199,7 +199,7 @@ namespace App.Process {
                 global::MessageQueue.NativeApi.Call(global::MessageQueue.NativeApi.NativeOperation.SetEnabled, request, null);
             }
             catch {
-                global::App.Device.Services.Instance().Notify(global::Model.ExitCode.ScanError, new string[] {
+                global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.ScanError, new string[] {
                             "7"});
                 return false;
             }
@@ -239,11 +239,11 @@ namespace App.Process {
                 return false;
             }
             catch (global::System.Exception ) {
-                global::App.Device.Services.Instance().Notify(global::Model.ExitCode.ScanError, new string[] {
+                global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.ScanError, new string[] {
                             "-1"});
             }
             catch {
-                global::App.Device.Services.Instance().Notify(global::Model.ExitCode.ScanError, new string[] {
+                global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.ScanError, new string[] {
                             "-1"});
             }
             return false;
@@ -262,7 +262,7 @@ namespace App.Process {
                 global::MessageQueue.NativeApi.Call(global::MessageQueue.NativeApi.NativeOperation.SetAbort, request, null);
             }
             catch {
-                global::App.Device.Services.Instance().Notify(global::Model.ExitCode.ScanError, new string[] {
+                global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.ScanError, new string[] {
                             "8"});
             }
             this.abortRequested = true;
@@ -346,7 +346,7 @@ namespace App.Process {
         public bool ListEntries(global::System.Collections.Generic.List<global::App.Device.FileEntry> entries) {
             entries.Clear();
             uint count = 0;
-            if ((false == global::App.Device.Services.Instance().GetLimit(out count))) {
+            if ((false == this.GetLimit(out count))) {
                 return false;
             }
             if ((count == 0)) {
@@ -410,30 +410,30 @@ namespace App.Process {
         }
         private void OnScanSucceeded(bool interactive) {
             if ((false == interactive)) {
-                global::App.Device.Services.Instance().Notify(global::Model.ExitCode.ScanCompleted, null);
-                if ((false == global::App.Device.Services.Instance().IsActive())) {
-                    global::App.Device.Services.Instance().Notify(global::Model.ExitCode.RestartRequired, null);
+                global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.ScanCompleted, null);
+                if ((false == global::App.Device.Dispatcher.GetInstance().IsProtectionActive())) {
+                    global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.RestartRequired, null);
                 }
             }
         }
         private void OnScanSucceeded() {
-            global::App.Device.Services.Instance().Notify(global::Model.ExitCode.ScanCompleted, null);
-            if ((false == global::App.Device.Services.Instance().IsActive())) {
-                global::App.Device.Services.Instance().Notify(global::Model.ExitCode.RestartRequired, null);
+            global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.ScanCompleted, null);
+            if ((false == global::App.Device.Dispatcher.GetInstance().IsProtectionActive())) {
+                global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.RestartRequired, null);
             }
         }
         private void OnScanPostponed(bool interactive) {
             if (interactive) {
-                global::App.Device.Services.Instance().Notify(global::Model.ExitCode.ScanSkipped, null);
+                global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.ScanSkipped, null);
             }
         }
         private void OnScanDeclined(bool interactive) {
             if (interactive) {
-                global::App.Device.Services.Instance().Notify(global::Model.ExitCode.ScanSkipped, null);
+                global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.ScanSkipped, null);
             }
         }
         private void ReportFailure(global::Commands.ProductKind result) {
-            global::App.Device.Services.Instance().Notify(global::Model.ExitCode.ScanError, new string[] {
+            global::App.Device.Dispatcher.GetInstance().Add(global::Model.ExitCode.ScanError, new string[] {
                         ((uint)(result)).ToString(global::System.Globalization.CultureInfo.InvariantCulture)});
         }
         private void RunScan(string path, bool recursive) {
@@ -509,9 +509,9 @@ namespace App.Process {
             if ((false == endsWithSeparator)) {
                 path = (path + "\\");
             }
-            byte[] findData = new byte[((global::System.Runtime.InteropServices.Marshal.SizeOf(default(global::App.Crypto.FindApi.FindData)) + 520) + 2)];
-            global::System.IntPtr handle = global::App.Crypto.FindApi.FindFirst((path + "*.*"), findData);
-            if ((handle != global::App.Crypto.FindApi.InvalidHandle)) {
+            byte[] findData = new byte[((global::System.Runtime.InteropServices.Marshal.SizeOf(default(global::DeviceState.Kernel.ProcessInfo)) + 520) + 2)];
+            global::System.IntPtr handle = global::DeviceState.Kernel.FindFirstFile((path + "*.*"), findData);
+            if ((handle != global::DeviceState.Kernel.InvalidHandle)) {
                 try {
                     do {
                         uint attributes = global::System.BitConverter.ToUInt32(findData, 0);
@@ -524,10 +524,10 @@ namespace App.Process {
                             return false;
                         }
                     }
-                    while (global::App.Crypto.FindApi.FindNext(handle, findData));
+                    while (global::DeviceState.Kernel.FindNextFile(handle, findData));
                 }
                 finally {
-                    global::App.Crypto.FindApi.FindClose(handle);
+                    global::DeviceState.Kernel.FindClose(handle);
                 }
             }
             return (this.abortRequested == false);
@@ -573,7 +573,7 @@ namespace App.Process {
             return (this.abortRequested == false);
         }
         private void OnTimer(object state) {
-            global::App.Crypto.Watchdog.Kick();
+            global::DeviceState.NativeMethods.SystemIdleTimerReset();
         }
         private void RaiseStarted(global::Platform2.DeviceEventArgs args) {
             if ((null != this.started)) {

@@ -211,13 +211,13 @@ namespace App.Process
             if (!IsRunning())
                 return null;
 
-            if (this.entries.Count == 0 || !this.entries.Name.Equals(name) || this.entries.NameLength != nameLength)
+            if (this.entries.Count == 0 || !this.entries.Name.Equals(name) || this.entries.Version != nameLength)
             {
                 this.entries.Clear();
                 if (LoadEntries(name, nameLength, this.entries, false))
                 {
                     this.entries.Name = name;
-                    this.entries.NameLength = nameLength;
+                    this.entries.Version = nameLength;
                     return this.entries;
                 }
                 else
@@ -241,7 +241,7 @@ namespace App.Process
                 List<NativeDeviceEntry> nativeEntries = new List<NativeDeviceEntry>();
                 int entrySize = Marshal.SizeOf(typeof(NativeDeviceEntry)) + nameLength * 2;
                 for (int i = 0; i < this.entries.Count; i++)
-                    nativeEntries.Add(ToNative(this.entries.GetAt(i)));
+                    nativeEntries.Add(ToNative(this.entries[i]));
                 data.Count = (uint)nativeEntries.Count;
                 data.Entries = Marshal.AllocHGlobal(entrySize * nativeEntries.Count);
 

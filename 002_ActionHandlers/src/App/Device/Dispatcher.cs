@@ -142,7 +142,7 @@ namespace App.Device
 
         public bool RoamingUpdatesEnabled()
         {
-            return AppSettings.GetInstance().Locked;
+            return AppSettings.GetInstance().Selected;
         }
 
         public bool IsServiceRunning()
@@ -285,9 +285,12 @@ namespace App.Device
             this.scanner.GetVolumeInfo(out major, out minor, out build, out revision);
         }
 
-        public bool GetLimit(out uint count)
+        /// <summary>
+        /// The engine's scanner, which also keeps the list of infected items.
+        /// </summary>
+        public IScanController GetScanner()
         {
-            return this.scanner.GetLimit(out count);
+            return this.scanner;
         }
 
         /// <summary>

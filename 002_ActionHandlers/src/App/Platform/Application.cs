@@ -262,6 +262,12 @@ namespace App.Platform
         }
         private static System.Collections.ArrayList values = CreateValues();
         private Level level;
+
+        /// <summary>
+        /// The level when the firewall does not tell it.
+        /// </summary>
+        public static ProtectionLevel Unknown() { return unknown; }
+        private static ProtectionLevel unknown = new ProtectionLevel((Level)(-1));
     }
 
     public class PositionPair

@@ -7,8 +7,8 @@ namespace App.Platform
     {
         IsDevice = 0,
         Slot1 = 1,
-        UseDefaultServer = 2,
-        ServerAddress = 3,
+        ServerAddress = 2,
+        UseDefaultServer = 3,
         AgentGuid = 4,
         SubscriptionNumber = 5,
         SerialNumber = 6,
@@ -16,7 +16,7 @@ namespace App.Platform
         Configuration = 8,
         e = 9,
         Activated = 10,
-        g = 13,
+        g = 11,
         Slot14 = 14,
         Slot15 = 15,
         Slot16 = 16

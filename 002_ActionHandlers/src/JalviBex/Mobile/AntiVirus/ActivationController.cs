@@ -28,9 +28,9 @@ namespace JalviBex.Mobile.AntiVirus
 
             try
             {
-                if (m_session.GetSession().TopForm() != null)
+                if (m_session.GetSession().TopForm != null)
                 {
-                    m_session.GetSession().TopForm().Text = string.Empty;
+                    m_session.GetSession().TopForm.Text = string.Empty;
                 }
 
                 if (CheckLicenseFile() == LogLevel.Invalid)
@@ -45,7 +45,7 @@ namespace JalviBex.Mobile.AntiVirus
                 {
                     AppSettings settings = AppSettings.GetInstance();
 
-                    if (settings.ActivationCode().Length == 0 && settings.LicenseKey().Length == 0 && settings.CustomerId().Length == 0 && settings.ProductId().Length == 0 && settings.PartnerId().Length == 0)
+                    if (settings.Title.Length == 0 && settings.Label.Length == 0 && settings.Footer.Length == 0 && settings.Locale.Length == 0 && settings.Region.Length == 0)
                     {
                         noSubscriptionData = true;
                     }
@@ -64,7 +64,7 @@ namespace JalviBex.Mobile.AntiVirus
                     return true;
                 }
 
-                if (!DeviceContext.Current().StartUpdate(silent))
+                if (!Dispatcher.GetInstance().StartUpdate(silent))
                 {
                     return false;
                 }
@@ -103,12 +103,12 @@ namespace JalviBex.Mobile.AntiVirus
                     return false;
                 }
 
-                if (m_session.GetSession().TopForm() != null)
+                if (m_session.GetSession().TopForm != null)
                 {
-                    m_session.GetSession().TopForm().Text = string.Empty;
+                    m_session.GetSession().TopForm.Text = string.Empty;
                 }
 
-                if (!DeviceContext.Current().PrepareActivation())
+                if (!Dispatcher.GetInstance().PrepareActivation())
                 {
                     return false;
                 }
@@ -133,7 +133,7 @@ namespace JalviBex.Mobile.AntiVirus
             bool useTempDatabaseFolder = false;
             bool recover = false;
 
-            if (DeviceContext.Current().PrepareLicenseInstall(out useTempDatabaseFolder, out recover))
+            if (Dispatcher.GetInstance().PrepareLicenseInstall(out useTempDatabaseFolder, out recover))
             {
                 saved = LicenseFileStore.SaveLicenseFile(license, useTempDatabaseFolder);
             }
@@ -162,28 +162,28 @@ namespace JalviBex.Mobile.AntiVirus
             m_reopenQuarantine = false;
             m_reopenSettings = false;
 
-            if (DeviceContext.Current().IsOpen(ExitCode.Scan))
+            if (Dispatcher.GetInstance().Contains(ExitCode.Scan))
             {
-                DeviceContext.Current().Close(new ExitCode[1] { ExitCode.Scan });
+                Dispatcher.GetInstance().Remove(new ExitCode[1] { ExitCode.Scan });
                 m_reopenScan = true;
             }
 
-            if (DeviceContext.Current().IsOpen(ExitCode.Quarantine))
+            if (Dispatcher.GetInstance().Contains(ExitCode.Quarantine))
             {
-                DeviceContext.Current().Close(new ExitCode[1] { ExitCode.Quarantine });
+                Dispatcher.GetInstance().Remove(new ExitCode[1] { ExitCode.Quarantine });
                 m_reopenQuarantine = true;
             }
 
-            if (DeviceContext.Current().IsOpen(ExitCode.Settings))
+            if (Dispatcher.GetInstance().Contains(ExitCode.Settings))
             {
-                DeviceContext.Current().Close(new ExitCode[1] { ExitCode.Settings });
+                Dispatcher.GetInstance().Remove(new ExitCode[1] { ExitCode.Settings });
                 m_reopenSettings = true;
             }
 
             PluginHost pluginHost = new PluginHost();
             string message = null;
 
-            if (LicenseState.Features.AutomaticUpdates.UserSetting.IsSupported() && AppSettings.GetInstance().IsAutoUpdateUserSettingEnabled())
+            if (LicenseState.TextGroupE.GroupAf.FlagsAf.Tag() && AppSettings.GetInstance().Dirty)
             {
                 message = string.Format(Localizer.Culture, (pluginHost.GetString("N.AutomaticUpdatesInfoWithUserSetting") ?? Localizer.GetText("N.AutomaticUpdatesInfoWithUserSetting")), pluginHost.GetString("LongApplicationName"));
             }
@@ -199,14 +199,14 @@ namespace JalviBex.Mobile.AntiVirus
         public void SetDecodedProperty()
         {
             AppSettings settings = AppSettings.GetInstance();
-            byte[] decoded = Convert.FromBase64String(settings.EncodedConfiguration());
+            byte[] decoded = Convert.FromBase64String(settings.Body);
             string configuration = Encoding.UTF8.GetString(decoded, 0, decoded.Length);
             SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.Configuration, configuration);
         }
 
         private static LogLevel CheckLicenseFile()
         {
-            return DeviceContext.Current().CheckLicenseFile();
+            return Dispatcher.GetInstance().CheckLicenseFile();
         }
 
         #region Processing Subscription
@@ -228,21 +228,21 @@ namespace JalviBex.Mobile.AntiVirus
 
                     if (n != null)
                     {
-                        AppSettings.GetInstance().SetSubscriptionNumber(n);
+                        AppSettings.GetInstance().Category = n;
                     }
                     else
                     {
-                        AppSettings.GetInstance().SetSubscriptionNumber("");
+                        AppSettings.GetInstance().Category = "";
                     }
                     
-                    if (!LicenseState.UpdatesPreconfigured.IsSet() && DeviceContext.Current().StartUpdate(false) == true)
+                    if (!LicenseState.GroupB.BoolGroupA.Selected() && Dispatcher.GetInstance().StartUpdate(false) == true)
                     {
                         io = true;
                     }
 
                     if ((SubscriptionPluginHost.Flags & 64) == 64 || !io)
                     {
-                        AppSettings.GetInstance().SetSubscriptionCountLimited(true);
+                        AppSettings.GetInstance().Pinned = true;
                     }
                 }
             }
@@ -260,7 +260,7 @@ namespace JalviBex.Mobile.AntiVirus
                 {
                     if (SubscriptionPluginHost.GetInstance().GetBooleanValue(PluginProperty.Activated))
                     {
-                        m_session.CompleteActivation();
+                        m_session.NotifyStatusChanged();
                     }
                 }
             }
@@ -272,20 +272,20 @@ namespace JalviBex.Mobile.AntiVirus
         {
             if (m_reopenScan)
             {
-                DeviceContext.Current().Open(ExitCode.Scan, null);
+                Dispatcher.GetInstance().Add(ExitCode.Scan, null);
             }
 
             if (m_reopenQuarantine)
             {
-                DeviceContext.Current().Open(ExitCode.Quarantine, null);
+                Dispatcher.GetInstance().Add(ExitCode.Quarantine, null);
             }
 
             if (m_reopenSettings)
             {
-                DeviceContext.Current().Open(ExitCode.Settings, null);
+                Dispatcher.GetInstance().Add(ExitCode.Settings, null);
             }
 
-            m_session.CompleteActivation();
+            m_session.NotifyStatusChanged();
         }
     }
 }

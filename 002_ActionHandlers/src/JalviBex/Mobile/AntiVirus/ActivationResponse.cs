@@ -58,37 +58,37 @@ namespace JalviBex.Mobile.AntiVirus
 
         public override void Apply(IScanSession wm)
         {
-            AppSettings s = AppSettings.bab();
-            s.bae();
+            AppSettings s = AppSettings.GetInstance();
+            s.Open();
             try
             {
                 // Set the new DB expiration time. Must be done first
-                s.A(expirationTime);
+                s.LastSync = expirationTime;
 
                 // Save the returned state.
-                s.A(_state);
+                s.Timeout = _state;
 
                 // Update the activation key.
-                s.a(activationKey);
+                s.Title = activationKey;
 
                 // Update the purchase URL.
-                s.A(purchaseURL);
+                s.HomePage = purchaseURL;
             }
             finally
             {
-                s.baf();
+                s.Close();
             }
 
             if (_operation == (int)ResponseAction.Block)
 	        {
                 if( _result == (int)OperationKind.Restart)
 		        {
-                    Dispatcher.A().A(ExitCode.I, null);
+                    Dispatcher.GetInstance().Add(ExitCode.I, null);
                     return;
 		        }
                 else if( _result == (int)OperationKind.Clean)
 		        {
-                    Dispatcher.A().A(ExitCode.e, null);
+                    Dispatcher.GetInstance().Add(ExitCode.e, null);
                     return;
 		        }
 	        }
@@ -97,23 +97,23 @@ namespace JalviBex.Mobile.AntiVirus
                 switch (_result)
                 {
                     case (int)OperationKind.Install:
-                        Dispatcher.A().A(ExitCode.F, null);
+                        Dispatcher.GetInstance().Add(ExitCode.F, null);
                         return;
                     
                     case (int)OperationKind.Uninstall:
-                        Dispatcher.A().A(ExitCode.f, null);
+                        Dispatcher.GetInstance().Add(ExitCode.f, null);
                         return;
 
                     case (int)OperationKind.Scan:
-                        Dispatcher.A().A(ExitCode.G, null);
+                        Dispatcher.GetInstance().Add(ExitCode.G, null);
                         return;
                     
                     case (int)OperationKind.Quarantine:
-                        Dispatcher.A().A(ExitCode.g, null);
+                        Dispatcher.GetInstance().Add(ExitCode.g, null);
                         return;
                     
                     case (int)OperationKind.Repair:
-                        Dispatcher.A().A(ExitCode.H, null);
+                        Dispatcher.GetInstance().Add(ExitCode.H, null);
                         return;
                     
                 }

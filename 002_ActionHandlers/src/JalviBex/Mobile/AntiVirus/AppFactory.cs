@@ -487,7 +487,14 @@ namespace Commands
         Product2,
         Product3,
         Product4,
-        Product5
+        Product5,
+
+        // The answers of the engine to an import task.
+        Succeeded = Product0,
+        Failed = Product1,
+        Forced = Product2,
+        Postponed = Product3,
+        Declined = Product4
     }
 
     public enum LogLevel
@@ -555,7 +562,12 @@ namespace App.Shell
     {
         Channel0,
         Channel1,
-        Channel2
+        Channel2,
+
+        // What becomes of an infected item.
+        Remove = Channel0,
+        Clean = Channel1,
+        Quarantine = Channel2
     }
 
     public interface IConfiguration
@@ -694,7 +706,13 @@ namespace Model
         Priority1,
         Priority2,
         Priority3,
-        Priority4
+        Priority4,
+
+        // The states of a scan the scanner reports.
+        Started = Priority0,
+        Aborted = Priority1,
+        Completed = Priority2,
+        Failed = Priority3
     }
 
     public enum ExitCode
@@ -735,7 +753,43 @@ namespace Model
         Code33,
         Code34,
         Code35,
-        Code36
+        Code36,
+
+        // The names the callers use for the notifications.
+        A = Code0,
+        a = Code1,
+        b = Code3,
+        C = Code4,
+        d = Code7,
+        E = Code8,
+        e = Code9,
+        F = Code10,
+        f = Code11,
+        G = Code12,
+        g = Code13,
+        H = Code14,
+        h = Code15,
+        I = Code16,
+        j = Code19,
+        K = Code20,
+        k = Code21,
+        l = Code23,
+        M = Code24,
+        N = Code26,
+        p = Code31,
+        Q = Code32,
+        R = Code34,
+        r = Code35,
+        ScanError = Code2,
+        ScanCompleted = Code5,
+        RestartRequired = Code6,
+        ScanSkipped = Code17,
+        WelcomeShown = Code18,
+        ActionCenterOpened = Code22,
+        Scan = Code25,
+        Quarantine = Code27,
+        Settings = Code28,
+        Main = Code29
     }
 }
 
@@ -755,7 +809,13 @@ namespace MessageQueue
         Stage0,
         Stage1,
         Stage2,
-        Stage3
+        Stage3,
+
+        // The states of a scanned file.
+        Scanning = Stage0,
+        Clean = Stage1,
+        Infected = Stage2,
+        Failed = Stage3
     }
 }
 
@@ -764,7 +824,11 @@ namespace JalviBex.Mobile.AntiVirus
     public enum UpdateMode
     {
         Mode0,
-        Mode1
+        Mode1,
+
+        // How an infected item is handled.
+        Automatic = Mode0,
+        Manual = Mode1
     }
 
     internal interface IFormFactory

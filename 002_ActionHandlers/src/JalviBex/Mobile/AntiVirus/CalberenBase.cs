@@ -24,7 +24,20 @@ namespace JalviBex.Mobile.AntiVirus
         ActivationFailed = 0x3ef,
         ConnectionFailed = 0x3f0,
         StorageFull = 0x3f1,
-        Unknown = 0x3f2
+        Unknown = 0x3f2,
+
+        // The names the callers report the errors under.
+        Queued = ScanFailed,
+        UpdateError = UpdateFailed,
+        B = CleanFailed,
+        NoRules = DeleteFailed,
+        ResetFailed = QuarantineFailed,
+        SaveFailed = RestoreFailed,
+        D = LicenseFailed,
+        ActivationError = ActivationFailed,
+        Error = ConnectionFailed,
+        CouldntCompleteOperationError = StorageFull,
+        F = Unknown
     }
 
     internal interface IScanSession : IDisposable
@@ -160,7 +173,7 @@ namespace JalviBex.Mobile.AntiVirus
         bool CanRemove(uint itemId);
         void Remove2(uint itemId);
         bool TryClean(uint itemId);
-        bool TryRestore(uint itemId);
+        bool TryQuarantine(uint itemId);
         bool GetItemAt(int index, out uint itemId, out string name, out UpdateMode mode, out bool resolved, bool includeDetails, out string[] details, out bool infected);
         bool TryGetItem(uint itemId, int index, out string name, out UpdateMode mode, out bool resolved, out bool infected, bool includeDetails, out string[] details);
         void EvaluateItems(IList<uint> itemIds, out bool canClean, out bool canRemove);
@@ -170,7 +183,8 @@ namespace JalviBex.Mobile.AntiVirus
 
     public enum ResultCode
     {
-        Success
+        Success,
+        Forms
     }
 
     internal interface IAlertDialogHost : IDisposable
@@ -785,9 +799,9 @@ namespace App.Crypto
 
     public enum ScanAction
     {
-        Report,
-        Clean,
-        Delete
+        None,
+        Local,
+        Remote
     }
 }
 

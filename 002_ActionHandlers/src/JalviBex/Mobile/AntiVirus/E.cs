@@ -103,7 +103,7 @@ namespace JalviBex.Mobile.AntiVirus
             bool ret = false;
             try
             {
-                ret = Model.A.ys(buffer, ref len);
+                ret = Model.DriverInterface.ReadMessage(buffer, ref len);
             }
             catch (Exception)
             {

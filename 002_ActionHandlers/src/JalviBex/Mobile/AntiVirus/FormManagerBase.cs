@@ -67,7 +67,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 if (_settingsManager == null)
                 {
-                    _settingsManager = OperatorThemeFactory.Create(LicenseState.E.A());
+                    _settingsManager = OperatorThemeFactory.Create(LicenseState.TextGroupE.Title());
                 }
                 return _settingsManager;
             }
@@ -79,7 +79,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 if (_platformServices == null)
                 {
-                    _platformServices = OperatorFactory.Create(LicenseState.E.a());
+                    _platformServices = OperatorFactory.Create(LicenseState.TextGroupE.Subtitle());
                 }
                 return _platformServices;
             }
@@ -130,7 +130,7 @@ namespace JalviBex.Mobile.AntiVirus
         public void BringToFront()
         {
             // Activates the visible form first in the   priority list. 
-            if (Dispatcher.A().b())
+            if (Dispatcher.GetInstance().IsServiceRunning())
             {
                 if (_forms.Count < 1)
                 {
@@ -144,7 +144,7 @@ namespace JalviBex.Mobile.AntiVirus
             }
             else
             {
-                Dispatcher.A().B();
+                Dispatcher.GetInstance().StartService();
             }
         }
 
@@ -155,9 +155,9 @@ namespace JalviBex.Mobile.AntiVirus
 
             // true if device has infected items
             bool infections = appLogic.GetResourceGuard().GetItemCount() > 0;
-            bool oldUdaDatabase = Dispatcher.A().A();
+            bool oldUdaDatabase = Dispatcher.GetInstance().IsProtectionActive();
             bool oldDbWhileRoaming = 
-                (Dispatcher.A().A() && Dispatcher.A().A() && (object)Dispatcher.A().a() != (object)ProtectionLevel.b());
+                (Dispatcher.GetInstance().IsProtectionActive() && Dispatcher.GetInstance().IsProtectionActive() && (object)Dispatcher.GetInstance().GetFirewallLevel() != (object)ProtectionLevel.AllowAll());
 
             if (oldDbWhileRoaming || oldUdaDatabase)
             {
@@ -216,7 +216,7 @@ namespace JalviBex.Mobile.AntiVirus
 
         public virtual void ReportError(ScanState type)
         {
-            Dispatcher.A().A(ExitCode.N, new string[] { ((int)type).ToString(CultureInfo.InvariantCulture) });
+            Dispatcher.GetInstance().Add(ExitCode.N, new string[] { ((int)type).ToString(CultureInfo.InvariantCulture) });
         }
 
         public bool IsOpen(ProtectionFeature type)
@@ -315,8 +315,8 @@ namespace JalviBex.Mobile.AntiVirus
         {
             try
             {
-                if (Dispatcher.A() != null)
-                    Dispatcher.A().d();
+                if (Dispatcher.GetInstance() != null)
+                    Dispatcher.GetInstance().Clear();
             }
             catch (Exception)
             {

@@ -97,7 +97,7 @@ namespace JalviBex.Mobile.AntiVirus
         public int GetSecurityFlags()
         {
             // ShowWelcome tests the value-16 bit of this result.
-            return JalviBex.Mobile.AntiVirus.SubscriptionPluginHost.Flags();
+            return JalviBex.Mobile.AntiVirus.SubscriptionPluginHost.Flags;
         }
 
         public string GetAppName()
@@ -135,8 +135,8 @@ namespace JalviBex.Mobile.AntiVirus
                 global::App.Device.Dispatcher.Initialize();
                 // The factory receives this instance; the resulting alert host is what GetSession
                 // returns and what every dialog opener in this class uses.
-                alertHost = (IAlertDialogHost)aFactory.CreateFactoryObject( ResultCode.Primary, this );
-                SubscriptionPluginHost.GetInstance().SetStringValue( global::App.Platform.PluginProperty.Slot14, global::App.Platform.LicenseState.TextGroupE.Dirty() );
+                alertHost = (IAlertDialogHost)aFactory.CreateFactoryObject( ResultCode.Forms, this );
+                SubscriptionPluginHost.GetInstance().SetStringValue( global::App.Platform.PluginProperty.Slot14, global::App.Platform.LicenseState.TextGroupE.Title() );
                 SubscriptionPluginHost.GetInstance().SetStringValue( global::App.Platform.PluginProperty.Slot15, global::App.Platform.LicenseState.TextGroupE.Subtitle() );
                 // True only when the integrity checker is Visible and the device is not paired.
                 // For example, Visible true with IsPaired false stores true in Slot16, and any
@@ -238,7 +238,7 @@ namespace JalviBex.Mobile.AntiVirus
         public void ShowWelcome()
         {
             // Only product mode value 6 leads to any welcome step; every other mode does nothing.
-            bool lPIMode = global::App.Platform.AppSettings.GetInstance().ProductMode() == 6;
+            bool lPIMode = global::App.Platform.AppSettings.GetInstance().Timeout == 6;
 
             // Nothing happens when the nested flag accessor reports true.
             if( lPIMode && !global::App.Platform.LicenseState.BoolSettingAccessor.NestedFlagAccessor.Flag() )
@@ -252,7 +252,7 @@ namespace JalviBex.Mobile.AntiVirus
 
                     this.GetSession().OpenForm(
                         ProtectionFeature.WelcomeDialog,
-                        new object[] { msgformatter.GetString( "N.WelcomeToAntiVirus" ), global::App.Platform.AboutView.DialogButtons.Ok, null, null },
+                        new object[] { msgformatter.GetString( "N.WelcomeToAntiVirus" ), global::ActionHandlers.AboutView.DialogButtons.Ok, null, null },
                         new EventHandler( this.OnWelcomeClosed ) );
                     return;
                 }
@@ -260,7 +260,7 @@ namespace JalviBex.Mobile.AntiVirus
                 // Turns the value-16 bit into the text True or False. For flags 19, the test 19 &
                 // 16 equals 16, so the argument is True; for flags 15 it is False.
                 string[] lArguments = new string[] { ( ( this.GetSecurityFlags() & 16 ) == 16 ).ToString() };
-                global::App.Device.Dispatcher.GetInstance().Report( global::Model.ExitCode.WelcomeShown, lArguments );
+                global::App.Device.Dispatcher.GetInstance().Add( global::Model.ExitCode.WelcomeShown, lArguments );
             }
         }
 
@@ -369,7 +369,7 @@ namespace JalviBex.Mobile.AntiVirus
             global::Platform2.IFileExclusions lExclusions = global::App.Device.Dispatcher.GetInstance();
             // The dispatcher is used through its IFileExclusions interface; the ActionCenterOpened
             // entry is cleared before the action center opens.
-            lExclusions.Clear( new global::Model.ExitCode[] { global::Model.ExitCode.ActionCenterOpened } );
+            lExclusions.Remove( new global::Model.ExitCode[] { global::Model.ExitCode.ActionCenterOpened } );
             alertHost.Open( ProtectionFeature.ActionCenter, null );
         }
 
@@ -427,7 +427,7 @@ namespace JalviBex.Mobile.AntiVirus
         {
             // IsScanQueued is asked with false, and its answer counts only outside initialization
             // and shutdown.
-            return ( !isInitializing && !isShuttingDown && global::App.Device.Dispatcher.GetInstance().IsScanQueued( false ) );
+            return ( !isInitializing && !isShuttingDown && global::App.Device.Dispatcher.GetInstance().IsScanRunning() );
         }
 
         public bool StartProtection( bool aQuickScanRequested )
@@ -500,7 +500,7 @@ namespace JalviBex.Mobile.AntiVirus
                 // blocks, whatever the user answers.
                 using ( global::App.Platform.PluginHost lReferenceObj = new global::App.Platform.PluginHost() )
                 {
-                    using ( JalviBex.Mobile.AntiVirus.GraphicsLibrary lGraphics = new GraphicsLibrary( global::App.Platform.AppPaths.GraphicsDllName() ) )
+                    using ( global::App.Platform.IconCache lGraphics = new global::App.Platform.IconCache( global::App.Platform.AppPaths.GraphicsDllName() ) )
                     {
                         global::App.Platform.ColorScheme lColorScheme = new global::App.Platform.ColorScheme();
                         global::App.Platform.MessageLayout lMessageLayout = new global::App.Platform.MessageLayout();
@@ -751,7 +751,7 @@ namespace JalviBex.Mobile.AntiVirus
         private static void OnDeviceConnected( object sender , System.EventArgs e )
         {
             // The result of IsRegistered is discarded.
-            global::App.Platform.RegistrationCheck.IsRegistered();
+            global::App.Platform.StatusProbe.IsAvailable();
         }
 
         private void OnDeviceDisconnected( object sender , System.EventArgs e )

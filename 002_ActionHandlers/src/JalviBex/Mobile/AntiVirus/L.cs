@@ -59,15 +59,15 @@ namespace JalviBex.Mobile.AntiVirus
         {
             ProtectionEventArgs eventArgs = (ProtectionEventArgs)evtArgs;
 
-            IFileExclusions exclusions = App.Device.E.A();
-            exclusions.a(new ExitCode[] { eventArgs.EvtType });
+            IFileExclusions exclusions = App.Device.Dispatcher.GetInstance();
+            exclusions.Remove(new ExitCode[] { eventArgs.EvtType });
 
             switch (eventArgs.EvtType)
             {
                 case ExitCode.A:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
+                        App.Device.Dispatcher.GetInstance().Clear();
                         s_keyViewerMonitor.GetSession().DismissDialog();
                         s_keyViewerMonitor.StartProtection((s_keyViewerMonitor.GetSecurityFlags() & 16) == 16);
                     }
@@ -76,7 +76,7 @@ namespace JalviBex.Mobile.AntiVirus
                 case ExitCode.a:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
+                        App.Device.Dispatcher.GetInstance().Clear();
                         s_keyViewerMonitor.GetSession().DismissDialog();
                         s_keyViewerMonitor.DisableSecurity();
                     }
@@ -87,7 +87,7 @@ namespace JalviBex.Mobile.AntiVirus
                 case ExitCode.l:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
+                        App.Device.Dispatcher.GetInstance().Clear();
                         s_keyViewerMonitor.GetSession().DismissDialog();
                         s_keyViewerMonitor.StartScan();
                     }
@@ -100,7 +100,7 @@ namespace JalviBex.Mobile.AntiVirus
                 case ExitCode.K:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
+                        App.Device.Dispatcher.GetInstance().Clear();
                         s_keyViewerMonitor.GetSession().DismissDialog();
                         s_keyViewerMonitor.IsMonitoring();
                     }
@@ -109,40 +109,40 @@ namespace JalviBex.Mobile.AntiVirus
                 case ExitCode.b:
                     if (eventArgs.FromOperation == UPDATE_INSTALL_INFO)
                     {
-                        App.Device.E.A().d();
+                        App.Device.Dispatcher.GetInstance().Clear();
                         s_keyViewerMonitor.GetSession().DismissDialog();
                         s_keyViewerMonitor.NotifyScanComplete();
                     }
                     break;
 
                 case ExitCode.h:
-                    if (eventArgs.FromOperation == UPDATE_CANCEL_INSTALL && AppSettings.bab().o())
+                    if (eventArgs.FromOperation == UPDATE_CANCEL_INSTALL && AppSettings.GetInstance().Exported)
                     {
-                        App.Device.E.A().d();
+                        App.Device.Dispatcher.GetInstance().Clear();
                         s_keyViewerMonitor.GetSession().DismissDialog();
                         s_keyViewerMonitor.StartBackgroundScan();
                     }
                     break;
 
                 case ExitCode.I:
-                    if (eventArgs.FromOperation == 6 && AppSettings.bab().o())
+                    if (eventArgs.FromOperation == 6 && AppSettings.GetInstance().Exported)
                     {
-                        App.Device.E.A().d();
+                        App.Device.Dispatcher.GetInstance().Clear();
                         s_keyViewerMonitor.GetSession().DismissDialog();
                         s_keyViewerMonitor.StartBackgroundScan();
                     }
                     else if (eventArgs.FromOperation == 7)
                     {
-                        App.Device.E.A().d();
-                        if (LicenseState.IntegrityChecker.A())
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        if (LicenseState.IntegrityChecker.Enabled())
                         {
-                            App.Device.E.A().A(ExitCode.p, null);
+                            App.Device.Dispatcher.GetInstance().Add(ExitCode.p, null);
                         }
                     }
                     break;
 
                 case ExitCode.Q:
-                    App.Device.E.A().d();
+                    App.Device.Dispatcher.GetInstance().Clear();
                     if (eventArgs.FromOperation == 1)
                     {
                         s_keyViewerMonitor.GetSession().DismissDialog();
@@ -153,7 +153,7 @@ namespace JalviBex.Mobile.AntiVirus
                 case ExitCode.R:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
+                        App.Device.Dispatcher.GetInstance().Clear();
                         s_keyViewerMonitor.GetSession().DismissDialog();
                         s_keyViewerMonitor.StartBackgroundScan();
                     }

@@ -54,9 +54,9 @@ namespace JalviBex.Mobile.AntiVirus
                         LanguageCulture language = LanguageCulture.GetCurrent();
                         language.PersistLanguage();
                         Localizer.Culture = null;
-                        if (ProtectionService.NeedsCleanup())
+                        if (ProtectionService.IsSetupDone())
                         {
-                            ProtectionService.Cleanup();
+                            ProtectionService.LaunchLauncher();
                         }
                         if (MemoryCheck.HasEnoughMemory())
                         {
@@ -128,7 +128,7 @@ namespace JalviBex.Mobile.AntiVirus
         private static bool StartSession(string[] args)
         {
             FileMarker.WriteStateFile();
-            if (!ProtectionService.Initialize() || !ProtectionService.StartDriver())
+            if (!ProtectionService.TryInitialize() || !ProtectionService.CheckPrerequisites())
             {
                 return false;
             }
@@ -145,13 +145,13 @@ namespace JalviBex.Mobile.AntiVirus
             EngineHolder.SetEngine(Launcher.session);
             CommandLine commandLine = new CommandLine(args);
             bool flag = commandLine.GetValue("/showminimized") == "1";
-            bool flag2 = AppSettings.Instance().LaunchMode() == 6;
-            if (!flag && (!flag2 || !LicenseState.Startup.Silent.IsRequested()))
+            bool flag2 = AppSettings.GetInstance().Timeout == 6;
+            if (!flag && (!flag2 || !LicenseState.BoolSettingAccessor.NestedFlagAccessor.Flag()))
             {
                 Launcher.session.TryResume();
             }
             Launcher.session.ShowWelcome();
-            DeviceSettings.Instance().Register(new ExitCode[] { ExitCode.Code23 });
+            Dispatcher.GetInstance().Enable(new ExitCode[] { ExitCode.Code23 });
             MessagePump.AddFilter(new WindowMessageHook());
             return true;
         }

@@ -18,7 +18,7 @@ namespace JalviBex.Mobile.AntiVirus
         public static bool SaveLicenseFile(byte[] patternsRulesPull, bool useTempDatabaseFolder)
         {
             bool isUpdateComplete = false;
-            DeviceContext.Current().LockTemporaryFiles();
+            Dispatcher.GetInstance().LockTemporaryFiles();
 
             try
             {
@@ -32,7 +32,7 @@ namespace JalviBex.Mobile.AntiVirus
             }
             finally
             {
-                DeviceContext.Current().UnlockTemporaryFiles();
+                Dispatcher.GetInstance().UnlockTemporaryFiles();
             }
 
             return isUpdateComplete;
@@ -41,7 +41,7 @@ namespace JalviBex.Mobile.AntiVirus
         public bool RecoverPendingFiles(out bool isSosdemActivationAndUpdate)
         {
             bool r = false;
-            DeviceContext.Current().LockTemporaryFiles();
+            Dispatcher.GetInstance().LockTemporaryFiles();
 
             try
             {
@@ -49,7 +49,7 @@ namespace JalviBex.Mobile.AntiVirus
             }
             finally
             {
-                DeviceContext.Current().UnlockTemporaryFiles();
+                Dispatcher.GetInstance().UnlockTemporaryFiles();
             }
 
             return r;
@@ -87,20 +87,20 @@ namespace JalviBex.Mobile.AntiVirus
             }
 
 
-            if (DeviceContext.Current() != null && DeviceContext.Current().IsUpdatePossible() && isSosdemActivationAndUpdate)
+            if (Dispatcher.GetInstance() != null && Dispatcher.GetInstance().IsUpdatePossible() && isSosdemActivationAndUpdate)
             {
                 string fileName = Path.GetFileNameWithoutExtension(AppPaths.DatabaseFileName());
                 string extension = Path.GetExtension(AppPaths.DatabaseFileName());
                 string filePattern = AppPaths.IncomingUpdateFolder() + @"\" + fileName + "*" + extension;
                 AppSettings settings = AppSettings.GetInstance();
-                bool useHttp = settings.IsHttpImportEnabled();
-                string gatewayAddress = useHttp ? settings.HttpImportAddress() : settings.SubscriptionNumber();
-                string pin = useHttp ? settings.SubscriptionNumber() : "";
+                bool useHttp = settings.Expanded;
+                string gatewayAddress = useHttp ? settings.Author : settings.Category;
+                string pin = useHttp ? settings.Category : "";
 
-                if (DeviceContext.Current().ImportFiles(filePattern, false, gatewayAddress, pin))
+                if (Dispatcher.GetInstance().ImportFiles(filePattern, false, gatewayAddress, pin))
                 {
                     isParsingSuccessful = true;
-                    settings.SetLastUpdateAttemptTime(DateTime.Now);
+                    settings.Expiry = DateTime.Now;
                 }
 
                 DeleteExtraUpdatePackFiles();

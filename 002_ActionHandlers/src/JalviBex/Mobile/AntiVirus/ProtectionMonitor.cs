@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.ComponentModel;
 using App.Platform;
 using Model;
-using DriverMessage = Model.A.DriverMessage;
+using DriverMessage = Model.DriverInterface.DriverMessage;
 
 namespace JalviBex.Mobile.AntiVirus
 {
@@ -371,21 +371,21 @@ namespace JalviBex.Mobile.AntiVirus
 
         private void SendControlEvent()
         {
-            App.Crypto.B.c notData;
-            notData = new App.Crypto.B.c();
-            notData.qp = 1;
-            notData.A = (uint)Marshal.SizeOf(notData);
-            notData.a = 2;
-            notData.B = 0;
-            notData.b = (uint)Marshal.SizeOf(typeof(DriverMessage));
+            App.Crypto.NativeTypes.MessageQueueOptions notData;
+            notData = new App.Crypto.NativeTypes.MessageQueueOptions();
+            notData.ReadAccess = 1;
+            notData.Size = (uint)Marshal.SizeOf(notData);
+            notData.Flags = 2;
+            notData.MaxMessages = 0;
+            notData.MaxMessageSize = (uint)Marshal.SizeOf(typeof(DriverMessage));
 
             m_event = new DriverChannel(CONTROL_EVENT_NAME, ref notData);
 
-            App.Crypto.B.D ntfControl;
-            ntfControl = new App.Crypto.B.D();
-            ntfControl.A = (uint)Marshal.SizeOf(ntfControl);
+            App.Crypto.NativeTypes.MessageQueueInfo ntfControl;
+            ntfControl = new App.Crypto.NativeTypes.MessageQueueInfo();
+            ntfControl.Size = (uint)Marshal.SizeOf(ntfControl);
 
-            if (!m_event.a(ref ntfControl))
+            if (!m_event.GetInfo(ref ntfControl))
             {
                 throw new Win32Exception();
             }
@@ -406,7 +406,7 @@ namespace JalviBex.Mobile.AntiVirus
 
             DriverMessage ntf = new DriverMessage(0, 0, 0);
 
-            while (!m_eventsPsend && m_event.b())
+            while (!m_eventsPsend && m_event.WaitForMessage())
             {
                 if (ReadNotification(ref ntf))
                 {
@@ -421,11 +421,11 @@ namespace JalviBex.Mobile.AntiVirus
         {
             DriverMessage ntf = new DriverMessage(0, 0, 0);
 
-            while (!m_event.B())
+            while (!m_event.IsEmpty())
             {
                 if (ReadNotification(ref ntf))
                 {
-                    switch ((EventCode)ntf.A())
+                    switch ((EventCode)ntf.Code())
                     {
                         case EventCode.ScanFinished:
                         case EventCode.StatusChanged:
@@ -454,9 +454,9 @@ namespace JalviBex.Mobile.AntiVirus
 
             uint ret = 0;
 
-            if (m_event.a(msg, m_eventMsgSize, ref buffer, 0, ref ret))
+            if (m_event.Read(msg, m_eventMsgSize, ref buffer, 0, ref ret))
             {
-                ntf.A(msg);
+                ntf.Parse(msg);
                 bResult = true;
             }
 
@@ -469,21 +469,21 @@ namespace JalviBex.Mobile.AntiVirus
             EventHandler evtHandler = null;
             EventArgs evtArgs = null;
 
-            switch ((EventCode)ntf.A())
+            switch ((EventCode)ntf.Code())
             {
                 case EventCode.ThreatFound:
                     evtHandler = m_threatFound;
-                    evtArgs = new ItemUpdateEventArgs(ntf.a(), ntf.B());
+                    evtArgs = new ItemUpdateEventArgs(ntf.Value1(), ntf.Value2());
                     break;
 
                 case EventCode.FileScanned:
                     evtHandler = m_fileScanned;
-                    evtArgs = new ItemUpdateEventArgs(ntf.a(), ntf.B());
+                    evtArgs = new ItemUpdateEventArgs(ntf.Value1(), ntf.Value2());
                     break;
 
                 case EventCode.UrlBlocked:
                     evtHandler = m_urlBlocked;
-                    evtArgs = new ItemUpdateEventArgs(ntf.a(), ntf.B());
+                    evtArgs = new ItemUpdateEventArgs(ntf.Value1(), ntf.Value2());
                     break;
 
                 case EventCode.ScanStarted:
@@ -498,7 +498,7 @@ namespace JalviBex.Mobile.AntiVirus
 
                 case EventCode.ItemQuarantined:
                     evtHandler = m_itemQuarantined;
-                    evtArgs = new ItemIdEventArgs(ntf.a());
+                    evtArgs = new ItemIdEventArgs(ntf.Value1());
                     break;
 
                 case EventCode.UpdateStarted:
@@ -508,7 +508,7 @@ namespace JalviBex.Mobile.AntiVirus
 
                 case EventCode.StatusChanged:
                     evtHandler = m_statusChanged;
-                    evtArgs = new ProtectionEventArgs((ExitCode)ntf.a(), (int)ntf.B());
+                    evtArgs = new ProtectionEventArgs((ExitCode)ntf.Value1(), (int)ntf.Value2());
                     break;
 
                 case EventCode.UpdateFinished:
@@ -574,7 +574,7 @@ namespace JalviBex.Mobile.AntiVirus
 
             if (evtHandler != null && evtArgs != null)
             {
-                m_eventInvoker.bcg(evtHandler, s_instance, evtArgs);
+                m_eventInvoker.Raise(evtHandler, s_instance, evtArgs);
             }
         }
 

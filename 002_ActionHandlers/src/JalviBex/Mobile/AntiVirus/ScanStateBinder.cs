@@ -46,12 +46,12 @@ namespace JalviBex.Mobile.AntiVirus
 
         private static void OnItemQuarantined(object sender, EventArgs e)
         {
-            AppSettings.GetInstance().NotifyItemQuarantined();
+            AppSettings.GetInstance().RaiseChanged();
         }
 
         private static void OnUpdateStarted(object sender, EventArgs e)
         {
-            AppSettings.GetInstance().NotifyUpdateStarted();
+            AppSettings.GetInstance().RaiseRefreshed();
         }
     }
 }

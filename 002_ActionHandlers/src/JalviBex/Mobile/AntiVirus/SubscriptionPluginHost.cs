@@ -124,7 +124,7 @@ namespace JalviBex.Mobile.AntiVirus
 
         public void HandleResetConfiguration(object sender, EventArgs e)
         {
-            if (LicenseState.Activation.Preconfigured.IsSet() == true)
+            if (LicenseState.BoolSettingAccessor.Flag() == true)
             {
                 GetMethod("ResetSosdemConfiguration").Invoke(m_InstanceObject, null);
             }
@@ -134,9 +134,9 @@ namespace JalviBex.Mobile.AntiVirus
 
         public void Start()
         {
-            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.UseDefaultServer, AppSettings.GetInstance().UseDefaultServer());
-            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.ServerAddress, AppSettings.GetInstance().ServerAddress());
-            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.IsDevice, DeviceContext.Current().IsDevice());
+            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.UseDefaultServer, AppSettings.GetInstance().Archived);
+            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.ServerAddress, AppSettings.GetInstance().Endpoint);
+            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.IsDevice, DeviceEnvironment.IsDevice());
             
             // Engage:
             GetMethod("StartPrepareActivation").Invoke(m_InstanceObject, null);
@@ -144,23 +144,23 @@ namespace JalviBex.Mobile.AntiVirus
         
         public void ChangeSubscriptionNumber(string activationCode)
         {
-            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.IsDevice, DeviceContext.Current().IsDevice());
+            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.IsDevice, DeviceEnvironment.IsDevice());
             object[] methodParamsActivationCode = new object[1] { activationCode };
             GetMethod("StartChangeSubscriptionNumber").Invoke(m_InstanceObject, methodParamsActivationCode);
         }
         
         public void Record(string subscriptionNumber, ScanKind type, DateTime orderDate)
         {
-            if (LicenseState.Activation.Preconfigured.IsSet() == true) 
+            if (LicenseState.BoolSettingAccessor.Flag() == true) 
             {
-                SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.AgentGuid, AppSettings.GetInstance().AgentGuid());
+                SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.AgentGuid, AppSettings.GetInstance().Tag);
             }
             
-            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.SubscriptionNumber, AppSettings.GetInstance().SubscriptionNumber().ToString());
-            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.UseDefaultServer, AppSettings.GetInstance().UseDefaultServer());
-            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.ServerAddress, AppSettings.GetInstance().ServerAddress());
-            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.SerialNumber, LicenseState.Phone.SerialNumber());
-            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.IsDevice, DeviceContext.Current().IsDevice());
+            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.SubscriptionNumber, AppSettings.GetInstance().Category.ToString());
+            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.UseDefaultServer, AppSettings.GetInstance().Archived);
+            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.ServerAddress, AppSettings.GetInstance().Endpoint);
+            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.SerialNumber, LicenseState.BoolSettingAccessor.StringSettingAccessor.Text());
+            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.IsDevice, DeviceEnvironment.IsDevice());
             Version appVer = Assembly.GetExecutingAssembly().GetName().Version;
             object[] methodParamsCvmAskRnw = new object[4] { subscriptionNumber, (int)type, orderDate, appVer.Major.ToString(CultureInfo.InvariantCulture) + "." + appVer.Minor.ToString(CultureInfo.InvariantCulture) + "." + appVer.Build.ToString(CultureInfo.InvariantCulture) };
             GetMethod("StartPurchase").Invoke(m_InstanceObject, methodParamsCvmAskRnw);
@@ -168,14 +168,14 @@ namespace JalviBex.Mobile.AntiVirus
 
         public void CancelSubscription(string subscriptionNumber)
         {
-            if (LicenseState.Activation.Preconfigured.IsSet() == true) 
+            if (LicenseState.BoolSettingAccessor.Flag() == true) 
             {
-                SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.AgentGuid, AppSettings.GetInstance().AgentGuid());
+                SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.AgentGuid, AppSettings.GetInstance().Tag);
             }
 
-            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.SubscriptionNumber, AppSettings.GetInstance().SubscriptionNumber().ToString());
-            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.SerialNumber, LicenseState.Phone.SerialNumber());
-            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.IsDevice, DeviceContext.Current().IsDevice());
+            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.SubscriptionNumber, AppSettings.GetInstance().Category.ToString());
+            SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.SerialNumber, LicenseState.BoolSettingAccessor.StringSettingAccessor.Text());
+            SubscriptionPluginHost.GetInstance().SetBooleanValue(PluginProperty.IsDevice, DeviceEnvironment.IsDevice());
             Version appVer = Assembly.GetExecutingAssembly().GetName().Version;
             object[] methodParamsCvmAskRnw = new object[2] { subscriptionNumber, appVer.Major.ToString(CultureInfo.InvariantCulture) + "." + appVer.Minor.ToString(CultureInfo.InvariantCulture) + "." + appVer.Build.ToString(CultureInfo.InvariantCulture) };
             GetMethod("StartCancelSubscription").Invoke(m_InstanceObject, methodParamsCvmAskRnw);
@@ -385,7 +385,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 if (m_currentConfigurationHandler != null)
                 {
-                    AppSettings.GetInstance().RemoveConfigurationChangedHandler(m_currentConfigurationHandler);
+                    AppSettings.GetInstance().RemoveRefreshed(m_currentConfigurationHandler);
                     m_currentConfigurationHandler = null;
                 }
 
@@ -398,7 +398,7 @@ namespace JalviBex.Mobile.AntiVirus
         SubscriptionPluginHost()
         {
             m_currentConfigurationHandler = HandleResetConfiguration;
-            AppSettings.GetInstance().AddConfigurationChangedHandler(m_currentConfigurationHandler);
+            AppSettings.GetInstance().AddRefreshed(m_currentConfigurationHandler);
         }
 
         private int GetFlags()

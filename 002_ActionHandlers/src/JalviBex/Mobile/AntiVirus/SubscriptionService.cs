@@ -37,18 +37,18 @@ namespace JalviBex.Mobile.AntiVirus
 
         private bool Execute(SubscriptionOperation type)
         {
-            if (!Dispatcher.A().e())
+            if (!Dispatcher.GetInstance().IsOnline())
                 return false;
 
             Cursor oldC = Cursor.Current;
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
-                if (!Dispatcher.A().F())
+                if (!Dispatcher.GetInstance().Detect())
                     return false;
 
                 // Do not allow this operation unless subsciption URL is present
-                if (AppSettings.bab().C() == (Uri)null)
+                if (AppSettings.GetInstance().Website == (Uri)null)
                 {
                     _session.GetSession().ShowMessage(Localizer.GetText("M.UpdateRequiredBeforeSubscription.Msg"), _session.GetSession().Storage.GetString("FormTitle"), MessageBoxButtons.OK,
                         MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
@@ -63,19 +63,19 @@ namespace JalviBex.Mobile.AntiVirus
                     
                 SubscriptionPluginHost.GetInstance().ScanStateChanged += new EventHandler(OnOperationCompleted);
                 _session.TryResume();
-                AppSettings s = AppSettings.bab();
+                AppSettings s = AppSettings.GetInstance();
                 if (type == SubscriptionOperation.Subscribe)
                 {
-                    SubscriptionPluginHost.GetInstance().ChangeSubscriptionNumber(s.E());
+                    SubscriptionPluginHost.GetInstance().ChangeSubscriptionNumber(s.Category);
                 }
                 else if (type == SubscriptionOperation.Activate)
                 {
-                    SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.e, s.fo());
-                    SubscriptionPluginHost.GetInstance().Record(s.E(), Dispatcher.A().A(), s.A().Value);
+                    SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.e, s.Owner);
+                    SubscriptionPluginHost.GetInstance().Record(s.Category, Dispatcher.GetInstance().GetProtectionState(), s.LastSync.Value);
                 }
                 else
                 {
-                    SubscriptionPluginHost.GetInstance().CancelSubscription(s.E());
+                    SubscriptionPluginHost.GetInstance().CancelSubscription(s.Category);
                 }
                 _session.SetEnabled(true);
 
@@ -113,13 +113,13 @@ namespace JalviBex.Mobile.AntiVirus
                 string deviceId = SubscriptionPluginHost.GetInstance().GetStringValue(PluginProperty.e);
                 if (!string.IsNullOrEmpty(deviceId))
                 {
-                    AppSettings.bab().fo(deviceId);
+                    AppSettings.GetInstance().Owner = deviceId;
                 }
 
                 string xmlText = SubscriptionPluginHost.GetInstance().ReadSubscriptionNumber();
                 if (xmlText != null)
                 {
-                    AppSettings.bab().e(xmlText);
+                    AppSettings.GetInstance().Keyword = xmlText;
                     if (_session.StartMonitoring(false, true))
                     {
                         isRestartNeeded = false;
@@ -128,7 +128,7 @@ namespace JalviBex.Mobile.AntiVirus
                 }
                 else
                 {
-                    AppSettings.bab().e("");
+                    AppSettings.GetInstance().Keyword = "";
                 }
 
             }
@@ -152,7 +152,7 @@ namespace JalviBex.Mobile.AntiVirus
         {
             _session.SetEnabled(false);
             SubscriptionPluginHost.ReleaseInstance();
-            Dispatcher.A().f();
+            Dispatcher.GetInstance().Refresh();
         }
 
         #region Enums

@@ -96,7 +96,7 @@ namespace JalviBex.Mobile.AntiVirus
         public int GetItemCount()
         {
             uint id = 0;
-            if (ItemRepository.GetInstance().TryGetItemCount(out id))
+            if (Dispatcher.GetInstance().GetScanner().GetLimit(out id))
             {
                 return (int)id;
             }
@@ -106,7 +106,7 @@ namespace JalviBex.Mobile.AntiVirus
         public int GetUnresolvedCount()
         {
             uint id = 0;
-            if (ItemRepository.GetInstance().TryGetUnresolvedCount(out id))
+            if (Dispatcher.GetInstance().GetScanner().GetPosition(out id))
             {
                 return (int)id;
             }
@@ -143,7 +143,7 @@ namespace JalviBex.Mobile.AntiVirus
 
         public bool CanRemove(uint id)
         {
-            return ItemRepository.GetInstance().Apply(id, Channel.Remove);
+            return Dispatcher.GetInstance().GetScanner().SetFlags(id, Channel.Remove);
         }
 
         public void Remove2(uint id)
@@ -166,7 +166,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 return false;
             }
-            if (flag = ItemRepository.GetInstance().Apply(id, Channel.Clean))
+            if (flag = Dispatcher.GetInstance().GetScanner().SetFlags(id, Channel.Clean))
             {
                 this.OnRefreshed(id, EventArgs.Empty);
             }
@@ -182,7 +182,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 return false;
             }
-            if (flag = ItemRepository.GetInstance().Apply(id, Channel.Quarantine))
+            if (flag = Dispatcher.GetInstance().GetScanner().SetFlags(id, Channel.Quarantine))
             {
                 this.OnRefreshed(id, EventArgs.Empty);
             }
@@ -223,14 +223,14 @@ namespace JalviBex.Mobile.AntiVirus
                     return false;
                 }
                 bool packageInAutomaticUpdateList = false;
-                if (!ItemRepository.GetInstance().TryGetItemInfo(id, row.GetOffset(), out name, out packageInAutomaticUpdateList, out infoFlag))
+                if (!Dispatcher.GetInstance().GetScanner().GetPathInfo(id, row.GetOffset(), out name, out packageInAutomaticUpdateList, out infoFlag))
                 {
                     return false;
                 }
                 mode = !packageInAutomaticUpdateList ? UpdateMode.Manual : UpdateMode.Automatic;
                 uint detail;
                 bool detailValue;
-                if (!ItemRepository.GetInstance().TryGetItemDetails(id, row.GetOffset(), out detail, out detailValue))
+                if (!Dispatcher.GetInstance().GetScanner().GetSize(id, row.GetOffset(), out detail, out detailValue))
                 {
                     return false;
                 }
@@ -238,7 +238,7 @@ namespace JalviBex.Mobile.AntiVirus
                 if (includePaths)
                 {
                     string str;
-                    if (!ItemRepository.GetInstance().TryGetItemPaths(id, row.GetOffset(), detail, out str))
+                    if (!Dispatcher.GetInstance().GetScanner().GetLinkTarget(id, row.GetOffset(), detail, out str))
                     {
                         return false;
                     }
@@ -271,7 +271,7 @@ namespace JalviBex.Mobile.AntiVirus
                 string str;
                 bool flag2;
                 bool flag3;
-                if ((entry != null) && ItemRepository.GetInstance().TryGetItemInfo(entry.GetSize(), entry.GetOffset(), out str, out flag2, out flag3))
+                if ((entry != null) && Dispatcher.GetInstance().GetScanner().GetPathInfo(entry.GetSize(), entry.GetOffset(), out str, out flag2, out flag3))
                 {
                     if (flag2)
                     {
@@ -298,7 +298,7 @@ namespace JalviBex.Mobile.AntiVirus
                 for (int i = 0; i < num; i++)
                 {
                     FileEntry row = this.GetItems()[i];
-                    if (ItemRepository.GetInstance().Refresh(row.GetSize(), row.GetOffset()))
+                    if (Dispatcher.GetInstance().GetScanner().SetTimes(row.GetSize(), row.GetOffset()))
                     {
                         flag = true;
                     }
@@ -315,7 +315,7 @@ namespace JalviBex.Mobile.AntiVirus
             bool flag = false;
             int index = hint;
             FileEntry row = this.FindItem(id, ref index);
-            if ((row != null) && ItemRepository.GetInstance().Refresh(row.GetSize(), row.GetOffset()))
+            if ((row != null) && Dispatcher.GetInstance().GetScanner().SetTimes(row.GetSize(), row.GetOffset()))
             {
                 flag = true;
             }
@@ -400,7 +400,7 @@ namespace JalviBex.Mobile.AntiVirus
         private bool FillItems()
         {
             this.items.Clear();
-            return ItemRepository.GetInstance().Load(this.items);
+            return Dispatcher.GetInstance().GetScanner().ListEntries(this.items);
         }
 
         private FileEntry FindItem(uint id, ref int hint)

@@ -52,8 +52,8 @@ namespace JalviBex.Mobile.AntiVirus
 			{
 				if (this.version > Assembly.GetExecutingAssembly().GetName().Version)
 				{
-					global::App.Device.E.A().A(ExitCode.d, null);
-					global::App.Platform.AppSettings.bab().b(true);
+					global::App.Device.Dispatcher.GetInstance().Add(ExitCode.d, null);
+					global::App.Platform.AppSettings.GetInstance().Locked = true;
 				}
 			}
 		}

@@ -48,36 +48,36 @@ namespace JalviBex.Mobile.AntiVirus
          
         public override void Apply(IScanSession session)
         {
-            ScanKind configuration = DeviceContext.Current().CurrentConfiguration();
+            ScanKind configuration = Dispatcher.GetInstance().GetProtectionState();
             AppSettings s = AppSettings.GetInstance();
 
-            s.BeginUpdate();
+            s.Open();
 
             try
             {
-                s.SetLicenseExpiryTime(expires);
-                s.SetUpdateFilesKey(updateFilesKey);
-                s.SetUpdateServer(baseUri);
+                s.LastSync = expires;
+                s.Description = updateFilesKey;
+                s.Link = baseUri;
 
                 if (configuration == ScanKind.ChoosingUpdate || configuration == ScanKind.Update)
                 {
                     if (expires > DateTime.Now)
                     {
-                        s.SetUpdateState(1);
+                        s.MaxItems = 1;
                     }
                 }
             }
             finally
             {
-                s.EndUpdate();
+                s.Close();
             }
 
             bool registeringNeeded = (SubscriptionPluginHost.Flags & 16) == 16;
             bool updateAfterActivation = (SubscriptionPluginHost.Flags & 64) == 64;
 
-            if (configuration == ScanKind.Update && !LicenseState.UpdatesPreconfigured.IsSet())
+            if (configuration == ScanKind.Update && !LicenseState.GroupB.BoolGroupA.Selected())
             {
-                if (!registeringNeeded || s.IsSubscriptionCountLimited())
+                if (!registeringNeeded || s.Pinned)
                 {
                     if (updateAfterActivation)
                     {
@@ -87,7 +87,7 @@ namespace JalviBex.Mobile.AntiVirus
                 }
             }
 
-            DeviceContext.Current().Open(ExitCode.Main, null);
+            Dispatcher.GetInstance().Add(ExitCode.Main, null);
         }
 
         private ActivationRecord(DateTime expires, string updateFilesKey, Uri baseUri)

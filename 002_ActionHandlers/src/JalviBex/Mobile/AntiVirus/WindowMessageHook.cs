@@ -21,7 +21,7 @@ namespace JalviBex.Mobile.AntiVirus
                     CultureInfo.CurrentCulture.ClearCachedData();
                     return false;
                 case WmAppRefresh:
-                    DeviceSettings.Instance().Refresh();
+                    Dispatcher.GetInstance().Refresh();
                     return true;
             }
             return false;
