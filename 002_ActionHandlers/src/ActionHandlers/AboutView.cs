@@ -53,9 +53,9 @@ namespace ActionHandlers
 		#endregion Fields
 
 		#region JalviBex.Mobile.AntiVirus.IScanSource methods
-		public  JalviBex.Mobile.AntiVirus.ProtectionFeature Kind ()
+		public  JalviBex.Mobile.AntiVirus.ProtectionFeature Kind
 		{
-			return JalviBex.Mobile.AntiVirus.ProtectionFeature.About;
+			get { return JalviBex.Mobile.AntiVirus.ProtectionFeature.About; }
 		}
 		#endregion JalviBex.Mobile.AntiVirus.IScanSource methods
 
@@ -160,7 +160,7 @@ namespace ActionHandlers
 
 			// The Done menu is added only when IsPdaDevice is false. It routes through the
 			// presenter to CloseView.
-			if( ! PlatformInfo.IsPdaDevice())
+			if( ! PlatformInfo.IsPocketPC())
 			{
 				this.doneMenu = new MenuItem();
 				this.doneMenu.Text=Localizer.GetText("SP.Menu.Done");
@@ -255,13 +255,13 @@ namespace ActionHandlers
 		#region Set view attributes
 		private void InitializeLabels()
 		{
-			this.formHeader.Font=this.metricsProvider.get_TextFont();
+			this.formHeader.Font=this.metricsProvider.GetRegularFont;
 			this.formHeader.ForeColor=this.colorProvider.LightTextColor();
 			this.panelBackground.BackColor=this.colorProvider.PanelColor();
 			this.panelBackground.Opacity=(byte)colorProvider.Opacity();
 			this.aboutViewLabel.Opacity=(byte)colorProvider.Opacity();
 			this.aboutViewLabel.BackColor=this.colorProvider.PanelColor();
-			this.aboutViewLabel.Font=this.metricsProvider.get_TextFont();
+			this.aboutViewLabel.Font=this.metricsProvider.GetRegularFont;
 			this.aboutViewLabel.ForeColor=this.colorProvider.ShadowColor();
 		}
 		#endregion Set view attributes
@@ -273,22 +273,22 @@ namespace ActionHandlers
 		/// </summary>
 		private void panelResized()
 		{
-			this.formHeader.Height=this.metricsProvider.get_TitleHeight();
-			this.aboutViewLabel.ResizeToTextSize( this.Width - 2*this.metricsProvider.get_PanelXMargin() );
-			this.aboutViewLabel.Location=new System.Drawing.Point(this.metricsProvider.get_PanelXMargin(), this.metricsProvider.get_PanelXMargin());
+			this.formHeader.Height=this.metricsProvider.BarHeight;
+			this.aboutViewLabel.ResizeToTextSize( this.Width - 2*this.metricsProvider.HeaderPadding );
+			this.aboutViewLabel.Location=new System.Drawing.Point(this.metricsProvider.HeaderPadding, this.metricsProvider.HeaderPadding);
 			this.aboutViewLabel.WordWrap=true;
 
 			this.panel.Height=this.Height - panel.Top;
 			// With a 200-pixel panel, a 150-pixel label and a 4-pixel margin, 200 > 158, so the
 			// background matches the panel. A 300-pixel label makes the background 308 pixels
 			// high, which the panel then scrolls.
-			if (this.panel.Height > (this.aboutViewLabel.Height + 2*this.metricsProvider.get_PanelXMargin()) )
+			if (this.panel.Height > (this.aboutViewLabel.Height + 2*this.metricsProvider.HeaderPadding) )
 			{
 				this.panelBackground.Height = this.panel.Height;
 			}
 			else
 			{
-				this.panelBackground.Height = this.aboutViewLabel.Height + 2*this.metricsProvider.get_PanelXMargin();
+				this.panelBackground.Height = this.aboutViewLabel.Height + 2*this.metricsProvider.HeaderPadding;
 				// Content taller than the panel resets scrolling to the top after the background
 				// height changes.
 				this.panel.AutoScrollPosition = new System.Drawing.Point(0, 0);
@@ -297,7 +297,7 @@ namespace ActionHandlers
 			// the label is drawn over the same image.
 			this.panelBackground.ParentBackgroundImage = (System.Drawing.Image)this.fileClass.GetBitmap(ImageKind.Background, panel.Size);
 			this.aboutViewLabel.ParentBackgroundImage=panelBackground.ParentBackgroundImage;
-			this.aboutViewLabel.Location=new System.Drawing.Point(this.metricsProvider.get_PanelXMargin(), this.metricsProvider.get_PanelXMargin());
+			this.aboutViewLabel.Location=new System.Drawing.Point(this.metricsProvider.HeaderPadding, this.metricsProvider.HeaderPadding);
 		}
 
 
@@ -338,7 +338,7 @@ namespace ActionHandlers
 		private void labelResized()
 		{
 			// When the metrics give no position for the header text, the text is cleared instead.
-			System.Nullable<System.Drawing.Point> location=this.metricsProvider.get_TextPosition(this.formHeader.Text, this.formHeader.Font);
+			System.Nullable<System.Drawing.Point> location=this.metricsProvider.CalculateTextPosition(this.formHeader.Text, this.formHeader.Font);
 			if (location.HasValue)
 			{
 				this.formHeader.TextPosition=location.Value;
@@ -469,6 +469,15 @@ namespace ActionHandlers
 		{
 			Close();
 		}
+
+		/// <summary>
+		/// The answers a message dialog offers.
+		/// </summary>
+		public enum DialogButtons
+		{
+			Ok,
+			YesNo
+		}
 	}
 
 	#region ISettingsValues presenter
@@ -548,7 +557,7 @@ namespace ActionHandlers
 				this.view.SetSubscriptionNumber("-");
 			else
 			{
-				System.String imsi = AppSettings.GetInstance().Subtitle;
+				System.String imsi = AppSettings.GetInstance().Category;
 				// A 12-character value is split into three groups of four, so "111122223333"
 				// becomes "1111-2222-3333". Any other length is appended unchanged.
 				if( imsi.Length == 12 )
@@ -571,7 +580,7 @@ namespace ActionHandlers
 			// InitializeLabels2 leaves that line out.
 			if (revision.BuildTime()==DialogChoice.Alpha)
 			{
-				this.view.SetImsiNumber(PlatformInfo.GetSkinName());
+				this.view.SetImsiNumber(DeviceEnvironment.GetSimImsi());
 			}
 			else
 			{

@@ -31,9 +31,9 @@ namespace ActionHandlers
 		}
 
 		#region Interface methods
-		public JalviBex.Mobile.AntiVirus.ProtectionFeature Kind()
+		public JalviBex.Mobile.AntiVirus.ProtectionFeature Kind
 		{
-			return JalviBex.Mobile.AntiVirus.ProtectionFeature.AntiTheft;
+			get { return JalviBex.Mobile.AntiVirus.ProtectionFeature.AntiTheft; }
 		}
 
 		/// <summary>
@@ -153,7 +153,7 @@ namespace ActionHandlers
 			InitializeAttributes();
 
 			// The Done menu is only created when IsPdaDevice is false.
-			if( !PlatformInfo.IsPdaDevice())
+			if( !PlatformInfo.IsPocketPC())
 			{
 				this.doneMenu = new MenuItem();
 				this.doneMenu.Text = Localizer.GetText("F.Settings.VirusProtection.Done");
@@ -196,17 +196,17 @@ namespace ActionHandlers
 
 			this.CreateListItems();
 
-			this.listView.ItemHeight = this.metricsProvider.get_CommandFieldHeight();
+			this.listView.ItemHeight = this.metricsProvider.VerticalChromeHeight;
 
 			this.formHeader.Text = Localizer.GetText("F.Main.AntiTheft.Title");
 			this.formHeader.ForeColor = this.colorProvider.LightTextColor();
 
-			this.listView.Font = this.metricsProvider.get_TextFont();
-			this.listView.BoldFont = this.metricsProvider.get_BoldFont();
+			this.listView.Font = this.metricsProvider.GetRegularFont;
+			this.listView.BoldFont = this.metricsProvider.GetBoldFont;
 
 			// Orientation is set from the current screen shape and recomputed on each resize.
 			this.listView.ItemType = CalculateListItemLayout();
-			this.formHeader.Font = this.metricsProvider.get_TextFont();
+			this.formHeader.Font = this.metricsProvider.GetRegularFont;
 
 		}
 
@@ -217,7 +217,7 @@ namespace ActionHandlers
 		{
 			// The header text is positioned by the metrics provider, and cleared when no position
 			// is returned.
-			System.Nullable<System.Drawing.Point>  location=this.metricsProvider.get_TextPosition(this.formHeader.Text, this.formHeader.Font);
+			System.Nullable<System.Drawing.Point>  location=this.metricsProvider.CalculateTextPosition(this.formHeader.Text, this.formHeader.Font);
 			if (location.HasValue)
 			{
 				this.formHeader.TextPosition=location.Value;
@@ -285,9 +285,9 @@ namespace ActionHandlers
 			{
 				// The header height is set before its bitmap is requested at the client width and
 				// title height, so the image matches the resized header.
-				this.formHeader.Height = this.metricsProvider.get_TitleHeight();
+				this.formHeader.Height = this.metricsProvider.BarHeight;
 				this.formHeader.BackgroundImage = (System.Drawing.Image)this.imageClass.GetBitmap(ImageKind.Header,
-																			new System.Drawing.Size(this.ClientRectangle.Width,this.metricsProvider.get_TitleHeight()));
+																			new System.Drawing.Size(this.ClientRectangle.Width,this.metricsProvider.BarHeight));
 				this.listView.ParentBackgroundImage = (System.Drawing.Image)fileClass.GetBitmap(
 					ImageKind.Background,
 					this.panel.Size);

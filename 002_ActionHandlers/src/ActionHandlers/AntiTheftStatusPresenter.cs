@@ -9,7 +9,7 @@ using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
-  public class AntiTheftStatusPresenter : EngineHolder, ILifecycle
+  internal class AntiTheftStatusPresenter : EngineHolder, ILifecycle
   {
     private IStatusPanelHost m_view;
 
@@ -21,7 +21,7 @@ namespace ActionHandlers
 
     public void GetEngine()
     {
-      this.m_view.B();
+      this.m_view.CloseView();
     }
 
     public void Refresh()
@@ -71,7 +71,7 @@ namespace ActionHandlers
       ScanAction lockType = ScanAction.None;
       DateTime? nullable2 = new DateTime?();
       DateTime? nullable3 = new DateTime?();
-      if (!Dispatcher.GetInstance().IsOnline(out nullable1, out lockType, out nullable2, out nullable3))
+      if (!Dispatcher.GetInstance().GetLockInfo(out nullable1, out lockType, out nullable2, out nullable3))
         return;
       if (nullable1.HasValue)
         lastLockTimeStr = nullable1.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);

@@ -159,9 +159,9 @@ namespace ActionHandlers
         private IList<uint> itemIds = new List<uint>();
         private Size lastSize = new Size(0, 0);
 
-        public ProtectionFeature Kind()
+        public ProtectionFeature Kind
         {
-            return ProtectionFeature.E;
+            get { return ProtectionFeature.E; }
         }
 
         public void SetItemCount(int count)
@@ -305,8 +305,8 @@ namespace ActionHandlers
                     this.lastSize = this.Size;
                     try
                     {
-                        this.formHeader.Height = this.metrics.A();
-                        this.formHeader.BackgroundImage = this.images.GetBitmap(ImageKind.Header, new Size(this.ClientRectangle.Width, this.metrics.A()));
+                        this.formHeader.Height = this.metrics.BarHeight;
+                        this.formHeader.BackgroundImage = this.images.GetBitmap(ImageKind.Header, new Size(this.ClientRectangle.Width, this.metrics.BarHeight));
                         this.listView.ParentBackgroundImage = this.renderer.GetBitmap(ImageKind.Background, this.panel.Size);
                         this.LayoutEmptyState();
                         this.PositionHeaderText();
@@ -359,14 +359,14 @@ namespace ActionHandlers
             this.listView.Opacity = ((byte)this.colors.Opacity());
             this.listView.UnselectedItemTextColor = this.colors.ShadowColor();
             this.listView.SelectedItemTextColor = this.colors.HighlightColor();
-            this.listView.ItemHeight = this.metrics.C();
+            this.listView.ItemHeight = this.metrics.VerticalChromeHeight;
             this.listView.RetrieveVirtualItem += new JalviBex.Controls.RetrieveVirtualItemEventHandler(this.OnRetrieveVirtualItem);
-            this.listView.Font = this.metrics.I();
-            this.listView.BoldFont = this.metrics.i();
+            this.listView.Font = this.metrics.GetRegularFont;
+            this.listView.BoldFont = this.metrics.GetBoldFont;
             this.listView.ItemType = ItemType.RowItemNoIcon;
-            this.formHeader.Font = this.metrics.I();
+            this.formHeader.Font = this.metrics.GetRegularFont;
             this.formHeader.ForeColor = this.colors.LightTextColor();
-            if (PlatformInfo.b())
+            if (PlatformInfo.IsPocketPC())
             {
                 this.menuMenuItem.MenuItems.Remove(this.showDetailsMenuItem);
                 this.leftMenuItem.Text = Localizer.GetText("F.InfectedFiles.ShowDetails");
@@ -390,7 +390,7 @@ namespace ActionHandlers
             {
                 this.emptyLabel = new TransparentLabel();
                 this.emptyLabel.Text = Localizer.GetText("F.InfectedFiles.NoInfectedFiles");
-                this.emptyLabel.Font = this.metrics.I();
+                this.emptyLabel.Font = this.metrics.GetRegularFont;
                 this.emptyLabel.Opacity = ((byte)this.colors.Opacity());
                 this.emptyLabel.BackColor = this.colors.PanelColor();
                 this.panel.Controls.Add(this.emptyLabel);
@@ -407,7 +407,7 @@ namespace ActionHandlers
             }
             this.LayoutEmptyState();
             this.menuMenuItem.Enabled = false;
-            if (PlatformInfo.b())
+            if (PlatformInfo.IsPocketPC())
             {
                 this.leftMenuItem.Enabled = false;
             }
@@ -418,8 +418,8 @@ namespace ActionHandlers
             if (this.emptyLabel != null)
             {
                 this.emptyLabel.ParentBackgroundImage = this.listView.ParentBackgroundImage;
-                this.emptyLabel.ResizeToTextSize(base.ClientSize.Width - (this.metrics.a() << 1));
-                this.emptyLabel.Location = new Point((base.ClientSize.Width - this.emptyLabel.Width) / 2, this.metrics.a());
+                this.emptyLabel.ResizeToTextSize(base.ClientSize.Width - (this.metrics.HeaderPadding << 1));
+                this.emptyLabel.Location = new Point((base.ClientSize.Width - this.emptyLabel.Width) / 2, this.metrics.HeaderPadding);
             }
             if (this.emptyBackground != null)
             {
@@ -430,7 +430,7 @@ namespace ActionHandlers
 
         private void PositionHeaderText()
         {
-            Point? position = this.metrics.H(this.formHeader.Text, this.formHeader.Font);
+            Point? position = this.metrics.CalculateTextPosition(this.formHeader.Text, this.formHeader.Font);
             if (position != null)
             {
                 this.formHeader.TextPosition = position.Value;
@@ -462,11 +462,11 @@ namespace ActionHandlers
             Bitmap bitmap = null;
             if (flag)
             {
-                bitmap = this.images.GetBitmap(ImageKind.InfectedFile, this.metrics.G());
+                bitmap = this.images.GetBitmap(ImageKind.InfectedFile, this.metrics.ButtonSize);
             }
             else
             {
-                bitmap = this.images.GetBitmap(ImageKind.QuarantinedFile, this.metrics.G());
+                bitmap = this.images.GetBitmap(ImageKind.QuarantinedFile, this.metrics.ButtonSize);
             }
             item = new JalviBex.Controls.ListViewItem(0, bitmap, name, subItem);
         }

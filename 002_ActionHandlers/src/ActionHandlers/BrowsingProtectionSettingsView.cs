@@ -319,22 +319,22 @@ namespace ActionHandlers
 			// Runs once, from the constructor. Besides fonts and colors, it fills and sizes the
 			// combo box, selects its entry and creates the input panel, so calling it again would
 			// add the two items a second time.
-			this.formHeader.Font = commonSettingsTable.GetMainFont();
+			this.formHeader.Font = commonSettingsTable.GetRegularFont;
 			this.formHeader.ForeColor = themeTable.LightTextColor();
 
 			this.backgroundPanel.BackColor = themeTable.PanelColor();
 			this.backgroundPanel.Opacity = (byte)themeTable.Opacity();
 
-			this.browserInfoLabel.Font = commonSettingsTable.GetMainFont();
+			this.browserInfoLabel.Font = commonSettingsTable.GetRegularFont;
 			this.browserInfoLabel.ForeColor = themeTable.ShadowColor();
 			this.browserInfoLabel.Opacity = (byte)themeTable.Opacity();
 			this.browserInfoLabel.BackColor = themeTable.PanelColor();
 
-			this.setIEDefaultLinkLabel.Font = commonSettingsTable.GetMainFont();
+			this.setIEDefaultLinkLabel.Font = commonSettingsTable.GetRegularFont;
 			this.setIEDefaultLinkLabel.Opacity = (byte) themeTable.Opacity();
 			this.setIEDefaultLinkLabel.BackColor = themeTable.PanelColor();
 
-			this.networkToUseLabel.Font = commonSettingsTable.GetMainFont();
+			this.networkToUseLabel.Font = commonSettingsTable.GetRegularFont;
 			this.networkToUseLabel.ForeColor = themeTable.ShadowColor();
 			this.networkToUseLabel.Opacity = (byte)themeTable.Opacity();
 			this.networkToUseLabel.BackColor = themeTable.PanelColor();
@@ -348,9 +348,9 @@ namespace ActionHandlers
 			this.browsingProtectionCheckBox.BackColor = this.backgroundPanel.BackColor;
 			this.browsingProtectionCheckBox.ForeColor = themeTable.ForeColor();
             this.browsingProtectionCheckBox.DisabledControlForeColor = themeTable.DisabledColor();
-            this.browsingProtectionCheckBox.Font = commonSettingsTable.GetMainFont();
+            this.browsingProtectionCheckBox.Font = commonSettingsTable.GetRegularFont;
 
-			this.networkToUseComboBox.Font = commonSettingsTable.GetMainFont();
+			this.networkToUseComboBox.Font = commonSettingsTable.GetRegularFont;
 			// My operator is added first and all operators second; the selection and
 			// OnComboBoxTextChanged match entries by localized text, not by index.
 			this.networkToUseComboBox.Items.Add(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator"));
@@ -366,25 +366,25 @@ namespace ActionHandlers
 				// 10, the width becomes 160. The text is measured with the form's font.
 				this.networkToUseComboBox.Width =
 					TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator"), this.Font).Width
-					+ commonSettingsTable.GetTextBoxMinMargin();
+					+ commonSettingsTable.OuterBorder;
 			}
 			else
 			{
 				this.networkToUseComboBox.Width =
 					TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeAllOperators"), this.Font).Width
-					+ commonSettingsTable.GetTextBoxMinMargin();
+					+ commonSettingsTable.OuterBorder;
 			}
 
 			// Caps the width so that the box plus a window margin on each side fits the background
 			// panel; with a 240-pixel panel and 8-pixel margins, the limit is 224.
-			if(this.networkToUseComboBox.Width + (2 * commonSettingsTable.GetWindowMargin()) >
+			if(this.networkToUseComboBox.Width + (2 * commonSettingsTable.HeaderPadding) >
 				this.backgroundPanel.Width
 				)
 			{
 				// The text is too wide, resize the options drop down box so as not
 				// to overlap the logo.
 				this.networkToUseComboBox.Width =
-					(this.backgroundPanel.Width - (2 * commonSettingsTable.GetWindowMargin()));
+					(this.backgroundPanel.Width - (2 * commonSettingsTable.HeaderPadding));
 			}
 
 			// Select the current network setting in the combo box.
@@ -435,7 +435,7 @@ namespace ActionHandlers
 			// Called from the constructor, on resize, on activation, on input panel changes and
 			// after a successful default-browser change. It also refreshes control state through
 			// SetControlVisiblityAndContents, which queries the presenter each time.
-			this.formHeader.Height = commonSettingsTable.GetHeaderHeight();
+			this.formHeader.Height = commonSettingsTable.BarHeight;
 
 			// Ensure that the panel does not go behind the SIP-panel when it is enabled.
 			if (PlatformInfo.IsSmartphone() && this.inputPanel != null &&
@@ -460,43 +460,43 @@ namespace ActionHandlers
 			// which determine the heights used below.
 			this.SetControlVisiblityAndContents();
 
-			this.browserInfoLabel.Location = new System.Drawing.Point(commonSettingsTable.GetWindowMargin(), this.backgroundPanel.Top + commonSettingsTable.GetWindowMargin());
+			this.browserInfoLabel.Location = new System.Drawing.Point(commonSettingsTable.HeaderPadding, this.backgroundPanel.Top + commonSettingsTable.HeaderPadding);
 
 			// The label's height follows its wrapped text within the panel width minus both
 			// margins, and the controls below are placed from its Bottom.
-			this.browserInfoLabel.ResizeToTextSize(this.panel.Width - (2 * commonSettingsTable.GetWindowMargin()));
+			this.browserInfoLabel.ResizeToTextSize(this.panel.Width - (2 * commonSettingsTable.HeaderPadding));
 
 			// The link sits between the info label and the check box only when the protected
 			// browser is not the default; otherwise the check box moves up under the label.
 			if (!this.presenter.IsAntiVirusEnabled())
 			{
-				this.setIEDefaultLinkLabel.Location = new System.Drawing.Point(commonSettingsTable.GetWindowMargin(), this.browserInfoLabel.Bottom + commonSettingsTable.GetWindowMargin());
-                this.setIEDefaultLinkLabel.ResizeToTextSize(this.panel.Width - (2 * commonSettingsTable.GetWindowMargin()));
+				this.setIEDefaultLinkLabel.Location = new System.Drawing.Point(commonSettingsTable.HeaderPadding, this.browserInfoLabel.Bottom + commonSettingsTable.HeaderPadding);
+                this.setIEDefaultLinkLabel.ResizeToTextSize(this.panel.Width - (2 * commonSettingsTable.HeaderPadding));
 
-				this.browsingProtectionCheckBox.Location = new System.Drawing.Point(commonSettingsTable.GetWindowMargin(), this.setIEDefaultLinkLabel.Bottom + commonSettingsTable.GetBaseMargin());
+				this.browsingProtectionCheckBox.Location = new System.Drawing.Point(commonSettingsTable.HeaderPadding, this.setIEDefaultLinkLabel.Bottom + commonSettingsTable.HeaderPadding);
 			}
 			else
 			{
-                this.browsingProtectionCheckBox.Location = new System.Drawing.Point(commonSettingsTable.GetWindowMargin(), this.browserInfoLabel.Bottom + commonSettingsTable.GetWindowMargin()); 
+                this.browsingProtectionCheckBox.Location = new System.Drawing.Point(commonSettingsTable.HeaderPadding, this.browserInfoLabel.Bottom + commonSettingsTable.HeaderPadding); 
 			}
 
-            this.browsingProtectionCheckBox.ResizeToCheckBoxSize(this.Width - (2 * commonSettingsTable.GetWindowMargin()));
+            this.browsingProtectionCheckBox.ResizeToCheckBoxSize(this.Width - (2 * commonSettingsTable.HeaderPadding));
 
-            this.networkToUseLabel.Location = new System.Drawing.Point(commonSettingsTable.GetWindowMargin(), this.browsingProtectionCheckBox.Bottom + commonSettingsTable.GetBaseMargin());
-			this.networkToUseLabel.ResizeToTextSize(this.panel.Width - (2 * commonSettingsTable.GetWindowMargin()));
+            this.networkToUseLabel.Location = new System.Drawing.Point(commonSettingsTable.HeaderPadding, this.browsingProtectionCheckBox.Bottom + commonSettingsTable.HeaderPadding);
+			this.networkToUseLabel.ResizeToTextSize(this.panel.Width - (2 * commonSettingsTable.HeaderPadding));
 
 			// Example: a 94-pixel label, a 100-pixel combo box, an 8-pixel window margin and a
 			// 4-pixel base margin need 214 pixels. With a 240-pixel panel and background panel,
 			// the box stays on the label's row, right-aligned at x = 240 - 100 - 8 = 132. Wider
 			// content moves it below the label at the left margin.
-			if ((this.networkToUseLabel.Width + this.networkToUseComboBox.Width + (2 * commonSettingsTable.GetWindowMargin()) + commonSettingsTable.GetBaseMargin()) > this.panel.Width)
+			if ((this.networkToUseLabel.Width + this.networkToUseComboBox.Width + (2 * commonSettingsTable.HeaderPadding) + commonSettingsTable.HeaderPadding) > this.panel.Width)
 			{
-				this.networkToUseComboBox.Location = new System.Drawing.Point(commonSettingsTable.GetWindowMargin(), this.networkToUseLabel.Bottom + commonSettingsTable.GetVerticalBaseOffset());
+				this.networkToUseComboBox.Location = new System.Drawing.Point(commonSettingsTable.HeaderPadding, this.networkToUseLabel.Bottom + commonSettingsTable.EdgeGap);
 			}
 			else
 			{
 				this.networkToUseComboBox.Location = new System.Drawing.Point(
-					this.backgroundPanel.Width - this.networkToUseComboBox.Width - commonSettingsTable.GetWindowMargin(),
+					this.backgroundPanel.Width - this.networkToUseComboBox.Width - commonSettingsTable.HeaderPadding,
 					this.networkToUseLabel.Top);
 			}
 
@@ -504,7 +504,7 @@ namespace ActionHandlers
 			// to cover it plus a margin, so the auto-scrolling panel can scroll to it; otherwise
 			// the background panel just fills the visible height.
 			bool hasScrollBar = (this.networkToUseComboBox.Bottom > this.panel.Height);
-			this.backgroundPanel.Height = hasScrollBar ? this.networkToUseComboBox.Bottom - this.backgroundPanel.Top + commonSettingsTable.GetWindowMargin() :
+			this.backgroundPanel.Height = hasScrollBar ? this.networkToUseComboBox.Bottom - this.backgroundPanel.Top + commonSettingsTable.HeaderPadding :
 				this.panel.Height;
 
 			// Only the panel's direct children are checked; if more than one reports focus, the
@@ -550,7 +550,7 @@ namespace ActionHandlers
 			// Centering is computed from the header's current text and font, before the new title
 			// replaces that text; a null result leaves the header with no text.
 			Point? tuple =
-				commonSettingsTable.GetCenteredTitleCoordinates(
+				commonSettingsTable.CalculateTextPosition(
 				this.formHeader.Text,
 				this.formHeader.Font);
 

@@ -8,7 +8,7 @@ using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
-  public class BrowsingProtectionStatusPresenter : EngineHolder, ILifecycle
+  internal class BrowsingProtectionStatusPresenter : EngineHolder, ILifecycle
   {
     private IStatusPanelHost m_view;
 
@@ -20,7 +20,7 @@ namespace ActionHandlers
 
     public void GetEngine()
     {
-      this.m_view.B();
+      this.m_view.CloseView();
     }
 
     public void Refresh()

@@ -252,7 +252,7 @@ namespace ActionHandlers
 
 		private static string ReadKey()
 		{
-			return PlatformInfo.ReadDeviceKey();
+			return DeviceEnvironment.GetHardwareId();
 		}
 	}
 
@@ -295,9 +295,9 @@ namespace ActionHandlers
 	
 	private JalviBex.Controls.MobileSecurity.ListView listView;
 
-		public ProtectionFeature Kind()
+		public ProtectionFeature Kind
 		{
-			return ProtectionFeature.BrowsingProtection;
+			get { return ProtectionFeature.BrowsingProtection; }
 		}
 	
 	/// <summary>
@@ -354,8 +354,8 @@ namespace ActionHandlers
 		this.lastSize = base.Size;
 		try
 		{
-			this.formHeader.Height = this.metrics.HeaderHeight();
-			this.formHeader.BackgroundImage = this.imageSource.GetBitmap(ImageKind.Header, new Size(this.ClientRectangle.Width, this.metrics.HeaderHeight()));
+			this.formHeader.Height = this.metrics.BarHeight;
+			this.formHeader.BackgroundImage = this.imageSource.GetBitmap(ImageKind.Header, new Size(this.ClientRectangle.Width, this.metrics.BarHeight));
 			this.listView.ParentBackgroundImage = this.renderer.GetBitmap(ImageKind.Background, this.panel.Size);
 			this.UpdateHeaderText();
 			// The screen orientation may have changed, which switches between single-line and
@@ -403,14 +403,14 @@ namespace ActionHandlers
 		this.listView.UnselectedItemColor = this.colors.FrameColor();
 		this.listView.Opacity = (byte)this.colors.Opacity();
 		this.AddItems();
-		this.listView.ItemHeight = this.metrics.ItemHeight();
+		this.listView.ItemHeight = this.metrics.ContentPadding;
 		this.listView.ForeColor = this.colors.ShadowColor();
 		this.formHeader.Text = Localizer.GetText("F.Main.BrowsingProtection.Title");
 		this.formHeader.ForeColor = this.colors.LightTextColor();
-		this.listView.Font = this.metrics.RegularFont();
-		this.listView.BoldFont = this.metrics.BoldFont();
+		this.listView.Font = this.metrics.GetRegularFont;
+		this.listView.BoldFont = this.metrics.GetBoldFont;
 		this.listView.ItemType = BrowsingProtectionView.GetItemType();
-		this.formHeader.Font = this.metrics.RegularFont();
+		this.formHeader.Font = this.metrics.GetRegularFont;
 	}
 	
 	private void AddItems()
@@ -427,7 +427,7 @@ namespace ActionHandlers
 		string str = Localizer.GetText("F.Main.BrowsingProtection.Title");
 		// When no title position is returned, the header text is cleared rather than drawn at a
 		// stale position.
-		Point? point = this.metrics.GetTitlePosition(this.formHeader.Text, this.formHeader.Font);
+		Point? point = this.metrics.CalculateTextPosition(this.formHeader.Text, this.formHeader.Font);
 		if (point.HasValue)
 		{
 			this.formHeader.Text = str;

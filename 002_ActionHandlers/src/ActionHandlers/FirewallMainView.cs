@@ -153,17 +153,17 @@ namespace ActionHandlers
 
             try
             {
-                formHeader.Height = uiResourceProvider.GetTitleAreaHeight();
+                formHeader.Height = uiResourceProvider.BarHeight;
                 formHeader.BackgroundImage = resourceController.GetBitmap(
                     ImageKind.Header, 
-                    new Size(ClientRectangle.Width, uiResourceProvider.GetTitleAreaHeight())
+                    new Size(ClientRectangle.Width, uiResourceProvider.BarHeight)
                 );
                 // The background comes from the viewport, not from resourceController, and is
                 // sized to the panel that hosts the list.
                 firewallItemList.ParentBackgroundImage = viewport.GetBitmap(
                     ImageKind.Background, firewallItemListBackgroundPanel.Size
                 );
-                firewallItemList.ItemHeight = uiResourceProvider.GetListItemHeight();
+                firewallItemList.ItemHeight = uiResourceProvider.ContentPadding;
                 AdjustHeaderText();
                 firewallItemList.ItemType = GetItemType();
             }
@@ -180,16 +180,16 @@ namespace ActionHandlers
             firewallItemList.SelectedItemTextColor = themeColors.HighlightColor();
             firewallItemList.UnselectedItemColor = themeColors.FrameColor();
             firewallItemList.Opacity = (byte)themeColors.Opacity();
-            firewallItemList.Font = uiResourceProvider.GetMenuFont();
-            firewallItemList.BoldFont = uiResourceProvider.GetTitleFont();
+            firewallItemList.Font = uiResourceProvider.GetRegularFont;
+            firewallItemList.BoldFont = uiResourceProvider.GetBoldFont;
             firewallItemList.ItemType = GetItemType();
-            formHeader.Font = uiResourceProvider.GetMenuFont();
+            formHeader.Font = uiResourceProvider.GetRegularFont;
             formHeader.ForeColor = themeColors.LightTextColor();
             CreateListViewItem();
             
             // On PDA builds menuItemExit stays null, which is why Dispose checks it before
             // unhooking.
-            if (!PlatformInfo.CheckPdaBuild())
+            if (!PlatformInfo.IsPocketPC())
             {
                 menuItemExit = new MenuItem();
                 menuItemExit.Text = Localizer.GetText("F.Settings.VirusProtection.Done");
@@ -201,7 +201,7 @@ namespace ActionHandlers
         private void AdjustHeaderText()
         {
             string title = Localizer.GetText("F.Main.Firewall.Title");
-            Point? newTextPosition = uiResourceProvider.GetTitleTextPosition(title, formHeader.Font);
+            Point? newTextPosition = uiResourceProvider.CalculateTextPosition(title, formHeader.Font);
             // With no position returned, the header text is cleared rather than left at an old
             // position.
             if (newTextPosition.HasValue)

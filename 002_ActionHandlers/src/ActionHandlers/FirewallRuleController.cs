@@ -40,7 +40,7 @@ namespace ActionHandlers
         {
             try
             {
-                return Dispatcher.GetInstance().GetRules(this.groupId, (byte)layoutMetrics.FirewallProfile);
+                return Dispatcher.GetInstance().GetRules(this.groupId, (byte)layoutMetrics.MaxTextWidth);
             }
             catch
             {

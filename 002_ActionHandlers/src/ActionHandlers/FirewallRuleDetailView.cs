@@ -150,7 +150,7 @@ namespace ActionHandlers
 
             InitializeComponent();
             this.SetDrawingProperties();
-            if (!PlatformInfo.HasBackKey())
+            if (!PlatformInfo.IsSmartphone())
             {
                 this.doneMenuItem = new System.Windows.Forms.MenuItem();
                 this.doneMenuItem.Text = Localizer.GetText("F.Settings.Firewall.Done");
@@ -255,19 +255,19 @@ namespace ActionHandlers
         /// </summary>
         private void SetDrawingProperties()
         {
-            this.formHeader.Font = this.layoutMetrics.TextFont;
+            this.formHeader.Font = this.layoutMetrics.GetRegularFont;
             this.formHeader.ForeColor = this.themeColors.LightTextColor;
             this.formHeader.Text = Localizer.GetText("F.FirewallRuleEdit.FirewallRuleEdit");
             this.backgroundPanel.BackColor = this.themeColors.PanelColor;
             this.backgroundPanel.Opacity = (byte)this.themeColors.Opacity;
             this.textLabel.Opacity = (byte)this.themeColors.Opacity;
             this.textLabel.BackColor = this.themeColors.PanelColor;
-            this.textLabel.Font = this.layoutMetrics.TextFont;
+            this.textLabel.Font = this.layoutMetrics.GetRegularFont;
             this.textLabel.ForeColor = this.themeColors.ShadowColor;
             this.checkBox.Opacity = (byte)this.themeColors.Opacity;
-            this.checkBox.Location = new Point(this.layoutMetrics.Margin, this.layoutMetrics.Margin);
+            this.checkBox.Location = new Point(this.layoutMetrics.HeaderPadding, this.layoutMetrics.HeaderPadding);
             this.checkBox.BackColor = this.themeColors.PanelColor;
-            this.checkBox.Font = this.layoutMetrics.TextFont;
+            this.checkBox.Font = this.layoutMetrics.GetRegularFont;
             this.checkBox.ForeColor = this.themeColors.ShadowColor;
             this.checkBox.Text = Localizer.GetText("F.FirewallRuleEdit.EnableRule");
         }
@@ -277,24 +277,24 @@ namespace ActionHandlers
         /// </summary>
         private void ResizeControls()
         {
-            this.formHeader.Height = this.layoutMetrics.HeaderHeight;
-            this.textLabel.ResizeToTextSize(this.Width - 2 * this.layoutMetrics.Margin);
-            this.checkBox.ResizeToCheckBoxSize(this.Width - 2 * this.layoutMetrics.Margin);
+            this.formHeader.Height = this.layoutMetrics.BarHeight;
+            this.textLabel.ResizeToTextSize(this.Width - 2 * this.layoutMetrics.HeaderPadding);
+            this.checkBox.ResizeToCheckBoxSize(this.Width - 2 * this.layoutMetrics.HeaderPadding);
             this.textLabel.WordWrap = true;
 
             this.panel.Height = this.Height - this.panel.Top;
-            if (this.panel.Height > this.textLabel.Height + this.checkBox.Height + 2 * this.layoutMetrics.Margin)
+            if (this.panel.Height > this.textLabel.Height + this.checkBox.Height + 2 * this.layoutMetrics.HeaderPadding)
                 this.backgroundPanel.Height = this.panel.Height;
             else
             {
-                this.backgroundPanel.Height = this.textLabel.Height + this.checkBox.Height + 2 * this.layoutMetrics.Margin;
+                this.backgroundPanel.Height = this.textLabel.Height + this.checkBox.Height + 2 * this.layoutMetrics.HeaderPadding;
                 this.panel.AutoScrollPosition = new System.Drawing.Point(0, 0);
             }
 
             this.backgroundPanel.ParentBackgroundImage = (Image)this.renderer.GetBitmap(ImageKind.Background, this.panel.Size);
             this.textLabel.ParentBackgroundImage = this.backgroundPanel.ParentBackgroundImage;
             this.checkBox.ParentBackgroundImage = this.backgroundPanel.ParentBackgroundImage;
-            this.textLabel.Location = new Point(this.layoutMetrics.Margin, this.checkBox.Bottom + this.layoutMetrics.Spacing);
+            this.textLabel.Location = new Point(this.layoutMetrics.HeaderPadding, this.checkBox.Bottom + this.layoutMetrics.MicroGap);
         }
 
         /// <summary>
@@ -413,7 +413,7 @@ namespace ActionHandlers
         /// </summary>
         private void FitTitle()
         {
-            Point? titlePosition = layoutMetrics.GetTitlePosition(this.formHeader.Text, this.formHeader.Font);
+            Point? titlePosition = layoutMetrics.CalculateTextPosition(this.formHeader.Text, this.formHeader.Font);
             if (titlePosition == null) this.formHeader.Text = null;
             else this.formHeader.TextPosition = (Point)titlePosition;
         }

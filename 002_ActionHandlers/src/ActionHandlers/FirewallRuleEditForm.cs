@@ -383,7 +383,7 @@ namespace ActionHandlers
         /// </summary>
         private void OnEnableRuleKeyDown(object sender, KeyEventArgs e)
         {
-            if ((e.KeyCode == Keys.Up) && !PlatformInfo.IsPocketPc())
+            if ((e.KeyCode == Keys.Up) && !PlatformInfo.IsPocketPC())
             {
                 if (this.panel.AutoScrollPosition != new Point(0, 0))
                 {
@@ -490,7 +490,7 @@ namespace ActionHandlers
         /// </summary>
         private void OnEndPortLostFocus(object sender, EventArgs e)
         {
-            if (!this.disposing && (this.enableRuleCheckBox.Focused && !PlatformInfo.IsPocketPc()))
+            if (!this.disposing && (this.enableRuleCheckBox.Focused && !PlatformInfo.IsPocketPC()))
             {
                 if ((this.panel.AutoScrollPosition.Y == (this.panel.Height - this.backgroundPanel.Height)) && (this.backgroundPanel.Height > this.panel.Height))
                 {
@@ -533,9 +533,9 @@ namespace ActionHandlers
             this.ApplyOpacity();
             this.ApplyColors();
             this.ResizeControls();
-            this.ruleNameTextBox.MaxLength = this.metrics.MaxNameLength();
+            this.ruleNameTextBox.MaxLength = this.metrics.MaxTextWidth;
             this.existingStartPortTextBox.MaxLength = this.existingEndPortTextBox.MaxLength = this.startPortTextBox.MaxLength = this.endPortTextBox.MaxLength = this.presenter.Priority();
-            if (PlatformInfo.IsPocketPc())
+            if (PlatformInfo.IsPocketPC())
             {
                 this.inputPanel = new Microsoft.WindowsCE.Forms.InputPanel();
                 this.inputPanel.EnabledChanged += (EventHandler) ((sender, e) =>
@@ -557,7 +557,7 @@ namespace ActionHandlers
         /// </summary>
         private void UpdateLayout()
         {
-            this.formHeader.Height = this.metrics.HeaderHeight();
+            this.formHeader.Height = this.metrics.BarHeight;
             if ((this.inputPanel != null) && this.inputPanel.Enabled)
             {
                 this.panel.Height = (this.ClientRectangle.Height - this.formHeader.Height) - this.inputPanel.Bounds.Height;
@@ -570,13 +570,13 @@ namespace ActionHandlers
             {
                 this.panel.Height = this.ClientRectangle.Height - this.formHeader.Height;
             }
-            this.enableRuleCheckBox.Location = new Point(this.metrics.Margin(), this.backgroundPanel.Top + this.metrics.Margin());
+            this.enableRuleCheckBox.Location = new Point(this.metrics.HeaderPadding, this.backgroundPanel.Top + this.metrics.HeaderPadding);
             // Space left for a label beside the input column. For example, a 240-pixel panel with
             // a margin of 3 and a 110-pixel name box leaves 124, so any checked label wider than
             // that switches to the stacked layout. Only four labels are checked: the
             // existing-connection protocol and ports labels share their text with protocolLabel
             // and portsLabel, and the two heading labels have rows of their own in both layouts.
-            int num = (this.panel.Width - (2 * this.metrics.Margin())) - this.ruleNameTextBox.Width;
+            int num = (this.panel.Width - (2 * this.metrics.HeaderPadding)) - this.ruleNameTextBox.Width;
             if ((this.ruleNameLabel.Width > num) || ((this.protocolLabel.Width > num) || ((this.directionLabel.Width > num) || (this.portsLabel.Width > num))))
             {
                 this.LayoutNarrow();
@@ -589,7 +589,7 @@ namespace ActionHandlers
             // below the last port row so the auto-scrolling panel can scroll. Otherwise the
             // background fills the panel exactly.
             bool flag = (this.startPortTextBox.Bottom - this.backgroundPanel.Top) + this.backgroundPanel.Border > this.panel.Height;
-            this.backgroundPanel.Height = flag ? ((this.startPortTextBox.Bottom - this.backgroundPanel.Top) + this.metrics.Margin()) : this.panel.Height;
+            this.backgroundPanel.Height = flag ? ((this.startPortTextBox.Bottom - this.backgroundPanel.Top) + this.metrics.HeaderPadding) : this.panel.Height;
             this.backgroundPanel.Invalidate();
             // After moving controls, focus goes to the form and back to the control that had it.
             // That control therefore gets fresh LostFocus and GotFocus events, so a port box's
@@ -617,26 +617,26 @@ namespace ActionHandlers
         private void LayoutWide()
         {
             int num = (this.ruleNameTextBox.Height - this.ruleNameLabel.Height) / 2;
-            this.ruleNameLabel.Location = new Point(this.enableRuleCheckBox.Left, (this.enableRuleCheckBox.Bottom + this.metrics.Spacing()) + num);
-            this.ruleNameTextBox.Location = new Point((this.backgroundPanel.Width - this.ruleNameTextBox.Width) - this.metrics.Margin(), this.enableRuleCheckBox.Bottom + this.metrics.Spacing());
-            this.ifConnectionExistsLabel.Location = new Point(this.enableRuleCheckBox.Left, this.ruleNameTextBox.Bottom + (2 * this.metrics.Spacing()));
-            this.existingProtocolComboBox.Location = new Point(this.ruleNameTextBox.Left, (this.ifConnectionExistsLabel.Bottom + num) + this.metrics.Spacing());
+            this.ruleNameLabel.Location = new Point(this.enableRuleCheckBox.Left, (this.enableRuleCheckBox.Bottom + this.metrics.MicroGap) + num);
+            this.ruleNameTextBox.Location = new Point((this.backgroundPanel.Width - this.ruleNameTextBox.Width) - this.metrics.HeaderPadding, this.enableRuleCheckBox.Bottom + this.metrics.MicroGap);
+            this.ifConnectionExistsLabel.Location = new Point(this.enableRuleCheckBox.Left, this.ruleNameTextBox.Bottom + (2 * this.metrics.MicroGap));
+            this.existingProtocolComboBox.Location = new Point(this.ruleNameTextBox.Left, (this.ifConnectionExistsLabel.Bottom + num) + this.metrics.MicroGap);
             this.existingProtocolLabel.Location = new Point(this.enableRuleCheckBox.Left, this.existingProtocolComboBox.Top + num);
-            this.existingPortsLabel.Location = new Point(this.enableRuleCheckBox.Left, (this.existingProtocolComboBox.Bottom + this.metrics.Spacing()) + num);
+            this.existingPortsLabel.Location = new Point(this.enableRuleCheckBox.Left, (this.existingProtocolComboBox.Bottom + this.metrics.MicroGap) + num);
             // The end box is right-aligned with the combo above it, the hyphen sits one scaled
             // pixel to its left, and the start box starts the column. ResizeControls makes the
             // combo exactly two port widths plus two pixels plus the hyphen, so the three pieces
             // fill the row.
-            this.existingEndPortTextBox.Location = new Point(this.existingProtocolComboBox.Right - this.existingEndPortTextBox.Width, this.existingProtocolComboBox.Bottom + this.metrics.Spacing());
+            this.existingEndPortTextBox.Location = new Point(this.existingProtocolComboBox.Right - this.existingEndPortTextBox.Width, this.existingProtocolComboBox.Bottom + this.metrics.MicroGap);
             this.existingHyphenLabel.Location = new Point((this.existingEndPortTextBox.Left - DrawingHelper.ScaleX(1)) - this.existingHyphenLabel.Width, this.existingPortsLabel.Top);
             this.existingStartPortTextBox.Location = new Point(this.ruleNameTextBox.Left, this.existingEndPortTextBox.Top);
-            this.thenAllowConnectionLabel.Location = new Point(this.enableRuleCheckBox.Left, this.existingStartPortTextBox.Bottom + (2 * this.metrics.Spacing()));
-            this.protocolComboBox.Location = new Point(this.ruleNameTextBox.Left, (this.thenAllowConnectionLabel.Bottom + num) + this.metrics.Spacing());
+            this.thenAllowConnectionLabel.Location = new Point(this.enableRuleCheckBox.Left, this.existingStartPortTextBox.Bottom + (2 * this.metrics.MicroGap));
+            this.protocolComboBox.Location = new Point(this.ruleNameTextBox.Left, (this.thenAllowConnectionLabel.Bottom + num) + this.metrics.MicroGap);
             this.protocolLabel.Location = new Point(this.enableRuleCheckBox.Left, this.protocolComboBox.Top + num);
-            this.directionLabel.Location = new Point(this.enableRuleCheckBox.Left, (this.protocolComboBox.Bottom + this.metrics.Spacing()) + num);
-            this.directionComboBox.Location = new Point(this.ruleNameTextBox.Left, this.protocolComboBox.Bottom + this.metrics.Spacing());
-            this.portsLabel.Location = new Point(this.enableRuleCheckBox.Left, (this.directionComboBox.Bottom + this.metrics.Spacing()) + num);
-            this.endPortTextBox.Location = new Point(this.directionComboBox.Right - this.endPortTextBox.Width, this.directionComboBox.Bottom + this.metrics.Spacing());
+            this.directionLabel.Location = new Point(this.enableRuleCheckBox.Left, (this.protocolComboBox.Bottom + this.metrics.MicroGap) + num);
+            this.directionComboBox.Location = new Point(this.ruleNameTextBox.Left, this.protocolComboBox.Bottom + this.metrics.MicroGap);
+            this.portsLabel.Location = new Point(this.enableRuleCheckBox.Left, (this.directionComboBox.Bottom + this.metrics.MicroGap) + num);
+            this.endPortTextBox.Location = new Point(this.directionComboBox.Right - this.endPortTextBox.Width, this.directionComboBox.Bottom + this.metrics.MicroGap);
             this.hyphenLabel.Location = new Point((this.endPortTextBox.Left - DrawingHelper.ScaleX(1)) - this.hyphenLabel.Width, this.portsLabel.Top);
             this.startPortTextBox.Location = new Point(this.ruleNameTextBox.Left, this.endPortTextBox.Top);
         }
@@ -649,21 +649,21 @@ namespace ActionHandlers
         private void LayoutNarrow()
         {
             int num = (this.ruleNameTextBox.Height - this.ruleNameLabel.Height) / 2;
-            this.ruleNameLabel.Location = new Point(this.enableRuleCheckBox.Left, this.enableRuleCheckBox.Bottom + this.metrics.Spacing());
+            this.ruleNameLabel.Location = new Point(this.enableRuleCheckBox.Left, this.enableRuleCheckBox.Bottom + this.metrics.MicroGap);
             this.ruleNameTextBox.Location = new Point(this.enableRuleCheckBox.Left, this.ruleNameLabel.Bottom);
-            this.ifConnectionExistsLabel.Location = new Point(this.enableRuleCheckBox.Left, this.ruleNameTextBox.Bottom + this.metrics.Spacing());
-            this.existingProtocolLabel.Location = new Point(this.enableRuleCheckBox.Left, this.ifConnectionExistsLabel.Bottom + this.metrics.Spacing());
+            this.ifConnectionExistsLabel.Location = new Point(this.enableRuleCheckBox.Left, this.ruleNameTextBox.Bottom + this.metrics.MicroGap);
+            this.existingProtocolLabel.Location = new Point(this.enableRuleCheckBox.Left, this.ifConnectionExistsLabel.Bottom + this.metrics.MicroGap);
             this.existingProtocolComboBox.Location = new Point(this.enableRuleCheckBox.Left, this.existingProtocolLabel.Bottom);
-            this.existingPortsLabel.Location = new Point(this.enableRuleCheckBox.Left, this.existingProtocolComboBox.Bottom + this.metrics.Spacing());
+            this.existingPortsLabel.Location = new Point(this.enableRuleCheckBox.Left, this.existingProtocolComboBox.Bottom + this.metrics.MicroGap);
             this.existingStartPortTextBox.Location = new Point(this.enableRuleCheckBox.Left, this.existingPortsLabel.Bottom);
             this.existingHyphenLabel.Location = new Point(this.existingStartPortTextBox.Right + DrawingHelper.ScaleX(1), this.existingStartPortTextBox.Top + num);
             this.existingEndPortTextBox.Location = new Point(this.existingHyphenLabel.Right + DrawingHelper.ScaleX(1), this.existingPortsLabel.Bottom);
-            this.thenAllowConnectionLabel.Location = new Point(this.enableRuleCheckBox.Left, this.existingStartPortTextBox.Bottom + this.metrics.Spacing());
-            this.protocolLabel.Location = new Point(this.enableRuleCheckBox.Left, this.thenAllowConnectionLabel.Bottom + this.metrics.Spacing());
+            this.thenAllowConnectionLabel.Location = new Point(this.enableRuleCheckBox.Left, this.existingStartPortTextBox.Bottom + this.metrics.MicroGap);
+            this.protocolLabel.Location = new Point(this.enableRuleCheckBox.Left, this.thenAllowConnectionLabel.Bottom + this.metrics.MicroGap);
             this.protocolComboBox.Location = new Point(this.enableRuleCheckBox.Left, this.protocolLabel.Bottom);
-            this.directionLabel.Location = new Point(this.enableRuleCheckBox.Left, this.protocolComboBox.Bottom + this.metrics.Spacing());
+            this.directionLabel.Location = new Point(this.enableRuleCheckBox.Left, this.protocolComboBox.Bottom + this.metrics.MicroGap);
             this.directionComboBox.Location = new Point(this.enableRuleCheckBox.Left, this.directionLabel.Bottom);
-            this.portsLabel.Location = new Point(this.enableRuleCheckBox.Left, this.directionComboBox.Bottom + this.metrics.Spacing());
+            this.portsLabel.Location = new Point(this.enableRuleCheckBox.Left, this.directionComboBox.Bottom + this.metrics.MicroGap);
             this.startPortTextBox.Location = new Point(this.enableRuleCheckBox.Left, this.portsLabel.Bottom);
             this.hyphenLabel.Location = new Point(this.startPortTextBox.Right + DrawingHelper.ScaleX(1), this.startPortTextBox.Top + num);
             this.endPortTextBox.Location = new Point(this.hyphenLabel.Right + DrawingHelper.ScaleX(1), this.portsLabel.Bottom);
@@ -726,7 +726,7 @@ namespace ActionHandlers
         private void ResizeControls()
         {
             this.enableRuleCheckBox.Height = this.existingProtocolComboBox.Height = this.protocolComboBox.Height = this.directionComboBox.Height = this.ruleNameTextBox.Height;
-            int num = this.Width - (2 * this.metrics.Margin());
+            int num = this.Width - (2 * this.metrics.HeaderPadding);
             this.ruleNameLabel.ResizeToTextSize(num);
             this.ifConnectionExistsLabel.ResizeToTextSize(num);
             this.existingProtocolLabel.ResizeToTextSize(num);
@@ -737,9 +737,9 @@ namespace ActionHandlers
             this.directionLabel.ResizeToTextSize(num);
             this.portsLabel.ResizeToTextSize(num);
             this.hyphenLabel.ResizeToTextSize(num);
-            this.existingStartPortTextBox.Width = this.existingEndPortTextBox.Width = this.startPortTextBox.Width = this.endPortTextBox.Width = (TextMeasure.MeasureString("8", this.Font).Width * this.presenter.Priority()) + (2 * this.metrics.TextPadding());
+            this.existingStartPortTextBox.Width = this.existingEndPortTextBox.Width = this.startPortTextBox.Width = this.endPortTextBox.Width = (TextMeasure.MeasureString("8", this.Font).Width * this.presenter.Priority()) + (2 * this.metrics.InnerBorder);
             this.ruleNameTextBox.Width = this.existingProtocolComboBox.Width = this.protocolComboBox.Width = this.directionComboBox.Width = ((2 * this.startPortTextBox.Width) + (2 * DrawingHelper.ScaleX(1))) + this.hyphenLabel.Width;
-            this.enableRuleCheckBox.ResizeToCheckBoxSize(this.Width - (2 * this.metrics.Margin()));
+            this.enableRuleCheckBox.ResizeToCheckBoxSize(this.Width - (2 * this.metrics.HeaderPadding));
         }
 
         /// <summary>
@@ -748,7 +748,7 @@ namespace ActionHandlers
         /// </summary>
         private void SetupMenu()
         {
-            if (PlatformInfo.IsPocketPc())
+            if (PlatformInfo.IsPocketPC())
             {
                 this.leftMenuItem.Text = Localizer.GetText("B.Cancel");
                 this.leftMenuItem.Click += new EventHandler(this.OnCancelClick);
@@ -771,7 +771,7 @@ namespace ActionHandlers
         /// </summary>
         private void SetupTexts()
         {
-            this.formHeader.Font = this.enableRuleCheckBox.Font = this.ruleNameLabel.Font = this.ifConnectionExistsLabel.Font = this.existingProtocolLabel.Font = this.existingPortsLabel.Font = this.existingHyphenLabel.Font = this.thenAllowConnectionLabel.Font = this.protocolLabel.Font = this.directionLabel.Font = this.portsLabel.Font = this.hyphenLabel.Font = this.ruleNameTextBox.Font = this.existingProtocolComboBox.Font = this.existingStartPortTextBox.Font = this.existingEndPortTextBox.Font = this.protocolComboBox.Font = this.directionComboBox.Font = this.startPortTextBox.Font = this.endPortTextBox.Font = this.metrics.DefaultFont();
+            this.formHeader.Font = this.enableRuleCheckBox.Font = this.ruleNameLabel.Font = this.ifConnectionExistsLabel.Font = this.existingProtocolLabel.Font = this.existingPortsLabel.Font = this.existingHyphenLabel.Font = this.thenAllowConnectionLabel.Font = this.protocolLabel.Font = this.directionLabel.Font = this.portsLabel.Font = this.hyphenLabel.Font = this.ruleNameTextBox.Font = this.existingProtocolComboBox.Font = this.existingStartPortTextBox.Font = this.existingEndPortTextBox.Font = this.protocolComboBox.Font = this.directionComboBox.Font = this.startPortTextBox.Font = this.endPortTextBox.Font = this.metrics.GetRegularFont;
             this.enableRuleCheckBox.Text = Localizer.GetText("F.FirewallRuleEdit.EnableRule");
             this.ruleNameLabel.Text = Localizer.GetText("F.FirewallRuleEdit.RuleName");
             this.ifConnectionExistsLabel.Text = Localizer.GetText("F.FirewallRuleEdit.IfConnectionExists");
@@ -795,7 +795,7 @@ namespace ActionHandlers
         private void UpdateHeaderText()
         {
             string text = Localizer.GetText("F.FirewallRuleEdit.FirewallTriggerRuleEdit");
-            Point? nullable = this.metrics.GetHeaderTextPosition(text, this.formHeader.Font);
+            Point? nullable = this.metrics.CalculateTextPosition(text, this.formHeader.Font);
             if (nullable.HasValue)
             {
                 this.formHeader.Text = text;

@@ -481,7 +481,7 @@ namespace ActionHandlers
 
             enableRuleCheckBox.Height = protocolComboBox.Height = directionComboBox.Height = ruleNameTextBox.Height;
 
-            int labelMaxWidth = Width - (2 * layoutMetrics.ControlsMarginInPixels());
+            int labelMaxWidth = Width - (2 * layoutMetrics.MicroGap);
             ruleNameLabel.ResizeToTextSize(labelMaxWidth);
             protocoLabel.ResizeToTextSize(labelMaxWidth);
             directionLabel.ResizeToTextSize(labelMaxWidth);
@@ -493,14 +493,14 @@ namespace ActionHandlers
             // then equal two port boxes, two gaps and the hyphen, so the port row spans exactly
             // the combo width.
             startPortTextBox.Width = endPortTextBox.Width = TextMeasure.MeasureString("8", Font).Width *
-                ruleEditController.Priority() + 2 * layoutMetrics.TextBoxMarginInPixels();
+                ruleEditController.Priority() + 2 * layoutMetrics.OuterBorder;
 
             ruleNameTextBox.Width = protocolComboBox.Width = 
                 directionComboBox.Width = (2 * startPortTextBox.Width) + ((2 * TextBoxMarginMediumInPixels) + hyphenLabel.Width);
 
-            enableRuleCheckBox.ResizeToCheckBoxSize(Width - (2 * layoutMetrics.ControlsMarginInPixels()));
+            enableRuleCheckBox.ResizeToCheckBoxSize(Width - (2 * layoutMetrics.MicroGap));
                 
-            ruleNameTextBox.MaxLength = layoutMetrics.RuleNameMaxLength();
+            ruleNameTextBox.MaxLength = layoutMetrics.MaxTextWidth;
             // Caps typed length at the same Priority() digit count used for the width.
             startPortTextBox.MaxLength = endPortTextBox.MaxLength = ruleEditController.Priority();
 
@@ -566,7 +566,7 @@ namespace ActionHandlers
             formHeader.Font = enableRuleCheckBox.Font = ruleNameLabel.Font = protocoLabel.Font =
                 directionLabel.Font = portsLabel.Font = hyphenLabel.Font =
                 ruleNameTextBox.Font = protocolComboBox.Font = directionComboBox.Font =
-                startPortTextBox.Font = endPortTextBox.Font = layoutMetrics.ControlFont();
+                startPortTextBox.Font = endPortTextBox.Font = layoutMetrics.GetRegularFont;
 
             enableRuleCheckBox.Text = Localizer.GetText("F.FirewallRuleEdit.EnableRule");
             ruleNameLabel.Text = Localizer.GetText("F.FirewallRuleEdit.RuleName");
@@ -593,7 +593,7 @@ namespace ActionHandlers
         /// </summary>
         private void SetLocationAndHeight()
         {
-            formHeader.Height = layoutMetrics.FormHeaderHeight();
+            formHeader.Height = layoutMetrics.BarHeight;
 
             if ((inputPanel != null) && inputPanel.Enabled)
             {
@@ -609,14 +609,14 @@ namespace ActionHandlers
                 panel.Height = ClientRectangle.Height - formHeader.Height;
             }
 
-            enableRuleCheckBox.Location = new Point(layoutMetrics.ControlsMarginInPixels(),
-                backgroundPanel.Top + layoutMetrics.ControlsMarginInPixels());
+            enableRuleCheckBox.Location = new Point(layoutMetrics.MicroGap,
+                backgroundPanel.Top + layoutMetrics.MicroGap);
 
             // Space left for a label beside the fields. For example, a 240 px panel with 3 px
             // margins and a 110 px field leaves 124 px, so any label wider than that switches to
             // the stacked layout.
             int maxLabelWidthHorizontalLayout = panel.Width -
-                (2 * layoutMetrics.ControlsMarginInPixels()) - ruleNameTextBox.Width;
+                (2 * layoutMetrics.MicroGap) - ruleNameTextBox.Width;
 
             if ((ruleNameLabel.Width > maxLabelWidthHorizontalLayout) || (protocoLabel.Width > maxLabelWidthHorizontalLayout) ||
                 (directionLabel.Width > maxLabelWidthHorizontalLayout) || (portsLabel.Width > maxLabelWidthHorizontalLayout))
@@ -634,7 +634,7 @@ namespace ActionHandlers
             bool needScroll = startPortTextBox.Bottom - backgroundPanel.Top +
                                backgroundPanel.Border > panel.Height;
             backgroundPanel.Height = needScroll
-                ? startPortTextBox.Bottom - backgroundPanel.Top + layoutMetrics.ControlsMarginInPixels()
+                ? startPortTextBox.Bottom - backgroundPanel.Top + layoutMetrics.MicroGap
                 : panel.Height;
 
             backgroundPanel.Invalidate(); // Redraw control after Height change.
@@ -665,22 +665,22 @@ namespace ActionHandlers
         {
             int ruleLabelTop = (ruleNameTextBox.Height - ruleNameLabel.Height) / 2;
             ruleNameLabel.Location = new Point(enableRuleCheckBox.Left, enableRuleCheckBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels() + ruleLabelTop);
+                layoutMetrics.MicroGap + ruleLabelTop);
             ruleNameTextBox.Location = new Point((backgroundPanel.Width - ruleNameTextBox.Width -
-                layoutMetrics.ControlsMarginInPixels()), enableRuleCheckBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels());
+                layoutMetrics.MicroGap), enableRuleCheckBox.Bottom +
+                layoutMetrics.MicroGap);
             protocoLabel.Location = new Point(enableRuleCheckBox.Left, ruleNameTextBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels() + ruleLabelTop);
+                layoutMetrics.MicroGap + ruleLabelTop);
             protocolComboBox.Location = new Point(ruleNameTextBox.Left, ruleNameTextBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels());
+                layoutMetrics.MicroGap);
             directionLabel.Location = new Point(enableRuleCheckBox.Left, protocolComboBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels() + ruleLabelTop);
+                layoutMetrics.MicroGap + ruleLabelTop);
             directionComboBox.Location = new Point(ruleNameTextBox.Left, protocolComboBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels());
+                layoutMetrics.MicroGap);
             portsLabel.Location = new Point(enableRuleCheckBox.Left, directionComboBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels() + ruleLabelTop);
+                layoutMetrics.MicroGap + ruleLabelTop);
             endPortTextBox.Location = new Point(directionComboBox.Right - endPortTextBox.Width,
-                directionComboBox.Bottom + layoutMetrics.BetweenControlsMarginInPixels());
+                directionComboBox.Bottom + layoutMetrics.MicroGap);
             hyphenLabel.Location = new Point(endPortTextBox.Left - TextBoxMarginMediumInPixels - hyphenLabel.Width, portsLabel.Top);
             startPortTextBox.Location = new Point(ruleNameTextBox.Left, endPortTextBox.Top);
         }
@@ -693,16 +693,16 @@ namespace ActionHandlers
         private void SetLocationsVerticalLayout()
         {
             ruleNameLabel.Location = new Point(enableRuleCheckBox.Left, enableRuleCheckBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels());
+                layoutMetrics.MicroGap);
             ruleNameTextBox.Location = new Point(enableRuleCheckBox.Left, ruleNameLabel.Bottom);
             protocoLabel.Location = new Point(enableRuleCheckBox.Left, ruleNameTextBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels());
+                layoutMetrics.MicroGap);
             protocolComboBox.Location = new Point(enableRuleCheckBox.Left, protocoLabel.Bottom);
             directionLabel.Location = new Point(enableRuleCheckBox.Left, protocolComboBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels());
+                layoutMetrics.MicroGap);
             directionComboBox.Location = new Point(enableRuleCheckBox.Left, directionLabel.Bottom);
             portsLabel.Location = new Point(enableRuleCheckBox.Left, directionComboBox.Bottom +
-                layoutMetrics.BetweenControlsMarginInPixels());
+                layoutMetrics.MicroGap);
             startPortTextBox.Location = new Point(enableRuleCheckBox.Left, portsLabel.Bottom);
             int textBoxPortVerticalMiddclePosition = startPortTextBox.Height / 2 - hyphenLabel.Height / 2;
             hyphenLabel.Location = new Point(startPortTextBox.Right + TextBoxMarginMediumInPixels,
@@ -731,7 +731,7 @@ namespace ActionHandlers
         private void SetHeaderProductNameTextPosition()
         {
             string headerText = Localizer.GetText("F.FirewallRuleEdit.FirewallRuleEdit");
-            Point? location = layoutMetrics.GetTextPositionAndTrimText(headerText, formHeader.Font);
+            Point? location = layoutMetrics.CalculateTextPosition(headerText, formHeader.Font);
             if (location != null)
             {
                 formHeader.Text = headerText;

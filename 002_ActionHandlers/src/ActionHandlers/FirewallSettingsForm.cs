@@ -108,7 +108,7 @@ namespace ActionHandlers
             //
             InitializeComponent();
 
-            if (!PlatformInfo.b())	// Check wheter we are running on Smartphone
+            if (!PlatformInfo.IsPocketPC())	// Check wheter we are running on Smartphone
             {
                 this.internalDoneButton = new MenuItem();
                 this.internalDoneButton.Text = Localizer.GetText("SP.Menu.Done");
@@ -205,7 +205,7 @@ namespace ActionHandlers
         private void UpdateStyles()
         {
             //Header
-            this.internalFormHeader.Font = this.internalStyle.I();
+            this.internalFormHeader.Font = this.internalStyle.GetRegularFont;
             this.internalFormHeader.ForeColor = this.internalColors.LightTextColor;
 
             //Panel
@@ -213,13 +213,13 @@ namespace ActionHandlers
             this.transparentPanel.Opacity = (byte)this.internalColors.Opacity;
 
             //Security Level Line
-            this.securityLevelDesciptionLabel.Font = this.internalStyle.I();
+            this.securityLevelDesciptionLabel.Font = this.internalStyle.GetRegularFont;
             this.securityLevelDesciptionLabel.ForeColor = this.internalColors.ShadowColor;
             this.securityLevelDesciptionLabel.Opacity = (byte)this.internalColors.Opacity;
             this.securityLevelDesciptionLabel.BackColor = this.internalColors.PanelColor;
 
             //Edit Ruleset
-            this.editRulesetLinkLabel.Font = this.internalStyle.I();
+            this.editRulesetLinkLabel.Font = this.internalStyle.GetRegularFont;
             this.editRulesetLinkLabel.Opacity = (byte)this.internalColors.Opacity;
             this.editRulesetLinkLabel.BackColor = this.internalColors.PanelColor;
             this.editRulesetLinkLabel.Width = TextMeasure.a(" " + this.editRulesetLinkLabel.Text, this.editRulesetLinkLabel.Font).Width;
@@ -237,7 +237,7 @@ namespace ActionHandlers
                 this.enablePacketLogCheckBox.BackColor = this.transparentPanel.BackColor;
                 this.enablePacketLogCheckBox.ForeColor = this.internalColors.ForeColor;
                 this.enablePacketLogCheckBox.DisabledControlForeColor = this.internalColors.DisabledColor;
-                this.enablePacketLogCheckBox.Font = this.internalStyle.I();
+                this.enablePacketLogCheckBox.Font = this.internalStyle.GetRegularFont;
 
                 uint value = 0;
                 if (RegistryHelper.GetDwordValue(RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), "EnablePacketFilterLog", ref value))
@@ -249,16 +249,16 @@ namespace ActionHandlers
             }
 
             //ComboBox
-            this.firewallSettingsLevelComboBox.Font = this.internalStyle.I();
+            this.firewallSettingsLevelComboBox.Font = this.internalStyle.GetRegularFont;
             foreach (ProtectionLevel option in ProtectionLevel.Normal())
             {
                 this.firewallSettingsLevelComboBox.Items.Add(option);
 
                 int width = TextMeasure.a(option.ToString(), this.firewallSettingsLevelComboBox.Font).Width;
-                if (width + this.internalStyle.a() > this.firewallSettingsLevelComboBox.Width)
+                if (width + this.internalStyle.HeaderPadding > this.firewallSettingsLevelComboBox.Width)
                 {
                     //adjust the width of comboBox to display whole text
-                    this.firewallSettingsLevelComboBox.Width = width + this.internalStyle.c();
+                    this.firewallSettingsLevelComboBox.Width = width + this.internalStyle.SideMargin;
                 }
             }
         }
@@ -267,12 +267,12 @@ namespace ActionHandlers
         {
             // Update the size and position of the header, status label
             // and the status panel
-            this.internalFormHeader.Height = this.internalStyle.A();
+            this.internalFormHeader.Height = this.internalStyle.BarHeight;
             this.panel.Height = this.ClientRectangle.Height - this.internalFormHeader.Height;
             this.transparentPanel.Height = this.panel.Height;
 
-            this.securityLevelDesciptionLabel.ResizeToTextSize(this.Width - 2 * this.internalStyle.a());
-            this.securityLevelDesciptionLabel.Location = new Point(this.internalStyle.a(), this.internalStyle.a());
+            this.securityLevelDesciptionLabel.ResizeToTextSize(this.Width - 2 * this.internalStyle.HeaderPadding);
+            this.securityLevelDesciptionLabel.Location = new Point(this.internalStyle.HeaderPadding, this.internalStyle.HeaderPadding);
 
             {
                 //actually this gives the width of securityLevelDesciptionLabel 
@@ -280,34 +280,34 @@ namespace ActionHandlers
                 Size controlSize = this.securityLevelDesciptionLabel.Size;
 
                 //we can check securityLevelDesciptionLabel text and combobox width are within half of available width
-                if (controlSize.Width + this.internalStyle.a() < this.panel.Width / 2
-                    && this.firewallSettingsLevelComboBox.Width + this.internalStyle.a() < this.panel.Width / 2)
+                if (controlSize.Width + this.internalStyle.HeaderPadding < this.panel.Width / 2
+                    && this.firewallSettingsLevelComboBox.Width + this.internalStyle.HeaderPadding < this.panel.Width / 2)
                 {
                     //we can set firewallSettingsLevelComboBox on the right side of securityLevelDesciptionLabel text
-                    this.firewallSettingsLevelComboBox.Location = new Point(this.panel.Size.Width / 2, this.internalStyle.a());
-                    this.firewallSettingsLevelComboBox.Width = (this.panel.Width / 2) - this.internalStyle.a();
+                    this.firewallSettingsLevelComboBox.Location = new Point(this.panel.Size.Width / 2, this.internalStyle.HeaderPadding);
+                    this.firewallSettingsLevelComboBox.Width = (this.panel.Width / 2) - this.internalStyle.HeaderPadding;
                 }
                 else
                 {
                     //we need to set firewallSettingsLevelComboBox below of securityLevelDesciptionLabel text
-                    this.firewallSettingsLevelComboBox.Location = new Point(this.internalStyle.a(), this.securityLevelDesciptionLabel.Bottom + this.internalStyle.E());
+                    this.firewallSettingsLevelComboBox.Location = new Point(this.internalStyle.HeaderPadding, this.securityLevelDesciptionLabel.Bottom + this.internalStyle.MicroGap);
                 }
 
-                this.enablePacketLogCheckBox.Location = new Point(this.firewallSettingsLevelComboBox.Location.X, this.firewallSettingsLevelComboBox.Bottom + this.internalStyle.d());
-                this.enablePacketLogCheckBox.ResizeToCheckBoxSize(this.Width - 2 * this.internalStyle.a());
+                this.enablePacketLogCheckBox.Location = new Point(this.firewallSettingsLevelComboBox.Location.X, this.firewallSettingsLevelComboBox.Bottom + this.internalStyle.TextInset);
+                this.enablePacketLogCheckBox.ResizeToCheckBoxSize(this.Width - 2 * this.internalStyle.HeaderPadding);
 
                 //The following is to get exact width, if text give
                 //larger width otherwise give ruleset width
-                if (this.editRulesetLinkLabel.Width > this.panel.Width - 2 * this.internalStyle.a())
+                if (this.editRulesetLinkLabel.Width > this.panel.Width - 2 * this.internalStyle.HeaderPadding)
                 {
-                    this.editRulesetLinkLabel.Width = this.panel.Width - 2 * this.internalStyle.a();
+                    this.editRulesetLinkLabel.Width = this.panel.Width - 2 * this.internalStyle.HeaderPadding;
                 }
                 else
                 {
                     this.editRulesetLinkLabel.Width = TextMeasure.a(" " + this.editRulesetLinkLabel.Text, this.editRulesetLinkLabel.Font).Width;
                 }
 
-                this.editRulesetLinkLabel.Location = new Point(this.Width - this.editRulesetLinkLabel.Width - this.internalStyle.a(), this.transparentPanel.Height - this.editRulesetLinkLabel.Height - this.internalStyle.a());
+                this.editRulesetLinkLabel.Location = new Point(this.Width - this.editRulesetLinkLabel.Width - this.internalStyle.HeaderPadding, this.transparentPanel.Height - this.editRulesetLinkLabel.Height - this.internalStyle.HeaderPadding);
             }
         }
 
@@ -320,7 +320,7 @@ namespace ActionHandlers
         private void UpdateHeaderTexts()
         {
             // Update the header texts and check whether they will even fit the header.
-            System.Nullable<Point> textPosition = this.internalStyle.H(this.internalFormHeader.Text, this.internalFormHeader.Font);
+            System.Nullable<Point> textPosition = this.internalStyle.CalculateTextPosition(this.internalFormHeader.Text, this.internalFormHeader.Font);
 
             if (textPosition != null)
             {
@@ -354,7 +354,7 @@ namespace ActionHandlers
                 this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.Custom().A());
             }
 
-            if (!PlatformInfo.b() && e.KeyCode == System.Windows.Forms.Keys.Down)
+            if (!PlatformInfo.IsPocketPC() && e.KeyCode == System.Windows.Forms.Keys.Down)
             {
                 //It is required to set the focus to the comboBox 
                 //this will take care of displaying combobox text to white colour

@@ -22,7 +22,7 @@ namespace ActionHandlers
 		public void CheckWindow()
 		{
 			uint dwFlags = (Environment.OSVersion.Version.Build >= 21234) ? 16u : 0u;
-			if (global::Platform.NativeMethods.A(global::Platform.NativeMethods.Signature.ToByteArray(), "", (this.target as Form).Handle, dwFlags, IntPtr.Zero) != 0)
+			if (global::Platform.NativeMethods.ShowConfirmation(global::Platform.NativeMethods.Signature.ToByteArray(), "", (this.target as Form).Handle, dwFlags, IntPtr.Zero) != 0)
 			{
 				EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.Alert, null);
 			}

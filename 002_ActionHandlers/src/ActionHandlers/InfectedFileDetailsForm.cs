@@ -131,7 +131,7 @@ namespace ActionHandlers
                 this.internalAppliedSize = this.Size;
 
                 // Update the size and position of the header
-                this.formHeader.Height = this.style.A();
+                this.formHeader.Height = this.style.BarHeight;
 
                 // update the logo on the header
                 this.formHeader.BackgroundImage = this.iconFactory.GetBitmap(ImageKind.Header, this.formHeader.Size);
@@ -192,15 +192,15 @@ namespace ActionHandlers
             // Update the status panel style.
             this.statusPanelInfectedFileDetails.Opacity = (byte)this.colors.Opacity;
             this.statusPanelInfectedFileDetails.BackColor = this.colors.PanelColor;
-            this.statusPanelInfectedFileDetails.Font = this.style.I();
+            this.statusPanelInfectedFileDetails.Font = this.style.GetRegularFont;
             this.statusPanelInfectedFileDetails.ForeColor = this.colors.ShadowColor;
 
             // Update the header style
             this.formHeader.ForeColor = this.colors.LightTextColor;
-            this.formHeader.Font = this.style.I();
+            this.formHeader.Font = this.style.GetRegularFont;
 
             // Build the menu
-            if (PlatformInfo.b())
+            if (PlatformInfo.IsPocketPC())
             {
                 if ((this.State.Y & ScanOptions.A) == ScanOptions.A)
                 {
@@ -235,7 +235,7 @@ namespace ActionHandlers
         private void UpdateHeaderTexts()
         {
             string headerText = Localizer.GetText("F.InfectedFileDetails.InfectedFileDetails");
-            System.Nullable<System.Drawing.Point> textPosition = this.style.H(headerText, this.formHeader.Font);
+            System.Nullable<System.Drawing.Point> textPosition = this.style.CalculateTextPosition(headerText, this.formHeader.Font);
 
             if (textPosition != null)
             {

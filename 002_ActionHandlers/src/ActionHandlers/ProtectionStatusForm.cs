@@ -185,19 +185,19 @@ namespace ActionHandlers
             switch (scanDepth)
             {
                 case ScanDepth.Protected:
-                    using (Stream stream = imageSource.LoadStyleStream(ScanPhase.StatusOk, layoutMetrics.GetStatusImageSize()))
+                    using (Stream stream = imageSource.LoadStyleStream(ScanPhase.StatusOk, layoutMetrics.IconSize))
                     {
                         statusImage = new AlphaBitmap(stream);
                     }
                     break;
                 case ScanDepth.Warning:
-                    using (Stream stream = imageSource.LoadStyleStream(ScanPhase.StatusWarning, layoutMetrics.GetStatusImageSize()))
+                    using (Stream stream = imageSource.LoadStyleStream(ScanPhase.StatusWarning, layoutMetrics.IconSize))
                     {
                         statusImage = new AlphaBitmap(stream);
                     }
                     break;
                 case ScanDepth.Alert:
-                    using (Stream stream = imageSource.LoadStyleStream(ScanPhase.StatusAlert, layoutMetrics.GetStatusImageSize()))
+                    using (Stream stream = imageSource.LoadStyleStream(ScanPhase.StatusAlert, layoutMetrics.IconSize))
                     {
                         statusImage = new AlphaBitmap(stream);
                     }
@@ -244,9 +244,9 @@ namespace ActionHandlers
         /// <summary>
         /// Identifies this form to the scan side as the overview feature.
         /// </summary>
-        public JalviBex.Mobile.AntiVirus.ProtectionFeature Kind()
+        public JalviBex.Mobile.AntiVirus.ProtectionFeature Kind
         {
-            return JalviBex.Mobile.AntiVirus.ProtectionFeature.Overview;
+            get { return JalviBex.Mobile.AntiVirus.ProtectionFeature.Overview; }
         }
         #endregion
         #region Private variables
@@ -348,7 +348,7 @@ namespace ActionHandlers
                 presenter.CheckSubscriptionState();
                 // When both conditions hold, the carousel selection is forced to the item at index
                 // 2.
-                if (LicenseState.IntegrityChecker.Visible() && (int)App.Device.DeviceInfo.GetInstance().GetState() == 0)
+                if (LicenseState.IntegrityChecker.Visible() && (int)App.Device.Dispatcher.GetInstance().GetProtectionState() == 0)
                     carouselMenu.SelectedItemIndex = 2;
                 carouselMenu.Focus();
             }
@@ -492,13 +492,13 @@ namespace ActionHandlers
         {
             if (carouselFont != null)
                 carouselFont.Dispose();
-            carouselFont = new Font(Font.Name, ScreenScaling.GetCarouselFontSize(), FontStyle.Regular);
+            carouselFont = new Font(Font.Name, ScreenScaling.GetFontSize(), FontStyle.Regular);
             carouselMenu.Font = carouselFont;
             carouselMenu.ForeColor = themeColors.ShadowColor();
 
             if (statusFont != null)
                 statusFont.Dispose();
-            statusFont = new Font(Font.Name, ScreenScaling.GetStatusFontSize(), Font.Style);
+            statusFont = new Font(Font.Name, ScreenScaling.GetSmallFontSize(), Font.Style);
             statusPanel.Font = statusFont;
             statusPanel.ForeColor = themeColors.ShadowColor();
             statusPanel.BackColor = themeColors.PanelColor();
@@ -766,7 +766,7 @@ namespace ActionHandlers
         {
             formHeader.Location = new System.Drawing.Point(0, 0);
             formHeader.Width = ClientRectangle.Width;
-            formHeader.Height = layoutMetrics.GetHeaderHeight();
+            formHeader.Height = layoutMetrics.BarHeight;
 
             // The content panel starts at the header's bottom edge and takes the remaining client
             // height.
@@ -789,7 +789,7 @@ namespace ActionHandlers
             // Margins are symmetric: with a content width of 240 and a left inset of 4, the panel
             // is 240 − 8 = 232 wide.
             statusPanel.Width = contentPanel.Width - 2 * statusPanel.Left;
-            statusPanel.Height = ScreenScaling.GetStatusPanelHeight();
+            statusPanel.Height = ScreenScaling.GetCompactRowHeight();
             statusPanel.Opacity = (byte)themeColors.Opacity();
 
             if (PlatformInfo.IsHighResolution())
@@ -801,7 +801,7 @@ namespace ActionHandlers
                 carouselMenu.Location = new System.Drawing.Point(0, statusPanel.Bottom + DrawingHelper.ScaleY(4));
             }
             carouselMenu.Width = contentPanel.Width;
-            carouselMenu.Height = ScreenScaling.GetCarouselHeight();
+            carouselMenu.Height = ScreenScaling.GetRowHeight();
 
         }
 

@@ -3,7 +3,7 @@
  * handlers to settings, engine and monitor events, and each handler recomputes part of the display
  * and pushes it to the view until DetachHandlers sets detached. RefreshView is the shared full
  * repaint: it builds the status level and three captions with the static helpers, sets
- * per-category enable flags and scan modes, then calls view.I(). HandleAction turns a tapped
+ * per-category enable flags and scan modes, then calls view.RefreshStatus(). HandleAction turns a tapped
  * category into a feature form, a purchase dialog, a view prompt or a confirmed link. Dispose must
  * run so that the same delegate instances are removed from the singletons that still hold them.
  */
@@ -67,7 +67,7 @@ namespace ActionHandlers
         }
 
         /// <summary>
-        /// Update finished: does a full repaint, so RefreshView's engine and view.a() gates apply.
+        /// Update finished: does a full repaint, so RefreshView's engine and view.IsActive() gates apply.
         /// </summary>
         private void PackageManager_SubscriptionStatusUpdated(object sender, EventArgs e)
         {
@@ -80,32 +80,32 @@ namespace ActionHandlers
         /// <summary>
         /// License changed: repaints the status level, all three captions and the scan modes, but
         /// leaves the per-category enable flags alone. Unlike RefreshView, it does not check
-        /// view.a() or the engine for null.
+        /// view.IsActive() or the engine for null.
         /// </summary>
         private void IsInitialized_Changed(object sender, EventArgs e)
         {
             if (!detached)
             {
-                view.b(GetStatusLevel());
-                view.C(GetStatusCaption());
-                view.D(GetUpdateCaption());
-                view.d(GetSubscriptionCaption());
+                view.SetScanDepth(GetStatusLevel());
+                view.SetProtectionStyle(GetStatusCaption());
+                view.SetUpdateStyle(GetUpdateCaption());
+                view.SetSubscriptionStyle(GetSubscriptionCaption());
                 UpdateScanModes();
-                view.I();
+                view.RefreshStatus();
             }
         }
 
         /// <summary>
         /// Engine state change: only the status level and the status caption can depend on it here,
-        /// so only those two are refreshed before view.I().
+        /// so only those two are refreshed before view.RefreshStatus().
         /// </summary>
         private void PackageManager_NotificationCountChanged(object sender, EventArgs e)
         {
             if (!detached)
             {
-                view.b(GetStatusLevel());
-                view.C(GetStatusCaption());
-                view.I();
+                view.SetScanDepth(GetStatusLevel());
+                view.SetProtectionStyle(GetStatusCaption());
+                view.RefreshStatus();
             }
         }
 
@@ -114,7 +114,7 @@ namespace ActionHandlers
             if (!detached)
             {
                 // Forwards the engine's current m() value straight to view.B.
-                view.B(EngineHolder.GetEngine().HasActiveLicense());
+                view.SetControlsEnabled(EngineHolder.GetEngine().HasActiveLicense());
             }
         }
 
@@ -136,7 +136,7 @@ namespace ActionHandlers
         /// </summary>
         public void GetEngine()
         {
-            view.E(LicenseState.TextGroupE.Dirty());
+            view.SetShowEnabledBy(LicenseState.TextGroupE.Dirty());
             IList<ThreatCategory> items;
             List<ThreatCategory> list = new List<ThreatCategory>();
             list.Add(ThreatCategory.A);
@@ -148,22 +148,22 @@ namespace ActionHandlers
             list.Add(ThreatCategory.D);
             list.Add(ThreatCategory.d);
             items = list;
-            this.view.h(items);
+            this.view.Initialize(items);
         }
 
         public void RefreshView()
         {
             // Both conditions must hold or nothing is repainted. The order of the calls below
-            // matters only in that view.I() comes last, after every value has been pushed.
-            if (EngineHolder.GetEngine() != null && view.a())
+            // matters only in that view.RefreshStatus() comes last, after every value has been pushed.
+            if (EngineHolder.GetEngine() != null && view.IsActive())
             {
-                this.view.b(GetStatusLevel());
-                this.view.C(GetStatusCaption());
-                this.view.D(GetUpdateCaption());
-                this.view.d(GetSubscriptionCaption());
+                this.view.SetScanDepth(GetStatusLevel());
+                this.view.SetProtectionStyle(GetStatusCaption());
+                this.view.SetUpdateStyle(GetUpdateCaption());
+                this.view.SetSubscriptionStyle(GetSubscriptionCaption());
                 UpdateActionStates();
                 UpdateScanModes();
-                view.I();
+                view.RefreshStatus();
             }
         }
 
@@ -175,7 +175,7 @@ namespace ActionHandlers
         {
             ScanKind gC = Dispatcher.GetInstance().GetProtectionState();
             if (gC == ScanKind.g)
-                view.g(ThreatCategory.D);
+                view.SelectItem(ThreatCategory.D);
 
             this.RefreshView();
         }
@@ -266,7 +266,7 @@ namespace ActionHandlers
                             return;
                         }
                     // Case B ignores isSubscribeSelected. It opens ProtectionFeature.c when
-                    // Dispatcher.GetInstance().IsProtectionActive() is true; otherwise it asks the view through view.i().
+                    // Dispatcher.GetInstance().IsProtectionActive() is true; otherwise it asks the view through view.ShowAntiTheftNotSupported().
                     case ThreatCategory.B:
                         if (Dispatcher.GetInstance().IsProtectionActive())
                         {
@@ -275,15 +275,15 @@ namespace ActionHandlers
                         }
                         else
                         {
-                            view.i();
+                            view.ShowAntiTheftNotSupported();
                             return;
                         }
                     case ThreatCategory.b:
-                        // When Dispatcher.GetInstance().IsBrowsingProtectionSupported() is false, view.J() runs before the subscribe check, so
+                        // When Dispatcher.GetInstance().IsBrowsingProtectionSupported() is false, view.ShowAntiTheftSettingsNotSupported() runs before the subscribe check, so
                         // neither the feature nor the dialog is reached.
                         if (!Dispatcher.GetInstance().IsBrowsingProtectionSupported())
                         {
-                            view.J();
+                            view.ShowAntiTheftSettingsNotSupported();
                             return;
                         }
                         else if (isSubscribeSelected)
@@ -335,7 +335,7 @@ namespace ActionHandlers
                         // storage.
                         if (MessageBox.Show(Localizer.GetText("M.ConfirmConnection"), Localizer.GetText("M.ConfirmConnection.Caption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
                         {
-                            OpenLink(Localizer.A("F.Main.Carousel.LearnMore.Link", EngineHolder.GetEngine().GetSession().Storage));
+                            OpenLink(EngineHolder.GetEngine().GetSession().Storage.GetString("F.Main.Carousel.LearnMore.Link") ?? Localizer.GetText("F.Main.Carousel.LearnMore.Link"));
                             return;
                         }
                         else {
@@ -349,7 +349,7 @@ namespace ActionHandlers
         {
             // The sender is cast to JalviBex.Mobile.AntiVirus.D to read its DialogResult. Any
             // answer other than Yes does nothing.
-            if ((sender as JalviBex.Mobile.AntiVirus.D).DialogResult == DialogResult.Yes)
+            if ((sender as JalviBex.Mobile.AntiVirus.MessageDialog).DialogResult == DialogResult.Yes)
             {
                 EngineHolder.GetEngine().StartBackgroundScan();
             }
@@ -566,7 +566,7 @@ namespace ActionHandlers
             }
             // For state D, and for state g without flag, no SetCaption runs above, so this check
             // supplies the not-protected text.
-            if (fd1.A() == null)
+            if (fd1.GetCaption() == null)
             {
                 fd1.SetCaption(Localizer.GetText("F.Main.DeviceIsNotProtected"));
             }
@@ -667,26 +667,26 @@ namespace ActionHandlers
             
             // Most categories need both flags. For example, in state ScanKind.A, A, a, b and C are
             // disabled while D stays enabled.
-            view.H(ThreatCategory.A, (!flag1 ? false : flag));
-            view.H(ThreatCategory.a, (!flag1 ? false : flag));
+            view.SetItemEnabled(ThreatCategory.A, (!flag1 ? false : flag));
+            view.SetItemEnabled(ThreatCategory.a, (!flag1 ? false : flag));
             bool flag2 = LicenseState.IntegrityChecker.Enabled() || LicenseState.IntegrityChecker.Visible();
             // When Count() or Visible() is true, B and c need only flag1, so in state ScanKind.A
             // they stay enabled alongside D.
             if (flag2)
             {
-                view.H(ThreatCategory.B, flag1);
-                view.H(ThreatCategory.c, flag1);
+                view.SetItemEnabled(ThreatCategory.B, flag1);
+                view.SetItemEnabled(ThreatCategory.c, flag1);
             }
             else
             {
-                view.H(ThreatCategory.B, (!flag1 ? false : flag));
-                view.H(ThreatCategory.c, (!flag1 ? false : flag));
+                view.SetItemEnabled(ThreatCategory.B, (!flag1 ? false : flag));
+                view.SetItemEnabled(ThreatCategory.c, (!flag1 ? false : flag));
             }
-            view.H(ThreatCategory.b, (!flag1 ? false : flag));
-            view.H(ThreatCategory.C, (!flag1 ? false : flag));
+            view.SetItemEnabled(ThreatCategory.b, (!flag1 ? false : flag));
+            view.SetItemEnabled(ThreatCategory.C, (!flag1 ? false : flag));
             // D depends only on flag1. ThreatCategory.d is never passed to view.H here, so its
             // enable state is left as it was.
-            view.H(ThreatCategory.D, flag1);
+            view.SetItemEnabled(ThreatCategory.D, flag1);
         }
 
         private void UpdateScanModes()
@@ -698,18 +698,18 @@ namespace ActionHandlers
             // is true and b otherwise, and G is always set to false.
             if (!flag)
             {
-                this.view.e(ScanMode.a);
-                this.view.F(true);
+                this.view.SetPrimaryAction(ScanMode.a);
+                this.view.SetPrimaryActionEnabled(true);
                 if (!flag1)
                 {
-                    this.view.f(ScanMode.b);
-                    this.view.G(false);
+                    this.view.SetSecondaryAction(ScanMode.b);
+                    this.view.SetSecondaryActionEnabled(false);
                     return;
                 }
                 else
                 {
-                    this.view.f(ScanMode.B);
-                    this.view.G(false);
+                    this.view.SetSecondaryAction(ScanMode.B);
+                    this.view.SetSecondaryActionEnabled(false);
                     return;
                 }
             }
@@ -721,28 +721,28 @@ namespace ActionHandlers
                 // holds and the state is not ScanKind.A.
                 if (flag1)
                 {
-                    this.view.e(ScanMode.B);
-                    this.view.F(true);
-                    this.view.f(ScanMode.b);
-                    this.view.G((!Dispatcher.GetInstance().IsRealTimeEnabled() ? false : !(eStatus == ScanKind.A)));
+                    this.view.SetPrimaryAction(ScanMode.B);
+                    this.view.SetPrimaryActionEnabled(true);
+                    this.view.SetSecondaryAction(ScanMode.b);
+                    this.view.SetSecondaryActionEnabled((!Dispatcher.GetInstance().IsRealTimeEnabled() ? false : !(eStatus == ScanKind.A)));
                     return;
                 }
                 else if (num <= AppSettings.GetInstance().PageSize && !AppSettings.GetInstance().Hidden && !AppSettings.GetInstance().Locked)
                 {
-                    this.view.e(ScanMode.b);
-                    this.view.F((!Dispatcher.GetInstance().IsRealTimeEnabled() ? false : !(eStatus == ScanKind.A)));
-                    this.view.f(ScanMode.B);
-                    this.view.G(true);
+                    this.view.SetPrimaryAction(ScanMode.b);
+                    this.view.SetPrimaryActionEnabled((!Dispatcher.GetInstance().IsRealTimeEnabled() ? false : !(eStatus == ScanKind.A)));
+                    this.view.SetSecondaryAction(ScanMode.B);
+                    this.view.SetSecondaryActionEnabled(true);
                     return;
                 }
                 else
                 {
                     // Any other active case falls back to the same assignments as the Visible()
                     // branch above.
-                    this.view.e(ScanMode.B);
-                    this.view.F(true);
-                    this.view.f(ScanMode.b);
-                    this.view.G((!Dispatcher.GetInstance().IsRealTimeEnabled() ? false : !(eStatus == ScanKind.A)));
+                    this.view.SetPrimaryAction(ScanMode.B);
+                    this.view.SetPrimaryActionEnabled(true);
+                    this.view.SetSecondaryAction(ScanMode.b);
+                    this.view.SetSecondaryActionEnabled((!Dispatcher.GetInstance().IsRealTimeEnabled() ? false : !(eStatus == ScanKind.A)));
                     return;
                 }
             }

@@ -10,7 +10,7 @@ using Platform2;
 
 namespace ActionHandlers
 {
-    public class RulesPresenter : EngineHolder, IBackgroundWorker, IDisposable
+    internal class RulesPresenter : EngineHolder, IBackgroundWorker, IDisposable
     {
         private IFocusable view;
         private string profileName;

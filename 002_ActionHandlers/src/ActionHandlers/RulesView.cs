@@ -45,7 +45,7 @@ namespace ActionHandlers
             this.renderer = renderer;
             this.metrics = metrics;
             InitializeComponent();
-            presenter = new RulesPresenter(this, profileName, metrics.RuleSetId());
+            presenter = new RulesPresenter(this, profileName, metrics.MaxTextWidth);
             Methods();
             Localizer.LocalizeControls("F.FirewallCustomRules", this);
             Localizer.LocalizeMenus("F.FirewallCustomRules", menuMenuItem);
@@ -151,8 +151,8 @@ namespace ActionHandlers
 
             lastSize = this.Size;
             try {
-                formHeader.Height = metrics.HeaderHeight();
-                formHeader.BackgroundImage = imageSource.GetBitmap(ImageKind.Header, new Size(this.ClientRectangle.Width, metrics.HeaderHeight()));
+                formHeader.Height = metrics.BarHeight;
+                formHeader.BackgroundImage = imageSource.GetBitmap(ImageKind.Header, new Size(this.ClientRectangle.Width, metrics.BarHeight));
                 listView.ParentBackgroundImage = this.renderer.GetBitmap(ImageKind.Background, panel.Size);
                 this.UpdateHeaderTextPosition();
             } finally {
@@ -184,12 +184,12 @@ namespace ActionHandlers
             listView.DisabledItemBrightness = colors.ToolbarHeight();
             listView.Opacity = (byte)colors.Opacity();
             // Set list parameters
-            listView.ItemHeight = metrics.ItemHeight();
+            listView.ItemHeight = metrics.ContentPadding;
             listView.ItemType = ItemType.ListItemClass3;
-            listView.Font = metrics.Font();
-            listView.BoldFont = metrics.BoldFont();
+            listView.Font = metrics.GetRegularFont;
+            listView.BoldFont = metrics.GetBoldFont;
             // Customize form header
-            formHeader.Font = metrics.Font();
+            formHeader.Font = metrics.GetRegularFont;
             formHeader.ForeColor = colors.LightTextColor();
             this.ReloadRules();
             if (listView.Items.Count != 0)
@@ -214,7 +214,7 @@ namespace ActionHandlers
         }
         private void UpdateHeaderTextPosition()
         {
-            Nullable<Point> tPosition = metrics.GetTextPosition(formHeader.Text, formHeader.Font);
+            Nullable<Point> tPosition = metrics.CalculateTextPosition(formHeader.Text, formHeader.Font);
             if (tPosition.HasValue) {
                 formHeader.TextPosition = tPosition.Value;
             }else {
@@ -243,12 +243,12 @@ namespace ActionHandlers
         private System.Drawing.Bitmap GetDirectionIcon(FirewallDirection direction)
         {
             if (direction == FirewallDirection.GetIncoming()) {
-                return imageSource.GetBitmap(ImageKind.IncomingRule, metrics.IconSize());
+                return imageSource.GetBitmap(ImageKind.IncomingRule, metrics.IconSize);
             }else if (direction == FirewallDirection.Code()) {
-                return imageSource.GetBitmap(ImageKind.OutgoingRule, metrics.IconSize());
+                return imageSource.GetBitmap(ImageKind.OutgoingRule, metrics.IconSize);
             }else if (direction == FirewallDirection.GetBoth()) {
-                return imageSource.GetBitmap(ImageKind.BidirectionalRule, metrics.IconSize());
-            } return imageSource.GetBitmap(ImageKind.BidirectionalRule, metrics.IconSize());
+                return imageSource.GetBitmap(ImageKind.BidirectionalRule, metrics.IconSize);
+            } return imageSource.GetBitmap(ImageKind.BidirectionalRule, metrics.IconSize);
 
         }
 

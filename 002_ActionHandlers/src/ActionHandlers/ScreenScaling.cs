@@ -41,7 +41,7 @@ namespace ActionHandlers
 
 		public static float GetFontSize()
 		{
-			if (PlatformInfo.IsTouchDevice())
+			if (PlatformInfo.IsPocketPC())
 			{
 				if (PlatformInfo.IsHighResolution())
 				{
@@ -66,7 +66,7 @@ namespace ActionHandlers
 
 		public static float GetSmallFontSize()
 		{
-			if (PlatformInfo.IsTouchDevice())
+			if (PlatformInfo.IsPocketPC())
 			{
 				if (PlatformInfo.IsHighResolution())
 				{
@@ -138,7 +138,7 @@ namespace ActionHandlers
 
 		private static int GetReferenceDpi()
 		{
-			if (!PlatformInfo.IsTouchDevice())
+			if (!PlatformInfo.IsPocketPC())
 			{
 				return 131;
 			}

@@ -30,7 +30,7 @@ namespace ActionHandlers
     {
       if (Dispatcher.GetInstance().IsProtectionActive())
       {
-        if (Platform.NativeMethods.A(Platform.NativeMethods.Signature.ToByteArray(), "", this.m_ownerView.Handle, (uint) ((Environment.OSVersion.Version.Build >= 21234 ? 1 : 0) << 4), IntPtr.Zero) == 0)
+        if (Platform.NativeMethods.ShowConfirmation(Platform.NativeMethods.Signature.ToByteArray(), "", this.m_ownerView.Handle, (uint) ((Environment.OSVersion.Version.Build >= 21234 ? 1 : 0) << 4), IntPtr.Zero) == 0)
           return;
         EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.Alert, null);
       }

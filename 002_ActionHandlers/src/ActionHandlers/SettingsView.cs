@@ -80,7 +80,7 @@ namespace ActionHandlers
       else
       {
         this.m_size = this.Size;
-        this.headerPanel.Height = this.m_layout.A();
+        this.headerPanel.Height = this.m_layout.BarHeight;
         this.headerPanel.BackgroundImage = (Image) this.m_imageSource.GetBitmap(ImageKind.Header, this.headerPanel.Size);
         this.settingsItemList.ParentBackgroundImage = (Image) this.m_textSource.GetBitmap(ImageKind.Background, this.settingsItemList.Size);
         this.drawTitle();
@@ -115,23 +115,23 @@ namespace ActionHandlers
       this.settingsItemList.UnselectedItemTextColor = this.m_appearance.ShadowColor();
       this.settingsItemList.SelectedItemTextColor = this.m_appearance.HighlightColor();
       this.settingsItemList.Opacity = (byte) this.m_appearance.Opacity();
-      this.settingsItemList.ItemHeight = this.m_layout.C();
-      this.settingsItemList.Font = this.m_layout.I();
-      this.settingsItemList.BoldFont = this.m_layout.i();
+      this.settingsItemList.ItemHeight = this.m_layout.VerticalChromeHeight;
+      this.settingsItemList.Font = this.m_layout.GetRegularFont;
+      this.settingsItemList.BoldFont = this.m_layout.GetBoldFont;
       this.settingsItemList.ItemType = ItemType.TYPE2;
-      this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(0, this.m_imageSource.GetBitmap(ImageKind.VirusProtectionIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.VirusProtection"), ""));
+      this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(0, this.m_imageSource.GetBitmap(ImageKind.VirusProtectionIcon, this.m_layout.ButtonSize), Localizer.GetText("F.Main.Carousel.VirusProtection"), ""));
       if (!this.m_exclude)
-        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(1, this.m_imageSource.GetBitmap(ImageKind.FirewallIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.Firewall"), ""));
+        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(1, this.m_imageSource.GetBitmap(ImageKind.FirewallIcon, this.m_layout.ButtonSize), Localizer.GetText("F.Main.Carousel.Firewall"), ""));
       if (LicenseState.FlagC.Ready())
-        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(2, this.m_imageSource.GetBitmap(ImageKind.AntiTheftIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.AntiTheft"), ""));
+        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(2, this.m_imageSource.GetBitmap(ImageKind.AntiTheftIcon, this.m_layout.ButtonSize), Localizer.GetText("F.Main.Carousel.AntiTheft"), ""));
       if (LicenseState.FlagLower.Locked() && !this.m_exclude)
-        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(3, this.m_imageSource.GetBitmap(ImageKind.BrowsingProtectionIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.BrowsingProtection"), ""));
+        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(3, this.m_imageSource.GetBitmap(ImageKind.BrowsingProtectionIcon, this.m_layout.ButtonSize), Localizer.GetText("F.Main.Carousel.BrowsingProtection"), ""));
       if (LicenseState.FlagD.Hidden())
-        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(4, this.m_imageSource.GetBitmap(ImageKind.BackupIcon, this.m_layout.G()), Localizer.GetText("F.Main.Carousel.Backup"), ""));
+        this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(4, this.m_imageSource.GetBitmap(ImageKind.BackupIcon, this.m_layout.ButtonSize), Localizer.GetText("F.Main.Carousel.Backup"), ""));
       this.headerPanel.ForeColor = this.m_appearance.LightTextColor();
-      this.headerPanel.Font = this.m_layout.I();
+      this.headerPanel.Font = this.m_layout.GetRegularFont;
       this.Text = this.m_textSource.GetString("FormTitle");
-      if (!PlatformInfo.b())
+      if (!PlatformInfo.IsPocketPC())
       {
         this.m_menuItemDone = new MenuItem();
         this.m_menuItemDone.Text = Localizer.GetText("SP.Menu.Done");
@@ -143,7 +143,7 @@ namespace ActionHandlers
     private void drawTitle()
     {
       string key = Localizer.GetText("F.Settings.Settings");
-      Point? textPosition = this.m_layout.H(key, this.headerPanel.Font);
+      Point? textPosition = this.m_layout.CalculateTextPosition(key, this.headerPanel.Font);
       if (textPosition.HasValue)
       {
         this.headerPanel.Text = key;
@@ -187,7 +187,7 @@ namespace ActionHandlers
             this.m_normalItemBackground.Dispose();
             this.m_normalItemBackground = (AlphaBitmap) null;
           }
-          if (!PlatformInfo.b())
+          if (!PlatformInfo.IsPocketPC())
             this.m_menuItemDone.Click -= new EventHandler(this.m_menuItemDone_Click);
         }
         this.m_textSource = (IRenderer) null;

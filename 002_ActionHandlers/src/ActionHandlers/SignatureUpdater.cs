@@ -143,7 +143,7 @@ namespace ActionHandlers
 		    // from the snapshot.
 		    if (isNew || (originalEntry != null && originalEntry.CompareWith(entry) != 0)) 
             {
-                App.Device.Dispatcher.GetInstance().GetRules(key, (byte) metrics.g()).e(true);
+                App.Device.Dispatcher.GetInstance().GetRules(key, (byte) metrics.MaxTextWidth).e(true);
 		    }
 		    return true;
         }
@@ -201,7 +201,7 @@ namespace ActionHandlers
         {
 		    try 
             {
-			    ItemCollection items = App.Device.Dispatcher.GetInstance().GetRules(key, (byte) metrics.g());
+			    ItemCollection items = App.Device.Dispatcher.GetInstance().GetRules(key, (byte) metrics.MaxTextWidth);
 			    // Numbers the entry one past the last item, so a last Number of 12 gives 13.
 			    entry.Number(items.A(items.Count - 1).Number() + 1);
 			    items.C(entry);

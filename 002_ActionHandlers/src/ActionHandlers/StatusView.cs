@@ -62,11 +62,11 @@ namespace ActionHandlers
       this.InitializeComponent();
       this.m_listView.Opacity = (byte) this.m_appearance.Opacity();
       this.m_listView.BackColor = this.m_appearance.PanelColor();
-      this.m_listView.Font = layout.I();
+      this.m_listView.Font = layout.GetRegularFont;
       this.m_listView.ForeColor = appearance.ShadowColor();
-      this.m_calberenFormHeader.Font = layout.I();
+      this.m_calberenFormHeader.Font = layout.GetRegularFont;
       this.m_calberenFormHeader.ForeColor = appearance.LightTextColor();
-      if (!PlatformInfo.b())
+      if (!PlatformInfo.IsPocketPC())
       {
         this.m_menuItemDone = new MenuItem();
         this.m_menuItemDone.Text = Localizer.GetText("F.Settings.VirusProtection.Done");
@@ -94,8 +94,8 @@ namespace ActionHandlers
         try
         {
           this.m_currentSize = this.Size;
-          this.m_calberenFormHeader.Height = this.m_layout.A();
-          this.m_calberenFormHeader.BackgroundImage = (Image) this.m_imageSource.GetBitmap(ImageKind.Header, new Size(this.ClientRectangle.Width, this.m_layout.A()));
+          this.m_calberenFormHeader.Height = this.m_layout.BarHeight;
+          this.m_calberenFormHeader.BackgroundImage = (Image) this.m_imageSource.GetBitmap(ImageKind.Header, new Size(this.ClientRectangle.Width, this.m_layout.BarHeight));
           this.m_listView.ParentBackgroundImage = (Image) this.m_source.GetBitmap(ImageKind.Background, this.testPanel1.Size);
           this.drawTitle();
         }
@@ -123,7 +123,7 @@ namespace ActionHandlers
     private void drawTitle()
     {
       string headerText = this.Title;
-      Point? textPosition = this.m_layout.H(headerText, this.m_calberenFormHeader.Font);
+      Point? textPosition = this.m_layout.CalculateTextPosition(headerText, this.m_calberenFormHeader.Font);
       if (textPosition.HasValue)
       {
         this.m_calberenFormHeader.Text = headerText;
@@ -207,7 +207,7 @@ namespace ActionHandlers
       this.ResumeLayout(false);
     }
 
-    void IStatusPanelHost.B()
+    void IStatusPanelHost.CloseView()
     {
       this.Close();
     }

@@ -125,8 +125,8 @@ namespace ActionHandlers
 
 			try
 			{
-				_virusProtectionFormHeader.Height = _measurements.MobileHeaderHeight;
-				_virusProtectionFormHeader.BackgroundImage = _imageLoader.GetBitmap( ImageKind.Header, new Size( this.ClientRectangle.Width, _measurements.MobileHeaderHeight ) );
+				_virusProtectionFormHeader.Height = _measurements.BarHeight;
+				_virusProtectionFormHeader.BackgroundImage = _imageLoader.GetBitmap( ImageKind.Header, new Size( this.ClientRectangle.Width, _measurements.BarHeight ) );
 
 				_VirusProtectionItemList.ParentBackgroundImage = _stringLoader.GetBitmap( ImageKind.Background, _VirusProtectionItemListBackgroundPanel.Size );
 
@@ -146,11 +146,11 @@ namespace ActionHandlers
 		{
 			// Labels
 			MinimizeBox = false;
-			_VirusProtectionItemList.Font = _measurements.GetSystemFont();
-			_VirusProtectionItemList.BoldFont = _measurements.GetBoldSystemFont();
+			_VirusProtectionItemList.Font = _measurements.GetRegularFont;
+			_VirusProtectionItemList.BoldFont = _measurements.GetBoldFont;
 			_VirusProtectionItemList.ForeColor = _displayProperties.ShadowColor;
 
-			_virusProtectionFormHeader.Font = _measurements.GetSystemFont();
+			_virusProtectionFormHeader.Font = _measurements.GetRegularFont;
 			_virusProtectionFormHeader.ForeColor = _displayProperties.LightTextColor;
 
 			// List
@@ -162,7 +162,7 @@ namespace ActionHandlers
 			_presenter.UpdateRealTimeScanningStatus();
 			InitializeListItems();
 
-			if ( !PlatformInfo.IsPocketPC )
+			if ( !PlatformInfo.IsPocketPC() )
 			{
 				_doneMenuItem = new MenuItem();
 				_doneMenuItem.Text = Localizer.GetText( "F.Settings.VirusProtection.Done" );
@@ -175,18 +175,18 @@ namespace ActionHandlers
 		{
 			if ( Screen.PrimaryScreen.Bounds.Width > Screen.PrimaryScreen.Bounds.Height )
 			{
-				_VirusProtectionItemList.ItemHeight = _measurements.LandscapeItemHeight;
+				_VirusProtectionItemList.ItemHeight = _measurements.ContentPadding;
 			}
 			else
 			{
-				_VirusProtectionItemList.ItemHeight = _measurements.PortraitItemHeight;
+				_VirusProtectionItemList.ItemHeight = _measurements.ContentPadding;
 			}
 			SetMobileHeaderTitle( Localizer.GetText( "F.Main.VirusProtection.Title" ) );
 		}
 
 		private void SetMobileHeaderTitle( string title )
 		{
-			Point? pos = _measurements.GetTextPositionInHeader( title, _virusProtectionFormHeader.Font );
+			Point? pos = _measurements.CalculateTextPosition( title, _virusProtectionFormHeader.Font );
 
 			if ( pos.HasValue )
 			{

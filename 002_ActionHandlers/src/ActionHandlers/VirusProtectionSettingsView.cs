@@ -88,7 +88,7 @@ namespace ActionHandlers
 			InitializeComponent();
 			InitializeUi();
 
-			if ( !PlatformInfo.IsPocketPC )
+			if ( !PlatformInfo.IsPocketPC() )
 			{
 				_doneMenuItem = new MenuItem();
 				_doneMenuItem.Text = Localizer.GetText( "SP.Menu.Done" );
@@ -187,19 +187,19 @@ namespace ActionHandlers
 
 		private void InitializeUi()
 		{
-			_formHeader.Font = _measurements.GetSystemFont();
+			_formHeader.Font = _measurements.GetRegularFont;
 			_formHeader.ForeColor = _displayProperties.LightTextColor;
 			_backgroundPanel.BackColor = _displayProperties.PanelColor;
 			_backgroundPanel.Opacity = (byte) _displayProperties.Opacity;
 
-			_realtimeScanningLabel.Font = _measurements.GetSystemFont();
+			_realtimeScanningLabel.Font = _measurements.GetRegularFont;
 			_realtimeScanningLabel.ForeColor = _displayProperties.ShadowColor;
 			_realtimeScanningLabel.Opacity = (byte) _displayProperties.Opacity;
 			_realtimeScanningLabel.BackColor = _displayProperties.PanelColor;
 
 			_realtimeScanningEnabledCheckBox.Text = "RealTimeProtection";
 			_realtimeScanningEnabledCheckBox.ForeColor = _displayProperties.ShadowColor;
-			_realtimeScanningEnabledCheckBox.Font = _measurements.GetSystemFont();
+			_realtimeScanningEnabledCheckBox.Font = _measurements.GetRegularFont;
 			_realtimeScanningEnabledCheckBox.Opacity = (byte) _displayProperties.Opacity;
 			_realtimeScanningEnabledCheckBox.BackColor = _displayProperties.PanelColor;
 			_realtimeScanningEnabledCheckBox.ForeColor = _displayProperties.ForeColor;
@@ -216,8 +216,8 @@ namespace ActionHandlers
 				
 				width = TextMeasure.MeasureString(item.ToString(), this._AutomaticUpdatesModeGroupBox.Font).Width;
 				
-				if( width + _measurements.ListSidePadding > this._AutomaticUpdatesModeGroupBox.Width )
-					this._AutomaticUpdatesModeGroupBox.Width = width + _measurements.ComboBoxWidthPadding;
+				if( width + _measurements.HeaderPadding > this._AutomaticUpdatesModeGroupBox.Width )
+					this._AutomaticUpdatesModeGroupBox.Width = width + _measurements.InnerBorder;
 			}
 
 		}
@@ -225,20 +225,20 @@ namespace ActionHandlers
 		private void ResizeAndPlaceControls()
 		{
 			// resize form header
-			_formHeader.Height = _measurements.MobileHeaderHeight;
+			_formHeader.Height = _measurements.BarHeight;
 
-			_realtimeScanningEnabledCheckBox.ResizeToCheckBoxSize( _panel.Width - 2*_measurements.ListSidePadding );
+			_realtimeScanningEnabledCheckBox.ResizeToCheckBoxSize( _panel.Width - 2*_measurements.HeaderPadding );
 
 
 			if (this._isMobileEdition) {
-				_realtimeScanningEnabledCheckBox.Location = new Point( _measurements.ListSidePadding, _AutomaticUpdatesModeGroupBox.Bottom + _measurements.ListVerticalPadding  );
+				_realtimeScanningEnabledCheckBox.Location = new Point( _measurements.HeaderPadding, _AutomaticUpdatesModeGroupBox.Bottom + _measurements.TextInset  );
 			}
 			else {
-				this._realtimeScanningEnabledCheckBox.Location = new Point(_measurements.ListSidePadding, _measurements.ListSidePadding );;
+				this._realtimeScanningEnabledCheckBox.Location = new Point(_measurements.HeaderPadding, _measurements.HeaderPadding );;
 			}
 
-			_realtimeScanningLabel.ResizeToTextSize( this.Width - 2 *_measurements.ListSidePadding );
-			_realtimeScanningLabel.Location = new Point( _measurements.ListSidePadding , _realtimeScanningEnabledCheckBox.Bottom+_measurements.ListVerticalPadding );
+			_realtimeScanningLabel.ResizeToTextSize( this.Width - 2 *_measurements.HeaderPadding );
+			_realtimeScanningLabel.Location = new Point( _measurements.HeaderPadding , _realtimeScanningEnabledCheckBox.Bottom+_measurements.TextInset );
 			
 			// resize background panel
 			_panel.Height = this.Height - _panel.Top;
@@ -247,29 +247,29 @@ namespace ActionHandlers
 
 
 			if ( _isMobileEdition  ) {
-				_realtimeScanningLabel.Location = new Point( _measurements.ListSidePadding, _measurements.ListSidePadding );
-				if( _realtimeScanningLabel.Width + _measurements.ListSidePadding < _panel.Width / 2  && 
-					_AutomaticUpdatesModeGroupBox.Width + _measurements.ListSidePadding < _panel.Width / 2 ) {
-					_AutomaticUpdatesModeGroupBox.Location = new Point(_panel.Width / 2, _realtimeScanningLabel.Bottom + _measurements.ListLabelSpacing);
-					_AutomaticUpdatesModeGroupBox.Width =  _panel.Width / 2 - _measurements.ListSidePadding;
+				_realtimeScanningLabel.Location = new Point( _measurements.HeaderPadding, _measurements.HeaderPadding );
+				if( _realtimeScanningLabel.Width + _measurements.HeaderPadding < _panel.Width / 2  && 
+					_AutomaticUpdatesModeGroupBox.Width + _measurements.HeaderPadding < _panel.Width / 2 ) {
+					_AutomaticUpdatesModeGroupBox.Location = new Point(_panel.Width / 2, _realtimeScanningLabel.Bottom + _measurements.MicroGap);
+					_AutomaticUpdatesModeGroupBox.Width =  _panel.Width / 2 - _measurements.HeaderPadding;
 					return;
 				}
 
 				// else default:
-				_AutomaticUpdatesModeGroupBox.Location = new Point(_measurements.ListSidePadding, _realtimeScanningLabel.Bottom + _measurements.ListLabelSpacing);
+				_AutomaticUpdatesModeGroupBox.Location = new Point(_measurements.HeaderPadding, _realtimeScanningLabel.Bottom + _measurements.MicroGap);
 			}
 			else {
-				_realtimeScanningLabel.Location = new Point(_measurements.ListSidePadding, _realtimeScanningEnabledCheckBox.Bottom + _measurements.ListVerticalPadding);
+				_realtimeScanningLabel.Location = new Point(_measurements.HeaderPadding, _realtimeScanningEnabledCheckBox.Bottom + _measurements.TextInset);
 
-				if( _realtimeScanningLabel.Width + _measurements.ListSidePadding < _panel.Width / 2  && 
-					_AutomaticUpdatesModeGroupBox.Width + _measurements.ListSidePadding < _panel.Width / 2 ) {
-					_AutomaticUpdatesModeGroupBox.Location = new Point(_panel.Width / 2, _realtimeScanningEnabledCheckBox.Bottom + _measurements.ListVerticalPadding);
-					_AutomaticUpdatesModeGroupBox.Width =  _panel.Width / 2 - _measurements.ListSidePadding;
+				if( _realtimeScanningLabel.Width + _measurements.HeaderPadding < _panel.Width / 2  && 
+					_AutomaticUpdatesModeGroupBox.Width + _measurements.HeaderPadding < _panel.Width / 2 ) {
+					_AutomaticUpdatesModeGroupBox.Location = new Point(_panel.Width / 2, _realtimeScanningEnabledCheckBox.Bottom + _measurements.TextInset);
+					_AutomaticUpdatesModeGroupBox.Width =  _panel.Width / 2 - _measurements.HeaderPadding;
 					return;
 				}
 
 				//other wise default:
-				_AutomaticUpdatesModeGroupBox.Location = new Point(_measurements.ListSidePadding, _realtimeScanningLabel.Bottom + _measurements.ListLabelSpacing);
+				_AutomaticUpdatesModeGroupBox.Location = new Point(_measurements.HeaderPadding, _realtimeScanningLabel.Bottom + _measurements.MicroGap);
 			}
 
 		}
@@ -281,7 +281,7 @@ namespace ActionHandlers
 
 		private void ResizeAndRetextFormHeaderTextLabel()
 		{
-			Point? pos = _measurements.GetTextPositionInHeader( _formHeader.Text, _formHeader.Font );
+			Point? pos = _measurements.CalculateTextPosition( _formHeader.Text, _formHeader.Font );
 
 			if ( pos.HasValue )
 			{
@@ -309,7 +309,7 @@ namespace ActionHandlers
 
 		private  void VirusProtectionSettingsView_KeyDown( object sender, KeyEventArgs e )
 		{
-			if ( e.KeyCode == System.Windows.Forms.Keys.Up && !PlatformInfo.IsPocketPC)
+			if ( e.KeyCode == System.Windows.Forms.Keys.Up && !PlatformInfo.IsPocketPC())
 			{
 				if ( _panel.AutoScrollPosition != new Point( 0,0) ) {
 					_panel.AutoScrollPosition = new Point(0,0);

@@ -652,7 +652,9 @@ namespace App.Shell
         Level2,
         Level3,
         Level4,
-        Level5
+        Level5,
+        A = Level0,
+        a = Level1
     }
 }
 

@@ -127,11 +127,11 @@ namespace JalviBex.Mobile.AntiVirus
         InfectedFiles = E,
         InfectedFileDetails = e,
         ScanResults = F,
+        AntiTheftSettings = f,
         Settings = G,
         FirewallSettings = g,
         VirusProtectionSettings = H,
         VirusProtectionSettingsView = H,
-        AntiTheftSettings = Alert,
         About = i,
         Help = i,
         Message = J,
@@ -147,7 +147,7 @@ namespace JalviBex.Mobile.AntiVirus
         BrowsingProtection = M,
         BrowsingProtectionStatus = N,
         Info = n,
-        ActionCenter = f,
+        ActionCenter = l,
         SignatureUpdate = I,
         Pairing = l,
         PairingByCode = l,
@@ -276,24 +276,23 @@ namespace ActionHandlers
 
     internal interface IConfigurationView
     {
-        bool IsDirty { get; }
-        bool IsValid { get; }
-        bool RealTimeEnabled { set; }
-        ScanDepth Depth { set; }
-        ThemeStyle HeaderStyle { set; }
-        ThemeStyle ListStyle { set; }
-        ThemeStyle FooterStyle { set; }
-        bool ScanArchives { set; }
-        ScanMode RealTimeMode { set; }
-        bool ScanOnStartup { set; }
-        ScanMode ManualMode { set; }
-        bool AutomaticUpdates { set; }
-        void AddCategory(ThreatCategory category);
-        void SetCategoryEnabled(ThreatCategory category, bool enabled);
-        void SetCategories(IList<ThreatCategory> categories);
-        void Close();
-        void Save();
-        void Reset();
+        bool IsActive();
+        void SetControlsEnabled(bool value);
+        void SetScanDepth(ScanDepth value);
+        void SetProtectionStyle(ThemeStyle value);
+        void SetUpdateStyle(ThemeStyle value);
+        void SetSubscriptionStyle(ThemeStyle value);
+        void SetShowEnabledBy(bool value);
+        void SetPrimaryAction(ScanMode value);
+        void SetPrimaryActionEnabled(bool value);
+        void SetSecondaryAction(ScanMode value);
+        void SetSecondaryActionEnabled(bool value);
+        void SelectItem(ThreatCategory category);
+        void SetItemEnabled(ThreatCategory category, bool enabled);
+        void Initialize(IList<ThreatCategory> categories);
+        void RefreshStatus();
+        void ShowAntiTheftNotSupported();
+        void ShowAntiTheftSettingsNotSupported();
     }
 
     internal interface IScanSettings
@@ -321,10 +320,16 @@ namespace ActionHandlers
 
     public enum ScanMode
     {
-        Off,
-        Manual,
-        Automatic,
-        RealTime
+        None,
+        Activate,
+        ScanAll,
+        Update,
+
+        // The names the presenter uses for the same commands.
+        A = None,
+        a = Activate,
+        B = ScanAll,
+        b = Update
     }
 
     internal interface IFileScanner
@@ -467,36 +472,50 @@ namespace ActionHandlers
 
     public enum ThreatCategory
     {
-        Virus,
-        Trojan,
-        Worm,
-        Spyware,
-        Adware,
-        Riskware,
-        Dialer,
-        Joke,
-        Other
+        VirusProtection,
+        Firewall,
+        AntiTheft,
+        BrowsingProtection,
+        Backup,
+        Settings,
+        Buy,
+        LearnMore,
+
+        // The names the presenter uses for the same items.
+        A = VirusProtection,
+        a = Firewall,
+        B = AntiTheft,
+        b = BrowsingProtection,
+        C = Backup,
+        c = Settings,
+        D = Buy,
+        d = LearnMore
     }
 
     internal interface IVirusSignatureLoader : IDisposable
     {
-        void Load();
-        void Unload();
-        void Reload();
-        void SetCategoryEnabled(ThreatCategory category, bool enabled);
-        bool IsCategoryEnabled(ThreatCategory category);
-        void Save();
-        void Apply();
-        void Reset();
-        void Close();
-        bool IsModified();
+        void GetEngine();
+        void RefreshView();
+        void CheckSubscriptionState();
+        void HandleAction(ThreatCategory category, bool isSubscribeSelected);
+        bool IsActionEnabled(ThreatCategory category);
+        void RunDeviceCommand();
+        void EnableProtection();
+        void RequestSync();
+        void RunSecondaryCommand();
+        bool TryEnableDeviceProtection();
     }
 
     public enum ScanDepth
     {
-        Quick,
-        Normal,
-        Full
+        Protected,
+        Warning,
+        Alert,
+
+        // The names the presenter uses for the same states.
+        A = Protected,
+        a = Warning,
+        B = Alert
     }
 
     public interface IEnablable
@@ -540,7 +559,7 @@ namespace ActionHandlers
     public interface IStatusPanelHost
     {
         string Title { get; set; }
-        void Clear();
+        void CloseView();
         void ShowItems(IList<StatusPanelItem> items);
     }
 

@@ -1,6 +1,7 @@
 namespace JalviBex.Mobile.AntiVirus
 {
     using System.Windows.Forms;
+    using App.Platform;
 
     /// <summary>
     /// The program's main window, never shown: it keeps the message loop running while the screens

@@ -24,65 +24,65 @@ namespace JalviBex.Mobile.AntiVirus
 
         protected override Form CreateForm(ProtectionFeature feature, object argument)
         {
-            var theme = session.GetSession();
+            IAlertDialogHost theme = this;
             object[] values;
             switch (feature)
             {
                 case ProtectionFeature.Home:
-                    return new HomeView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new ProtectionStatusForm(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.Scan:
-                    return new ScanView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new ScanView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.InfectedFiles:
-                    return new InfectedFilesForm(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new InfectedFilesForm(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.InfectedFileDetails:
                     uint fileId = Convert.ToUInt32(argument, CultureInfo.InvariantCulture);
-                    return new InfectedFileDetailsForm(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics(), fileId);
+                    return new InfectedFileDetailsForm(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, fileId);
                 case ProtectionFeature.ScanResults:
                     List<string> items = argument as List<string>;
-                    return new ScanResultsView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics(), items);
+                    return new ScanResultsView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, items);
                 case ProtectionFeature.Info:
                     string infoText = argument as string;
-                    return new InfoView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics(), infoText);
+                    return new InfoView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, infoText);
                 case ProtectionFeature.Settings:
-                    return new SettingsView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new SettingsView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.Alert:
-                    return new AlertView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new AntiTheftSettingsView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.FirewallSettings:
-                    return new FirewallSettingsForm(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new FirewallSettingsForm(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.VirusProtectionSettings:
-                    return new VirusProtectionSettingsView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new VirusProtectionSettingsView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.AntiTheftSettings:
-                    return new AntiTheftSettingsView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new AntiTheftSettingsView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.VirusProtection:
-                    return new VirusProtectionMainView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new VirusProtectionMainView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.VirusProtectionStatus:
-                    return new VirusProtectionStatusView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new VirusProtectionStatusView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.Firewall:
-                    return new FirewallMainView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new FirewallMainView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.FirewallStatus:
-                    return new FirewallStatusView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new FirewallStatusView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.AntiTheft:
-                    return new AntiTheftMainView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new AntiTheftMainView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.Restore:
-                    return new AntiTheftStatusView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new AntiTheftStatusView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.Rules:
                     string ruleName = argument as string;
-                    return new RulesView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics(), ruleName);
+                    return new RulesView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, ruleName);
                 case ProtectionFeature.AddRule:
                     values = (object[])argument;
-                    return new RuleAddView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics(), (DeviceInfo)values[0], (string)values[1]);
+                    return new FirewallRuleEditView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, (DeviceInfo)values[0], (string)values[1]);
                 case ProtectionFeature.EditRule:
                     values = (object[])argument;
-                    return new RuleEditView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics(), (DeviceInfo)values[0], (string)values[1]);
+                    return new FirewallRuleEditForm(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, (DeviceInfo)values[0], (string)values[1]);
                 case ProtectionFeature.Enabled:
                     values = (object[])argument;
-                    return new FirewallRuleDetailView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics(), (DeviceInfo)values[0], (string)values[1]);
+                    return new FirewallRuleDetailView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, (DeviceInfo)values[0], (string)values[1]);
                 case ProtectionFeature.Help:
-                    return new HelpView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new AboutView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.BrowsingProtection:
-                    return new BrowsingProtectionView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new BrowsingProtectionView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.BrowsingProtectionStatus:
-                    return new BrowsingProtectionStatusView(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics());
+                    return new BrowsingProtectionStatusView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.Message:
                     {
                         values = (object[])argument;
@@ -95,11 +95,11 @@ namespace JalviBex.Mobile.AntiVirus
                         if (hasButtonTexts)
                         {
                             string[] buttonTexts = new string[] { values[2] as string, values[3] as string };
-                            dialog = new MessageDialog(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics(), values[0] as string, (AboutView.DialogButtons)values[1], buttonTexts);
+                            dialog = new MessageDialog(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, values[0] as string, (AboutView.DialogButtons)values[1], buttonTexts);
                         }
                         else
                         {
-                            dialog = new MessageDialog(theme.Renderer(), theme.Images(), theme.Colors(), theme.Metrics(), values[0] as string, (AboutView.DialogButtons)values[1]);
+                            dialog = new MessageDialog(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, values[0] as string, (AboutView.DialogButtons)values[1]);
                         }
                         return dialog;
                     }

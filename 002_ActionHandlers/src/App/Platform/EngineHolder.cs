@@ -1,8 +1,9 @@
-namespace JalviBex.Mobile.AntiVirus
+namespace App.Platform
 {
     using System;
     using System.Runtime.InteropServices;
     using App.Shell;
+    using JalviBex.Mobile.AntiVirus;
 
     /// <summary>
     /// Base of the presenters: holds the running session they act on and opens web addresses.
