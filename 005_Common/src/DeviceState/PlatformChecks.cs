@@ -8,7 +8,7 @@ namespace DeviceState
 {
     internal class PlatformChecks : IScanHistory
     {
-        public bool IsModernOs()
+        public bool Refresh()
         {
             bool modern = Environment.OSVersion.Version.Major == 5 && Environment.OSVersion.Version.Minor > 1 || Environment.OSVersion.Version.Major > 5;
             return modern;

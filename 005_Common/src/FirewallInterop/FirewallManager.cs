@@ -109,6 +109,8 @@ namespace FirewallInterop
             return (o_res.Result != 0);
         }
 
+        private ItemList rules;
+
         public FirewallManager()
         {
             rules = new ItemList();
@@ -190,7 +192,7 @@ namespace FirewallInterop
             return (processesListed.Result != 0);
         }
 
-        public bool GetVersion(out uint major, out uint minor, out uint build)
+        public bool GetCounters(out uint major, out uint minor, out uint build)
         {
             DeviceControl.VersionData filteringStatus = new DeviceControl.VersionData();
             DeviceControl.VersionOutput filteringStatusReturn = new DeviceControl.VersionOutput();

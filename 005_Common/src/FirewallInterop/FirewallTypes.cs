@@ -9,7 +9,7 @@ namespace FirewallInterop
 
     internal interface ISystemInfo
     {
-        bool IsEnabled { get; }
+        bool IsEnabled();
 
         bool DeleteRule(string name);
 

@@ -24,7 +24,7 @@ namespace Interop.Shell
             }
         }
 
-        public ProtectionLevel GetDetails
+        public ProtectionLevel Details
         {
             get
             {
@@ -76,7 +76,7 @@ namespace Interop.Shell
             return response.Result != 0;
         }
 
-        public bool IsSecure()
+        public bool IsRunning()
         {
             DeviceControl.SecureResponse response = new DeviceControl.SecureResponse();
             DeviceControl.Control(DeviceControl.ControlCode.IsSecure, null, response);
