@@ -32,7 +32,8 @@ namespace MessageQueue
             GetLimit = 2058, GetPosition, ListEntries, GetPathInfo, GetSize, GetLinkTarget, SetTimes, SetFlags,
             HasLicense = 2066, SetVisible = 2068, GetServerTime, IsActivated,
             IsRunning = 2077, Register = 2080, GetList, PushEntries, GetVersion, GetStatistics, Close, SetFlag, GetFlag,
-            IsConnected = 2088, GetInfo, Connect, HasFeature, GetStates, IsSupported, Enable, SetMode, SetPower, Detect, IsActive, Start, IsOnline, IsPresent,
+            IsConnected = 2088, GetInfo, Connect, HasFeature, GetStates, IsSupported, Enable, SetMode, SetPower, Detect, IsActive, IsOnline = 2100, IsPresent,
+            Start = Connect,
             Reset = 2102, Refresh, TrySetMode, TryGetCount, ReadName, ReadBlock, WriteFlag, WriteValue, WriteText, WriteBlock, TryWriteCheck, TryWriteCount, ReadText, ReadBlockWithName,
             StringOperation = 2116, SecondStringOperation, NoArgOperation, FlagsOperation, BoolOperation, BoolOperationAlt, BoolOperationThird, BoolStringOperation, QueryTimestamps,
         }

@@ -24,7 +24,7 @@ static const char test_string[] = "X5O!P%@AP[4\\PZX54(P^)7CC)7}$EICAR-STANDARD-A
 
 /* Notification codes (the main program's ProtectionMonitor.EventCode). */
 enum { EV_THREAT_FOUND = 0, EV_FILE_SCANNED = 1, EV_ITEM_REMOVED = 2, EV_SCAN_STARTED = 3, EV_SCAN_FINISHED = 4,
-       EV_ITEM_QUARANTINED = 5 };
+       EV_ITEM_QUARANTINED = 5, EV_UPDATE_FINISHED = 8 };
 /* Item states and the actions of SetPriority/SetFlags. */
 enum { ST_INFECTED = 0, ST_QUARANTINED = 1 };
 enum { ACT_DELETE = 0, ACT_RELEASE = 1, ACT_QUARANTINE = 2 };
@@ -255,10 +255,8 @@ static void quarantine_path(char *out, size_t size, uint32_t id)
     snprintf(out + strlen(out), size - strlen(out), "/%u", id);
 }
 
-/* Moves a file, copying when rename cannot cross file systems. */
-static int move_file(const char *from, const char *to)
+static int copy_file(const char *from, const char *to)
 {
-    if (rename(from, to) == 0) return 1;
     FILE *in = fopen(from, "rb"), *out = in ? fopen(to, "wb") : NULL;
     char buf[65536];
     size_t n;
@@ -266,9 +264,17 @@ static int move_file(const char *from, const char *to)
     while (ok && (n = fread(buf, 1, sizeof buf, in)) > 0) ok = fwrite(buf, 1, n, out) == n;
     if (in) fclose(in);
     if (out && fclose(out) != 0) ok = 0;
-    if (ok) unlink(from);
-    else if (out) unlink(to);
+    if (!ok && out) unlink(to);
     return ok;
+}
+
+/* Moves a file, copying when rename cannot cross file systems. */
+static int move_file(const char *from, const char *to)
+{
+    if (rename(from, to) == 0) return 1;
+    if (!copy_file(from, to)) return 0;
+    unlink(from);
+    return 1;
 }
 
 /* ---- scanning ---- */
@@ -518,6 +524,7 @@ struct keynamevalue { uint32_t key; WCHAR *name; int32_t value; };
 struct keynamebuffer { uint32_t key; WCHAR *name; uint32_t length; void *buffer; };
 struct flagtext { int32_t flag; WCHAR *text; };
 struct stamps { uint32_t length; WCHAR *first, *second, *third; int32_t action; };
+struct install { WCHAR *path; int32_t replace; WCHAR *key, *previousKey; };
 
 enum {
     SET_ABORT = 2048, SCAN_FILE, START_SESSION, SET_MODE, QUERY_READY, IS_SCAN_ACTIVE, OPEN_SESSION, CLOSE_SESSION, SET_OPTION, GET_VERSION,
@@ -529,6 +536,7 @@ enum {
     PREF_BEGIN = 2102, PREF_END, GET_FLAG, GET_NUMBER, READ_TEXT, READ_BLOCK, SET_FLAG, SET_NUMBER, SET_TEXT, WRITE_BLOCK,
     GET_NAMED_FLAG, GET_NAMED_NUMBER, READ_NAMED_TEXT, READ_NAMED_BLOCK,
     AT_SET_PASSWORD = 2116, AT_CHECK_PASSWORD, AT_COMMAND, AT_FLAGS, AT_OPTION1, AT_OPTION2, AT_OPTION3, AT_OPTION_TEXT, AT_TIMESTAMPS,
+    UPDATE_STATUS = 2125, UPDATE_INSTALL, UPDATE_RESULT, CLEAR_ACTIVATION,
 };
 
 /* Sizes of the requests each function needs (0: none). */
@@ -558,6 +566,8 @@ static unsigned need(unsigned fn)
     case READ_NAMED_TEXT: case READ_NAMED_BLOCK: return sizeof(struct keynamebuffer);
     case AT_OPTION_TEXT: return sizeof(struct flagtext);
     case AT_TIMESTAMPS: return sizeof(struct stamps);
+    case UPDATE_STATUS: case UPDATE_RESULT: return 3 * sizeof(int32_t);
+    case UPDATE_INSTALL: return sizeof(struct install);
     case SET_ABORT: case SET_MODE: case SET_OPTION: case GET_TOTAL: case GET_UNRESOLVED: case SET_BROWSING: case SET_NETWORK:
     case FW_SET_LOG: case FW_GET_LOG: case SV_CONNECTED: case SV_SET_REALTIME: case AT_FLAGS: case AT_OPTION1: case AT_OPTION2:
     case AT_OPTION3:
@@ -629,7 +639,7 @@ static int32_t call(unsigned fn, void *in, void *out)
     case SET_OPTION: put_num(K_ENGINE, "scan.option", ((struct flag *)in)->value != 0); return 1;
     case GET_VERSION: {
         uint32_t *v = in;
-        v[0] = 1; v[1] = 0; v[2] = 0;
+        v[0] = 6; v[1] = 1; v[2] = 16361;
         v[3] = (uint32_t)num("db.version", 1);
         return 1;
     }
@@ -732,7 +742,8 @@ static int32_t call(unsigned fn, void *in, void *out)
     case SV_CONNECTED: ((struct flag *)in)->value = num("service.running", 1); return 1;
     case SV_LEVEL: put_out(((struct buffer *)in)->buffer, ((struct buffer *)in)->length, text("fw.level", "Normal")); return 1;
     case SV_RESTART: put_num(K_ENGINE, "service.running", 1); return 1;
-    case SV_PRESENT: case SV_SECURE: case SV_INITIALIZE: case SV_INSTALLED: case SV_SHUTDOWN: return 1;
+    case SV_SHUTDOWN: put_num(K_ENGINE, "service.running", 0); return 1;
+    case SV_PRESENT: case SV_SECURE: case SV_INITIALIZE: case SV_INSTALLED: return 1;
     case SV_STATUS: {
         int32_t *v = in;
         v[0] = num("service.running", 1);
@@ -820,6 +831,33 @@ static int32_t call(unsigned fn, void *in, void *out)
         r->action = 0;
         return 1;
     }
+    case UPDATE_STATUS: {
+        int32_t *v = in;
+        v[0] = num("update.security", 0);
+        v[1] = num("update.quiet", 0);
+        v[2] = num("update.software", 0);
+        return 1;
+    }
+    case UPDATE_INSTALL: {
+        /* A downloaded virus database: kept as engine/database, the definitions counter goes up. */
+        struct install *r = in;
+        char *path = utf8(r->path), *host = dev_host_path8(path), db[4096];
+        store_path(db, sizeof db, "database");
+        int ok = (r->replace || access(db, F_OK) != 0) && copy_file(host, db);
+        free(path);
+        free(host);
+        if (ok) put_num(K_ENGINE, "db.version", num("db.version", 1) + 1);
+        return ok;
+    }
+    case UPDATE_RESULT: {
+        int32_t *v = in;
+        put_num(K_ENGINE, "update.result", v[0]);
+        put_num(K_ENGINE, "update.security", 0);
+        put_num(K_ENGINE, "update.software", 0);
+        notify(EV_UPDATE_FINISHED, (uint32_t)v[0], (uint32_t)v[2]);
+        return 1;
+    }
+    case CLEAR_ACTIVATION: return 1;   /* never activated */
     }
     return -1;
 }
