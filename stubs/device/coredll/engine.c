@@ -278,7 +278,7 @@ static int move_file(const char *from, const char *to)
 }
 
 /* ---- scanning ---- */
-static volatile int aborted, paused, walking, running_scan;
+static volatile int aborted, walking, running_scan;
 
 /* 0 clean, 1 infected, -1 unreadable. */
 static int file_infected(const char *host)
@@ -374,7 +374,12 @@ static void walk(const char *path)
         struct stat st;
         int dir = stat(h, &st) == 0 && S_ISDIR(st.st_mode);
         free(h);
-        while (paused && !aborted) usleep(100000);
+        for (int paused = 1; paused && !aborted; ) {   /* a suspended engine (OpenSession/Pause, from any program) waits */
+            begin();
+            paused = num("scan.paused", 0);
+            end();
+            if (paused) usleep(100000);
+        }
         if (dir) {
             walk(child);
         } else {
@@ -634,8 +639,7 @@ static int32_t call(unsigned fn, void *in, void *out)
         return 1;
     case QUERY_READY: return 1;
     case IS_SCAN_ACTIVE: return walking || running_scan;
-    case OPEN_SESSION: paused = 1; return 1;
-    case CLOSE_SESSION: paused = 0; return 1;
+    case OPEN_SESSION: case CLOSE_SESSION: put_num(K_ENGINE, "scan.paused", fn == OPEN_SESSION); return 1;
     case SET_OPTION: put_num(K_ENGINE, "scan.option", ((struct flag *)in)->value != 0); return 1;
     case GET_VERSION: {
         uint32_t *v = in;
