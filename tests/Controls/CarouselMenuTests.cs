@@ -14,6 +14,13 @@ namespace Security.Tests.Controls
             {
                 OnKeyDown(new KeyEventArgs(key));
             }
+
+            public void Tap(int x)
+            {
+                MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, x, Height / 2, 0);
+                OnMouseDown(e);
+                OnMouseUp(e);
+            }
         }
 
         private static CarouselItem Item(Menu menu, string text)
@@ -71,6 +78,56 @@ namespace Security.Tests.Controls
                 menu.SelectedItem = a;
                 Assert.Equal(0, menu.SelectedItemIndex);
                 Assert.Equal(2, menu.NextItemIndex(0, -1));
+            }
+        }
+
+        [Fact]
+        public void TapOnASideItemSelectsItAndATapOnTheMiddleItemClicksIt()
+        {
+            using (Menu menu = new Menu())
+            {
+                menu.Size = new Size(240, 90);
+                Item(menu, "a");
+                Item(menu, "b");
+                CarouselItem c = Item(menu, "c");
+                List<object> clicked = new List<object>();
+                c.Click += (sender, e) => clicked.Add(sender);
+
+                menu.Tap(10);
+                Assert.Equal(2, menu.SelectedItemIndex);
+                menu.Tap(120);
+
+                Assert.Equal(new object[] { c }, clicked.ToArray());
+            }
+        }
+
+        [Fact]
+        public void RingIsPaintedAroundTheSelectedItemOverTheParentBackground()
+        {
+            using (Form form = new Form())
+            using (Bitmap background = Pixels.Solid(Color.White, 240, 90))
+            using (Menu menu = new Menu())
+            {
+                form.Controls.Add(menu);
+                menu.Bounds = new Rectangle(0, 0, 240, 90);
+                menu.ParentControlBackgroundImage = background;
+                menu.Font = new Font(FontFamily.GenericSansSerif, 10f, FontStyle.Bold);
+                menu.Opacity = 128;
+                menu.UnselectedItemTextColor = Color.Blue;
+                menu.DimmedUnselectedItemTextColor = Color.Red;
+                foreach (string text in new string[] { "MMM", "MMM", "MMM" })
+                {
+                    Item(menu, text).Image = Pixels.Solid(Color.White, 16, 16);
+                }
+                menu.CarouselItems[2].Enabled = false;
+
+                using (Bitmap shot = Pixels.Paint(menu))
+                {
+                    Assert.True(Pixels.Has(shot, new Rectangle(0, 0, 80, 90), Color.Red));
+                    Assert.False(Pixels.Has(shot, new Rectangle(0, 0, 80, 90), Color.Blue));
+                    Assert.True(Pixels.Has(shot, new Rectangle(80, 0, 80, 90), Color.Blue));
+                    Assert.True(Pixels.Has(shot, new Rectangle(160, 0, 80, 90), Color.Blue));
+                }
             }
         }
 

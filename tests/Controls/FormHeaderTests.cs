@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.IO;
 using JalviBex.Controls.Drawing;
 using JalviBex.Controls.MobileSecurity;
 using Xunit;
@@ -14,7 +13,6 @@ namespace Security.Tests.Controls
         {
             using (Bitmap background = new Bitmap(120, 40))
             using (Bitmap logoImage = new Bitmap(20, 20, PixelFormat.Format32bppArgb))
-            using (MemoryStream png = new MemoryStream())
             using (FormHeader header = new FormHeader())
             using (Bitmap shot = new Bitmap(120, 40))
             {
@@ -27,12 +25,10 @@ namespace Security.Tests.Controls
                     g.Clear(Color.Transparent);
                     g.FillRectangle(Brushes.Red, 0, 0, 10, 20);
                 }
-                logoImage.Save(png, ImageFormat.Png);
-                png.Position = 0;
 
                 header.Size = new Size(120, 40);
                 header.BackgroundImage = background;
-                header.Logo = new AlphaBitmap(png);
+                header.Logo = new AlphaBitmap(Pixels.Png(logoImage));
                 header.LogoPosition = new Point(10, 10);
                 header.ForeColor = Color.White;
                 header.Text = "WWWW";
