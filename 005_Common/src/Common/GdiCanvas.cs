@@ -39,8 +39,8 @@ namespace Common
 			IntPtr tdc = IntPtr.Zero;
 			IntPtr hFontPrev = IntPtr.Zero;
 			bool bFontSelected = false;
-			Gdi32.SIZE sz;
-			sz = new Gdi32.SIZE();
+			Gdi32.TextSize sz;
+			sz = new Gdi32.TextSize();
 			try
 			{
 				tdc = NativeMethods.GetDC(IntPtr.Zero);
@@ -65,7 +65,7 @@ namespace Common
 					NativeMethods.ReleaseDC(IntPtr.Zero, tdc);
 				}
 			}
-			return new Size(sz.cx, sz.cy);
+			return new Size(sz.Width, sz.Height);
 		}
 
 		public static Size MeasureWrappedText(string s, Font f, int y)
@@ -107,8 +107,8 @@ namespace Common
 			IntPtr tdc = IntPtr.Zero;
 			IntPtr hFontPrev = IntPtr.Zero;
 			bool bFontSelected = false;
-			NativeTypes.TEXTMETRIC tm;
-			tm = new NativeTypes.TEXTMETRIC();
+			Catalog.GdiApi.TextMetric tm;
+			tm = new Catalog.GdiApi.TextMetric();
 			bool bStat;
 			try
 			{
@@ -125,8 +125,8 @@ namespace Common
 				bStat = Gdi32.GetTextMetrics(tdc, ref tm);
 				if (bStat)
 				{
-					lineHeight = tm.tmHeight + tm.tmExternalLeading;
-					ascent = tm.tmAscent;
+					lineHeight = tm.Height + tm.ExternalLeading;
+					ascent = tm.Ascent;
 				}
 				else
 				{
@@ -374,8 +374,8 @@ namespace Common
 
 		public void CopyBitmap(IntPtr hBitmap, int x, int y, bool transparent)
 		{
-			NativeTypes.BITMAP bm;
-			bm = new NativeTypes.BITMAP();
+			Catalog.GdiApi.BitmapData bm;
+			bm = new Catalog.GdiApi.BitmapData();
 			if (Gdi32.GetObject(hBitmap, Marshal.SizeOf(bm), ref bm) == 0)
 			{
 				return;
@@ -385,11 +385,11 @@ namespace Common
 			if (transparent)
 			{
 				//the top left pixel gives the transparent color
-				Gdi32.TransparentImage(hdc, x, y, bm.bmWidth, bm.bmHeight, memDc, 0, 0, bm.bmWidth, bm.bmHeight, Gdi32.GetPixel(memDc, 0, 0));
+				Gdi32.TransparentImage(hdc, x, y, bm.Width, bm.Height, memDc, 0, 0, bm.Width, bm.Height, Gdi32.GetPixel(memDc, 0, 0));
 			}
 			else
 			{
-				Gdi32.BitBlt(hdc, x, y, bm.bmWidth, bm.bmHeight, memDc, 0, 0, SRCCOPY);
+				Gdi32.BitBlt(hdc, x, y, bm.Width, bm.Height, memDc, 0, 0, SRCCOPY);
 			}
 			Gdi32.SelectObject(memDc, oldBmp);
 			Gdi32.DeleteDC(memDc);
@@ -576,28 +576,28 @@ namespace Common
 		//convert managed font to native structure, returns a handle to it
 		private static IntPtr CreateFontHandle(Font font)
 		{
-			NativeTypes.LOGFONT logfont;
-			logfont = new NativeTypes.LOGFONT();
+			Catalog.GdiApi.LogFont logfont;
+			logfont = new Catalog.GdiApi.LogFont();
 			//convert managed font into win32 font, use current resolution
 			float fPointSize = font.Size * LogPixelsY / 72.0F;
 			int nPointSize = (int)Math.Ceiling(fPointSize);
 			//negative is close font
-			logfont.lfHeight = -nPointSize;
-			logfont.lfWidth = 0;
-			logfont.lfEscapement = 0;
-			logfont.lfOrientation = 0;
+			logfont.Height = -nPointSize;
+			logfont.Width = 0;
+			logfont.Escapement = 0;
+			logfont.Orientation = 0;
 			//recreate font with different style
-			logfont.lfWeight = (font.Style & FontStyle.Bold) != 0 ? FW_BOLD : FW_NORMAL;
-			logfont.lfItalic = (byte)((font.Style & FontStyle.Italic) != 0 ? 1 : 0);
-			logfont.lfUnderline = (byte)((font.Style & FontStyle.Underline) != 0 ? 1 : 0);
-			logfont.lfStrikeOut = (byte)((font.Style & FontStyle.Strikeout) != 0 ? 1 : 0);
-			logfont.lfCharSet = DEFAULT_CHARSET;
-			logfont.lfOutPrecision = OUT_DEFAULT_PRECIS;
-			logfont.lfClipPrecision = 0;
-			logfont.lfQuality = DEFAULT_QUALITY;
-			logfont.lfPitchAndFamily = DEFAULT_PITCH;
-			logfont.lfFaceName = font.Name;
-			IntPtr hfont = Gdi32.CreateFontIndirect(logfont.ToByteArray());
+			logfont.Weight = (font.Style & FontStyle.Bold) != 0 ? FW_BOLD : FW_NORMAL;
+			logfont.Italic = (byte)((font.Style & FontStyle.Italic) != 0 ? 1 : 0);
+			logfont.Underline = (byte)((font.Style & FontStyle.Underline) != 0 ? 1 : 0);
+			logfont.StrikeOut = (byte)((font.Style & FontStyle.Strikeout) != 0 ? 1 : 0);
+			logfont.CharSet = DEFAULT_CHARSET;
+			logfont.OutPrecision = OUT_DEFAULT_PRECIS;
+			logfont.ClipPrecision = 0;
+			logfont.Quality = DEFAULT_QUALITY;
+			logfont.PitchAndFamily = DEFAULT_PITCH;
+			logfont.FaceName = font.Name;
+			IntPtr hfont = Gdi32.CreateFontIndirect(logfont.ToBytes());
 			return hfont;
 		}
 		//get current pixels per Y inch

@@ -28,14 +28,21 @@ namespace Common {
 		internal static System.Globalization.CultureInfo Culture {
 			get {
 				if ((resourceCulture == null)) {
-					Language curLang = Language.GetCurrentLanguage();
-					resourceCulture = new System.Globalization.CultureInfo(curLang.Name);
+					resourceCulture = Language.GetCurrentLanguage();
 				}
 				return resourceCulture;
 			}
 			set {
 				resourceCulture = value;
 			}
+		}
+
+		public static System.Globalization.CultureInfo GetCulture() {
+			return Culture;
+		}
+
+		public static void AddResources(System.Resources.ResourceManager resources) {
+			resourceMan = resources;
 		}
 
 		public static string GetText(string resName) {

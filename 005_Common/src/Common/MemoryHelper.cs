@@ -24,11 +24,11 @@ namespace Common
         public static bool HasEnoughMemory()
         {
             Kernel.MemoryStatus v_mem = new Kernel.MemoryStatus();
-            v_mem.dwLength = (uint)Marshal.SizeOf(v_mem);
+            v_mem.Length = (uint)Marshal.SizeOf(v_mem);
 
             Kernel.GlobalMemoryStatus(ref v_mem);
 
-            if ((v_mem.dwAvailPhys < 2097152) && (!ProvisioningNative.CloseApps(2097152)))
+            if ((v_mem.AvailablePhysical < 2097152) && (!ProvisioningNative.CloseApps(2097152)))
             {
                 return false;
             }
@@ -39,7 +39,7 @@ namespace Common
         public static void DumpMemoryStatus()
 		{
 			Kernel.MemoryStatus v_mem = new Kernel.MemoryStatus();
-            v_mem.dwLength = (uint)Marshal.SizeOf(v_mem);
+            v_mem.Length = (uint)Marshal.SizeOf(v_mem);
             Kernel.GlobalMemoryStatus(ref v_mem);
 		}
 

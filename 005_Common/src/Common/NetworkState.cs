@@ -52,7 +52,7 @@ namespace Common
 				{
 					uint num2 = 0u;
 					uint num3 = 0u;
-					num = global::Catalog.d.A(hConnection, ref num2, ref num3);
+					num = global::Catalog.CellularLine.LineGetEquipmentState(hConnection, ref num2, ref num3);
 					if (num == 0)
 					{
 						result = (num3 == 2u);
@@ -63,36 +63,36 @@ namespace Common
 			{
 				if (hConnection != IntPtr.Zero)
 				{
-					global::Catalog.b.a(hConnection);
+					global::Catalog.Tapi.LineClose(hConnection);
 				}
 				if (hManager != IntPtr.Zero)
 				{
-					global::Catalog.b.A(hManager);
+					global::Catalog.Tapi.LineShutdown(hManager);
 				}
 			}
 			return result;
 		}
 
-		private static int OpenConnection(ref IntPtr manager, ref IntPtr connection)
+		internal static int OpenConnection(ref IntPtr manager, ref IntPtr connection)
 		{
-			global::Catalog.b.bx bx = default(global::Catalog.b.bx);
-			bx.A = (uint)Marshal.SizeOf(typeof(global::Catalog.b.bx));
-			bx.b = 2u;
+			global::Catalog.Tapi.LineInitializeExParams bx = default(global::Catalog.Tapi.LineInitializeExParams);
+			bx.dwTotalSize = (uint)Marshal.SizeOf(typeof(global::Catalog.Tapi.LineInitializeExParams));
+			bx.dwOptions = 2u;
 			uint num = 0u;
 			uint num2 = 131074u;
 			int num3 = 0;
-			num3 = global::Catalog.b.A(ref manager, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, ref num, ref num2, ref bx);
+			num3 = global::Catalog.Tapi.LineInitializeEx(ref manager, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, ref num, ref num2, ref bx);
 			uint num4 = 0u;
-			global::Catalog.b.bz bz = default(global::Catalog.b.bz);
+			global::Catalog.Tapi.LineExtensionId bz = default(global::Catalog.Tapi.LineExtensionId);
 			if (num3 == 0)
 			{
-				num3 = global::Catalog.b.A(manager, 0u, 0u, 4294967295u, ref num4, ref bz);
+				num3 = global::Catalog.Tapi.LineNegotiateApiVersion(manager, 0u, 0u, 4294967295u, ref num4, ref bz);
 			}
-			global::Catalog.b.ca ca = default(global::Catalog.b.ca);
-			ca.A = (uint)Marshal.SizeOf(typeof(global::Catalog.b.ca));
+			global::Catalog.Tapi.LineCallParams ca = default(global::Catalog.Tapi.LineCallParams);
+			ca.dwTotalSize = (uint)Marshal.SizeOf(typeof(global::Catalog.Tapi.LineCallParams));
 			if (num3 == 0)
 			{
-				num3 = global::Catalog.b.A(manager, 0u, ref connection, num4, 0u, 0u, 1u, 0u, ref ca);
+				num3 = global::Catalog.Tapi.LineOpen(manager, 0u, ref connection, num4, 0u, 0u, 1u, 0u, ref ca);
 			}
 			return num3;
 		}

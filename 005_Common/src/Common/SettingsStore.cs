@@ -19,7 +19,7 @@ namespace Common
 
         static SettingsStore()
         {
-            FDefaultProduct = ProtectionLevel.Default;
+            FDefaultProduct = ProtectionLevel.Default();
         }
 
 		/// <summary>

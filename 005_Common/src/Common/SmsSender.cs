@@ -35,7 +35,7 @@ namespace Common {
 
 					// set the address
 					address = address + '\0';
-					optStream.Write(Encoding.Unicode.GetBytes(address), 0, address.Length * Marshal.SystemDefaultCharSize);
+					optStream.Write(Encoding.Unicode.GetBytes(address), 0, address.Length * 2);
 				}
 
 				// define the provider specific data
@@ -47,7 +47,7 @@ namespace Common {
 
 				// send the message
 				uint messageId = 0;
-				result = NativeInterop.SmsApi.SmsSendMessage(handle, IntPtr.Zero, options, IntPtr.Zero, message, (uint)(message.Length * Marshal.SystemDefaultCharSize), addrBuffer, (uint)addrBuffer.Length, 
+				result = NativeInterop.SmsApi.SmsSendMessage(handle, IntPtr.Zero, options, IntPtr.Zero, message, (uint)(message.Length * 2), addrBuffer, (uint)addrBuffer.Length, 
 					0,	// dwEncoding
 					0,	// dwOptions
 					ref messageId);

@@ -4,73 +4,141 @@ namespace Settings
 
     public interface IDeviceSettings
     {
-        bool Enabled { get; set; }
+        bool Enabled();
 
-        int Id { get; set; }
+        void SetEnabled(bool value);
 
-        Interop.Ui.ExportFlags Action { get; set; }
+        int Id();
 
-        Interop.Ui.ResultCode Protocol { get; set; }
+        void SetId(int value);
 
-        string Name { get; set; }
+        Interop.Ui.ExportFlags Action();
 
-        int LocalPort { get; set; }
+        void SetAction(Interop.Ui.ExportFlags value);
 
-        short IcmpType { get; set; }
+        Interop.Ui.ResultCode Protocol();
 
-        short IcmpCode { get; set; }
+        void SetProtocol(Interop.Ui.ResultCode value);
 
-        int Profiles { get; set; }
+        string Name();
 
-        int EdgeTraversal { get; set; }
+        void SetName(string value);
 
-        Crypto.DirectionType Direction { get; set; }
+        int LocalPort();
 
-        Interop.Ui.ImportFlags InterfaceType { get; set; }
+        void SetLocalPort(int value);
 
-        NativeInterop.ExitCode TransportProtocol { get; set; }
+        short IcmpType();
 
-        NativeInterop.ExitCode IcmpProtocol { get; set; }
+        void SetIcmpType(short value);
 
-        IPAddress RemoteAddress { get; set; }
+        short IcmpCode();
 
-        IPAddress LocalAddress { get; set; }
+        void SetIcmpCode(short value);
 
-        int Parameter1 { get; set; }
+        int Profiles();
 
-        int Parameter2 { get; set; }
+        void SetProfiles(int value);
 
-        int Parameter3 { get; set; }
+        int EdgeTraversal();
 
-        int Parameter4 { get; set; }
+        void SetEdgeTraversal(int value);
 
-        int Parameter5 { get; set; }
+        Crypto.DirectionType Direction();
 
-        int Parameter6 { get; set; }
+        void SetDirection(Crypto.DirectionType value);
 
-        int Parameter7 { get; set; }
+        Interop.Ui.ImportFlags InterfaceType();
 
-        int Parameter8 { get; set; }
+        void SetInterfaceType(Interop.Ui.ImportFlags value);
 
-        int Parameter9 { get; set; }
+        NativeInterop.ExitCode TransportProtocol();
 
-        int Parameter10 { get; set; }
+        void SetTransportProtocol(NativeInterop.ExitCode value);
 
-        int Parameter11 { get; set; }
+        NativeInterop.ExitCode IcmpProtocol();
 
-        int Parameter12 { get; set; }
+        void SetIcmpProtocol(NativeInterop.ExitCode value);
 
-        int Parameter13 { get; set; }
+        IPAddress RemoteAddress();
 
-        int Parameter14 { get; set; }
+        void SetRemoteAddress(IPAddress value);
 
-        int Parameter15 { get; set; }
+        IPAddress LocalAddress();
 
-        int Parameter16 { get; set; }
+        void SetLocalAddress(IPAddress value);
 
-        int Parameter17 { get; set; }
+        int Extra1();
 
-        int Parameter18 { get; set; }
+        void SetExtra1(int value);
+
+        int Extra2();
+
+        void SetExtra2(int value);
+
+        int Extra3();
+
+        void SetExtra3(int value);
+
+        int Extra4();
+
+        void SetExtra4(int value);
+
+        int Extra5();
+
+        void SetExtra5(int value);
+
+        int Extra6();
+
+        void SetExtra6(int value);
+
+        int Extra7();
+
+        void SetExtra7(int value);
+
+        int Extra8();
+
+        void SetExtra8(int value);
+
+        int Extra9();
+
+        void SetExtra9(int value);
+
+        int Extra10();
+
+        void SetExtra10(int value);
+
+        int Extra11();
+
+        void SetExtra11(int value);
+
+        int Extra12();
+
+        void SetExtra12(int value);
+
+        int Extra13();
+
+        void SetExtra13(int value);
+
+        int Extra14();
+
+        void SetExtra14(int value);
+
+        int Extra15();
+
+        void SetExtra15(int value);
+
+        int Extra16();
+
+        void SetExtra16(int value);
+
+        int Extra17();
+
+        void SetExtra17(int value);
+
+        int Extra18();
+
+        void SetExtra18(int value);
 
         int CompareRule(object other);
 

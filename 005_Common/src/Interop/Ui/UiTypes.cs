@@ -20,7 +20,7 @@ namespace Interop.Ui
 
         bool QueryStatus();
 
-        bool SetStateFlags(PlatformApi.StateFlags flags);
+        bool SetStateFlags(ExportFlags flags);
 
         bool SetSettingEnabled(bool enabled);
 
