@@ -92,17 +92,17 @@ namespace Notifications
 
     public void OnSubscriptionReset(object sender, EventArgs e)
     {
-      if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled())
+      if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled)
       {
         this.GetPluginMethod("ResetSosdemConfiguration").Invoke(this.plugin, null);
       }
     }
 
-    public void PrepareActivation()
+    public void Initialize()
     {
 		SettingsStore settings = SettingsStore.GetInstance();
-      GetInstance().WriteBooleanProperty(ErrorKind.Preview, settings.IsPreview());
-      GetInstance().WriteStringProperty(ErrorKind.Visible, settings.IsVisible());
+      GetInstance().WriteBooleanProperty(ErrorKind.Preview, settings.IsPreview);
+      GetInstance().WriteStringProperty(ErrorKind.Visible, settings.IsVisible.ToString());
       GetInstance().WriteBooleanProperty(ErrorKind.ScannerEnabled, ScannerService.Instance().IsEnabled());
       this.GetPluginMethod("StartPrepareActivation").Invoke(this.plugin, null);
     }
@@ -119,16 +119,16 @@ namespace Notifications
 
     public void StartPurchase(String number, UpdatePhase type, DateTime t)
     {
-      if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled())
+      if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled)
       {
 		SettingsStore settings = SettingsStore.GetInstance();
-        GetInstance().WriteStringProperty(ErrorKind.DeviceName, settings.DeviceName());
+        GetInstance().WriteStringProperty(ErrorKind.DeviceName, settings.DeviceName);
       }
 	  SettingsStore settings1 = SettingsStore.GetInstance();
-      GetInstance().WriteStringProperty(ErrorKind.ApiKey, settings1.ApiKey().ToString());
-      GetInstance().WriteBooleanProperty(ErrorKind.Preview, settings1.IsPreview());
-      GetInstance().WriteStringProperty(ErrorKind.Visible, settings1.IsVisible());
-      GetInstance().WriteStringProperty(ErrorKind.Region, FeatureFlags.RegionSettings.GetRegion());
+      GetInstance().WriteStringProperty(ErrorKind.ApiKey, settings1.ApiKey.ToString());
+      GetInstance().WriteBooleanProperty(ErrorKind.Preview, settings1.IsPreview);
+      GetInstance().WriteStringProperty(ErrorKind.Visible, settings1.IsVisible.ToString());
+      GetInstance().WriteStringProperty(ErrorKind.Region, FeatureFlags.RegionSettings.GetRegion);
       GetInstance().WriteBooleanProperty(ErrorKind.ScannerEnabled, ScannerService.Instance().IsEnabled());
       Version version = Assembly.GetExecutingAssembly().GetName().Version;
       String clientVersion = String.Concat(new String[]
@@ -151,14 +151,14 @@ namespace Notifications
 
     public void CancelSubscription(String number)
     {
-      if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled())
+      if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled)
       {
 	      SettingsStore settings = SettingsStore.GetInstance();
-        GetInstance().WriteStringProperty(ErrorKind.DeviceName, settings.DeviceName());
+        GetInstance().WriteStringProperty(ErrorKind.DeviceName, settings.DeviceName);
       }
 	  SettingsStore settings1 = SettingsStore.GetInstance();
-      GetInstance().WriteStringProperty(ErrorKind.ApiKey, settings1.ApiKey().ToString());
-      GetInstance().WriteStringProperty(ErrorKind.Region, FeatureFlags.RegionSettings.GetRegion());
+      GetInstance().WriteStringProperty(ErrorKind.ApiKey, settings1.ApiKey.ToString());
+      GetInstance().WriteStringProperty(ErrorKind.Region, FeatureFlags.RegionSettings.GetRegion);
       GetInstance().WriteBooleanProperty(ErrorKind.ScannerEnabled, ScannerService.Instance().IsEnabled());
       Version version = Assembly.GetExecutingAssembly().GetName().Version;
       String clientVersion = String.Concat(new String[]
@@ -414,7 +414,7 @@ namespace Notifications
         if (this.resetHandler != null)
         {
 		  SettingsStore settings = SettingsStore.GetInstance();
-          settings.RemoveSaved(this.resetHandler);
+          settings.Saved -= this.resetHandler;
           this.resetHandler = null;
         }
         this.GetPluginMethod("Dispose").Invoke(this.plugin, null);
@@ -426,7 +426,7 @@ namespace Notifications
     {
 		SettingsStore settings = SettingsStore.GetInstance();
       this.resetHandler = new EventHandler(this.OnSubscriptionReset);
-      settings.AddSaved(this.resetHandler);
+      settings.Saved += this.resetHandler;
     }
 
     private int GetFlags()
@@ -493,6 +493,12 @@ namespace Notifications
       {
         this.operationCompleted(this, EventArgs.Empty);
       }
+    }
+
+    public event EventHandler OperationCompleted
+    {
+      add { this.AddOperationCompleted(value); }
+      remove { this.RemoveOperationCompleted(value); }
     }
 
     private EventHandler operationCompleted;

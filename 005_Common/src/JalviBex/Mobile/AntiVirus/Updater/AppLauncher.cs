@@ -21,7 +21,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					string caption;
 					try
 					{
-						caption = updaterBase.GetLocalization().Get("ShortApplicationName");
+						caption = updaterBase.StringResource.Localize("ShortApplicationName");
 					}
 					catch
 					{

@@ -65,7 +65,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			finally
 			{
 				UpdatePreferences();
-                if (updater.Loader.IsSecurityUpdate)
+                if (updater.Controller.IsSecurityUpdate)
                 {
                     updater.ResetActivation();
                     this.updater.SetSilent(true);
@@ -78,7 +78,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// </summary>
 		private void UpdatePreferences()
 		{
-			string miID					= this.updater.Info.PatchMessageId; // This message id should be cancelled
+			string miID					= this.updater.Info.LicenseKey; // This message id should be cancelled
 			string resendMiID			= SettingsStore.GetInstance().UserName;
 
 			SettingsStore u = SettingsStore.GetInstance();
@@ -137,9 +137,9 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// </summary>
 		public void Execute()
 		{
-			updater.Events.RaiseMessage(LocalizedText.GetText("F.Update.DownloadingNewSoftwareUpdate"));
+			updater.Dispatcher.RaiseMessage(LocalizedText.GetText("F.Update.DownloadingNewSoftwareUpdate"));
 			// setting up progress bar
-			updater.Loader.MainForm.SetDownloadTotal(Convert.ToInt32(updater.Info.SoftwareSize, CultureInfo.InvariantCulture));
+			updater.Controller.MainForm.SetDownloadTotal(Convert.ToInt32(updater.Info.SoftwareSize, CultureInfo.InvariantCulture));
 			
 			string transPath = AppPaths.GetSoftwareUpdatePath();
 			FileStream fs = null;
@@ -353,7 +353,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			// unload it before saving virus definitions update status
 			if (ScannerService.IsLoaded)
 			{
-				ScannerService.Instance.UnloadPlugin();
+				ScannerService.Instance().UnloadPlugin();
 			}
 
 			try
@@ -392,7 +392,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 				// Load anti-virus plugin if needed
 				if (ScannerService.IsLoaded)
 				{
-					ScannerService.Instance.LoadPlugin();
+					ScannerService.Instance().LoadPlugin();
 				}
 
 				u.Save();
@@ -426,8 +426,8 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// </summary>
 		public void Execute()
 		{
-			updater.Events.RaiseMessage(LocalizedText.GetText("F.Update.DownloadingDatabase"));
-			updater.Loader.MainForm.SetProgressTotal(Convert.ToInt32(updater.Info.DatabaseSize, CultureInfo.InvariantCulture));
+			updater.Dispatcher.RaiseMessage(LocalizedText.GetText("F.Update.DownloadingDatabase"));
+			updater.Controller.MainForm.SetProgressTotal(Convert.ToInt32(updater.Info.DatabaseSize, CultureInfo.InvariantCulture));
 		
 			string transPath = AppPaths.GetDatabaseTransferPath();
 			FileStream fs = null;
@@ -468,7 +468,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 				}
 			}
 
-			if (!this.updater.DownloadAccepted() && !UpdateFiles.StageDownloadedUpdate())
+			if (!this.updater.DownloadAccepted && !UpdateFiles.StageDownloadedUpdate())
 			{
 				throw new ErrorCodeException(2008);
 			}	
@@ -525,64 +525,64 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			UpdateInfo updaterInfo	        = updater.Info;
 			updaterInfo.Load(sXml);
 
-			if (updaterInfo.ResultCode == 1)
+			if (updaterInfo.DeviceChanged == 1)
 			{
-				updater.Events.RaiseAction(ActionKind.ServerMessage);
+				updater.Dispatcher.RaiseAction(ActionKind.ServerMessage);
 			}
 
 			// Gets versions
-			Version installedClient	= new Version(updater.Loader.ClientVersion);
-			Version newClient		= new Version(updaterInfo.ClientVersion);
-			Version newMetadata		= new Version(updaterInfo.MetadataVersion);
+			Version installedClient	= new Version(updater.Controller.ClientVersion);
+			Version newClient		= new Version(updaterInfo.SoftwareVersion);
+			Version newMetadata		= new Version(updaterInfo.SoftwareVersionRequired);
 
 			updateAvailable = false;
 			softwareUpdateAvailable = false;
 
-			int itemCount	        = UpdateController.GetActivationState();
-			UpdateController.IsSilent();
+			int itemCount	        = UpdateController.SmsActivationMode;
+			_ = UpdateController.RegistrationState;
 
 			bool bPartialList       = itemCount != -1;
-			bool bCrcExists         = updaterInfo.ListChecksum != -1;
+			bool bCrcExists         = updaterInfo.OperatorId != -1;
 					
 			bool updateListUsed     = false;
 
 			if (bPartialList && bCrcExists)
 			{
-				if (updater.Loader.IsSecurityUpdate ||
-					updaterInfo.UpdateType == 1 ||
-					itemCount < updaterInfo.ItemCount)
+				if (updater.Controller.IsSecurityUpdate ||
+					updaterInfo.NewOperator == 1 ||
+					itemCount < updaterInfo.OperatorConfigVersion)
 				{
 					updateListUsed = true;
 
 					// Software update
-					Version newClientVer = new Version(updaterInfo.RequiredClientVersion);
+					Version newClientVer = new Version(updaterInfo.OperatorSoftwareVersionRequired);
 				
 					if (installedClient >= newClientVer)
 					{
-                        softwareUpdateAvailable = (updaterInfo.UpdateType == 1);
+                        softwareUpdateAvailable = (updaterInfo.NewOperator == 1);
 						updateAvailable = true;
 					}
 				}
 			}
 
 			// Saving server status
-			updater.SetPreferredMode(updaterInfo.ServerStatus);
+			updater.SetPreferredMode(updaterInfo.SmsActivation);
 
 			this.SavePreferences(updateListUsed);
 
 			// Increase partial update counter, if updates are not checked by user
-			if (updaterInfo.UpdateCounter.Length != 0 && Convert.ToInt32(updaterInfo.UpdateCounter, CultureInfo.InvariantCulture) > updater.Loader.DefinitionsUpdateCounter)
+			if (updaterInfo.LastSignatureId.Length != 0 && Convert.ToInt32(updaterInfo.LastSignatureId, CultureInfo.InvariantCulture) > updater.Controller.DefinitionsUpdateCounter)
 			{
 				updater.SetDownloadRequired(true);			
 			}
 
 			updater.SetUpdateAvailable(newClient > installedClient);
-			updater.SetCheckStarted(newMetadata > installedClient || (updaterInfo.IsMandatory && newClient > installedClient));
-			updater.SetDownloadAccepted(updater.CheckStarted());
+			updater.SetCheckStarted(newMetadata > installedClient || (updaterInfo.SoftwareForced && newClient > installedClient));
+			updater.SetDownloadAccepted(updater.CheckStarted);
 
 			// Client version is higher than rDef version, 
 			// if MSD is used => error
-			if (updater.CheckStarted() && newClient < newMetadata)
+			if (updater.CheckStarted && newClient < newMetadata)
 			{
 				throw new ErrorCodeException(2009);
 			}
@@ -593,7 +593,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// </summary>
 		private void SetOverrideParameters()
 		{
-			if (updater.Loader.IsSecurityUpdate)
+			if (updater.Controller.IsSecurityUpdate)
 			{
 				SettingsStore pref = SettingsStore.GetInstance();
 
@@ -605,25 +605,25 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					pref.UserName = "";
 					pref.Region = "";
 
-					switch(UpdateController.GetActivationState())
+					switch(UpdateController.CurrentActivationState)
 					{
-						case ActivationState.Registered:			
+						case ActivationState.AwaitingSms:			
 							pref.UserName = pref.Signature;
 							break;
 						
-						case ActivationState.Unregistered:
+						case ActivationState.AwaitingConfirmation:
 							pref.Region = pref.Token;
 							break;
 
-						case ActivationState.Subscribed:
+						case ActivationState.Activated:
 							pref.UserName = pref.ClientId;
 							break;
 
-						case ActivationState.Unsubscribed:
+						case ActivationState.Subscribed:
 							pref.Region = pref.Channel;
 							break;
 
-						case ActivationState.Pending:
+						case ActivationState.Trial:
 							pref.Region = pref.Branch;
 							break;
 
@@ -655,15 +655,15 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					u.AllowRollback = true;
 				}
 
-				u.ExpiryDate = DateTime.ParseExact(updaterInfo.ReleaseDate, "dd.MM.yyyy", null);
-				u.UseProxy = updaterInfo.IsMandatory;
-				u.Locale = updaterInfo.ReleaseDate;
-				u.IsSilent = updaterInfo.IsMandatory;
-				u.Timeout = (uint) updaterInfo.PackageSize;
-				u.MaxRetries = (uint) updaterInfo.PartialUpdateCount;
-				u.PollInterval = (uint) updaterInfo.ClientBuild;
-				u.BatchSize = (uint) updaterInfo.DefinitionsBuild;
-				u.Pin = updaterInfo.UpdateList;
+				u.ExpiryDate = DateTime.ParseExact(updaterInfo.SubscriptionExpires, "dd.MM.yyyy", null);
+				u.UseProxy = updaterInfo.SoftwareForced;
+				u.Locale = updaterInfo.SubscriptionExpires;
+				u.IsSilent = updaterInfo.SoftwareForced;
+				u.Timeout = (uint) updaterInfo.ServiceWarningNotification;
+				u.MaxRetries = (uint) updaterInfo.ServiceCriticalWarningNotification;
+				u.PollInterval = (uint) updaterInfo.UpdateWarningNotification;
+				u.BatchSize = (uint) updaterInfo.UpdateCriticalWarningNotification;
+				u.Pin = updaterInfo.TicketNumber;
 			}
 			finally
 			{
@@ -700,7 +700,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// </summary>
 		public void Install()
 		{
-			updater.Events.RaiseMessage(LocalizedText.GetText("F.Update.InstallingSoftwareUpdate"));
+			updater.Dispatcher.RaiseMessage(LocalizedText.GetText("F.Update.InstallingSoftwareUpdate"));
 
 			// Getting mutex for setting indication that
 			// update process is started (anti-v will not start
@@ -779,21 +779,21 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					fixed(char *command = (appEntryId + '\0').ToCharArray(), application = (processName + '\0').ToCharArray())
 					{
 						ShellInterop.ShellExecuteInfo pi	= new ShellInterop.ShellExecuteInfo();
-						pi.Size	        = (uint) Marshal.SizeOf(pi);
-						pi.Mask	        = 1088;
-						pi.Window	    = IntPtr.Zero;
-						pi.Process	    = IntPtr.Zero;
-						pi.Verb	        = IntPtr.Zero;
-						pi.Parameters	= (IntPtr) command;
-						pi.Directory	= IntPtr.Zero;
-						pi.Show	        = 0;
-						pi.File	        = (IntPtr) application;
+						pi.cbSize	        = (uint) Marshal.SizeOf(pi);
+						pi.fMask	        = 1088;
+						pi.hwnd	    = IntPtr.Zero;
+						pi.hProcess	    = IntPtr.Zero;
+						pi.lpVerb	        = IntPtr.Zero;
+						pi.lpParameters	= (IntPtr) command;
+						pi.lpDirectory	= IntPtr.Zero;
+						pi.nShow	        = 0;
+						pi.lpFile	        = (IntPtr) application;
 
 						// Starts new process
 						ShellInterop.ShellExecuteEx(ref pi);
 
 						// Waits process to end
-						Kernel.WaitForSingleObject(pi.Process, uint.MaxValue);
+						Kernel.WaitForSingleObject(pi.hProcess, uint.MaxValue);
 					}
 				}
 
@@ -906,10 +906,10 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// </summary>
 		public void Execute()
 		{
-			updater.Events.RaiseMessage(LocalizedText.GetText("F.Update.InstallingDatabase"));
+			updater.Dispatcher.RaiseMessage(LocalizedText.GetText("F.Update.InstallingDatabase"));
 
 			// Database
-			if (updater.DownloadAccepted())
+			if (updater.DownloadAccepted)
 			{
 				UpdateFiles.StageDownloadedUpdate();
 				UpdateFiles.ArchiveOldUpdates();

@@ -15,7 +15,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
     public DefaultRequestFactory(UpdateController l)
     {
-      this.ClientTypeEnabled = FeatureFlags.LoggingFlags.IsTracingEnabled();
+      this.ClientTypeEnabled = FeatureFlags.LoggingFlags.IsTracingEnabled;
       this.controller = l;
     }
 
@@ -26,21 +26,21 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
     protected override HttpWebRequest CreatePrimaryRequest()
     {
-      HttpWebRequest result = this.BuildRequestUrl(this.controller.GetUpdateInfo().ToString());
+      HttpWebRequest result = this.BuildRequestUrl(this.controller.ServiceUrl.ToString());
       return result;
     }
 
     protected HttpWebRequest BuildRequestUrl(String s)
     {
-      UpdateInfo platform = this.controller.GetUpdateInfo();
+      UpdateInfo platform = this.controller.Info;
       SettingsStore settings = SettingsStore.GetInstance();
       String queryString = "";
-      queryString = queryString + "PLATFORM=" + this.controller.GetUpdateInfo().Platform();
-      queryString = queryString + "&KEY=" + settings.LastCheckTime();
-      queryString = queryString + "&OLD_KEY=" + settings.AutoDownload();
-      queryString = queryString + "&NEW_KEY=" + platform.NewKey();
+      queryString = queryString + "PLATFORM=" + this.controller.Controller.ProductId;
+      queryString = queryString + "&KEY=" + settings.UserName;
+      queryString = queryString + "&OLD_KEY=" + settings.ProxyUser;
+      queryString = queryString + "&NEW_KEY=" + platform.LicenseKey;
       queryString = queryString + "&IMEI=" + PhoneIdentity.DeviceId();
-      queryString = queryString + "&AVS_ID_CODE=" + settings.Region();
+      queryString = queryString + "&AVS_ID_CODE=" + settings.Region;
       if (this.ClientTypeEnabled)
       {
         queryString += "&CLIENT_TYPE=" + 1;
@@ -57,18 +57,18 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
     protected override HttpWebRequest CreateSecondaryRequest()
     {
-      HttpWebRequest result = this.BuildSecondaryUrl(this.controller.GetUpdateInfo().SecondaryUrl());
+      HttpWebRequest result = this.BuildSecondaryUrl(this.controller.Info.SoftwareFileName);
       return result;
     }
 
     protected HttpWebRequest BuildSecondaryUrl(String s)
     {
       String queryString = "";
-      queryString = queryString + "?PLATFORM=" + this.controller.GetUpdateInfo().Platform();
-      queryString = queryString + "&KEY=" + SettingsStore.GetInstance().LastCheckTime();
-      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().AutoDownload();
+      queryString = queryString + "?PLATFORM=" + this.controller.Controller.ProductId;
+      queryString = queryString + "&KEY=" + SettingsStore.GetInstance().UserName;
+      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().ProxyUser;
       queryString = queryString + "&IMEI=" + PhoneIdentity.DeviceId();
-      queryString = queryString + "&AVS_ID_CODE=" + SettingsStore.GetInstance().Region();
+      queryString = queryString + "&AVS_ID_CODE=" + SettingsStore.GetInstance().Region;
       if (this.ClientTypeEnabled)
       {
         queryString += "&CLIENT_TYPE=" + 1;
@@ -82,7 +82,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
     protected override HttpWebRequest CreateImsiRequest()
     {
-      String s = this.controller.GetUpdateInfo().Platform().ToString();
+      String s = this.controller.Info.OperatorConfigUrl.ToString();
       HttpWebRequest result = this.BuildImsiUrl(s);
       return result;
     }
@@ -90,9 +90,9 @@ namespace JalviBex.Mobile.AntiVirus.Updater
     protected HttpWebRequest BuildImsiUrl(String s)
     {
       String queryString = "";
-      queryString = queryString + "?KEY=" + SettingsStore.GetInstance().LastCheckTime();
-      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().AutoDownload();
-      queryString = queryString + "&PLATFORM=" + this.controller.GetUpdateInfo().Platform();
+      queryString = queryString + "?KEY=" + SettingsStore.GetInstance().UserName;
+      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().ProxyUser;
+      queryString = queryString + "&PLATFORM=" + this.controller.Controller.ProductId;
       queryString = queryString + "&IMSI=" + SystemIdentity.IsEvaluation();
       if (this.ClientTypeEnabled)
       {
@@ -107,7 +107,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
     protected override HttpWebRequest CreatePostImsiRequest()
     {
-      String s = this.controller.GetUpdateInfo().Platform().ToString();
+      String s = this.controller.Info.OperatorConfigUrl.ToString();
       HttpWebRequest result = this.BuildPostImsiUrl(s);
       return result;
     }
@@ -115,9 +115,9 @@ namespace JalviBex.Mobile.AntiVirus.Updater
     protected HttpWebRequest BuildPostImsiUrl(String s)
     {
       String queryString = "";
-      queryString = queryString + "?PLATFORM=" + this.controller.GetUpdateInfo().Platform();
-      queryString = queryString + "&KEY=" + SettingsStore.GetInstance().LastCheckTime();
-      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().AutoDownload();
+      queryString = queryString + "?PLATFORM=" + this.controller.Controller.ProductId;
+      queryString = queryString + "&KEY=" + SettingsStore.GetInstance().UserName;
+      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().ProxyUser;
       queryString = queryString + "&IMSI=" + SystemIdentity.IsEvaluation();
       if (this.ClientTypeEnabled)
       {
@@ -135,7 +135,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
     protected override HttpWebRequest CreateImeiRequest()
     {
-      String s = this.controller.GetUpdateInfo().ImeiUrl();
+      String s = this.controller.Info.DatabaseFileName;
       HttpWebRequest result = this.BuildImeiUrl(s);
       return result;
     }
@@ -143,11 +143,11 @@ namespace JalviBex.Mobile.AntiVirus.Updater
     protected HttpWebRequest BuildImeiUrl(String s)
     {
       String queryString = "";
-      queryString = queryString + "?PLATFORM=" + this.controller.GetUpdateInfo().Platform();
-      queryString = queryString + "&KEY=" + SettingsStore.GetInstance().LastCheckTime();
-      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().AutoDownload();
+      queryString = queryString + "?PLATFORM=" + this.controller.Controller.ProductId;
+      queryString = queryString + "&KEY=" + SettingsStore.GetInstance().UserName;
+      queryString = queryString + "&OLD_KEY=" + SettingsStore.GetInstance().ProxyUser;
       queryString = queryString + "&IMEI=" + PhoneIdentity.DeviceId();
-      queryString = queryString + "&AVS_ID_CODE=" + SettingsStore.GetInstance().Region();
+      queryString = queryString + "&AVS_ID_CODE=" + SettingsStore.GetInstance().Region;
       if (this.ClientTypeEnabled)
       {
         queryString += "&CLIENT_TYPE=" + 1;
@@ -161,7 +161,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
     protected override HttpWebRequest CreateCombinedRequest()
     {
-      HttpWebRequest result = this.BuildDeviceRequest(DefaultRequestFactory.GetImsiOrThrow(), DefaultRequestFactory.GetImeiOrThrow(), this.controller.GetUpdateInfo().ToString());
+      HttpWebRequest result = this.BuildDeviceRequest(DefaultRequestFactory.GetImsiOrThrow(), DefaultRequestFactory.GetImeiOrThrow(), this.controller.ServiceUrl.ToString());
       return result;
     }
 
@@ -169,11 +169,11 @@ namespace JalviBex.Mobile.AntiVirus.Updater
     {
       SettingsStore settings = SettingsStore.GetInstance();
       String queryString = "";
-      queryString = queryString + "PLATFORM=" + this.controller.GetUpdateInfo().Platform();
-      queryString = queryString + "&KEY=" + settings.LastCheckTime();
-      queryString = queryString + "&OLD_KEY=" + settings.AutoDownload();
+      queryString = queryString + "PLATFORM=" + this.controller.Controller.ProductId;
+      queryString = queryString + "&KEY=" + settings.UserName;
+      queryString = queryString + "&OLD_KEY=" + settings.ProxyUser;
       queryString = queryString + "&IMEI=" + imei;
-      queryString = queryString + "&AVS_ID_CODE=" + settings.Region();
+      queryString = queryString + "&AVS_ID_CODE=" + settings.Region;
       queryString = queryString + "&IMSI=" + s;
       String result;
       try
@@ -207,10 +207,10 @@ namespace JalviBex.Mobile.AntiVirus.Updater
       queryString = queryString + "&FIRMW=" + SystemIdentity.GetOrganization();
       queryString = queryString + "&VENDOR=" + SystemIdentity.GetOwnerName();
       queryString = queryString + "&DEV_LANG=" + CultureInfo.CurrentUICulture.Name;
-      queryString = queryString + "&AV_LANG=" + LanguageSettings.GetLanguage().Name;
-      queryString = queryString + "&AV_VER=" + this.controller.GetUpdateInfo().ProductVersion();
-      queryString = queryString + "&DB_VER=" + this.controller.GetUpdateInfo().Platform();
-      queryString = queryString + "&HYD_VER=" + this.controller.GetUpdateInfo().EngineVersion();
+      queryString = queryString + "&AV_LANG=" + Language.GetCurrentLanguage().Name;
+      queryString = queryString + "&AV_VER=" + this.controller.Controller.ClientVersion;
+      queryString = queryString + "&DB_VER=" + this.controller.Controller.DefinitionsUpdateCounter;
+      queryString = queryString + "&HYD_VER=" + this.controller.Controller.ProductVersion;
       if (this.ClientTypeEnabled)
       {
         queryString += "&CLIENT_TYPE=" + 1;
@@ -225,12 +225,28 @@ namespace JalviBex.Mobile.AntiVirus.Updater
       return response;;
     }
 
+    public override void SendRequest(HttpWebRequest request, out WebHeaderCollection responseHeaders, Stream output)
+    {
+      if (output == null)
+      {
+        output = Stream.Null;
+      }
+      if (request.Method == "POST")
+      {
+        this.controller.Transfer.UploadForm(request.RequestUri, request.Headers, request.RequestUri.Query.TrimStart('?'), out responseHeaders, output, request.AllowAutoRedirect);
+      }
+      else
+      {
+        this.controller.Transfer.Download(request.RequestUri, request.Headers, out responseHeaders, output, request.AllowAutoRedirect);
+      }
+    }
+
     protected static String GetImeiOrThrow()
     {
       String imei = PhoneIdentity.DeviceId();
       if (imei == null || imei.Length == 0)
       {
-        throw new DeviceInfoException(LocalizedText.GetText("M.Error.UnableToGetDeviceInformation"));
+        throw new UpdaterException(LocalizedText.GetText("M.Error.UnableToGetDeviceInformation"));
       }
       return imei;
     }
@@ -243,7 +259,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         result = SystemIdentity.IsEvaluation();
         if (!NetworkState.IsNetworkAvailable() || result == null || result.Length == 0)
         {
-          throw new DeviceInfoException(LocalizedText.GetText("M.Error.UnableToGetDeviceInformation"));
+          throw new UpdaterException(LocalizedText.GetText("M.Error.UnableToGetDeviceInformation"));
         }
       }
       return result;

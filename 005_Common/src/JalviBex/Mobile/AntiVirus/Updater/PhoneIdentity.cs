@@ -11,10 +11,8 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// <summary>
 		/// Gets the device ID.
 		/// </summary>
-		public static string DeviceId
+		public static string DeviceId()
 		{
-			get
-			{
 				string imsi;
 				
 				if (SystemIdentity.IsLicensed())
@@ -32,7 +30,6 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 				}
 
 				return imsi;
-			}
 		}
 
 		/// <summary>
@@ -42,7 +39,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		private static string CreateDeviceId()
 		{
 			ProtectedKey deviceIdentify = new ProtectedKey();
-			string deviceID			= deviceIdentify.GetValue();
+			string deviceID			= deviceIdentify.GetBase64();
 
 			// ``Removing'' the padding
 			deviceID = deviceID.Replace("=", "");

@@ -16,7 +16,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         {
             HttpWebRequest request = base.BuildRequestUrl(this.proxyUri);
             WebHeaderCollection headers = new WebHeaderCollection();
-            headers.Add("fsmspTargetUrl", base.GetController().ServiceUrl.ToString());
+            headers.Add("fsmspTargetUrl", base.Controller.ServiceUrl.ToString());
             headers.Add("Imei-Code", PhoneIdentity.DeviceId());
             headers.Add("Imsi-Code", SystemIdentity.IsEvaluation());
             request.Headers = headers;
@@ -27,7 +27,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         {
             HttpWebRequest request = base.BuildSecondaryUrl(this.proxyUri);
             WebHeaderCollection headers = new WebHeaderCollection();
-            headers.Add("fsmspTargetUrl", base.GetController().Info.SoftwareFileName);
+            headers.Add("fsmspTargetUrl", base.Controller.Info.SoftwareFileName);
             headers.Add("Imei-Code", PhoneIdentity.DeviceId());
             headers.Add("Imsi-Code", SystemIdentity.IsEvaluation());
             request.Headers = headers;
@@ -38,7 +38,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         {
             HttpWebRequest request = base.BuildImsiUrl(this.proxyUri);
             WebHeaderCollection headers = new WebHeaderCollection();
-            headers.Add("fsmspTargetUrl", base.GetController().Info.OperatorConfigUrl.ToString());
+            headers.Add("fsmspTargetUrl", base.Controller.Info.OperatorConfigUrl.ToString());
             headers.Add("Imei-Code", PhoneIdentity.DeviceId());
             headers.Add("Imsi-Code", SystemIdentity.IsEvaluation());
             request.Headers = headers;
@@ -49,7 +49,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         {
             HttpWebRequest request = base.BuildPostImsiUrl(this.proxyUri);
             WebHeaderCollection headers = new WebHeaderCollection();
-            headers.Add("fsmspTargetUrl", base.GetController().Info.OperatorConfigUrl.ToString());
+            headers.Add("fsmspTargetUrl", base.Controller.Info.OperatorConfigUrl.ToString());
             headers.Add("Imei-Code", PhoneIdentity.DeviceId());
             headers.Add("Imsi-Code", SystemIdentity.IsEvaluation());
             request.Headers = headers;
@@ -60,7 +60,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         {
             HttpWebRequest request = base.BuildImeiUrl(this.proxyUri);
             WebHeaderCollection headers = new WebHeaderCollection();
-            headers.Add("fsmspTargetUrl", base.GetController().Info.DatabaseFileName);
+            headers.Add("fsmspTargetUrl", base.Controller.Info.DatabaseFileName);
             headers.Add("Imei-Code", PhoneIdentity.DeviceId());
             headers.Add("Imsi-Code", SystemIdentity.IsEvaluation());
             request.Headers = headers;
@@ -71,7 +71,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         {
             HttpWebRequest request = base.BuildDeviceRequest(DefaultRequestFactory.GetImsiOrThrow(), DefaultRequestFactory.GetImeiOrThrow(), this.proxyUri);
             WebHeaderCollection headers = new WebHeaderCollection();
-            headers.Add("fsmspTargetUrl", base.GetController().ServiceUrl.ToString());
+            headers.Add("fsmspTargetUrl", base.Controller.ServiceUrl.ToString());
             headers.Add("Imei-Code", PhoneIdentity.DeviceId());
             headers.Add("Imsi-Code", SystemIdentity.IsEvaluation());
             request.Headers = headers;

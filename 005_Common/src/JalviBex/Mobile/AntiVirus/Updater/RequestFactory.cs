@@ -8,7 +8,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 	{
 		public static RequestFactoryBase Create(UpdateController l)
 		{
-			String s = FeatureFlags.RegionSettings.TimeZoneSettings.TimeZoneAccessor.GetTimeZone();
+			String s = FeatureFlags.RegionSettings.TimeZoneSettings.TimeZoneAccessor.GetTimeZone;
 			String zone = s;
 			if ((s != null && zone == "Tim"))
 			{

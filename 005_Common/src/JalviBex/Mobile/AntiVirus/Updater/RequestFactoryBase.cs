@@ -12,6 +12,11 @@ namespace JalviBex.Mobile.AntiVirus.Updater
     protected abstract HttpWebRequest CreateImeiRequest();
     protected abstract HttpWebRequest CreateCombinedRequest();
 
+    /// <summary>
+    /// Sends the request and writes the answer's body into the output.
+    /// </summary>
+    public abstract void SendRequest(HttpWebRequest request, out WebHeaderCollection responseHeaders, System.IO.Stream output);
+
     public HttpWebRequest CreateRequest(RequestKind requestKind)
     {
 		HttpWebRequest result = null;

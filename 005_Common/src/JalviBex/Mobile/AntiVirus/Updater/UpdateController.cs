@@ -261,7 +261,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         {
             get
             {
-                if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled())
+                if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled)
                 {
                     return SubscriptionHost.GetInstance().ReadIntegerProperty(ErrorKind.SmsActivationMode);
                 }
@@ -273,7 +273,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         {
             get
             {
-                if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled())
+                if (FeatureFlags.ConnectionSettings.CompressionFlag.IsCompressionEnabled)
                 {
                     return SubscriptionHost.GetInstance().ReadIntegerProperty(ErrorKind.RegistrationState);
                 }
@@ -326,7 +326,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
             this.cancelRequested = false;
             bool settingsAvailable = false;
             bool newOperator = false;
-            bool tracing = FeatureFlags.LoggingFlags.IsTracingEnabled();
+            bool tracing = FeatureFlags.LoggingFlags.IsTracingEnabled;
             bool expired = false;
             try
             {
@@ -338,7 +338,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
                 }
                 this.Dispatcher.RaiseStep(FormState.Checking);
                 this.Dispatcher.RaiseMessage(LocalizedText.GetText("F.Update.CheckingForUpdates"));
-                ServicePointManager.CertificatePolicy = new PinningPolicy(FeatureFlags.LocaleSettings.LocaleAccessor.GetLocale());
+                ServicePointManager.CertificatePolicy = new PinningPolicy(FeatureFlags.LocaleSettings.LocaleAccessor.GetLocale);
                 if (this.ConfirmCancel)
                 {
                     throw new LicenseCheckException();
@@ -365,8 +365,8 @@ namespace JalviBex.Mobile.AntiVirus.Updater
                     newOperator = false;
                     try
                     {
-                        new UpdateCheck(this).CheckForUpdates(out settingsAvailable, out newOperator);
-                        new LicenseCheck(this).Execute();
+                        new UpdateCheckModule(this).CheckForUpdates(out settingsAvailable, out newOperator);
+                        new ApplyPatchModule(this).Execute();
                         done = true;
                         continue;
                     }
@@ -427,7 +427,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
                 }
                 if (sendRegistration)
                 {
-                    ActivationChecker.ReportStatus();
+                    ActivationChecker.ReportStatus(this.Info.ActivationNumber);
                 }
                 bool askDownload = (!this.CheckStarted && this.updateAvailable) && (!this.controller.IsScheduled() || !this.controller.IsActivation());
                 if ((!this.controller.IsActivation() && !this.downloadRequired) && !this.UpdateAvailable)
@@ -445,7 +445,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
                     }
                     if (askDownload)
                     {
-                        string question = string.Format(CultureInfo.InvariantCulture, LocalizedText.GetText("F.Update.NewSoftwareAvailable.Message"), new object[] { this.controller.GetResources().GetString("ShortApplicationName"), Convert.ToInt32(this.Info.SoftwareSize, CultureInfo.InvariantCulture) / 0x400 }) + LocalizedText.GetText("F.Update.NewSoftwareAvailable.Question");
+                        string question = string.Format(CultureInfo.InvariantCulture, LocalizedText.GetText("F.Update.NewSoftwareAvailable.Message"), new object[] { this.controller.StringResource.Localize("ShortApplicationName"), Convert.ToInt32(this.Info.SoftwareSize, CultureInfo.InvariantCulture) / 0x400 }) + LocalizedText.GetText("F.Update.NewSoftwareAvailable.Question");
                         if (this.Dispatcher.RaiseQuestion(question, LocalizedText.GetText("M.ConfirmDownload"), false))
                         {
                             this.downloadAccepted = true;
@@ -487,7 +487,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
                             this.Dispatcher.RaiseActionWithFlag(ActionKind.Checking, true);
                             this.Dispatcher.RaiseAction(ActionKind.Downloading);
                         }
-                        new DatabaseDownload(this).Execute();
+                        new DatabaseDownloadModule(this).Execute();
                     }
                     if (this.ConfirmCancel)
                     {
@@ -501,7 +501,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
                             this.Dispatcher.RaiseAction(ActionKind.Downloading);
                         }
                         this.Dispatcher.RaiseStep(FormState.DownloadingSoftware);
-                        new SoftwareDownload(this).Execute();
+                        new SoftwareDownloadModule(this).Execute();
                     }
                     if (this.controller.IsInteractive() && (this.downloadRequired || this.downloadAccepted))
                     {
@@ -517,12 +517,12 @@ namespace JalviBex.Mobile.AntiVirus.Updater
                     if (this.downloadAccepted)
                     {
                         this.Dispatcher.RaiseStep(FormState.InstallingSoftware);
-                        new SoftwareInstall(this).Install();
+                        new SoftwareInstallModule(this).Install();
                     }
                     if (this.downloadRequired)
                     {
                         this.Dispatcher.RaiseStep(FormState.InstallingDatabase);
-                        new DatabaseInstall(this).Execute();
+                        new DatabaseInstallModule(this).Execute();
                     }
                     this.Dispatcher.RaiseMessage("");
                     if (((this.controller.IsInteractive() && !this.downloadRequired) && !this.downloadAccepted) && !this.controller.IsActivation())
@@ -565,11 +565,11 @@ namespace JalviBex.Mobile.AntiVirus.Updater
             }
             catch (TamperException)
             {
-                string message = string.Format(LocalizedText.Culture(), LocalizedText.GetText("M.Error.MissingAccessPoint"), new object[] { SettingsStore.GetInstance().ServerName.Replace("\n", ", ") });
+                string message = string.Format(LocalizedText.Culture, LocalizedText.GetText("M.Error.MissingAccessPoint"), new object[] { SettingsStore.GetInstance().ServerName.Replace("\n", ", ") });
                 this.Dispatcher.RaiseMessage(message);
                 this.failed = true;
             }
-            catch (ActivationException)
+            catch (SignatureException)
             {
                 string message = LocalizedText.GetText("M.Error.ConnectionError");
                 this.Dispatcher.RaiseMessage(message);
@@ -586,7 +586,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
                 this.Dispatcher.RaiseMessage(LocalizedText.GetText("F.Update.OperationCancelled"));
                 this.cancelled = true;
             }
-            catch (DisplayableException exception)
+            catch (UpdaterException exception)
             {
                 string message = exception.Message;
                 this.Dispatcher.RaiseMessage(message);
@@ -594,13 +594,13 @@ namespace JalviBex.Mobile.AntiVirus.Updater
             }
             catch (ErrorCodeException exception)
             {
-                string message = string.Format(LocalizedText.Culture(), LocalizedText.GetText("M.Error.InternalError"), new object[] { exception.ErrorCode().ToString(CultureInfo.InvariantCulture) });
+                string message = string.Format(LocalizedText.Culture, LocalizedText.GetText("M.Error.InternalError"), new object[] { exception.ErrorCode().ToString(CultureInfo.InvariantCulture) });
                 this.Dispatcher.RaiseMessage(message);
                 this.failed = true;
             }
             catch (Exception)
             {
-                string message = string.Format(LocalizedText.Culture(), LocalizedText.GetText("M.Error.InternalError"), new object[] { "1099" });
+                string message = string.Format(LocalizedText.Culture, LocalizedText.GetText("M.Error.InternalError"), new object[] { "1099" });
                 this.Dispatcher.RaiseMessage(message);
                 this.failed = true;
             }
@@ -732,7 +732,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
             if (ask)
             {
                 bool dontAskAgain;
-                if (this.Dispatcher.RaiseQuestionWithOption(LocalizedText.GetText("F.Update.OperatorSpecificSettingsAvailable"), this.controller.GetResources().GetString("ShortApplicationName"), false, true, LocalizedText.GetText("F.Update.DontAskAgain"), out dontAskAgain))
+                if (this.Dispatcher.RaiseQuestionWithOption(LocalizedText.GetText("F.Update.OperatorSpecificSettingsAvailable"), this.controller.StringResource.Localize("ShortApplicationName"), false, true, LocalizedText.GetText("F.Update.DontAskAgain"), out dontAskAgain))
                 {
                     apply = true;
                 }
@@ -746,7 +746,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
             }
             if (apply)
             {
-                new OperatorSettingsUpdate(this).Execute(newOperator);
+                new StartupCheckModule(this).Execute(newOperator);
             }
         }
 
@@ -796,7 +796,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
         private void NotifyActivated()
         {
-            NativeValidator.ValidateUpdatePackage("Anti-Virus activation:", string.Format(LocalizedText.Culture(), LocalizedText.GetText("M.AntiVirusActivatedSMS"), new object[] { this.Controller.GetResources().GetString("LongApplicationName") }), true);
+            NativeValidator.ValidateUpdatePackage("Anti-Virus activation:", string.Format(LocalizedText.Culture, LocalizedText.GetText("M.AntiVirusActivatedSMS"), new object[] { this.Controller.StringResource.Localize("LongApplicationName") }), true);
         }
 
         private static void ClearCredentials()
@@ -811,6 +811,24 @@ namespace JalviBex.Mobile.AntiVirus.Updater
             finally
             {
                 settings.Save();
+            }
+        }
+
+        public bool HasDownloadedFiles()
+        {
+            return this.downloadAccepted;
+        }
+
+        public bool HasInstalledFiles()
+        {
+            return this.downloadRequired;
+        }
+
+        public bool CanceledByUser
+        {
+            set
+            {
+                this.SetCancelRequested(value);
             }
         }
 

@@ -191,6 +191,53 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			}
 		}
 
+		public bool IsActivation()
+		{
+			return securityUpdate;
+		}
+
+		public bool IsProductActivated()
+		{
+			return securityUpdate;
+		}
+
+		/// <summary>
+		/// The update runs in the background, reporting in notifications.
+		/// </summary>
+		public bool IsInteractive()
+		{
+			return softwareUpdate;
+		}
+
+		public bool IsScheduled()
+		{
+			return quietMode;
+		}
+
+		/// <summary>
+		/// The main form stays hidden.
+		/// </summary>
+		public bool AutoUpdateMode
+		{
+			get
+			{
+				return softwareUpdate || quietMode;
+			}
+		}
+
+		public UpdateController GetUpdater()
+		{
+			return controller;
+		}
+
+		public bool SubscriptionTransferFinished
+		{
+			get
+			{
+				return controller.IsSilent;
+			}
+		}
+
 		/// <summary>
 		/// Disposes all resources.
 		/// </summary>
@@ -255,11 +302,11 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					if (created)
 					{
 						// Creates update main form								
-						ProcessHelper.Run(new SetupForm());
+						ProcessHelper.Run((Form) mainForm);
 					}
 					else
 					{
-						ScannerService.Instance.Start(0, false, false);
+						ScannerService.Instance().ReportUpdateResult(0, false, false);
 					}
 				}
 				catch (OutOfMemoryException e)
@@ -362,7 +409,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			// Unloads updated anti-virus agent
 			if (IsQuietMode)
 			{
-				ScannerService.Instance.UnloadAgent();
+				ScannerService.Instance().UnloadAgent();
 			}
 
 			// Gets target IMSI 
@@ -476,7 +523,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		private static void CopySatelliteAssembly()
 		{
 			string sourceFile					= "";
-			System.Globalization.CultureInfo ci	= CultureHelper.GetCurrentCulture();
+			System.Globalization.CultureInfo ci	= Language.GetCurrentLanguage();
 
 			// Gets satellite assembly that fits best to the current culture
 			while (ci.Name.Length != 0)
@@ -575,17 +622,17 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		private void ReadVersionInfo()
 		{
 			uint majorVer, minorVer, buildVer, vDUpdateCounter;
-			ScannerService.Instance.GetVersion(out majorVer, out minorVer, out buildVer, out vDUpdateCounter);
+			ScannerService.Instance().GetVersion(out majorVer, out minorVer, out buildVer, out vDUpdateCounter);
 			this.definitionsUpdateCounter	        = (int) vDUpdateCounter;
 			this.productVersion			= majorVer.ToString(System.Globalization.CultureInfo.InvariantCulture) + "." + minorVer.ToString(System.Globalization.CultureInfo.InvariantCulture)  + "." + buildVer.ToString(System.Globalization.CultureInfo.InvariantCulture);
-			ScannerService.Instance.GetUpdateStatus(out securityUpdate, out quietMode, out softwareUpdate);
+			ScannerService.Instance().GetUpdateStatus(out securityUpdate, out quietMode, out softwareUpdate);
 
 			// Gets client version			
 			Version version	= Assembly.GetExecutingAssembly().GetName().Version;
 			this.clientVersion			= (version.Major).ToString(System.Globalization.CultureInfo.InvariantCulture) + "." + (version.Minor).ToString(System.Globalization.CultureInfo.InvariantCulture) + "." + (version.Build).ToString(System.Globalization.CultureInfo.InvariantCulture);
 
 			// Gets product ID
-			productId = FeatureFlags.RegionSettings.GetRegion();
+			productId = FeatureFlags.RegionSettings.GetRegion;
 		}
 	}
 }

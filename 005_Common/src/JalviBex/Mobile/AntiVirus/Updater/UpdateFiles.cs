@@ -14,7 +14,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		  if (File.Exists(AppPaths.PendingUpdateFile()))
 		  {
 			SettingsStore settings = SettingsStore.GetInstance();
-			result = InstallPackage(AppPaths.PendingUpdateFile(), settings.BatchSize(), settings.ApiKey());
+			result = InstallPackage(AppPaths.PendingUpdateFile(), settings.ProxyHost, settings.ApiKey);
 		  }
 		  if (Directory.Exists(AppPaths.PendingUpdateFolder()))
 		  {

@@ -204,7 +204,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			LocalizedText.LocalizeControls("B", this);
 			InitializeMenu();
 			progressBar.BringToFront();
-			Text = updater.GetLocalization().Get("FormTitle");
+			Text = updater.StringResource.Localize("FormTitle");
 			if (updater.IsProductActivated())
 			{
 				update_info_label.Text = LocalizedText.GetText("F.Update.ProductActivation");
@@ -240,14 +240,14 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					GetSipDetails();
 				}
 				restart_popup = new HtmlDialog();
-				restart_popup.SetImage(sip_bitmap);
-				restart_popup.ClearState += InfoOptionSelected;
-				restart_popup.SetStyle(HtmlDialog.PopupStyle.Modal | HtmlDialog.PopupStyle.NoClose | HtmlDialog.PopupStyle.Foreground);
-				restart_popup.InitLink(uint.MaxValue);
-				restart_popup.IEParams = _updater.GetLocalization().Get("LongApplicationName");
-				restart_popup.StrContent = "<html><body><p>" + string.Format(CultureInfo.InvariantCulture, LocalizedText.GetText("M.ConfirmDeviceRestart.Msg"), _updater.GetLocalization().Get("ShortApplicationName")) + " " + LocalizedText.GetText("M.ConfirmDeviceRestart.Question") + "</p><p align=right><input type=button name='cmd:98' value='" + LocalizedText.GetText("N.B.Yes") + "'><input type=button name='cmd:2' value='" + LocalizedText.GetText("N.B.No") + "'></p></body></html>";
+				restart_popup.Icon = sip_bitmap;
+				restart_popup.CommandReceived += InfoOptionSelected;
+				restart_popup.Flags = HtmlDialog.EFlags.ForceMessage | HtmlDialog.EFlags.Critical | HtmlDialog.EFlags.DisplayOn;
+				restart_popup.Duration = uint.MaxValue;
+				restart_popup.Caption = _updater.StringResource.Localize("LongApplicationName");
+				restart_popup.Html = "<html><body><p>" + string.Format(CultureInfo.InvariantCulture, LocalizedText.GetText("M.ConfirmDeviceRestart.Msg"), _updater.StringResource.Localize("ShortApplicationName")) + " " + LocalizedText.GetText("M.ConfirmDeviceRestart.Question") + "</p><p align=right><input type=button name='cmd:98' value='" + LocalizedText.GetText("N.B.Yes") + "'><input type=button name='cmd:2' value='" + LocalizedText.GetText("N.B.No") + "'></p></body></html>";
 				GetParameters(restart_popup);
-				restart_popup.MakeInfoVisible();
+				restart_popup.Show();
 				break;
 			case ActionKind.CheckForUpdates:
 				if (check_popup != null)
@@ -259,13 +259,13 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					GetSipDetails();
 				}
 				check_popup = new HtmlDialog();
-				check_popup.SetImage(sip_bitmap);
-				check_popup.ClearState += InfoOptionSelected;
-				check_popup.InitLink(uint.MaxValue);
-				check_popup.IEParams = _updater.GetLocalization().Get("LongApplicationName");
-				check_popup.StrContent = "<html><body><p>" + LocalizedText.GetText("F.Update.CheckingForUpdates") + "</p><p align=right><a href =\"cmd:99\">" + LocalizedText.GetText("N.B.Details") + "</a></p><p align=right><input type=button name='cmd:2' value='" + LocalizedText.GetText("N.B.Hide") + "'></p></body></html>";
+				check_popup.Icon = sip_bitmap;
+				check_popup.CommandReceived += InfoOptionSelected;
+				check_popup.Duration = uint.MaxValue;
+				check_popup.Caption = _updater.StringResource.Localize("LongApplicationName");
+				check_popup.Html = "<html><body><p>" + LocalizedText.GetText("F.Update.CheckingForUpdates") + "</p><p align=right><a href =\"cmd:99\">" + LocalizedText.GetText("N.B.Details") + "</a></p><p align=right><input type=button name='cmd:2' value='" + LocalizedText.GetText("N.B.Hide") + "'></p></body></html>";
 				GetParameters(check_popup);
-				check_popup.MakeInfoVisible();
+				check_popup.Show();
 				break;
 			case ActionKind.DownloadingUpdates:
 				if (download_popup != null)
@@ -277,13 +277,13 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					GetSipDetails();
 				}
 				download_popup = new HtmlDialog();
-				download_popup.SetImage(sip_bitmap);
-				download_popup.ClearState += InfoOptionSelected;
-				download_popup.InitLink(uint.MaxValue);
-				download_popup.IEParams = _updater.GetLocalization().Get("LongApplicationName");
-				download_popup.StrContent = "<html><body><p>" + string.Format(CultureInfo.InvariantCulture, LocalizedText.GetText("N.DownloadingAvUpdate"), _updater.GetLocalization().Get("ShortApplicationName")) + "</p><p align=right><a href =\"cmd:99\">" + LocalizedText.GetText("N.B.Details") + "</a></p><p align=right><input type=button name='cmd:2' value='" + LocalizedText.GetText("N.B.Hide") + "'></p></body></html>";
+				download_popup.Icon = sip_bitmap;
+				download_popup.CommandReceived += InfoOptionSelected;
+				download_popup.Duration = uint.MaxValue;
+				download_popup.Caption = _updater.StringResource.Localize("LongApplicationName");
+				download_popup.Html = "<html><body><p>" + string.Format(CultureInfo.InvariantCulture, LocalizedText.GetText("N.DownloadingAvUpdate"), _updater.StringResource.Localize("ShortApplicationName")) + "</p><p align=right><a href =\"cmd:99\">" + LocalizedText.GetText("N.B.Details") + "</a></p><p align=right><input type=button name='cmd:2' value='" + LocalizedText.GetText("N.B.Hide") + "'></p></body></html>";
 				GetParameters(download_popup);
-				download_popup.MakeInfoVisible();
+				download_popup.Show();
 				break;
 			case ActionKind.SubscriptionTransferred:
 				if (transfer_popup != null)
@@ -295,12 +295,12 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					GetSipDetails();
 				}
 				transfer_popup = new HtmlDialog();
-				transfer_popup.SetImage(sip_bitmap);
-				transfer_popup.InitLink(10u);
-				transfer_popup.IEParams = _updater.GetLocalization().Get("LongApplicationName");
-				transfer_popup.StrContent = "<html><body><p>" + LocalizedText.GetText("N.SubscriptionTransferred") + "</p><p align=right><input type=button name='cmd:3' value='" + LocalizedText.GetText("N.B.OK") + "'></p></body></html>";
+				transfer_popup.Icon = sip_bitmap;
+				transfer_popup.Duration = 10u;
+				transfer_popup.Caption = _updater.StringResource.Localize("LongApplicationName");
+				transfer_popup.Html = "<html><body><p>" + LocalizedText.GetText("N.SubscriptionTransferred") + "</p><p align=right><input type=button name='cmd:3' value='" + LocalizedText.GetText("N.B.OK") + "'></p></body></html>";
 				GetParameters(transfer_popup);
-				transfer_popup.MakeInfoVisible();
+				transfer_popup.Show();
 				break;
 			}
 		}
@@ -312,21 +312,21 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			case ActionKind.CheckForUpdates:
 				if (check_popup != null)
 				{
-					check_popup.CloseAndDispose();
+					check_popup.Remove(); check_popup.Dispose();
 					check_popup = null;
 				}
 				break;
 			case ActionKind.DownloadingUpdates:
 				if (download_popup != null)
 				{
-					download_popup.CloseAndDispose();
+					download_popup.Remove(); download_popup.Dispose();
 					download_popup = null;
 				}
 				break;
 			case ActionKind.SubscriptionTransferred:
 				if (transfer_popup != null)
 				{
-					transfer_popup.CloseAndDispose();
+					transfer_popup.Remove(); transfer_popup.Dispose();
 					transfer_popup = null;
 				}
 				break;
@@ -337,22 +337,22 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		{
 			if (restart_popup != null)
 			{
-				restart_popup.CloseAndDispose();
+				restart_popup.Remove(); restart_popup.Dispose();
 				restart_popup = null;
 			}
 			if (check_popup != null)
 			{
-				check_popup.CloseAndDispose();
+				check_popup.Remove(); check_popup.Dispose();
 				check_popup = null;
 			}
 			if (download_popup != null)
 			{
-				download_popup.CloseAndDispose();
+				download_popup.Remove(); download_popup.Dispose();
 				download_popup = null;
 			}
 			if (transfer_popup != null)
 			{
-				transfer_popup.CloseAndDispose();
+				transfer_popup.Remove(); transfer_popup.Dispose();
 				transfer_popup = null;
 			}
 			if (hSipWnd != IntPtr.Zero)
@@ -372,7 +372,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			{
 				ConfirmationDialog questionDialog = new ConfirmationDialog(text, caption, label_yes, LocalizedText.GetText("N.B.Yes"), LocalizedText.GetText("N.B.No"), false);
 				dialogResult = questionDialog.ShowDialog();
-				check_box = ((MessageDialog)questionDialog).GetCheckBoxValue();
+				check_box = ((MessageDialog)questionDialog).IsChecked();
 			}
 			else
 			{
@@ -514,7 +514,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 				}
 				if (sip_bitmap != IntPtr.Zero)
 				{
-					NativeMethods.DeleteObject(sip_bitmap);
+					Gdi32.DeleteObject(sip_bitmap);
 					sip_bitmap = IntPtr.Zero;
 				}
 				resources_released = true;
@@ -652,7 +652,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 				progressBar.Visible = false;
 				base.ControlBox = true;
 				updatersMessage = (_updater.IsProductActivated() ? (LocalizedText.GetText("F.Update.ProductActivationComplete") + " ") : "");
-				if (!_updater.IsProductActivated() || !FeatureFlags.LoggingFlags.IsTracingEnabled())
+				if (!_updater.IsProductActivated() || !FeatureFlags.LoggingFlags.IsTracingEnabled)
 				{
 					DateTime? expiryDate = SettingsStore.GetInstance().ExpiryDate;
 					DateTime dateTime = DateTime.UtcNow;
@@ -661,7 +661,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 						updatersMessage += LocalizedText.GetText("F.Update.VirusProtectionUpToDate");
 					}
 				}
-				if (!_updater.IsProductActivated() && !_updater.GetUpdater().HasInstalledFiles() && !_updater.GetUpdater().HasDownloadedFiles() && FeatureFlags.LoggingFlags.IsTracingEnabled())
+				if (!_updater.IsProductActivated() && !_updater.GetUpdater().HasInstalledFiles() && !_updater.GetUpdater().HasDownloadedFiles() && FeatureFlags.LoggingFlags.IsTracingEnabled)
 				{
 					updatersMessage = ((!_updater.AutoUpdateMode) ? (updatersMessage + LocalizedText.GetText("F.Update.ManualUpdateComplete")) : (updatersMessage + LocalizedText.GetText("F.Update.UpdateComplete")));
 				}
@@ -671,7 +671,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 					str = " ";
 					CultureInfo currentCulture = CultureInfo.InvariantCulture;
 					string representation = LocalizedText.GetText("M.ConfirmDeviceRestart.Msg");
-					object[] args = new object[1] { _updater.GetLocalization().Get("ShortApplicationName") };
+					object[] args = new object[1] { _updater.StringResource.Localize("ShortApplicationName") };
 					updatersMessage = text + str + string.Format(currentCulture, representation, args);
 				}
 				Menu.MenuItems.Remove(update_btn.MenuItem);
@@ -777,7 +777,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			{
 			}
 			hSipWnd = Kernel.LoadLibraryEx(AppPaths.GetTemporaryPath() + "\\" + AppPaths.GetSipFileName(), IntPtr.Zero, 2u);
-			IntPtr windowDC = NativeMethods.GetWindowDC(IntPtr.Zero);
+			IntPtr windowDC = NativeMethods.GetDC(IntPtr.Zero);
 			int deviceCaps = Gdi32.GetDeviceCaps(windowDC, 88);
 			bool standardDpi = deviceCaps == 96;
 			bool mediumDpi = deviceCaps >= 96 && deviceCaps < 192;
@@ -785,15 +785,15 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			NativeMethods.ReleaseDC(IntPtr.Zero, windowDC);
 			if (standardDpi)
 			{
-				sip_bitmap = NativeMethods.LoadImageBitmap(hSipWnd, "#102");
+				sip_bitmap = NativeMethods.LoadImage(hSipWnd, "#102", 0, 0, 0, 0);
 			}
 			else if (mediumDpi)
 			{
-				sip_bitmap = NativeMethods.LoadImageBitmap(hSipWnd, "#120");
+				sip_bitmap = NativeMethods.LoadImage(hSipWnd, "#120", 0, 0, 0, 0);
 			}
 			else if (highDpi)
 			{
-				sip_bitmap = NativeMethods.LoadImageBitmap(hSipWnd, "#107");
+				sip_bitmap = NativeMethods.LoadImage(hSipWnd, "#107", 0, 0, 0, 0);
 			}
 			GC.KeepAlive(this);
 		}
@@ -840,33 +840,33 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
 		private static void GetParameters(HtmlDialog popup)
 		{
-			string text = popup.StrContent;
+			string text = popup.Html;
 			int num = text.IndexOf("<p align=right><input", StringComparison.OrdinalIgnoreCase);
 			string text2 = text.Substring(num, text.Length - num);
 			int num2 = text2.IndexOf("</p>", StringComparison.OrdinalIgnoreCase);
 			text2 = text2.Substring(0, num2 + 4);
-			popup.StrContent = text.Replace(text2, "");
+			popup.Html = text.Replace(text2, "");
 			num = text2.IndexOf("cmd:", StringComparison.OrdinalIgnoreCase) + 4;
 			string text3 = text2.Substring(num, text2.Length - num);
-			popup.StandardButtonId = Convert.ToUInt16(text3.Substring(0, text3.IndexOf("'", StringComparison.OrdinalIgnoreCase)), CultureInfo.InvariantCulture);
+			popup.LeftSoftKeyCommand = Convert.ToUInt16(text3.Substring(0, text3.IndexOf("'", StringComparison.OrdinalIgnoreCase)), CultureInfo.InvariantCulture);
 			if (text3.IndexOf("cmd:", StringComparison.OrdinalIgnoreCase) != -1)
 			{
 				num = text3.IndexOf("cmd:", StringComparison.OrdinalIgnoreCase) + 4;
 				text3 = text3.Substring(num, text3.Length - num);
-				popup.YesLockedButtonId = Convert.ToUInt16(text3.Substring(0, text3.IndexOf("'", StringComparison.OrdinalIgnoreCase)), CultureInfo.InvariantCulture);
+				popup.RightSoftKeyCommand = Convert.ToUInt16(text3.Substring(0, text3.IndexOf("'", StringComparison.OrdinalIgnoreCase)), CultureInfo.InvariantCulture);
 			}
 			num = text2.IndexOf("value='", StringComparison.OrdinalIgnoreCase) + 7;
 			text3 = text2.Substring(num, text2.Length - num);
-			popup.BtnText = text3.Substring(0, text3.IndexOf("'", StringComparison.OrdinalIgnoreCase));
+			popup.LeftSoftKeyText = text3.Substring(0, text3.IndexOf("'", StringComparison.OrdinalIgnoreCase));
 			if (text3.IndexOf("value='", StringComparison.OrdinalIgnoreCase) != -1)
 			{
 				num = text3.IndexOf("value='", StringComparison.OrdinalIgnoreCase) + 7;
 				text3 = text3.Substring(num, text3.Length - num);
-				popup.LockNoBtnText = text3.Substring(0, text3.IndexOf("'", StringComparison.OrdinalIgnoreCase));
+				popup.RightSoftKeyText = text3.Substring(0, text3.IndexOf("'", StringComparison.OrdinalIgnoreCase));
 			}
 			else
 			{
-				popup.LockNoBtnText = "";
+				popup.RightSoftKeyText = "";
 			}
 		}
 

@@ -4,17 +4,27 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
     public interface IUpdateView : IDisposable
     {
-        IntPtr IconHandle { get; }
+        IntPtr AcquireIconHandle();
 
-        string StatusText { get; set; }
+        string GetStatusText();
 
-        FormState State { get; set; }
+        void SetStatusText(string value);
 
-        int ProgressValue { get; set; }
+        FormState GetState();
 
-        int DownloadTotal { get; set; }
+        void SetState(FormState state);
 
-        int ProgressTotal { get; set; }
+        int GetProgressValue();
+
+        void SetProgressValue(int value);
+
+        int GetDownloadTotal();
+
+        void SetDownloadTotal(int value);
+
+        int GetProgressTotal();
+
+        void SetProgressTotal(int value);
 
         bool ConfirmAction(string title, string message, bool showFirst, bool showSecond, string option, out bool optionChecked);
 
@@ -39,39 +49,53 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
     public enum FormState
     {
-        State0 = 0,
-        State1 = 1,
-        State2 = 2,
-        State3 = 3,
-        State4 = 4,
-        State5 = 5,
+        Checking = 0,
+        DownloadingDatabase = 1,
+        DownloadingSoftware = 2,
+        InstallingSoftware = 3,
+        InstallingDatabase = 4,
+        Finished = 5,
+        CheckUpdate = Checking,
+        FileCounter = DownloadingDatabase,
+        SizeCounter = DownloadingSoftware,
+        InstallUpdates = InstallingSoftware,
+        DeleteFiles = InstallingDatabase,
+        NoCounter = Finished,
     }
 
     public enum ActivationState
     {
-        State0 = 0,
-        State1 = 1,
-        State2 = 2,
-        State3 = 3,
-        State4 = 4,
-        State5 = 5,
+        AwaitingSms = 0,
+        AwaitingConfirmation = 1,
+        Subscribed = 2,
+        Trial = 3,
+        Activated = 4,
+        None = 5,
     }
 
     public enum FormEvent
     {
-        Event0 = 0,
-        Event1 = 1,
-        Event2 = 2,
-        Event3 = 3,
-        Event4 = 4,
+        Resumed = 0,
+        DownloadDeclined = 1,
+        Cancelled = 2,
+        Failed = 3,
+        Succeeded = 4,
+        Busy = Resumed,
+        UpdateNeeded = DownloadDeclined,
+        UpdateCancelled = Cancelled,
+        UpdateFailed = Failed,
+        LastUpdateSuccessful = Succeeded,
     }
 
     public enum ActionKind
     {
-        Kind0 = 0,
-        Kind1 = 1,
-        Kind2 = 2,
-        Kind3 = 3,
+        Checking = 0,
+        Downloading = 1,
+        ServerMessage = 2,
+        VirusDbUpdateQuestion = 3,
+        CheckForUpdates = Checking,
+        DownloadingUpdates = Downloading,
+        SubscriptionTransferred = ServerMessage,
     }
 
     public enum ResultKind
@@ -90,11 +114,23 @@ namespace JalviBex.Mobile.AntiVirus.Updater
     public enum IconKind
     {
         Kind0 = 0,
-        Kind1 = 1,
-        Kind2 = 2,
-        Kind3 = 3,
-        Kind4 = 4,
-        Kind5 = 5,
-        Kind6 = 6,
+        NotRun = 1,
+        Failed = 2,
+        NotProcessed = 3,
+        Cancelled = 4,
+        InProgress = 5,
+        Main = 6,
+    }
+
+    /// <summary>
+    /// One step of the update run.
+    /// </summary>
+    internal interface IUpdateModule
+    {
+    }
+
+    internal enum ProvisioningFlags : uint
+    {
+        Default = 1,
     }
 }

@@ -1,0 +1,49 @@
+namespace Common
+{
+	using System.Windows.Forms;
+
+	/// <summary>
+	/// Runs the application's message loop and the filters on it.
+	/// </summary>
+	internal sealed class ProcessHelper
+	{
+		private ProcessHelper()
+		{
+		}
+
+		public static void Run(Form mainForm)
+		{
+			Application.Run(mainForm);
+		}
+
+		public static void Run(IWindowCallback callback)
+		{
+			Application.AddMessageFilter(new Filter(callback));
+		}
+
+		public static void ExitApplication()
+		{
+			Application.Exit();
+		}
+
+		private class Filter : IMessageFilter
+		{
+			private IWindowCallback callback;
+
+			public Filter(IWindowCallback callback)
+			{
+				this.callback = callback;
+			}
+
+			public bool PreFilterMessage(ref System.Windows.Forms.Message m)
+			{
+				Microsoft.WindowsCE.Forms.Message message = new Microsoft.WindowsCE.Forms.Message();
+				message.HWnd = m.HWnd;
+				message.Msg = m.Msg;
+				message.WParam = m.WParam;
+				message.LParam = m.LParam;
+				return callback.HandleMessage(ref message);
+			}
+		}
+	}
+}
