@@ -1,15 +1,28 @@
 namespace Common
 {
+	using System;
 	using System.IO;
 	using System.Reflection;
+	using System.Text;
+	using Catalog;
 
 	/// <summary>
 	/// Paths of the files and folders the Updater works with.
 	/// </summary>
 	internal sealed class AppPaths
 	{
+		private const int WindowsFolder = 0x24;
+		private const int ProgramFilesFolder = 0x26;
+
 		private AppPaths()
 		{
+		}
+
+		private static string GetSpecialFolder(int folder)
+		{
+			StringBuilder path = new StringBuilder(260);
+			ShellInterop.GetSpecialFolderPath(IntPtr.Zero, path, folder, false);
+			return path.ToString();
 		}
 
 		/// <summary>
@@ -35,7 +48,7 @@ namespace Common
 		/// </summary>
 		public static string InstallDirectory()
 		{
-			string path = "\\JalviBex\\Mobile Security";
+			string path = Path.Combine(GetSpecialFolder(ProgramFilesFolder), "JalviBex\\Mobile Security");
 			RegistryHelper.GetStringValue(RegistryHelper.DefaultRootKey, RegistryValues.GetAppsKey(), "AppPath", ref path);
 			return path.Trim('\0');
 		}
@@ -90,9 +103,12 @@ namespace Common
 			return GetApplicationDirectory() + "\\" + GetSyncComponentFileName();
 		}
 
+		/// <summary>
+		/// The device's Temp folder, beside its Windows folder.
+		/// </summary>
 		public static string GetTemporaryPath()
 		{
-			return Path.GetTempPath().TrimEnd('\\', '/');
+			return Path.Combine(Path.GetDirectoryName(GetSpecialFolder(WindowsFolder)), "Temp");
 		}
 
 		public static string GetSoftwareUpdatePath()

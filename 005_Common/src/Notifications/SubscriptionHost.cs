@@ -54,7 +54,7 @@ namespace Notifications
     public static void InitializePlugin(bool value)
     {
       Assembly executingAssembly = Assembly.GetExecutingAssembly();
-      String appName = Path.GetDirectoryName(executingAssembly.GetName().CodeBase) + "\\" + AppPaths.SubscriptionPluginFile();
+      String appName = Path.Combine(Path.GetDirectoryName(new Uri(executingAssembly.GetName().CodeBase).LocalPath), AppPaths.SubscriptionPluginFile());
       Assembly assembly = Assembly.LoadFrom(appName);
       Type type = assembly.GetType("JalviBex.Mobile.AntiVirus.SubscriptionPlugin.SubscriptionPlugin");
       object[] initializeParams = new object[] { value };
@@ -452,7 +452,7 @@ namespace Notifications
       try
       {
         Assembly executingAssembly = Assembly.GetExecutingAssembly();
-        String appName = Path.GetDirectoryName(executingAssembly.GetName().CodeBase) + "\\" + AppPaths.SubscriptionPluginFile();
+        String appName = Path.Combine(Path.GetDirectoryName(new Uri(executingAssembly.GetName().CodeBase).LocalPath), AppPaths.SubscriptionPluginFile());
         Assembly assembly = Assembly.LoadFrom(appName);
         this.pluginType = assembly.GetType("JalviBex.Mobile.AntiVirus.SubscriptionPlugin.SubscriptionPlugin");
         this.plugin = Activator.CreateInstance(this.pluginType);
