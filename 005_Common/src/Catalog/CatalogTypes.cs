@@ -13,9 +13,9 @@ namespace Catalog
 
     public enum DeviceKind
     {
-        Kind0 = 0,
-        Kind1 = 1,
-        Kind2 = 2,
-        Kind3 = 3,
+        Scanning = 0,
+        Clean = 1,
+        Infected = 2,
+        Error = 3,
     }
 }

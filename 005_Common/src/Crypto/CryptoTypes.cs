@@ -19,11 +19,11 @@ namespace Crypto
 
     internal enum ScanState
     {
-        State0 = 0,
-        State1 = 1,
-        State2 = 2,
-        State3 = 3,
-        State4 = 4,
+        Success = 0,
+        Rejected = 1,
+        Restarted = 2,
+        Busy = 3,
+        Locked = 4,
         State5 = 5,
     }
 

@@ -131,14 +131,14 @@ namespace FirewallInterop
             if (!IsEnabled())
                 return null;
 
-            if (rules.Count == 0 || rules.Name().Equals(name) == false || rules.NameLength() != nameLength)
+            if (rules.Count == 0 || rules.Name.Equals(name) == false || rules.Kind != nameLength)
             {
                 rules.Clear();
                 
                 if (ReadRules(name, nameLength, rules, false))
                 {
-                    rules.SetName(name);
-                    rules.SetNameLength(nameLength);
+                    rules.Name = name;
+                    rules.Kind = nameLength;
                     return rules;
                 }
                 else
@@ -165,7 +165,7 @@ namespace FirewallInterop
                 int ifiSize = Marshal.SizeOf(new NativeRuleData()) + (nameLength * 2);
                 for (int i = 0; i < rules.Count; i++)
                 {
-                    processesByteList.Add(ToNativeData(rules.ItemAt(i)));
+                    processesByteList.Add(ToNativeData(rules[i]));
                 }
 
                 processesStruct.RuleCount = (uint)processesByteList.Count;
@@ -253,7 +253,7 @@ namespace FirewallInterop
 
         void OnProductChanged(object sender, EventArgs e)
         {
-            SettingsStore.GetInstance().Product(ProtectionLevel.Default());
+            SettingsStore.GetInstance().Product = Common.ProtectionLevel.Default();
         }
 
         static bool ReadRules(string name, byte nameLength, ItemList list, bool reload)

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Common;
 using DeviceState;
 
 namespace NativeInterop
@@ -46,6 +47,15 @@ namespace NativeInterop
             {
                 Free(input, request);
                 Free(output, response);
+            }
+        }
+
+        public static void Control(ControlCode code, object request, object response)
+        {
+            int error = Send((uint)code, request, response);
+            if (error != 0)
+            {
+                throw new ErrorCodeException(error);
             }
         }
 

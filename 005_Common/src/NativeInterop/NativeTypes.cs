@@ -2,7 +2,7 @@ namespace NativeInterop
 {
     internal interface IStatusRules
     {
-        bool Matches(FileType type, params string[] values);
+        bool Report(FileType type, params string[] values);
 
         void Add(params FileType[] types);
 
@@ -44,10 +44,10 @@ namespace NativeInterop
 
     public enum FileType
     {
-        Type0 = 0,
-        Type1 = 1,
-        Type2 = 2,
-        Type3 = 3,
+        SessionStarted = 0,
+        SessionFailed = 1,
+        SessionBusy = 2,
+        ServiceOffline = 3,
         Type4 = 4,
         Type5 = 5,
         Type6 = 6,
@@ -85,10 +85,10 @@ namespace NativeInterop
 
     public enum UpdateCode
     {
-        Code0 = 0,
-        Code1 = 1,
-        Code2 = 2,
-        Code3 = 3,
+        Started = 0,
+        Completed = 1,
+        Aborted = 2,
+        Failed = 3,
         Code4 = 4,
     }
 }
