@@ -308,7 +308,7 @@ static int scan_path(const char *path, uint32_t *id, uint32_t *status)
     char *host = dev_host_path8(path);
     int r = file_infected(host);
     free(host);
-    put_num(K_ENGINE, "scan.scanned", num("scan.scanned", 0) + 1);
+    count("scan.scanned");
     count("stat.scanned");
     if (r < 0) {
         count("stat.errors");
@@ -323,7 +323,7 @@ static int scan_path(const char *path, uint32_t *id, uint32_t *status)
             else free(x.path);
         }
     }
-    put_num(K_ENGINE, "scan.found", num("scan.found", 0) + 1);
+    count("scan.found");
     count("stat.infected");
     if (it.id) {
         notify(EV_FILE_SCANNED, it.id, it.status);
@@ -612,9 +612,9 @@ static int32_t get_text(uint32_t key, const WCHAR *wname, WCHAR *buffer, uint32_
     char *name = utf8(wname);
     struct entry *e = find(key, name);
     free(name);
-    if (!e || e->type != 't') return 0;
-    put_out(buffer, length, (char *)e->data);
-    return 1;
+    int found = e && e->type == 't';
+    put_out(buffer, length, found ? (char *)e->data : "");
+    return found;
 }
 
 static int32_t call(unsigned fn, void *in, void *out)
