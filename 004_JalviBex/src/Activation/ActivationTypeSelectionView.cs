@@ -7,6 +7,9 @@ using Flags;
 using LayoutMetrics;
 using Plugins;
 using UiResources;
+using DisplayInfo = App.Rendering.Flags.DpiHelper;
+using Localizer = Common.LocalizedText;
+using TextMeasurer = App.Rendering.Flags.TextMetrics;
 
 namespace Activation
 {
@@ -79,7 +82,7 @@ namespace Activation
 
         public bool ConfirmActivation()
         {
-            return MessageBox.Show(Localizer.GetString("M.ConfirmProductActivation"), Localizer.GetString("M.ConfirmProductActivation.Caption"),
+            return MessageBox.Show(Localizer.GetText("M.ConfirmProductActivation"), Localizer.GetText("M.ConfirmProductActivation.Caption"),
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes;
         }
 
@@ -99,7 +102,7 @@ namespace Activation
             m_controller = new ActivationTypeSelectionController(this);
             InitializeComponent();
             InitializeTexts();
-            Localizer.LocalizeControl("F.Activation", this);
+            Localizer.LocalizeControls("F.Activation", this);
             activationTypeComboBox.SelectedIndexChanged += new EventHandler(OnActivationTypeChanged);
             m_cancelMenuItem.Click += new EventHandler(OnCancelClick);
             m_nextMenuItem.Click += new EventHandler(OnNextClick);
@@ -212,9 +215,9 @@ namespace Activation
             activationTypeLabel.ForeColor = m_theme.TextColor;
             activationTypeComboBox.Items.Add(m_resources.GetString("F.Activation.ActivationTypeFreeEvaluation"));
             activationTypeComboBox.Items.Add(m_resources.GetString("F.Activation.ActivationTypeSubscriptionNumber"));
-            activationTypeComboBox.Width = (TextMeasurer.MeasureString(m_resources.GetString("F.Activation.ActivationTypeFreeEvaluation"), Font).Width > TextMeasurer.MeasureString(m_resources.GetString("F.Activation.ActivationTypeSubscriptionNumber"), Font).Width
-                ? TextMeasurer.MeasureString(m_resources.GetString("F.Activation.ActivationTypeFreeEvaluation"), Font).Width
-                : TextMeasurer.MeasureString(m_resources.GetString("F.Activation.ActivationTypeSubscriptionNumber"), Font).Width) + m_metrics.ComboBoxPadding;
+            activationTypeComboBox.Width = (TextMeasurer.TextSize(m_resources.GetString("F.Activation.ActivationTypeFreeEvaluation"), Font).Width > TextMeasurer.TextSize(m_resources.GetString("F.Activation.ActivationTypeSubscriptionNumber"), Font).Width
+                ? TextMeasurer.TextSize(m_resources.GetString("F.Activation.ActivationTypeFreeEvaluation"), Font).Width
+                : TextMeasurer.TextSize(m_resources.GetString("F.Activation.ActivationTypeSubscriptionNumber"), Font).Width) + m_metrics.ComboBoxPadding;
             if (m_typeSelectionEnabled)
             {
                 activationTypeComboBox.SelectedIndex = 0;
@@ -227,9 +230,9 @@ namespace Activation
                 SetEvaluationSelected(true);
             }
             m_cancelMenuItem = new MenuItem();
-            m_cancelMenuItem.Text = Localizer.GetString("C.Cancel");
+            m_cancelMenuItem.Text = Localizer.GetText("C.Cancel");
             m_nextMenuItem = new MenuItem();
-            m_nextMenuItem.Text = Localizer.GetString("C.Next");
+            m_nextMenuItem.Text = Localizer.GetText("C.Next");
             mainMenu.MenuItems.Add(m_cancelMenuItem);
             mainMenu.MenuItems.Add(m_nextMenuItem);
         }

@@ -42,7 +42,7 @@ namespace Licensing
             Array.Copy(data, 0, digest, salt.Length, 6);
 
             byte[] hashValue;
-            global::C.CryptoApi.A(global::C.CryptoApi.CryptoAlgorithm.A, digest, out hashValue);
+            global::C.HashHelper.ComputeHash(global::C.HashHelper.HashAlgorithm.Sha1, digest, out hashValue);
             hashValue[1] &= 0xF0;
 
             for (int i = 0; i < checksum.Length; i++)

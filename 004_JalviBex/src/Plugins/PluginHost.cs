@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace Plugins
 {
-    public class PluginHost : c.IResourceProvider,
+    public class PluginHost : UiResources.IResourceProvider,
 		IDisposable
     {
         private readonly string pluginPath;
@@ -78,8 +78,8 @@ namespace Plugins
                     this.GetMethodInfo("DrawHeader").Invoke(pluginInstance, parameters);
                     break;
                 default:
-                    CultureInfo culture = Flags.Localizer.A();
-                    string restext = Flags.Localizer.A("M.Error.InternalError");
+                    CultureInfo culture = Common.LocalizedText.GetCulture();
+                    string restext = Common.LocalizedText.GetText("M.Error.InternalError");
 
                     throw new System.Exception(string.Format(culture, restext, "9"));
             }
@@ -99,8 +99,8 @@ namespace Plugins
                     result = (Size)this.GetMethodInfo("GetHeaderSize").Invoke(pluginInstance, parameters);
                     break;
                 default:
-                    CultureInfo culture = Flags.Localizer.A();
-                    string restext = Flags.Localizer.A("M.Error.InternalError");
+                    CultureInfo culture = Common.LocalizedText.GetCulture();
+                    string restext = Common.LocalizedText.GetText("M.Error.InternalError");
 
                     throw new System.Exception(string.Format(culture, restext, "9")); 
             }
@@ -122,8 +122,8 @@ namespace Plugins
                     break;
 
                 default:
-                    CultureInfo culture = Flags.Localizer.A();
-                    string restext = Flags.Localizer.A("M.Error.InternalError");
+                    CultureInfo culture = Common.LocalizedText.GetCulture();
+                    string restext = Common.LocalizedText.GetText("M.Error.InternalError");
 
                     throw new System.Exception(string.Format(culture, restext, "9"));            
             }
@@ -148,8 +148,8 @@ namespace Plugins
                     break;
 
                 default:
-                    CultureInfo culture = Flags.Localizer.A();
-                    string restext = Flags.Localizer.A("M.Error.InternalError");
+                    CultureInfo culture = Common.LocalizedText.GetCulture();
+                    string restext = Common.LocalizedText.GetText("M.Error.InternalError");
 
                     throw new System.Exception(string.Format(culture, restext, "9"));	            
             }
@@ -157,7 +157,7 @@ namespace Plugins
             return result;
         }
 
-        public Bitmap GetBitmap(E.ImageKind bitmap, System.Drawing.Size bitmapDimensions)
+        public Bitmap GetImage(UiResources.ImageKind bitmap, System.Drawing.Size bitmapDimensions)
         {
             Bitmap result = null;
 
@@ -174,8 +174,8 @@ namespace Plugins
                     break;
 
                 default:
-                    CultureInfo culture = Flags.Localizer.A();
-                    string restext = Flags.Localizer.A("M.Error.InternalError");
+                    CultureInfo culture = Common.LocalizedText.GetCulture();
+                    string restext = Common.LocalizedText.GetText("M.Error.InternalError");
 
                     throw new System.Exception(string.Format(culture, restext, "9"));	            
             }
@@ -195,15 +195,15 @@ namespace Plugins
             }
             catch (Exception e) 
             {
-                CultureInfo culture = Flags.Localizer.A();
-                string restext = Flags.Localizer.A("M.Error.InternalError");
+                CultureInfo culture = Common.LocalizedText.GetCulture();
+                string restext = Common.LocalizedText.GetText("M.Error.InternalError");
 
                 throw new System.Exception(string.Format(culture, restext, "2"), e);
             }
             catch
             {
-                CultureInfo culture = Flags.Localizer.A();
-                string restext = Flags.Localizer.A("M.Error.InternalError");
+                CultureInfo culture = Common.LocalizedText.GetCulture();
+                string restext = Common.LocalizedText.GetText("M.Error.InternalError");
 
                 throw new System.Exception(string.Format(culture, restext, "2"));                
             }			
@@ -220,8 +220,8 @@ namespace Plugins
 
             if (method == null)
             {
-                CultureInfo culture = Flags.Localizer.A();
-                string restext = Flags.Localizer.A("M.Error.InternalError");
+                CultureInfo culture = Common.LocalizedText.GetCulture();
+                string restext = Common.LocalizedText.GetText("M.Error.InternalError");
 
                 throw new System.Exception(string.Format(culture, restext, "3"));
             }

@@ -1,5 +1,5 @@
 namespace DeviceState {
-    internal sealed class Geometry {
+    public sealed class Geometry {
 
         // Fields
         public const int MaxPath = 260;

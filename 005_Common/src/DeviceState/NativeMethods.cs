@@ -5,7 +5,7 @@ using System.Text;
 using System.Windows.Forms;
 
 namespace DeviceState {
-    internal class NativeMethods {
+    public class NativeMethods {
 
         [DllImport("coredll", EntryPoint="SendMessage")]
         public static extern int SendMessage(IntPtr hwnd, uint message, uint wParam, uint lParam);

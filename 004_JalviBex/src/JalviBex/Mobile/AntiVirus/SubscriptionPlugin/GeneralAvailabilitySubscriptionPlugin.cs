@@ -2,8 +2,8 @@
  * Drives the activation step of general-availability subscription plug-ins. StartPrepareActivation
  * checks the subscription data. When the data is valid, it clears the previous result, opens an
  * activation request form and brings it to the front. Otherwise it marks the operation successful
- * and goes straight to PostActivation. HandleActivationResult later takes the outcome, stores the
- * success flag and subscription number, then calls PostActivation, so both paths end there.
+ * and goes straight to NotifyOperationCompleted. HandleActivationResult later takes the outcome, stores the
+ * success flag and subscription number, then calls NotifyOperationCompleted, so both paths end there.
  */
 using System;
 using System.Windows.Forms;
@@ -34,12 +34,12 @@ namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
 				// also means the subscription number passed to the form below is always null.
 				OperationSuccessful = false;
 				SubscriptionNumber = null;
-				UIForm = new ActivationRequest(LicenseRequest, ActivationUrl, TargetXmlNodeXPathQuery, PluginName, SubscriptionNumber, true);
+				ActivationRequestUI = new ActivationRequest(ResourceProvider, ImageProvider, ThemeProvider, MetricsProvider, SubscriptionNumber, true);
 				// The handler clears ActivationForm when this form closes; it is attached before
-				// Startup runs.
-				UIForm.Closed += new	EventHandler( HandleFormClosed );
-				UIForm.Startup();
-				ShowNetworkLogo( UIForm.CurrentState);
+				// the pre-activation runs.
+				ActivationRequestUI.AddOnClosed(new	EventHandler( HandleFormClosed ));
+				ActivationRequestUI.StartPreActivation();
+				UIContainer = ActivationRequestUI.GetFlowWindowHandle();
 				BringUIToFront();
 			}
 			else
@@ -47,7 +47,7 @@ namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
 				// When the subscription data is not valid, no form is shown and the step is still
 				// reported as successful.
 				OperationSuccessful = true;
-				PostActivation();
+				NotifyOperationCompleted();
 			}
 		}
 		#endregion Events
@@ -102,15 +102,56 @@ namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
 		protected internal void HandleActivationResult( object sender, SubscriptionResultEventArgs e )
 		{
 			// Only evaluation results keep the F_IAP flag; every other result sets it to false.
-			if ( !e.IsEvaluation )
+			if ( !e.GetIsEvaluation() )
 			{
 				SetBooleanProperty(PluginProperty.F_IAP, false);
 			}
-			// Both values are stored before PostActivation is called.
-			OperationSuccessful = e.ClientSuccess;
-            SubscriptionNumber = e.SubscriptionNumber;
-			PostActivation();
+			// Both values are stored before NotifyOperationCompleted is called.
+			OperationSuccessful = e.GetSuccess();
+            SubscriptionNumber = e.GetSubscriptionNumber();
+			NotifyOperationCompleted();
 		} // HandleActivationResult
+
+		/// <summary>
+		/// The activation type selection closed: a subscription number goes on to the screen where
+		/// it is entered; the evaluation, or a cancel, is the result.
+		/// </summary>
+		protected void OnActivationTypeSelectionFlowClosed( object sender, EventArgs e )
+		{
+			ActivationTypeSelectionView view = (ActivationTypeSelectionView)sender;
+			if ( view.GetActivating() && view.GetSubscriptionSelected() )
+			{
+				StartChangeSubscriptionNumber( view.GetSubscriptionNumber() );
+				return;
+			}
+			HandleActivationResult( sender, new SubscriptionResultEventArgs( view.GetActivating(), null ) );
+		}
+
+		protected void OnActivationFlowClosed( object sender, EventArgs e )
+		{
+			ActivationRequest request = (ActivationRequest)sender;
+			HandleActivationResult( sender, new SubscriptionResultEventArgs( request.GetSucceeded(), request.GetSubscriptionNumber(), false ) );
+		}
+
+		protected void OnPurchaseFlowClosed( object sender, EventArgs e )
+		{
+			OperationSuccessful = ((PurchaseRequest)sender).GetPaid();
+			NotifyOperationCompleted();
+		}
+
+		/// <summary>
+		/// Opens the screen where the subscription number is entered, filled with the given one.
+		/// </summary>
+		public override void StartChangeSubscriptionNumber( string subscriptionNumber )
+		{
+			OperationSuccessful = false;
+			SubscriptionNumber = null;
+			ActivationRequestUI = new ActivationRequest( ResourceProvider, ImageProvider, ThemeProvider, MetricsProvider, subscriptionNumber, false );
+			ActivationRequestUI.AddOnClosed( new EventHandler( OnActivationFlowClosed ) );
+			ActivationRequestUI.ShowMessage();
+			UIContainer = ActivationRequestUI.GetFlowWindowHandle();
+			BringUIToFront();
+		}
 	
 
 		#endregion Callbacks

@@ -2,6 +2,7 @@ using System;
 using Activation;
 using DeviceSupport;
 using Flags;
+using Localizer = Common.LocalizedText;
 
 namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
 {
@@ -117,7 +118,7 @@ namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
             else
             {
                 if (SubscriptionPluginConstants.StartPurchase(ServiceLocator.Instance.ProductCode, HwProductCode, DeviceInfo.GetPlatformName(), DeviceInfo.IsSmartphone(),
-                    ServiceLocator.Instance.GaspProductId, Localizer.GetCurrentCulture().Name, ServiceLocator.Instance.ProductVersion))
+                    ServiceLocator.Instance.GaspProductId, Localizer.GetCulture().Name, ServiceLocator.Instance.ProductVersion))
                 {
                     OperationSuccessful = true;
                     SetBooleanProperty((int)SubscriptionPluginProperty.BringUpProtectionStatusUI, false);
@@ -126,7 +127,7 @@ namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
                 {
                     OperationSuccessful = false;
                 }
-                InitPurchase();
+                NotifyOperationCompleted();
             }
         }
 

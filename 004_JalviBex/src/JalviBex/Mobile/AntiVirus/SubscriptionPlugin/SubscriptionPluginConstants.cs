@@ -77,6 +77,22 @@ namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
 		private SubscriptionPluginConstants()
 		{
 		}
+
+		/// <summary>
+		/// Sends the purchase command, the configured purchase URL with its templates filled in, to
+		/// the billing server. True when the server answers that the purchase is paid.
+		/// </summary>
+		internal static bool StartPurchase(string articleId, string subscriptionNumber, string platform, bool isSmartphone,
+			string affiliateId, string languageCode, string version)
+		{
+			string url = SubscriptionState.GetInstance().PurchaseURL
+				.Replace(_subScriptionNumberTemplate, subscriptionNumber)
+				.Replace(_affTemplate, affiliateId)
+				.Replace(_langCodeTemplate, languageCode)
+				.Replace(_reqTypeTemplate, _purchaseCommand)
+				.Replace(_articleIdTemplate, articleId);
+			return global::Activation.ServerRequest.Send(url, null) == 200;
+		}
 	}
 
 	#endregion Request template of the General-Availability product

@@ -158,7 +158,7 @@ namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
             }
             catch (Exception)
             {
-                throw new Exception(string.Format(global::Flags.Localizer.A(), global::Flags.Localizer.A("M.Error.InternalError"), "104"));
+                throw new Exception(string.Format(global::Common.LocalizedText.GetCulture(), global::Common.LocalizedText.GetText("M.Error.InternalError"), "104"));
             }
         }
 
@@ -179,6 +179,11 @@ namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
         #endregion // Construction/destruction
 
         #region Operations
+
+        public bool IsSubscriptionsDataValid()
+        {
+            return System.IO.File.Exists(global::Flags.SettingsSource.R());
+        }
 
         public void Commit()
         {
