@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 [module: DefaultCharSet(CharSet.Unicode)]
 
 namespace DeviceState {
-    internal sealed class Kernel {
+    public sealed class Kernel {
 
         // Fields
         public const uint DebugOnlyThisProcess = 2;
