@@ -1,0 +1,38 @@
+using System.Drawing;
+using System.Windows.Forms;
+using Common;
+using Xunit;
+
+namespace Security.Tests.CustomizationPlugin
+{
+	// The customization plug-in as its host creates it: Common.PluginHost loads bin/fsmscpl.dll by reflection.
+	public class PluginHostTests
+	{
+		[Fact]
+		public void HostLoadsPluginAndGetsNamesHeaderAndBackground()
+		{
+			using (PluginHost host = new PluginHost())
+			{
+				Assert.Equal("Mobile Security", host.Localize("ShortApplicationName"));
+				Assert.Equal("JalviBex Mobile Security", host.Localize("LongApplicationName"));
+
+				Size header = host.GetPreferredSize(true);
+				Assert.Equal(Screen.PrimaryScreen.Bounds.Width, header.Width);
+				Assert.True(header.Height > 0);
+
+				Bitmap background = host.CreateImage(Priority.Level0, new Size(40, 60));
+				Assert.Equal(new Size(40, 60), background.Size);
+			}
+		}
+
+		[Fact]
+		public void UnknownKeyAndOtherImagesGiveNullSoTheHostFallsBack()
+		{
+			using (PluginHost host = new PluginHost())
+			{
+				Assert.Null(host.Localize("M.Error.InternalError"));
+				Assert.Null(host.CreateImage(Priority.Level1, new Size(40, 60)));
+			}
+		}
+	}
+}
