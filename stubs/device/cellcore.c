@@ -41,3 +41,16 @@ int lineGetEquipmentState(HANDLE line, DWORD *equipmentState, DWORD *radioSuppor
     *radioSupport = 2;   /* LINERADIOSUPPORT_ON */
     return 0;
 }
+
+/* Connection Manager: the device is always online, so a connection is granted at once; the stand-in knows
+ * no named access points. */
+int ConnMgrEstablishConnectionSync(void *info, HANDLE *connection, DWORD timeout, DWORD *status)
+{
+    *connection = (HANDLE)1;
+    *status = 0x10; /* CONNMGR_STATUS_CONNECTED */
+    return 0;
+}
+
+int ConnMgrReleaseConnection(HANDLE connection, int cache) { return 0; }
+
+int ConnMgrMapConRef(int type, const WCHAR *name, void *guid) { return (int)0x80004005; /* E_FAIL */ }

@@ -11,7 +11,6 @@ namespace Common
     internal sealed class ScannerService
     {
         private static ScannerService instance;
-        private FileScanner scanner = new FileScanner();
         private ServiceControlApi service = new ServiceControlApi();
 
         private ScannerService()
@@ -45,7 +44,9 @@ namespace Common
 
         public static bool IsAvailable()
         {
-            return Instance().scanner.IsReady();
+            DeviceControl.ReadyResponse response = new DeviceControl.ReadyResponse();
+            DeviceControl.Control(DeviceControl.ControlCode.QueryReady, null, response);
+            return response.Ready != 0;
         }
 
         public bool IsEnabled()
@@ -55,7 +56,12 @@ namespace Common
 
         public void GetVersion(out uint major, out uint minor, out uint build, out uint definitionsCounter)
         {
-            scanner.GetVersion(out major, out minor, out build, out definitionsCounter);
+            DeviceControl.Rectangle2 version = new DeviceControl.Rectangle2();
+            DeviceControl.Control(DeviceControl.ControlCode.GetVersion, version, null);
+            major = version.Major;
+            minor = version.Minor;
+            build = version.Build;
+            definitionsCounter = version.Revision;
         }
 
         public void UnloadAgent()
@@ -75,12 +81,12 @@ namespace Common
 
         public void Suspend()
         {
-            scanner.Open();
+            DeviceControl.Control(DeviceControl.ControlCode.OpenSession, null, null);
         }
 
         public void Resume()
         {
-            scanner.Close();
+            DeviceControl.Control(DeviceControl.ControlCode.CloseSession, null, null);
         }
 
         /// <summary>

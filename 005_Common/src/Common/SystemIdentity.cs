@@ -74,9 +74,13 @@ namespace Common
 			return manufacturer == null ? "" : manufacturer;
 		}
 
+		/// <summary>
+		/// A Pocket PC without soft keys (before Windows Mobile 5), whose dialogs carry their own buttons.
+		/// </summary>
 		public static bool IsPocketPc()
 		{
-			return string.Compare(ReadParameter(SPI_GETPLATFORMTYPE), "PocketPC", StringComparison.OrdinalIgnoreCase) == 0;
+			return string.Compare(ReadParameter(SPI_GETPLATFORMTYPE), "PocketPC", StringComparison.OrdinalIgnoreCase) == 0
+				&& Environment.OSVersion.Version.Major < 5;
 		}
 
 		public static bool IsNotSmartPhone()

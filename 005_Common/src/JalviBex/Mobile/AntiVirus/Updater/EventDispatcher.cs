@@ -84,7 +84,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
         private void Post(EventArgs args)
         {
-            this.callbackWindow.SendEvent(new EventHandler(this.OnEvent), null, args);
+            this.callbackWindow.BeginPostEvent(new EventHandler(this.OnEvent), null, args);
         }
 
         private void OnEvent(object sender, EventArgs args)
