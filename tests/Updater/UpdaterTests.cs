@@ -51,8 +51,13 @@ namespace Security.Tests.Updater
             Directory.Delete(folder, true);
         }
 
-        /// <summary>The server's avupdate answer offering the database with this counter.</summary>
+        /// <summary>The server's avupdate answer offering the database with this counter (and the installed software).</summary>
         private void Offer(int databaseCounter)
+        {
+            Offer(databaseCounter, loader.ClientVersion);
+        }
+
+        private void Offer(int databaseCounter, string softwareVersion)
         {
             string url = "http://127.0.0.1:" + port + "/";
             File.WriteAllText(Path.Combine(folder, "avupdate.xml"),
@@ -61,11 +66,12 @@ namespace Security.Tests.Updater
                 "<servicecriticalwarningnotification>0</servicecriticalwarningnotification><updatewarningnotification>0</updatewarningnotification>" +
                 "<updatecriticalwarningnotification>0</updatecriticalwarningnotification><smsact>0</smsact><actnbr></actnbr>" +
                 "<purchasemode>0</purchasemode><purchaseurl>" + url + "buy</purchaseurl></license_information>" +
-                "<software><version>" + loader.ClientVersion + "</version><size>0</size><filename>" + url + "sw.cab</filename><forced>0</forced></software>" +
+                "<software><version>" + softwareVersion + "</version><size>0</size><filename>" + url + "sw.cab</filename><forced>0</forced></software>" +
                 "<database><lastsignatureid>" + databaseCounter + "</lastsignatureid><softwareversionrequired>1.0.0</softwareversionrequired>" +
                 "<size>11</size><filename>" + url + "db.dat</filename></database>" +
                 "<subscriptionexpires>31.12.2030</subscriptionexpires></product></avupdate>");
             File.WriteAllText(Path.Combine(folder, "db.dat"), "definitions");
+            File.WriteAllText(Path.Combine(folder, "sw.cab"), "cabinet");
         }
 
         [Fact]
@@ -109,6 +115,27 @@ namespace Security.Tests.Updater
             Assert.Equal(loader.DefinitionsUpdateCounter + 1, (int)counter);
             Assert.False(Directory.Exists(AppPaths.PendingUpdateFolder()));
             Assert.Equal("GET /db.dat", server.Log[2].Substring(0, 11));
+        }
+
+        [Fact]
+        public void BehindTheLicenceCheckANewerSoftwareIsDownloadedAndHandedToTheInstaller()
+        {
+            Offer(loader.DefinitionsUpdateCounter, "9.0.0");
+            controller.CheckForUpdates();
+            Assert.True(controller.UpdateAvailable);
+            string device = Path.GetDirectoryName(AppPaths.GetTemporaryPath());
+            string log = Path.Combine(device, "device.log");
+            long logged = File.Exists(log) ? new FileInfo(log).Length : 0;
+
+            new SoftwareDownloadModule(controller).Execute();
+            Assert.Equal("cabinet", File.ReadAllText(AppPaths.GetSoftwareUpdatePath()));
+            new SoftwareInstallModule(controller).Install();
+
+            string asked = File.ReadAllText(log).Substring((int)logged);
+            Assert.Contains(@"\Windows\wceload.exe /noui /delete 0 """ + AppPaths.GetSoftwareUpdatePath() + @"""", asked);
+            Assert.Contains(@"<characteristic type=""JalviBex Anti-Virus""><parm name=""uninstall"" value=""1""/>",
+                File.ReadAllText(Path.Combine(device, "provisioning.log")));
+            Assert.False(File.Exists(AppPaths.GetSoftwareUpdatePath()));
         }
 
         [Fact]
