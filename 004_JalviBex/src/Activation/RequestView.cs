@@ -42,7 +42,7 @@ namespace Activation
             m_background.BackColor = theme.BackgroundColor;
             m_background.Opacity = (byte)theme.Opacity;
             m_description = NewLabel(theme, description);
-            m_answer = NewLabel(theme, null);
+            m_answer = NewLabel(theme, string.Empty);
             m_answer.Name = "answer";
             Controls.Add(m_background);
             Controls.Add(m_header);
