@@ -3,7 +3,7 @@ namespace Common {
 	using System.Resources;
 	using System.Windows.Forms;
 
-	internal sealed class LocalizedText {
+	public sealed class LocalizedText {
 
 		private static System.Resources.ResourceManager resourceMan;
 
@@ -12,7 +12,7 @@ namespace Common {
 		private LocalizedText() {
 		}
 
-		internal static System.Resources.ResourceManager ResourceManager {
+		public static System.Resources.ResourceManager ResourceManager {
 			get {
 				return resourceMan;
 			}
@@ -25,17 +25,24 @@ namespace Common {
 		///   Overrides the current thread's CurrentUICulture property for all
 		///   resource lookups using this strongly typed resource class.
 		/// </summary>
-		internal static System.Globalization.CultureInfo Culture {
+		public static System.Globalization.CultureInfo Culture {
 			get {
 				if ((resourceCulture == null)) {
-					Language curLang = Language.GetCurrentLanguage();
-					resourceCulture = new System.Globalization.CultureInfo(curLang.Name);
+					resourceCulture = Language.GetCurrentLanguage();
 				}
 				return resourceCulture;
 			}
 			set {
 				resourceCulture = value;
 			}
+		}
+
+		public static System.Globalization.CultureInfo GetCulture() {
+			return Culture;
+		}
+
+		public static void AddResources(System.Resources.ResourceManager resources) {
+			resourceMan = resources;
 		}
 
 		public static string GetText(string resName) {
