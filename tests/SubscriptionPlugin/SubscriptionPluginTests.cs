@@ -113,7 +113,7 @@ namespace Security.Tests.SubscriptionPlugin
             Assert.Null(Call("GetSubscriptionNumber"));
         }
 
-        [Fact(Skip = "the device stand-in has no SystemParametersInfo yet (the platform type the purchase sends)")]
+        [Fact]
         public void PurchaseIsAnsweredUnpaid()
         {
             WriteConfig("purchase.url", "http://127.0.0.1:" + port + "/purchase?number=$(SubscriptionNumber)&request=$(RequestType)");

@@ -134,6 +134,8 @@ namespace JalviBex.Mobile.AntiVirus.SubscriptionPlugin
             Form form = Control.FromHandle(UIContainer) as Form;
             if (form != null)
             {
+                // The flow's window fills the screen, as a window does on the device.
+                form.Bounds = Screen.PrimaryScreen.WorkingArea;
                 form.Activate();
             }
         }
