@@ -258,11 +258,11 @@ namespace ActionHandlers
 			System.Drawing.Rectangle resolution = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
 			if (resolution.Height < System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width)
 			{
-				calculatedItemType = JalviBex.Controls.ItemType.Vertical;
+				calculatedItemType = JalviBex.Controls.ItemType.TwoTextTwoLine;
 			}
 			else
 			{
-				calculatedItemType = JalviBex.Controls.ItemType.Horizontal;
+				calculatedItemType = JalviBex.Controls.ItemType.TwoTextOneLine;
 			}
 			return calculatedItemType;
 		}

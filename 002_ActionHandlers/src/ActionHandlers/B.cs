@@ -44,13 +44,13 @@ namespace ActionHandlers
             }
             else
             {
-                this.holder.B();
+                this.holder.Close();
             }
         }
 
         public bool CanRelease()
         {
-            return AntiVirusApi.A(EngineHolder.GetEngine(), this.fileId);
+            return AntiVirusApi.CanRemove(EngineHolder.GetEngine(), this.fileId);
         }
 
         public bool IsInfected()
@@ -60,7 +60,7 @@ namespace ActionHandlers
 
         public void RemoveFile()
         {
-            AntiVirusApi.bci(EngineHolder.GetEngine(), this.fileId);
+            AntiVirusApi.Remove(EngineHolder.GetEngine(), this.fileId);
         }
 
         public void Close()
@@ -73,7 +73,7 @@ namespace ActionHandlers
             this.holder = holder;
             this.fileId = fileId;
             this.SetModel(new InfectedFileModel());
-            holder.State(AppSettings.GetInstance().Token);
+            holder.State = AppSettings.GetInstance().Token;
             EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(new EventHandler(this.OnInfectedFilesChanged));
             EngineHolder.GetEngine().GetResourceGuard().AddItemsChanged(new EventHandler(this.OnInfectedFilesChanged));
         }
@@ -101,7 +101,7 @@ namespace ActionHandlers
         {
             if (!this.LoadDetails())
             {
-                this.holder.B();
+                this.holder.Close();
             }
         }
 
@@ -114,12 +114,12 @@ namespace ActionHandlers
             string[] signatures;
             if (EngineHolder.GetEngine().GetResourceGuard().TryGetItem(this.fileId, -1, out fileName, out threat, out removed, out flag, true, out signatures))
             {
-                this.GetEngine().FilePath(fileName);
-                this.GetEngine().Threat(threat);
-                this.GetEngine().FilePath().Clear();
+                this.GetEngine().FilePath = fileName;
+                this.GetEngine().Threat = threat;
+                this.GetEngine().Infections.Clear();
                 foreach (string signature in signatures)
                 {
-                    this.GetEngine().FilePath().Add(signature);
+                    this.GetEngine().Infections.Add(signature);
                 }
                 this.holder.RefreshDetails();
                 return true;
@@ -363,7 +363,7 @@ namespace ActionHandlers
             this.listView.RetrieveVirtualItem += new JalviBex.Controls.RetrieveVirtualItemEventHandler(this.OnRetrieveVirtualItem);
             this.listView.Font = this.metrics.GetRegularFont;
             this.listView.BoldFont = this.metrics.GetBoldFont;
-            this.listView.ItemType = ItemType.RowItemNoIcon;
+            this.listView.ItemType = ItemType.TwoTextOneLine;
             this.formHeader.Font = this.metrics.GetRegularFont;
             this.formHeader.ForeColor = this.colors.LightTextColor();
             if (PlatformInfo.IsPocketPC())
@@ -585,7 +585,7 @@ namespace ActionHandlers
             this.listView.Dock = DockStyle.Fill;
             this.listView.FocusedItemIndex = 0;
             this.listView.ItemHeight = 40;
-            this.listView.ItemType = ItemType.RowItemWithIcon;
+            this.listView.ItemType = ItemType.ImageAndTwoText;
             this.listView.Location = new Point(0, 0);
             this.listView.Name = "listView";
             this.listView.ParentBackgroundImage = null;
@@ -627,7 +627,7 @@ namespace ActionHandlers
             base.ResumeLayout(false);
         }
 
-        void IFilterView.D()
+        void IFilterView.Close()
         {
             this.Close();
         }
@@ -708,7 +708,7 @@ namespace ActionHandlers
                 return ids;
             }
             EngineHolder.GetEngine().GetResourceGuard().RemoveItemsChanged(new EventHandler(OnCountChanged));
-            List<uint> list = AntiVirusApi.A(EngineHolder.GetEngine(), ids);
+            List<uint> list = AntiVirusApi.Delete(EngineHolder.GetEngine(), ids);
             if (list.Count > 0)
             {
                 string fileName = null;
@@ -737,7 +737,7 @@ namespace ActionHandlers
         public void QuarantineItems(IList<uint> ids)
         {
             EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(new EventHandler(OnStateChanged));
-            AntiVirusApi.bck(EngineHolder.GetEngine(), ids);
+            AntiVirusApi.Quarantine(EngineHolder.GetEngine(), ids);
             EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(new EventHandler(OnStateChanged));
             this.OnStateChanged(null, EventArgs.Empty);
         }
@@ -749,7 +749,7 @@ namespace ActionHandlers
 
         public void GetEngine()
         {
-            this.view.D();
+            this.view.Close();
         }
 
         public void Start()

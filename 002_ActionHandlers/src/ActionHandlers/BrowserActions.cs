@@ -20,7 +20,7 @@ namespace ActionHandlers
 
         public void GetEngine()
         {
-            this.parent.A();
+            this.parent.CloseView();
         }
 
         public void ShowPrimary()
@@ -41,7 +41,7 @@ namespace ActionHandlers
                 process.StartInfo.FileName = "IExplore.exe";
                 process.Start();
             }
-            catch (LaunchFailedException)
+            catch (System.ComponentModel.Win32Exception)
             {
                 EngineHolder.GetEngine().GetSession().ReportError(ScanState.F);
             }

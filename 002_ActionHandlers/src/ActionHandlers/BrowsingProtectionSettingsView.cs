@@ -17,6 +17,7 @@ using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
 using App.Platform;
 using Localizer = Common.LocalizedText;
+using TextMeasure = Common.GdiCanvas;
 
 namespace ActionHandlers
 {
@@ -358,20 +359,20 @@ namespace ActionHandlers
 
 			// Set the size of the comboBox to fit the longer of the possible
 			// strings (English, etc.)
-			if (TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator"), this.Font).Width >
-				TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeAllOperators"), this.Font).Width)
+			if (TextMeasure.MeasureText(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator"), this.Font).Width >
+				TextMeasure.MeasureText(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeAllOperators"), this.Font).Width)
 
 			{
 				// Example: if the two strings measure 150 and 120 pixels and the minimum margin is
 				// 10, the width becomes 160. The text is measured with the form's font.
 				this.networkToUseComboBox.Width =
-					TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator"), this.Font).Width
+					TextMeasure.MeasureText(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeMyOperator"), this.Font).Width
 					+ commonSettingsTable.OuterBorder;
 			}
 			else
 			{
 				this.networkToUseComboBox.Width =
-					TextMeasure.GetStringSize(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeAllOperators"), this.Font).Width
+					TextMeasure.MeasureText(Localizer.GetText("F.Settings.BrowsingProtection.NetworkTypeAllOperators"), this.Font).Width
 					+ commonSettingsTable.OuterBorder;
 			}
 

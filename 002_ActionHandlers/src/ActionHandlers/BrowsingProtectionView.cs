@@ -447,11 +447,11 @@ namespace ActionHandlers
 		Rectangle bounds = Screen.PrimaryScreen.Bounds;
 		if (bounds.Height < Screen.PrimaryScreen.Bounds.Width)
 		{
-			itemType = ItemType.SingleLine;
+			itemType = ItemType.TwoTextOneLine;
 		}
 		else
 		{
-			itemType = ItemType.DoubleLine;
+			itemType = ItemType.TwoTextTwoLine;
 		}
 		return itemType;
 	}

@@ -44,12 +44,12 @@ namespace ActionHandlers
         {
             // Passes a null argument; what opens afterwards is decided by the engine's event
             // processor.
-            EngineHolder.GetEngine().EventProcessor.ProcessEvent(ProtectionFeature.FirewallSettings, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallSettings, null);
         }
 
         public void ShowDetailsPage()
         {
-            EngineHolder.GetEngine().EventProcessor.ProcessEvent(ProtectionFeature.FirewallDetails, null);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallDetails, null);
         }
     }
 
@@ -222,11 +222,11 @@ namespace ActionHandlers
             // while 240x320 or a square screen gives Type2.
             if (Screen.PrimaryScreen.Bounds.Height < Screen.PrimaryScreen.Bounds.Width)
             {
-                itemType = ItemType.Type1;
+                itemType = ItemType.TwoTextTwoLine;
             }
             else
             {
-                itemType = ItemType.Type2;
+                itemType = ItemType.ImageAndText;
             }
             return itemType;
         }

@@ -256,19 +256,19 @@ namespace ActionHandlers
         private void SetDrawingProperties()
         {
             this.formHeader.Font = this.layoutMetrics.GetRegularFont;
-            this.formHeader.ForeColor = this.themeColors.LightTextColor;
+            this.formHeader.ForeColor = this.themeColors.LightTextColor();
             this.formHeader.Text = Localizer.GetText("F.FirewallRuleEdit.FirewallRuleEdit");
-            this.backgroundPanel.BackColor = this.themeColors.PanelColor;
-            this.backgroundPanel.Opacity = (byte)this.themeColors.Opacity;
-            this.textLabel.Opacity = (byte)this.themeColors.Opacity;
-            this.textLabel.BackColor = this.themeColors.PanelColor;
+            this.backgroundPanel.BackColor = this.themeColors.PanelColor();
+            this.backgroundPanel.Opacity = (byte)this.themeColors.Opacity();
+            this.textLabel.Opacity = (byte)this.themeColors.Opacity();
+            this.textLabel.BackColor = this.themeColors.PanelColor();
             this.textLabel.Font = this.layoutMetrics.GetRegularFont;
-            this.textLabel.ForeColor = this.themeColors.ShadowColor;
-            this.checkBox.Opacity = (byte)this.themeColors.Opacity;
+            this.textLabel.ForeColor = this.themeColors.ShadowColor();
+            this.checkBox.Opacity = (byte)this.themeColors.Opacity();
             this.checkBox.Location = new Point(this.layoutMetrics.HeaderPadding, this.layoutMetrics.HeaderPadding);
-            this.checkBox.BackColor = this.themeColors.PanelColor;
+            this.checkBox.BackColor = this.themeColors.PanelColor();
             this.checkBox.Font = this.layoutMetrics.GetRegularFont;
-            this.checkBox.ForeColor = this.themeColors.ShadowColor;
+            this.checkBox.ForeColor = this.themeColors.ShadowColor();
             this.checkBox.Text = Localizer.GetText("F.FirewallRuleEdit.EnableRule");
         }
 

@@ -8,6 +8,7 @@
  * arrangement from label widths and shrinks the scrolling panel above the on-screen keyboard.
  */
 using Localizer = Common.LocalizedText;
+using TextMeasure = Common.GdiCanvas;
 
 namespace ActionHandlers
 {
@@ -737,7 +738,7 @@ namespace ActionHandlers
             this.directionLabel.ResizeToTextSize(num);
             this.portsLabel.ResizeToTextSize(num);
             this.hyphenLabel.ResizeToTextSize(num);
-            this.existingStartPortTextBox.Width = this.existingEndPortTextBox.Width = this.startPortTextBox.Width = this.endPortTextBox.Width = (TextMeasure.MeasureString("8", this.Font).Width * this.presenter.Priority()) + (2 * this.metrics.InnerBorder);
+            this.existingStartPortTextBox.Width = this.existingEndPortTextBox.Width = this.startPortTextBox.Width = this.endPortTextBox.Width = (TextMeasure.MeasureText("8", this.Font).Width * this.presenter.Priority()) + (2 * this.metrics.InnerBorder);
             this.ruleNameTextBox.Width = this.existingProtocolComboBox.Width = this.protocolComboBox.Width = this.directionComboBox.Width = ((2 * this.startPortTextBox.Width) + (2 * DrawingHelper.ScaleX(1))) + this.hyphenLabel.Width;
             this.enableRuleCheckBox.ResizeToCheckBoxSize(this.Width - (2 * this.metrics.HeaderPadding));
         }

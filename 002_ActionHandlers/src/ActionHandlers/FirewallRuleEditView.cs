@@ -23,6 +23,7 @@ using JalviBex.Mobile.AntiVirus;
 using Microsoft.WindowsCE.Forms;
 using Model;
 using Localizer = Common.LocalizedText;
+using TextMeasure = Common.GdiCanvas;
 
 namespace ActionHandlers
 {
@@ -492,7 +493,7 @@ namespace ActionHandlers
             // 6 px glyph, Priority() of 5 and 2 px margins give 6*5+2*2 = 34 px. The wide fields
             // then equal two port boxes, two gaps and the hyphen, so the port row spans exactly
             // the combo width.
-            startPortTextBox.Width = endPortTextBox.Width = TextMeasure.MeasureString("8", Font).Width *
+            startPortTextBox.Width = endPortTextBox.Width = TextMeasure.MeasureText("8", Font).Width *
                 ruleEditController.Priority() + 2 * layoutMetrics.OuterBorder;
 
             ruleNameTextBox.Width = protocolComboBox.Width = 

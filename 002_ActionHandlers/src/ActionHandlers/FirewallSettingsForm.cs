@@ -5,6 +5,7 @@ using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
 using Localizer = Common.LocalizedText;
+using TextMeasure = Common.GdiCanvas;
 using RegistryHelper = Common.RegistryHelper;
 
 namespace ActionHandlers
@@ -186,7 +187,7 @@ namespace ActionHandlers
                 if (this.enablePacketLogCheckBox.Visible)
                 {
                     RegistryHelper.SetDwordValue(RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), "EnablePacketFilterLog", (uint)(this.enablePacketLogCheckBox.Checked ? 1 : 0));
-                    App.Device.Dispatcher.GetInstance().IsRealTimeEnabled(this.enablePacketLogCheckBox.Checked);
+                    App.Device.Dispatcher.GetInstance().SetPacketLog(this.enablePacketLogCheckBox.Checked);
                 }
 
                 e.Cancel = internalFirewallSettingsPresenter.ConfirmDiscard();
@@ -206,27 +207,27 @@ namespace ActionHandlers
         {
             //Header
             this.internalFormHeader.Font = this.internalStyle.GetRegularFont;
-            this.internalFormHeader.ForeColor = this.internalColors.LightTextColor;
+            this.internalFormHeader.ForeColor = this.internalColors.LightTextColor();
 
             //Panel
-            this.transparentPanel.BackColor = this.internalColors.PanelColor;
-            this.transparentPanel.Opacity = (byte)this.internalColors.Opacity;
+            this.transparentPanel.BackColor = this.internalColors.PanelColor();
+            this.transparentPanel.Opacity = (byte)this.internalColors.Opacity();
 
             //Security Level Line
             this.securityLevelDesciptionLabel.Font = this.internalStyle.GetRegularFont;
-            this.securityLevelDesciptionLabel.ForeColor = this.internalColors.ShadowColor;
-            this.securityLevelDesciptionLabel.Opacity = (byte)this.internalColors.Opacity;
-            this.securityLevelDesciptionLabel.BackColor = this.internalColors.PanelColor;
+            this.securityLevelDesciptionLabel.ForeColor = this.internalColors.ShadowColor();
+            this.securityLevelDesciptionLabel.Opacity = (byte)this.internalColors.Opacity();
+            this.securityLevelDesciptionLabel.BackColor = this.internalColors.PanelColor();
 
             //Edit Ruleset
             this.editRulesetLinkLabel.Font = this.internalStyle.GetRegularFont;
-            this.editRulesetLinkLabel.Opacity = (byte)this.internalColors.Opacity;
-            this.editRulesetLinkLabel.BackColor = this.internalColors.PanelColor;
-            this.editRulesetLinkLabel.Width = TextMeasure.a(" " + this.editRulesetLinkLabel.Text, this.editRulesetLinkLabel.Font).Width;
+            this.editRulesetLinkLabel.Opacity = (byte)this.internalColors.Opacity();
+            this.editRulesetLinkLabel.BackColor = this.internalColors.PanelColor();
+            this.editRulesetLinkLabel.Width = TextMeasure.MeasureText(" " + this.editRulesetLinkLabel.Text, this.editRulesetLinkLabel.Font).Width;
 
             //Enable Packet Logging
             BuildInfo buildInfo = new BuildInfo();
-            if (buildInfo.BuildTime == DialogChoice.B)
+            if (buildInfo.BuildTime() == DialogChoice.B)
             {
                 //hide the Packet Logging check box
                 this.enablePacketLogCheckBox.Visible = false;
@@ -235,8 +236,8 @@ namespace ActionHandlers
             {
                 this.enablePacketLogCheckBox.Opacity = this.transparentPanel.Opacity;
                 this.enablePacketLogCheckBox.BackColor = this.transparentPanel.BackColor;
-                this.enablePacketLogCheckBox.ForeColor = this.internalColors.ForeColor;
-                this.enablePacketLogCheckBox.DisabledControlForeColor = this.internalColors.DisabledColor;
+                this.enablePacketLogCheckBox.ForeColor = this.internalColors.ForeColor();
+                this.enablePacketLogCheckBox.DisabledControlForeColor = this.internalColors.DisabledColor();
                 this.enablePacketLogCheckBox.Font = this.internalStyle.GetRegularFont;
 
                 uint value = 0;
@@ -250,11 +251,11 @@ namespace ActionHandlers
 
             //ComboBox
             this.firewallSettingsLevelComboBox.Font = this.internalStyle.GetRegularFont;
-            foreach (ProtectionLevel option in ProtectionLevel.Normal())
+            foreach (ProtectionLevel option in ProtectionLevel.Values())
             {
                 this.firewallSettingsLevelComboBox.Items.Add(option);
 
-                int width = TextMeasure.a(option.ToString(), this.firewallSettingsLevelComboBox.Font).Width;
+                int width = TextMeasure.MeasureText(option.ToString(), this.firewallSettingsLevelComboBox.Font).Width;
                 if (width + this.internalStyle.HeaderPadding > this.firewallSettingsLevelComboBox.Width)
                 {
                     //adjust the width of comboBox to display whole text
@@ -304,7 +305,7 @@ namespace ActionHandlers
                 }
                 else
                 {
-                    this.editRulesetLinkLabel.Width = TextMeasure.a(" " + this.editRulesetLinkLabel.Text, this.editRulesetLinkLabel.Font).Width;
+                    this.editRulesetLinkLabel.Width = TextMeasure.MeasureText(" " + this.editRulesetLinkLabel.Text, this.editRulesetLinkLabel.Font).Width;
                 }
 
                 this.editRulesetLinkLabel.Location = new Point(this.Width - this.editRulesetLinkLabel.Width - this.internalStyle.HeaderPadding, this.transparentPanel.Height - this.editRulesetLinkLabel.Height - this.internalStyle.HeaderPadding);
@@ -343,7 +344,7 @@ namespace ActionHandlers
 
         private void EditRulesetLinkLabel_Click(object sender, System.EventArgs e)
         {
-            this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.Custom().A());
+            this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.Custom().Name());
         }
 
         private void FirewallSettingsView_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
@@ -351,7 +352,7 @@ namespace ActionHandlers
             if (e.KeyCode == System.Windows.Forms.Keys.Return)
             {
                 //Edit RuleSet
-                this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.Custom().A());
+                this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.Custom().Name());
             }
 
             if (!PlatformInfo.IsPocketPC() && e.KeyCode == System.Windows.Forms.Keys.Down)

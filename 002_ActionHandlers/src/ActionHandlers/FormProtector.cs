@@ -16,7 +16,7 @@ namespace ActionHandlers
 
 		public void GetEngine()
 		{
-			this.target.A();
+			this.target.Dismiss();
 		}
 
 		public void CheckWindow()

@@ -71,14 +71,14 @@ namespace ActionHandlers
                 status = Localizer.GetText("F.InfectedFiles.Quarantined");
 
                 internalReleaseMenuItem.Text = Localizer.GetText("F.InfectedFiles.Release");
-                internalReleaseMenuItem.Enabled = (this.State.X & ScanOptions.B) == ScanOptions.B;
+                internalReleaseMenuItem.Enabled = (this.State.X() & ScanOptions.B) == ScanOptions.B;
             }
             else
             {
                 status = Localizer.GetText("F.InfectedFiles.Released");
 
                 internalReleaseMenuItem.Text = Localizer.GetText("F.InfectedFiles.Quarantine");
-                internalReleaseMenuItem.Enabled = (this.State.X & ScanOptions.a) == ScanOptions.a;
+                internalReleaseMenuItem.Enabled = (this.State.X() & ScanOptions.a) == ScanOptions.a;
             }
 
             statusItems.Add(new StatusPanelItem(Localizer.GetText("F.InfectedFileDetails.Status"), status));
@@ -190,19 +190,19 @@ namespace ActionHandlers
         private void UpdateStyles()
         {
             // Update the status panel style.
-            this.statusPanelInfectedFileDetails.Opacity = (byte)this.colors.Opacity;
-            this.statusPanelInfectedFileDetails.BackColor = this.colors.PanelColor;
+            this.statusPanelInfectedFileDetails.Opacity = (byte)this.colors.Opacity();
+            this.statusPanelInfectedFileDetails.BackColor = this.colors.PanelColor();
             this.statusPanelInfectedFileDetails.Font = this.style.GetRegularFont;
-            this.statusPanelInfectedFileDetails.ForeColor = this.colors.ShadowColor;
+            this.statusPanelInfectedFileDetails.ForeColor = this.colors.ShadowColor();
 
             // Update the header style
-            this.formHeader.ForeColor = this.colors.LightTextColor;
+            this.formHeader.ForeColor = this.colors.LightTextColor();
             this.formHeader.Font = this.style.GetRegularFont;
 
             // Build the menu
             if (PlatformInfo.IsPocketPC())
             {
-                if ((this.State.Y & ScanOptions.A) == ScanOptions.A)
+                if ((this.State.Y() & ScanOptions.A) == ScanOptions.A)
                 {
                     this.mainMenu.MenuItems.Add(this.deleteButton);
                     this.mainMenu.MenuItems.Add(this.internalReleaseMenuItem);
@@ -229,7 +229,7 @@ namespace ActionHandlers
             this.deleteButton.Text = Localizer.GetText("F.InfectedFiles.Delete");
             this.deleteButton.Click += new System.EventHandler(this.DeleteButton_Click);
             this.internalReleaseMenuItem.Click += new System.EventHandler(this.ReleaseOrQuarantineMenuItem_Click);
-            this.deleteButton.Enabled = (this.State.X & ScanOptions.B) == ScanOptions.B;
+            this.deleteButton.Enabled = (this.State.X() & ScanOptions.B) == ScanOptions.B;
         }
 
         private void UpdateHeaderTexts()

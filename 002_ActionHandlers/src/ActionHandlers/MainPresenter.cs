@@ -34,7 +34,7 @@ namespace ActionHandlers
 
         public void CloseView()
         {
-            this.dateTracker.C();
+            this.dateTracker.Close();
         }
 
         public void OpenScanner()

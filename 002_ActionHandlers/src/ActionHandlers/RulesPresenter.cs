@@ -59,7 +59,7 @@ namespace ActionHandlers
 
         public void PromptDiscardChanges()
         {
-            if (GetEngine.IsModified() && view.ConfirmSaveChanges() == DialogResult.Yes) {
+            if (GetEngine.IsModified && view.ConfirmSaveChanges() == DialogResult.Yes) {
                 SaveRules();
             }
         }
@@ -69,7 +69,7 @@ namespace ActionHandlers
             if (view.ConfirmResetChanges() == DialogResult.Yes) {
                 try {
                     Dispatcher.GetInstance().ResetRules(profileName, (byte)ruleSetId);
-                    GetEngine.SetModified(true);
+                    GetEngine.IsModified = true;
                     view.ReloadRules();
                 } catch {
                     EngineHolder.GetEngine().GetSession().ReportError(ScanState.ResetFailed);
@@ -80,7 +80,7 @@ namespace ActionHandlers
         public void RemoveRule(int id)
         {
             GetEngine.Remove(FindRule(id));
-            GetEngine.SetModified(true);
+            GetEngine.IsModified = true;
             view.ReloadRules();
         }
 
@@ -118,7 +118,7 @@ namespace ActionHandlers
         {
             DeviceInfo rule = FindRule(id);
             if (rule != null) {
-                GetEngine.SetModified(true);
+                GetEngine.IsModified = true;
                 if (rule.Category() == Sensitivity.None) {
                     rule.IsEnabled(enabled);
                 } else {
@@ -159,7 +159,7 @@ namespace ActionHandlers
         {
             try {
                 Dispatcher.GetInstance().SaveRules(profileName, (byte)ruleSetId);
-                GetEngine.SetModified(false);
+                GetEngine.IsModified = false;
             } catch {
                 EngineHolder.GetEngine().GetSession().ReportError(ScanState.SaveFailed);
             }

@@ -129,7 +129,7 @@ namespace ActionHandlers
             }
 
             try {
-                if (presenter.GetEngine.IsModified()) {
+                if (presenter.GetEngine.IsModified) {
                     this.ReloadRules();
                 }
 
@@ -185,7 +185,7 @@ namespace ActionHandlers
             listView.Opacity = (byte)colors.Opacity();
             // Set list parameters
             listView.ItemHeight = metrics.ContentPadding;
-            listView.ItemType = ItemType.ListItemClass3;
+            listView.ItemType = ItemType.ImageAndTwoText;
             listView.Font = metrics.GetRegularFont;
             listView.BoldFont = metrics.GetBoldFont;
             // Customize form header
@@ -489,7 +489,7 @@ namespace ActionHandlers
             this.listView.Dock = System.Windows.Forms.DockStyle.Fill;
             this.listView.FocusedItemIndex = -1;
             this.listView.ItemHeight = 40;
-            this.listView.ItemType = JalviBex.Controls.ItemType.ListItemClass0;
+            this.listView.ItemType = JalviBex.Controls.ItemType.TwoTextOneLine;
             this.listView.Location = new System.Drawing.Point(0, 0);
             this.listView.Name = "listView";
             this.listView.ParentBackgroundImage = null;

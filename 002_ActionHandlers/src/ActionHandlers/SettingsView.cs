@@ -50,7 +50,7 @@ namespace ActionHandlers
       this.m_layout = layout;
       this.m_presenter = new SettingsNavigator(this);
       this.InitializeComponent();
-      this.m_exclude = IntegrityChecker.Visible() && Dispatcher.GetInstance().GetProtectionState() == ScanKind.A;
+      this.m_exclude = LicenseState.IntegrityChecker.Visible() && Dispatcher.GetInstance().GetProtectionState() == ScanKind.A;
       this.initializeItems();
     }
 
@@ -118,7 +118,7 @@ namespace ActionHandlers
       this.settingsItemList.ItemHeight = this.m_layout.VerticalChromeHeight;
       this.settingsItemList.Font = this.m_layout.GetRegularFont;
       this.settingsItemList.BoldFont = this.m_layout.GetBoldFont;
-      this.settingsItemList.ItemType = ItemType.TYPE2;
+      this.settingsItemList.ItemType = ItemType.ImageAndText;
       this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(0, this.m_imageSource.GetBitmap(ImageKind.VirusProtectionIcon, this.m_layout.ButtonSize), Localizer.GetText("F.Main.Carousel.VirusProtection"), ""));
       if (!this.m_exclude)
         this.settingsItemList.Items.Add(new JalviBex.Controls.ListViewItem(1, this.m_imageSource.GetBitmap(ImageKind.FirewallIcon, this.m_layout.ButtonSize), Localizer.GetText("F.Main.Carousel.Firewall"), ""));

@@ -143,7 +143,7 @@ namespace ActionHandlers
 		    // from the snapshot.
 		    if (isNew || (originalEntry != null && originalEntry.CompareWith(entry) != 0)) 
             {
-                App.Device.Dispatcher.GetInstance().GetRules(key, (byte) metrics.MaxTextWidth).e(true);
+                App.Device.Dispatcher.GetInstance().GetRules(key, (byte) metrics.MaxTextWidth).Save(true);
 		    }
 		    return true;
         }

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 using App.Platform;
 using JalviBex.Controls;
-using GalroMex.AntiVirus;
+using JalviBex.Mobile.AntiVirus;
 using Localizer = Common.LocalizedText;
 
 using ListViewItem = JalviBex.Controls.ListViewItem;
@@ -52,7 +52,7 @@ namespace ActionHandlers
 
 		public VirusProtectionMainView( IRenderer stringLoader, IImageSource imageLoader, IThemeColors displayProperties, ILayoutMetrics measurements )
 		{
-			_presenter = new VirusProtectionPresenter( this );
+			_presenter = new MainPresenter( this );
 			_imageLoader = imageLoader;
 			_displayProperties = displayProperties;
 			_stringLoader = stringLoader;
@@ -100,7 +100,7 @@ namespace ActionHandlers
 			{
 				int index = _VirusProtectionItemList.FocusedItemIndex;
 				_VirusProtectionItemList.Items.Clear();
-				_presenter.UpdateRealTimeScanningStatus();
+				_presenter.RefreshStatus();
 				InitializeListItems();
 				_VirusProtectionItemList.FocusedItemIndex = index;
 			}
@@ -148,18 +148,18 @@ namespace ActionHandlers
 			MinimizeBox = false;
 			_VirusProtectionItemList.Font = _measurements.GetRegularFont;
 			_VirusProtectionItemList.BoldFont = _measurements.GetBoldFont;
-			_VirusProtectionItemList.ForeColor = _displayProperties.ShadowColor;
+			_VirusProtectionItemList.ForeColor = _displayProperties.ShadowColor();
 
 			_virusProtectionFormHeader.Font = _measurements.GetRegularFont;
-			_virusProtectionFormHeader.ForeColor = _displayProperties.LightTextColor;
+			_virusProtectionFormHeader.ForeColor = _displayProperties.LightTextColor();
 
 			// List
-			_VirusProtectionItemList.SelectedItemColor = _displayProperties.AccentColor;
-			_VirusProtectionItemList.SelectedItemTextColor = _displayProperties.HighlightColor;
-			_VirusProtectionItemList.UnselectedItemColor = _displayProperties.FrameColor;
-			_VirusProtectionItemList.Opacity = (byte) _displayProperties.Opacity;
+			_VirusProtectionItemList.SelectedItemColor = _displayProperties.AccentColor();
+			_VirusProtectionItemList.SelectedItemTextColor = _displayProperties.HighlightColor();
+			_VirusProtectionItemList.UnselectedItemColor = _displayProperties.FrameColor();
+			_VirusProtectionItemList.Opacity = (byte) _displayProperties.Opacity();
 
-			_presenter.UpdateRealTimeScanningStatus();
+			_presenter.RefreshStatus();
 			InitializeListItems();
 
 			if ( !PlatformInfo.IsPocketPC() )
@@ -205,11 +205,11 @@ namespace ActionHandlers
 
 			if ( Screen.PrimaryScreen.Bounds.Width > Screen.PrimaryScreen.Bounds.Height )
 			{
-				type = ItemType.Double;
+				type = ItemType.TwoTextTwoLine;
 			}
 			else
 			{
-				type = ItemType.Single;
+				type = ItemType.TwoTextOneLine;
 			}
 			return type;
 		}
@@ -233,7 +233,7 @@ namespace ActionHandlers
 				lastScanString = Localizer.GetText( "F.Main.VirusProtection.NotScanned" );
 			}
 			ListViewItem scanNowItem = new ListViewItem( (int) ItemAction.Update, null, ( Localizer.GetText( "F.Main.VirusProtection.ScanNow" ) ), lastScanString );
-			scanNowItem.Enabled = _presenter.CanStartScan();
+			scanNowItem.Enabled = _presenter.GetEngine;
 			_VirusProtectionItemList.Items.Add( scanNowItem );
 
 			// Update -----------------------------------
@@ -262,26 +262,26 @@ namespace ActionHandlers
 			switch ( (ItemAction) itemIndex )
 			{
 			case ItemAction.ScanNow:
-				_presenter.StartRealTimeProtectionSettingsView();
+				_presenter.OpenScanner();
 				break;
 			case ItemAction.Update:
-				_presenter.StartScan();
+				_presenter.OpenQuarantine();
 				break;
 			case ItemAction.ViewDetails:
-				_presenter.StartUpdate();
+				_presenter.ExitApplication();
 				break;
 			case ItemAction.ViewInfections:
-				_presenter.StartShowDetectedVirusesCommand();
+				_presenter.OpenSettings();
 				break;
 			case ItemAction.ViewSettings:
-				_presenter.StartAntivirusSettingsView();
+				_presenter.OpenUpdates();
 				break;
 			}
 		}
 
 		private void _doneMenuItem_Click( object sender, EventArgs e )
 		{
-			_presenter.StartMainView();
+			_presenter.CloseView();
 		}
 
 

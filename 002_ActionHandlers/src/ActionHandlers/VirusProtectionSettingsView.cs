@@ -8,8 +8,9 @@ using App.Device;
 using App.Platform;
 using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
-using GalroMex.AntiVirus;
+using JalviBex.Mobile.AntiVirus;
 using Localizer = Common.LocalizedText;
+using TextMeasure = Common.GdiCanvas;
 
 
 namespace ActionHandlers
@@ -188,33 +189,33 @@ namespace ActionHandlers
 		private void InitializeUi()
 		{
 			_formHeader.Font = _measurements.GetRegularFont;
-			_formHeader.ForeColor = _displayProperties.LightTextColor;
-			_backgroundPanel.BackColor = _displayProperties.PanelColor;
-			_backgroundPanel.Opacity = (byte) _displayProperties.Opacity;
+			_formHeader.ForeColor = _displayProperties.LightTextColor();
+			_backgroundPanel.BackColor = _displayProperties.PanelColor();
+			_backgroundPanel.Opacity = (byte) _displayProperties.Opacity();
 
 			_realtimeScanningLabel.Font = _measurements.GetRegularFont;
-			_realtimeScanningLabel.ForeColor = _displayProperties.ShadowColor;
-			_realtimeScanningLabel.Opacity = (byte) _displayProperties.Opacity;
-			_realtimeScanningLabel.BackColor = _displayProperties.PanelColor;
+			_realtimeScanningLabel.ForeColor = _displayProperties.ShadowColor();
+			_realtimeScanningLabel.Opacity = (byte) _displayProperties.Opacity();
+			_realtimeScanningLabel.BackColor = _displayProperties.PanelColor();
 
 			_realtimeScanningEnabledCheckBox.Text = "RealTimeProtection";
-			_realtimeScanningEnabledCheckBox.ForeColor = _displayProperties.ShadowColor;
+			_realtimeScanningEnabledCheckBox.ForeColor = _displayProperties.ShadowColor();
 			_realtimeScanningEnabledCheckBox.Font = _measurements.GetRegularFont;
-			_realtimeScanningEnabledCheckBox.Opacity = (byte) _displayProperties.Opacity;
-			_realtimeScanningEnabledCheckBox.BackColor = _displayProperties.PanelColor;
-			_realtimeScanningEnabledCheckBox.ForeColor = _displayProperties.ForeColor;
-			_realtimeScanningEnabledCheckBox.DisabledControlForeColor = _displayProperties.DisabledColor;
+			_realtimeScanningEnabledCheckBox.Opacity = (byte) _displayProperties.Opacity();
+			_realtimeScanningEnabledCheckBox.BackColor = _displayProperties.PanelColor();
+			_realtimeScanningEnabledCheckBox.ForeColor = _displayProperties.ForeColor();
+			_realtimeScanningEnabledCheckBox.DisabledControlForeColor = _displayProperties.DisabledColor();
 
 			// AutomaticUpdates
 
 			// get the candidate items' width
 			int width;
 
-			foreach ( AutomaticUpdatesMode item in AutomaticUpdatesMode.All )
+			foreach ( AutomaticUpdatesMode item in AutomaticUpdatesMode.Values() )
 			{
 				this._AutomaticUpdatesModeGroupBox.Items.Add( item );
 				
-				width = TextMeasure.MeasureString(item.ToString(), this._AutomaticUpdatesModeGroupBox.Font).Width;
+				width = TextMeasure.MeasureText(item.ToString(), this._AutomaticUpdatesModeGroupBox.Font).Width;
 				
 				if( width + _measurements.HeaderPadding > this._AutomaticUpdatesModeGroupBox.Width )
 					this._AutomaticUpdatesModeGroupBox.Width = width + _measurements.InnerBorder;

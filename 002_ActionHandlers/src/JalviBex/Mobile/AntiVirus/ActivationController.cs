@@ -192,7 +192,7 @@ namespace JalviBex.Mobile.AntiVirus
                 message = string.Format(Localizer.Culture, (pluginHost.GetString("N.AutomaticUpdatesInfo") ?? Localizer.GetText("N.AutomaticUpdatesInfo")), pluginHost.GetString("ShortApplicationName"));
             }
 
-            object[] arguments = new object[4] { message, AboutView.DialogButtons.Ok, null, null };
+            object[] arguments = new object[4] { message, ActionHandlers.AboutView.DialogButtons.Ok, null, null };
             m_session.GetSession().OpenForm(ProtectionFeature.AutomaticUpdatesInfo, arguments, OnAutomaticUpdatesInfoClosed);
         }
 

@@ -35,7 +35,10 @@ namespace App.Platform
         Option1 = 1,
         Option2 = 2,
         Option3 = 4,
-        Option4 = 8
+        Option4 = 8,
+        A = Option1,
+        a = Option2,
+        B = Option3
     }
 
     public enum StatusCode : uint
@@ -474,7 +477,13 @@ namespace App.Platform
     {
         Choice0,
         Choice1,
-        Choice2
+        Choice2,
+
+        // The kinds of build.
+        Alpha = Choice0,
+        Beta = Choice1,
+        Final = Choice2,
+        B = Final
     }
 }
 
@@ -680,7 +689,8 @@ namespace Model
         Level7,
         Level8,
         Level9,
-        Level10
+        Level10,
+        None = Level0
     }
 
     internal interface IDeviceState
@@ -830,7 +840,8 @@ namespace JalviBex.Mobile.AntiVirus
 
         // How an infected item is handled.
         Automatic = Mode0,
-        Manual = Mode1
+        Manual = Mode1,
+        F = Automatic
     }
 
     internal interface IFormFactory

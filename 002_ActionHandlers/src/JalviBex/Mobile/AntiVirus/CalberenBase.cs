@@ -240,20 +240,27 @@ namespace ActionHandlers
 
     internal interface ISettingsValues
     {
-        string ProductName { get; set; }
-        string ProductVersion { get; set; }
-        string DatabaseVersion { get; set; }
-        string LicenseKey { get; set; }
-        string SubscriptionEnd { get; set; }
-        string UpdateServer { get; set; }
-        string Language { get; set; }
-        void Save();
+        string GetMajorMinorVersion();
+        void SetMajorMinorVersion(string majorMinorVersion);
+        string GetBuildNumber();
+        void SetBuildNumber(string buildNumber);
+        string GetRevisionLabel();
+        void SetRevisionLabel(string revisionLabel);
+        string GetScannerBuild();
+        void SetScannerBuild(string scannerBuild);
+        string GetOwnerName();
+        void SetOwnerName(string ownerName);
+        string GetSubscriptionNumber();
+        void SetSubscriptionNumber(string subscriptionNumber);
+        string GetImsiNumber();
+        void SetImsiNumber(string imsiNumber);
+        void CloseView();
     }
 
     internal interface IStartable
     {
-        void Start();
-        void Stop();
+        void GetEngine();
+        void RequestClose();
     }
 
     internal interface IMessageSink
@@ -347,7 +354,7 @@ namespace ActionHandlers
 
     internal interface IRevealable
     {
-        void Reveal();
+        void CloseView();
     }
 
     internal interface IViewController
@@ -360,6 +367,7 @@ namespace ActionHandlers
 
     internal interface IRetryable
     {
+        Commands.ItemCollection GetEngine();
         void SaveEnabledState();
         void RequestClose();
     }
@@ -373,7 +381,7 @@ namespace ActionHandlers
 
     internal interface ICancellable
     {
-        void Cancel();
+        void Exit();
     }
 
     internal interface IProgressReporter
@@ -386,9 +394,9 @@ namespace ActionHandlers
 
     internal interface IPauseable
     {
-        void Pause();
-        void Resume();
-        void Stop();
+        void GetEngine();
+        void ShowSettingsPage();
+        void ShowDetailsPage();
     }
 
     internal interface IScanProfile
@@ -429,7 +437,7 @@ namespace ActionHandlers
         void SetLastScanDate(DateTime? date);
         DateTime? GetLastUpdateDate();
         void SetLastUpdateDate(DateTime? date);
-        void Save();
+        void Close();
     }
 
     internal interface IStatusProvider
@@ -452,7 +460,7 @@ namespace ActionHandlers
         void SetRealTimeChecked(bool isChecked);
         AutomaticUpdatesMode GetSelectedMode();
         void SetSelectedMode(AutomaticUpdatesMode mode);
-        void Save();
+        void Close();
     }
 
     internal interface IFilterView
@@ -522,7 +530,7 @@ namespace ActionHandlers
     {
         bool IsEnabled();
         void SetEnabled(bool enabled);
-        void Apply();
+        void CloseView();
     }
 
     internal interface IStateMonitor
@@ -604,22 +612,21 @@ namespace ActionHandlers
 
     internal interface IServiceRunner
     {
-        bool IsRunning { get; }
-        void Start();
-        void Stop();
-        void Pause();
-        void Resume();
-        void Restart();
-        void Refresh();
-        void Install();
-        void Uninstall();
-        void Close();
+        bool GetEngine { get; }
+        void CloseView();
+        void OpenScanner();
+        void OpenQuarantine();
+        void ExitApplication();
+        void OpenSettings();
+        void ShowNotImplemented();
+        void OpenUpdates();
+        void RefreshStatus();
     }
 
     internal interface IPolicyHolder
     {
         PositionPair State { get; set; }
-        void Apply();
+        void Close();
         void RefreshDetails();
     }
 
@@ -713,7 +720,9 @@ namespace Platform2
         Default = 0,
         Removable = 0x40,
         Network = 0x80,
-        Compressed = 0x100
+        Compressed = 0x100,
+        Triggered = Files,
+        Conditional = Archives
     }
 
     internal interface IFileExclusions
@@ -746,7 +755,9 @@ namespace App.Device
     {
         None = 0,
         Read = 1,
-        Write = 2
+        Write = 2,
+        Predefined = Read,
+        Hidden = Write
     }
 }
 
@@ -905,5 +916,16 @@ namespace Commands
         public IEnumerator<IConfiguration> GetEnumerator() => this.items.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => this.items.GetEnumerator();
+
+        /// <summary>
+        /// Writes the rules to the firewall; with apply they also take effect at once.
+        /// </summary>
+        public bool Save(bool apply)
+        {
+            App.Device.Dispatcher device = App.Device.Dispatcher.GetInstance();
+            bool saved = device.SaveRules(this.Name, this.Version) && (!apply || device.ApplyRules(this.Name));
+            this.IsModified = !saved;
+            return saved;
+        }
     }
 }
