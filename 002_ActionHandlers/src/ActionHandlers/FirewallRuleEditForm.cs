@@ -784,9 +784,9 @@ namespace ActionHandlers
             this.existingProtocolComboBox.Items.Add(new ProtocolSelection(ErrorState.Udp));
             this.protocolComboBox.SelectedIndex = this.protocolComboBox.Items.Add(new ProtocolSelection(ErrorState.Tcp));
             this.protocolComboBox.Items.Add(new ProtocolSelection(ErrorState.Udp));
-            this.directionComboBox.SelectedIndex = this.directionComboBox.Items.Add(FirewallDirection.Code());
-            this.directionComboBox.Items.Add(FirewallDirection.GetIncoming());
-            this.directionComboBox.Items.Add(FirewallDirection.GetBoth());
+            this.directionComboBox.SelectedIndex = this.directionComboBox.Items.Add(FirewallDirection.GetOutgoing);
+            this.directionComboBox.Items.Add(FirewallDirection.GetIncoming);
+            this.directionComboBox.Items.Add(FirewallDirection.GetBoth);
         }
 
         /// <summary>

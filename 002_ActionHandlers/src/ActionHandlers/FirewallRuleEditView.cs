@@ -41,7 +41,7 @@ namespace ActionHandlers
         /// Write-only: the assigned value is negated before it is applied to every label, text box
         /// and combo box. The enable check box itself is left untouched.
         /// </summary>
-        public bool ControlsEnabled
+        public bool FieldsEnabled
         {
             set
             {
@@ -118,29 +118,29 @@ namespace ActionHandlers
         /// Held in its own field and not linked to the protocol combo box, so it can differ from
         /// Protocol.
         /// </summary>
-        public ErrorState SelectedProtocol
+        public ErrorState ExistingProtocol
         {
             get { return localFirewallRuleProtocol; }
             set { localFirewallRuleProtocol = value; }
         }
 
         /// <summary>
-        /// Fixed interface members: Comment and Remarks always read as null and discard writes, and
-        /// IsLocked is always false.
+        /// Fixed interface members: ExistingStartPort and ExistingEndPort always read as null and discard writes, and
+        /// IsEditable is always false.
         /// </summary>
-        public string Comment
+        public string ExistingStartPort
         {
             get { return null; }
             set { }
         }
 
-        public string Remarks
+        public string ExistingEndPort
         {
             get { return null; }
             set { }
         }
 
-        public bool IsLocked
+        public bool IsEditable
         {
             get { return false; }
         }
@@ -222,13 +222,13 @@ namespace ActionHandlers
             initialized = true;
         }
 
-        public void ShowRuleNameRequired()
+        public void ShowRuleNameError()
         {
             MessageBox.Show(Localizer.GetText("F.FirewallRuleEdit.SpecifyRuleName"),
                 renderer.GetString("FormTitle"));
         }
 
-        public void ShowPortsRequired()
+        public void ShowPortsError()
         {
             MessageBox.Show(Localizer.GetText("F.FirewallRuleEdit.SpecifyRulePorts"),
                 renderer.GetString("FormTitle"));
@@ -579,12 +579,12 @@ namespace ActionHandlers
             // selected default. The direction combo uses the same pattern to select the value from
             // Code().
             protocolComboBox.SelectedIndex =
-                protocolComboBox.Items.Add(new ProtocolSelection(ErrorState.UdpAndTcp));
+                protocolComboBox.Items.Add(new ProtocolSelection(ErrorState.Any));
             protocolComboBox.Items.Add(new ProtocolSelection(ErrorState.Tcp));
 
-            directionComboBox.SelectedIndex = directionComboBox.Items.Add(FirewallDirection.Code());
-            directionComboBox.Items.Add(FirewallDirection.GetIncoming());
-            directionComboBox.Items.Add(FirewallDirection.GetBoth());
+            directionComboBox.SelectedIndex = directionComboBox.Items.Add(FirewallDirection.GetOutgoing);
+            directionComboBox.Items.Add(FirewallDirection.GetIncoming);
+            directionComboBox.Items.Add(FirewallDirection.GetBoth);
         }
 
         /// <summary>

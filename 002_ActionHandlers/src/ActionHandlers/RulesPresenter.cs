@@ -103,11 +103,11 @@ namespace ActionHandlers
             if (rule == null) {
                 return;
             }
-            if ((rule.Station() & AccessFlags.Predefined) == AccessFlags.Predefined) {
+            if ((rule.Station & AccessFlags.Predefined) == AccessFlags.Predefined) {
                 EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.Enabled, args);
                 return;
             }
-            if ((rule.Zone() & ScanFlags.Triggered) == ScanFlags.Triggered) {
+            if ((rule.Zone & ScanFlags.Triggered) == ScanFlags.Triggered) {
                 EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallTriggerRule, args);
                 return;
             }
@@ -119,13 +119,13 @@ namespace ActionHandlers
             DeviceInfo rule = FindRule(id);
             if (rule != null) {
                 GetEngine.IsModified = true;
-                if (rule.Category() == Sensitivity.None) {
-                    rule.IsEnabled(enabled);
+                if (rule.Category == Sensitivity.None) {
+                    rule.IsEnabled = enabled;
                 } else {
                     foreach (IConfiguration config in GetEngine) {
                         DeviceInfo groupRule = (DeviceInfo)config;
-                        if (groupRule.Category() == rule.Category()) {
-                            groupRule.IsEnabled(enabled);
+                        if (groupRule.Category == rule.Category) {
+                            groupRule.IsEnabled = enabled;
                         }
                     }
                 }
@@ -148,7 +148,7 @@ namespace ActionHandlers
         {
             foreach (IConfiguration config in GetEngine) {
                 DeviceInfo rule = (DeviceInfo)config;
-                if (rule.Number() == id) {
+                if (rule.Number == id) {
                     return rule;
                 }
             }

@@ -87,15 +87,15 @@ namespace ActionHandlers
             DeviceInfo rule;
             foreach (IConfiguration config in presenter.GetEngine) {
                 rule = (DeviceInfo)config;
-                if ((rule.Station() & AccessFlags.Hidden) != AccessFlags.Hidden) {
-                    if (rule.Category() == Sensitivity.None) {
+                if ((rule.Station & AccessFlags.Hidden) != AccessFlags.Hidden) {
+                    if (rule.Category == Sensitivity.None) {
                         listView.Items.Add(this.CreateListItem(rule));
-                        listView.Items[listView.Items.Count - 1].Enabled = rule.IsEnabled();
+                        listView.Items[listView.Items.Count - 1].Enabled = rule.IsEnabled;
                     } else {
-                        if (!addedCategories.Contains(rule.Category())) {
+                        if (!addedCategories.Contains(rule.Category)) {
                             listView.Items.Add(this.CreateListItem(rule));
-                            listView.Items[listView.Items.Count - 1].Enabled = rule.IsEnabled();
-                            addedCategories.Add(rule.Category());
+                            listView.Items[listView.Items.Count - 1].Enabled = rule.IsEnabled;
+                            addedCategories.Add(rule.Category);
                         }
                     }
                 }
@@ -225,28 +225,28 @@ namespace ActionHandlers
 
         private JalviBex.Controls.ListViewItem CreateListItem(DeviceInfo rule)
         {
-            FirewallDirection direction = rule.Tier();
-            if (rule.Category() != Sensitivity.None) {
-                direction = this.GetGroupDirection(rule.Category(), rule.Tier());
-            } return new JalviBex.Controls.ListViewItem(rule.Number(), this.GetDirectionIcon(direction), rule.Name(), GetPortText(rule));
+            FirewallDirection direction = rule.Tier;
+            if (rule.Category != Sensitivity.None) {
+                direction = this.GetGroupDirection(rule.Category, rule.Tier);
+            } return new JalviBex.Controls.ListViewItem(rule.Number, this.GetDirectionIcon(direction), rule.Name, GetPortText(rule));
         }
 
         private FirewallDirection GetGroupDirection(Sensitivity category, FirewallDirection direction)
         {
             foreach (DeviceInfo rule in presenter.GetEngine) {
-                if ((rule.Category() == category) && direction != rule.Tier()) {
-                    return FirewallDirection.GetBoth();
+                if ((rule.Category == category) && direction != rule.Tier) {
+                    return FirewallDirection.GetBoth;
                 }
             } return direction;
         }
 
         private System.Drawing.Bitmap GetDirectionIcon(FirewallDirection direction)
         {
-            if (direction == FirewallDirection.GetIncoming()) {
+            if (direction == FirewallDirection.GetIncoming) {
                 return imageSource.GetBitmap(ImageKind.IncomingRule, metrics.IconSize);
-            }else if (direction == FirewallDirection.Code()) {
+            }else if (direction == FirewallDirection.GetOutgoing) {
                 return imageSource.GetBitmap(ImageKind.OutgoingRule, metrics.IconSize);
-            }else if (direction == FirewallDirection.GetBoth()) {
+            }else if (direction == FirewallDirection.GetBoth) {
                 return imageSource.GetBitmap(ImageKind.BidirectionalRule, metrics.IconSize);
             } return imageSource.GetBitmap(ImageKind.BidirectionalRule, metrics.IconSize);
 
@@ -254,17 +254,17 @@ namespace ActionHandlers
 
         private static string GetPortText(DeviceInfo rule)
         {
-            if ((rule.Station() & AccessFlags.Predefined) != AccessFlags.Predefined) {
-                if ((rule.Kind() != ErrorState.NotSet) || (rule.Kind() != ErrorState.Invalid)) {
-                    if (rule.Handle() == 4) {
+            if ((rule.Station & AccessFlags.Predefined) != AccessFlags.Predefined) {
+                if ((rule.Kind != ErrorState.NotSet) || (rule.Kind != ErrorState.Invalid)) {
+                    if (rule.Handle == 4) {
                         string portLabel = Localizer.GetText("F.FirewallCustomRules.Port");
                         CultureInfo culture = Localizer.Culture;
                         string rangeFormat = Localizer.GetText("F.FirewallCustomRules.PortRange");
-                        object[] ports = new object[] {rule.Version().ToString("D", CultureInfo.InvariantCulture) , rule.Revision().ToString("D", CultureInfo.InvariantCulture)
+                        object[] ports = new object[] {rule.Version.ToString("D", CultureInfo.InvariantCulture) , rule.Revision.ToString("D", CultureInfo.InvariantCulture)
                         };
                         return portLabel + string.Format(culture, rangeFormat, ports);
                     }else {
-                        return Localizer.GetText("F.FirewallCustomRules.Port") + rule.Version().ToString("D", CultureInfo.InvariantCulture);
+                        return Localizer.GetText("F.FirewallCustomRules.Port") + rule.Version.ToString("D", CultureInfo.InvariantCulture);
                     }
                 }
             } return "";
@@ -328,13 +328,13 @@ namespace ActionHandlers
             }
             foreach (IConfiguration config in presenter.GetEngine) {
                 if (listView.Items[listView.FocusedItemIndex] != null) {
-                    if (((DeviceInfo)config).Number() == listView.Items[listView.FocusedItemIndex].Id) {
-                        if ((((DeviceInfo)config).Station() & AccessFlags.Predefined) == AccessFlags.Predefined) {
+                    if (((DeviceInfo)config).Number == listView.Items[listView.FocusedItemIndex].Id) {
+                        if ((((DeviceInfo)config).Station & AccessFlags.Predefined) == AccessFlags.Predefined) {
                             this.removeRuleMenuItem.Enabled = false;
                         }else {
                             this.removeRuleMenuItem.Enabled = true;
                         }
-                        if (((DeviceInfo)config).IsEnabled()) {
+                        if (((DeviceInfo)config).IsEnabled) {
                             toggleMenuItem.Text = Localizer.GetText("F.FirewallCustomRules.Disable");
                         }else {
                             toggleMenuItem.Text = Localizer.GetText("F.FirewallCustomRules.Enable");

@@ -62,40 +62,40 @@ namespace ActionHandlers
                 return;
 
             // Passes true only when the AccessFlags.B bit is set in the Station bitmask.
-            profile.A((CurrentEntry().Station() & AccessFlags.B) == AccessFlags.B);
-            profile.B(CurrentEntry().IsEnabled());
-            profile.C(CurrentEntry().Name());
-            profile.g(CurrentEntry().Kind());
-            profile.h(CurrentEntry().Tier());
+            profile.FieldsEnabled = (CurrentEntry().Station & AccessFlags.B) == AccessFlags.B;
+            profile.EnableRule = CurrentEntry().IsEnabled;
+            profile.RuleName = CurrentEntry().Name;
+            profile.Protocol = CurrentEntry().Kind;
+            profile.Direction = CurrentEntry().Tier;
 
             // FormatRange assigns both refs in every branch, so the second range call can reuse
             // these variables.
             String low = String.Empty;
             String high = String.Empty;
 
-            FormatRange((Category) CurrentEntry().Handle(), CurrentEntry().Version(), CurrentEntry().Revision(), ref low, ref high);
-            profile.i(low);
-            profile.j(high);
-            profile.d(CurrentEntry().BackupKind());
+            FormatRange((Category) CurrentEntry().Handle, CurrentEntry().Version, CurrentEntry().Revision, ref low, ref high);
+            profile.StartPort = low;
+            profile.EndPort = high;
+            profile.ExistingProtocol = CurrentEntry().BackupKind;
 
-            FormatRange((Category) CurrentEntry().Speed(), CurrentEntry().Depth(), CurrentEntry().Width(), ref low, ref high);
-            profile.e(low);
-            profile.f(high);
+            FormatRange((Category) CurrentEntry().Speed, CurrentEntry().Depth, CurrentEntry().Width, ref low, ref high);
+            profile.ExistingStartPort = low;
+            profile.ExistingEndPort = high;
         }
         
         public bool ApplyAndSchedule()
         {
-            // Rejects empty profile.b text, which is later stored as Name, before any range check,
-            // so only profile.k runs.
-            if (profile.b().Length == 0)
+            // Rejects an empty profile.RuleName, which is later stored as Name, before any range check,
+            // so only profile.ShowRuleNameError runs.
+            if (profile.RuleName.Length == 0)
             {
-                profile.k();
+                profile.ShowRuleNameError();
                 return false;
             }
-            // A null profile.E is accepted and leaves Depth unchanged, but empty text is rejected.
-            if (profile.I().Length == 0 || (profile.E() != null && profile.E().Length == 0))
+            // A null profile.ExistingStartPort is accepted and leaves Depth unchanged, but empty text is rejected.
+            if (profile.StartPort.Length == 0 || (profile.ExistingStartPort != null && profile.ExistingStartPort.Length == 0))
             {
-                profile.L();
+                profile.ShowPortsError();
                 return false;
             }
 
@@ -104,36 +104,36 @@ namespace ActionHandlers
 		    if (isNew) 
             {
                 entry = new DeviceInfo();
-                // The zone flags of a new entry depend on profile.K, which adds ScanFlags.F to
+                // The zone flags of a new entry depend on profile.IsEditable, which adds ScanFlags.F to
                 // ScanFlags.b.
-                if (profile.K())
-                    entry.Zone(ScanFlags.b | ScanFlags.F);
+                if (profile.IsEditable)
+                    entry.Zone = ScanFlags.b | ScanFlags.F;
                 else
-                    entry.Zone(ScanFlags.b);
+                    entry.Zone = ScanFlags.b;
 		    }
 
-		    CurrentEntry().IsEnabled(profile.a());
-            CurrentEntry().Name(profile.b());
-		    CurrentEntry().Kind(profile.G());
-		    CurrentEntry().Tier(profile.H());
-		    CurrentEntry().Version(Convert.ToInt32(profile.I(), CultureInfo.InvariantCulture));
-		    CurrentEntry().Revision(Convert.ToInt32(profile.J(), CultureInfo.InvariantCulture));
+		    CurrentEntry().IsEnabled = profile.EnableRule;
+            CurrentEntry().Name = profile.RuleName;
+		    CurrentEntry().Kind = profile.Protocol;
+		    CurrentEntry().Tier = profile.Direction;
+		    CurrentEntry().Version = Convert.ToInt32(profile.StartPort, CultureInfo.InvariantCulture);
+		    CurrentEntry().Revision = Convert.ToInt32(profile.EndPort, CultureInfo.InvariantCulture);
 		    // The mode comes from the parsed values: 10 and 10 give 1, 0 and 65535 give 0, and 10
 		    // and 20 give 4.
-		    CurrentEntry().Handle(GetRangeMode(CurrentEntry().Version(), CurrentEntry().Revision()));
-		    CurrentEntry().BackupKind(profile.D());
+		    CurrentEntry().Handle = GetRangeMode(CurrentEntry().Version, CurrentEntry().Revision);
+		    CurrentEntry().BackupKind = profile.ExistingProtocol;
 		    
-            if (profile.E() != null)
+            if (profile.ExistingStartPort != null)
             {
-			    CurrentEntry().Depth(Convert.ToInt32(profile.E(), CultureInfo.InvariantCulture));
+			    CurrentEntry().Depth = Convert.ToInt32(profile.ExistingStartPort, CultureInfo.InvariantCulture);
 		    }
-		    if (profile.F() != null)
+		    if (profile.ExistingEndPort != null)
             {
-			    CurrentEntry().Width(Convert.ToInt32(profile.F(), CultureInfo.InvariantCulture));
+			    CurrentEntry().Width = Convert.ToInt32(profile.ExistingEndPort, CultureInfo.InvariantCulture);
 		    }
-		    // Uses the current Depth and Width, which keep their earlier values when profile.E or
-		    // profile.F is null.
-		    CurrentEntry().Speed(GetRangeMode(CurrentEntry().Depth(), CurrentEntry().Width()));
+		    // Uses the current Depth and Width, which keep their earlier values when profile.ExistingStartPort or
+		    // profile.ExistingEndPort is null.
+		    CurrentEntry().Speed = GetRangeMode(CurrentEntry().Depth, CurrentEntry().Width);
 
 		    // Appends only after every field is set, so the stored item is complete.
 		    if (isNew)
@@ -203,8 +203,8 @@ namespace ActionHandlers
             {
 			    ItemCollection items = App.Device.Dispatcher.GetInstance().GetRules(key, (byte) metrics.MaxTextWidth);
 			    // Numbers the entry one past the last item, so a last Number of 12 gives 13.
-			    entry.Number(items.A(items.Count - 1).Number() + 1);
-			    items.C(entry);
+			    entry.Number = items[items.Count - 1].Number + 1;
+			    items.Add(entry);
 
 		    } 
             catch (Exception)

@@ -530,7 +530,11 @@ namespace Platform
         Category1,
         Category2,
         Category3,
-        Category4
+        Category4,
+
+        // How a rule's ports are given.
+        E = Category0,
+        a = Category1
     }
 
     internal enum Mode
@@ -674,7 +678,9 @@ namespace Model
         Any = -1,
         Ip,
         Tcp = 6,
-        Udp = 17
+        Udp = 17,
+        NotSet = Any,
+        Invalid = Ip
     }
 
     public enum Sensitivity

@@ -401,28 +401,28 @@ namespace ActionHandlers
 
     internal interface IScanProfile
     {
-        bool IsNew { set; }
-        bool IsEnabled { get; set; }
-        string Name { get; set; }
-        ErrorState LocalState { get; set; }
-        string LocalAddress { get; set; }
-        string RemoteAddress { get; set; }
-        ErrorState RemoteState { get; set; }
+        bool FieldsEnabled { set; }
+        bool EnableRule { get; set; }
+        string RuleName { get; set; }
+        ErrorState ExistingProtocol { get; set; }
+        string ExistingStartPort { get; set; }
+        string ExistingEndPort { get; set; }
+        ErrorState Protocol { get; set; }
         FirewallDirection Direction { get; set; }
-        string LocalPorts { get; set; }
-        string RemotePorts { get; set; }
-        bool IsModified { get; }
-        void Save();
-        void Cancel();
+        string StartPort { get; set; }
+        string EndPort { get; set; }
+        bool IsEditable { get; }
+        void ShowRuleNameError();
+        void ShowPortsError();
     }
 
-    public interface IRecordMatcher
+    internal interface IRecordMatcher
     {
-        int RecordCount { get; }
-        int MatchCount { get; }
-        void Reset();
-        bool HasMatches();
-        bool Matches(string name, string value);
+        int GetEngine();
+        int Priority();
+        void CopyToEntry();
+        bool ApplyAndSchedule();
+        bool IsRangeValid(string from, string to);
     }
 
     public interface ILifecycle
@@ -573,7 +573,7 @@ namespace ActionHandlers
 
     public interface IFocusable
     {
-        void Initialize();
+        void CloseView();
         void ReloadRules();
         bool Focused { get; }
         DialogResult ConfirmSaveChanges();
@@ -582,6 +582,7 @@ namespace ActionHandlers
 
     internal interface IBackgroundWorker : IDisposable
     {
+        Commands.ItemCollection GetEngine { get; }
         void RequestClose();
         bool EnsureRulesExist();
         void PromptDiscardChanges();
@@ -721,8 +722,10 @@ namespace Platform2
         Removable = 0x40,
         Network = 0x80,
         Compressed = 0x100,
-        Triggered = Files,
-        Conditional = Archives
+        Triggered = Compressed,
+        Conditional = Archives,
+        b = Memory,
+        F = Compressed
     }
 
     internal interface IFileExclusions
@@ -757,7 +760,8 @@ namespace App.Device
         Read = 1,
         Write = 2,
         Predefined = Read,
-        Hidden = Write
+        Hidden = Write,
+        B = Write
     }
 }
 
