@@ -152,7 +152,7 @@ namespace ActionHandlers
 
 			if (false == status)
 			{
-				EngineHolder.GetEngine().GetSession().ButtonPopupActivate(
+				EngineHolder.GetEngine().GetSession().ReportError(
 					ScanState.CouldntCompleteOperationError);
 			}
 		}

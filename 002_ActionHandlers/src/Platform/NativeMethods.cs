@@ -19,6 +19,15 @@ namespace Platform
         {
         }
 
+        /// <summary>
+        /// The text the anti-theft settings keep with the owner's details must not be empty.
+        /// (Nothing in the code says more about it.)
+        /// </summary>
+        public static bool IsLicenseValid(string value)
+        {
+            return value != null && value.Trim().Length > 0;
+        }
+
         /// <returns>Nonzero when the user is verified.</returns>
         [DllImport("coredll.dll", EntryPoint = "VerifyUser", SetLastError = true)]
         public static extern int ShowConfirmation(byte[] authenticationEvent, string displayText, IntPtr parent, uint options, IntPtr extended);

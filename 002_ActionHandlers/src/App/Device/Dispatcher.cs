@@ -98,6 +98,22 @@ namespace App.Device
             return expiry.Value < DateTime.Now ? ScanKind.g : ScanKind.B;
         }
 
+        /// <summary>
+        /// The owner's text the anti-theft settings show, kept beside the alert number.
+        /// </summary>
+        public string GetLicense()
+        {
+            return AppSettings.GetInstance().Alias;
+        }
+
+        /// <summary>
+        /// The safe browser can start only while Internet Explorer is the default browser.
+        /// </summary>
+        public bool IsSafeBrowserAvailable()
+        {
+            return DefaultBrowser.IsIExploreDefault();
+        }
+
         public bool HasLicense()
         {
             ScanKind state = this.GetProtectionState();

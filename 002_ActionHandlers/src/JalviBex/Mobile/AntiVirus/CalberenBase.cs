@@ -123,11 +123,11 @@ namespace JalviBex.Mobile.AntiVirus
         FirewallDetails = C,
         AntiTheft = c,
         Scan = d,
-        Scanner = d,
+        Scanner = n,
         InfectedFiles = E,
         InfectedFileDetails = e,
         ScanResults = F,
-        AntiTheftSettings = f,
+        AntiTheftSettings = Alert,
         Settings = G,
         FirewallSettings = g,
         VirusProtectionSettings = H,
@@ -302,27 +302,37 @@ namespace ActionHandlers
         void ShowAntiTheftSettingsNotSupported();
     }
 
+    /// <summary>
+    /// The anti-theft settings screen as its presenter (ProtectionPresenter) sees it: the lock
+    /// password and its confirmation, the three remote commands, the alert with its number, and
+    /// the owner's text.
+    /// </summary>
     internal interface IScanSettings
     {
-        string ScanPath { get; set; }
-        string Extensions { get; set; }
-        string ExcludedPaths { get; set; }
-        string ExcludedExtensions { get; set; }
-        string QuarantinePath { get; set; }
-        string LastScanResult { get; }
-        bool ScanArchives { get; set; }
-        bool ScanMemory { get; set; }
-        bool ScanMemoryCards { get; set; }
-        bool ScanOnInsert { get; set; }
-        bool ScanAllFiles { get; set; }
-        bool IsModified { get; }
-        IntPtr WindowHandle { get; }
-        void Apply();
-        void Cancel();
-        void Load();
-        void Save();
-        void Close();
-        DialogResult ShowDialog();
+        void SetMuted(bool value);
+        void SetCompact(bool value);
+        void SetRounded(bool value);
+        void SetShadowed(bool value);
+        void SetNickname(string value);
+        void SetLicense(string value);
+        bool IsMuted();
+        bool IsCompact();
+        bool IsRounded();
+        bool IsShadowed();
+        string GetNickname();
+        string GetLicense();
+        string GetPassword();
+        string GetConfirmation();
+        string GetPlaceholder();
+        void StorePassword(string value);
+        void StoreConfirmation(string value);
+        bool IsPasswordChanged();
+        DialogResult AskToSave();
+        void CloseSettings();
+        void ShowEmptyValueError();
+        void ShowKeyMissingError();
+        void ShowPasswordMismatchError();
+        void ShowWeakPasswordError();
     }
 
     public enum ScanMode
@@ -339,17 +349,20 @@ namespace ActionHandlers
         b = Update
     }
 
+    /// <summary>
+    /// The anti-theft settings presenter (ProtectionPresenter) as its screen sees it.
+    /// </summary>
     internal interface IFileScanner
     {
-        void Start();
-        void Stop();
-        void Pause();
-        bool IsRunning();
-        bool IsPaused();
-        bool IsCompleted();
-        void Resume();
-        bool HasErrors();
-        bool ScanFile(string path);
+        void GetEngine();
+        void SuspendPrompts();
+        void CommitChanges();
+        bool HandleUnsavedChanges();
+        bool CheckLicense();
+        void EnforceWeakPasswordRule();
+        bool IsFrequencyEnabled();
+        bool EnsureCachedKey();
+        bool ValidateKey(string key);
     }
 
     internal interface IRevealable
@@ -535,23 +548,23 @@ namespace ActionHandlers
 
     internal interface IStateMonitor
     {
-        bool IsRealTimeEnabled { get; set; }
-        bool IsFirewallEnabled { get; set; }
-        bool IsAntiTheftEnabled { get; set; }
-        void Refresh();
-        void Close();
+        bool NetworkSelectorEnabled { get; set; }
+        bool BrowsingProtectionChecked { get; set; }
+        bool MyOperatorSelected { get; set; }
+        void ShowErrorMessage();
+        void FormHasClosing();
     }
 
     internal interface IQueueProcessor
     {
-        void Start();
-        void Stop();
-        void Process();
-        bool IsEmpty();
-        bool IsRunning();
-        bool HasPending();
-        bool CanProcess();
-        void Clear();
+        void GetEngine();
+        void AcceptAndClose();
+        void CloseWithoutSaving();
+        bool SaveOnClose();
+        bool ValidateAntiVirusState();
+        bool IsAntiVirusEnabled();
+        bool IsBrowsingProtectionEnabled();
+        void UpdateCheckBoxState();
     }
 
     internal interface IHistoryReader : IDisposable

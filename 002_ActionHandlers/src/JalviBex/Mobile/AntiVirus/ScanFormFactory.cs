@@ -31,7 +31,7 @@ namespace JalviBex.Mobile.AntiVirus
                 case ProtectionFeature.Home:
                     return new ProtectionStatusForm(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.Scan:
-                    return new ScanView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
+                    return new ScanView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo, argument as string);
                 case ProtectionFeature.InfectedFiles:
                     return new InfectedFilesForm(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.InfectedFileDetails:
@@ -51,8 +51,6 @@ namespace JalviBex.Mobile.AntiVirus
                     return new FirewallSettingsForm(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.VirusProtectionSettings:
                     return new VirusProtectionSettingsView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
-                case ProtectionFeature.AntiTheftSettings:
-                    return new AntiTheftSettingsView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.VirusProtection:
                     return new VirusProtectionMainView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.VirusProtectionStatus:
