@@ -35,15 +35,14 @@ namespace Security.Tests.Controls
             }
         }
 
-        [Fact]
-        public void StatusPanelDrawsEachNameAndValue()
+        private static int StatusLines(int height)
         {
             using (Form form = new Form())
             using (StatusPanel panel = new StatusPanel())
             {
                 form.Controls.Add(panel);
                 panel.ParentBackgroundImage = Pixels.Solid(Color.White, 240, 100);
-                panel.Bounds = new Rectangle(0, 0, 240, 100);
+                panel.Bounds = new Rectangle(0, 0, 240, height);
                 panel.Font = new Font(FontFamily.GenericSansSerif, 9f);
                 panel.ForeColor = Color.Blue;
                 panel.SetStatusItems(new List<StatusPanelItem> { new StatusPanelItem("MMMM", "MMMM"), new StatusPanelItem("MMMM", "MMMM") });
@@ -59,8 +58,15 @@ namespace Security.Tests.Controls
                         inLine = blue;
                     }
                 }
-                Assert.Equal(4, lines);
+                return lines;
             }
+        }
+
+        [Fact]
+        public void StatusPanelDrawsEachNameAndValueAndWhatFitsWhenTheyOverflow()
+        {
+            Assert.Equal(4, StatusLines(100));
+            Assert.True(StatusLines(60) >= 2);
         }
 
         [Fact]

@@ -1312,7 +1312,7 @@ namespace JalviBex.Controls.MobileSecurity
                 float totalPages = height / ClientHeight;
 
                 this.m_VerticalScrollBar.Maximum =
-                    (int)Math.Ceiling(totalPages * this.m_VerticalScrollBar.LargeChange);
+                    (int)Math.Ceiling(totalPages * DefaultLargeScroll);
 
                 int scrollPages = this.m_VerticalScrollBar.Maximum -
                     this.m_VerticalScrollBar.LargeChange + 1;
