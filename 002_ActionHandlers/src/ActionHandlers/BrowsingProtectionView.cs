@@ -21,6 +21,8 @@ using JalviBex.Mobile.AntiVirus;
 
 using App.Device;
 using App.Platform;
+using Localizer = Common.LocalizedText;
+using RegistryHelper = Common.RegistryHelper;
 
 namespace ActionHandlers
 {
@@ -58,12 +60,12 @@ namespace ActionHandlers
 		public void GetEngine()
 		{
 			AppSettings settings = AppSettings.GetInstance();
-			this.view.SetMuted(settings.Muted());
-			this.view.SetCompact(settings.Compact());
-			this.view.SetRounded(settings.Rounded());
-			this.view.SetShadowed(settings.Shadowed());
-			this.view.SetNickname(settings.Nickname());
-			this.view.SetLicense(RuleStore.GetInstance().GetLicense());
+			this.view.SetMuted(settings.Muted);
+			this.view.SetCompact(settings.Compact);
+			this.view.SetRounded(settings.Rounded);
+			this.view.SetShadowed(settings.Shadowed);
+			this.view.SetNickname(settings.Nickname);
+			this.view.SetLicense(Dispatcher.GetInstance().GetLicense());
 		}
 
 		public void SuspendPrompts()
@@ -99,13 +101,13 @@ namespace ActionHandlers
 				}
 
 				// Each flag is true when the view's value differs from the stored setting.
-				bool aHPCurrentMenu = !(AppSettings.GetInstance().Muted() == this.view.IsMuted());
-				bool aHONotification = !(AppSettings.GetInstance().Compact() == this.view.IsCompact());
-				bool aHPPopup = !(AppSettings.GetInstance().Rounded() == this.view.IsRounded());
+				bool aHPCurrentMenu = !(AppSettings.GetInstance().Muted == this.view.IsMuted());
+				bool aHONotification = !(AppSettings.GetInstance().Compact == this.view.IsCompact());
+				bool aHPPopup = !(AppSettings.GetInstance().Rounded == this.view.IsRounded());
 				bool aHPScanWinFile = false;
 				// Shadowed and nickname share one flag because ApplyChanges saves them together
 				// through SetShadowed.
-				if (AppSettings.GetInstance().Shadowed() != this.view.IsShadowed() || !AppSettings.GetInstance().Nickname().Equals(this.view.GetNickname()))
+				if (AppSettings.GetInstance().Shadowed != this.view.IsShadowed() || !AppSettings.GetInstance().Nickname.Equals(this.view.GetNickname()))
 				{
 					aHPScanWinFile = true;
 				}
@@ -171,7 +173,7 @@ namespace ActionHandlers
 		{
 			bool flag = false;
 			uint num = 0;
-			ConfigStore.ReadValue(ConfigStore.LocalMachine, "Comm\\Security\\LASSD\\AE\\{50C13377-C66D-400C-889E-C316FC4AB374}", "AEFrequencyType", ref num);
+			RegistryHelper.GetDwordValue(RegistryHelper.DefaultRootKey, "Comm\\Security\\LASSD\\AE\\{50C13377-C66D-400C-889E-C316FC4AB374}", "AEFrequencyType", ref num);
 			flag = (num == 0 ? false : true);
 			return flag;
 		}
@@ -200,7 +202,7 @@ namespace ActionHandlers
 
 		public bool ValidateKey(string key)
 		{
-			return RuleStore.GetInstance().VerifyPassword(key);
+			return Dispatcher.GetInstance().VerifyPassword(key);
 		}
 
 		private ProtectionPresenter()
@@ -218,33 +220,33 @@ namespace ActionHandlers
 			// The placeholder is never saved as a password, even if the changed flag is set.
 			if (this.view.IsPasswordChanged() && !this.view.GetPassword().Equals(this.view.GetPlaceholder()))
 			{
-				flag &= RuleStore.GetInstance().SetPassword(this.view.GetPassword());
+				flag &= Dispatcher.GetInstance().SetPassword(this.view.GetPassword());
 			}
 
 			if (aHONotification)
 			{
-				flag &= RuleStore.GetInstance().SetCompact(this.view.IsCompact());
+				flag &= Dispatcher.GetInstance().SetCompact(this.view.IsCompact());
 			}
 
 			if (aHPPopup)
 			{
-				flag &= RuleStore.GetInstance().SetRounded(this.view.IsRounded());
+				flag &= Dispatcher.GetInstance().SetRounded(this.view.IsRounded());
 			}
 
 			if (aHPCurrentMenu)
 			{
-				flag &= RuleStore.GetInstance().SetMuted(this.view.IsMuted());
+				flag &= Dispatcher.GetInstance().SetMuted(this.view.IsMuted());
 			}
 
 			if (aHPScanWinFile)
 			{
-				flag &= RuleStore.GetInstance().SetShadowed(this.view.IsShadowed(), this.view.GetNickname());
+				flag &= Dispatcher.GetInstance().SetShadowed(this.view.IsShadowed(), this.view.GetNickname());
 			}
 
 			// A failed write is reported only through the engine status, not through the view.
 			if (!flag)
 			{
-				EngineHolder.GetEngine().GetStatus().SetState(ScanState.Error);
+				EngineHolder.GetEngine().GetSession().ReportError(ScanState.Error);
 			}
 		}
 
@@ -315,7 +317,7 @@ namespace ActionHandlers
 		if (!PlatformInfo.IsSmartphone())
 		{
 			this.doneMenuItem = new MenuItem();
-			this.doneMenuItem.Text = Localizer.GetString("F.Settings.VirusProtection.Done");
+			this.doneMenuItem.Text = Localizer.GetText("F.Settings.VirusProtection.Done");
 			this.doneMenuItem.Click += new EventHandler(this.OnDoneClick);
 			this.mainMenu.MenuItems.Add(this.doneMenuItem);
 		}
@@ -374,7 +376,7 @@ namespace ActionHandlers
 			{
 				// Availability is checked again on every activation, so returning from another
 				// screen refreshes the entry.
-				if (!RuleStore.GetInstance().IsSafeBrowserAvailable())
+				if (!Dispatcher.GetInstance().IsSafeBrowserAvailable())
 				{
 					// Indexing by ItemIndex works only because AddItems adds the entries in enum
 					// order.
@@ -403,7 +405,7 @@ namespace ActionHandlers
 		this.AddItems();
 		this.listView.ItemHeight = this.metrics.ItemHeight();
 		this.listView.ForeColor = this.colors.ShadowColor();
-		this.formHeader.Text = Localizer.GetString("F.Main.BrowsingProtection.Title");
+		this.formHeader.Text = Localizer.GetText("F.Main.BrowsingProtection.Title");
 		this.formHeader.ForeColor = this.colors.LightTextColor();
 		this.listView.Font = this.metrics.RegularFont();
 		this.listView.BoldFont = this.metrics.BoldFont();
@@ -415,14 +417,14 @@ namespace ActionHandlers
 	{
 		// Each entry's id and position both come from ItemIndex, which keeps clicks and enabling
 		// in step.
-		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.Status, null, Localizer.GetString("F.Main.BrowsingProtection.Status"), Localizer.GetString("F.Main.BrowsingProtection.ViewDetails")));
-		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.Settings, null, Localizer.GetString("F.Main.BrowsingProtection.Settings"), Localizer.GetString("F.Main.BrowsingProtection.ViewSettings")));
-		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.SafeBrowser, null, Localizer.GetString("F.Main.BrowsingProtection.SafeBrowser"), Localizer.GetString("F.Main.BrowsingProtection.StartHere")));
+		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.Status, null, Localizer.GetText("F.Main.BrowsingProtection.Status"), Localizer.GetText("F.Main.BrowsingProtection.ViewDetails")));
+		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.Settings, null, Localizer.GetText("F.Main.BrowsingProtection.Settings"), Localizer.GetText("F.Main.BrowsingProtection.ViewSettings")));
+		this.listView.Items.Add(new JalviBex.Controls.ListViewItem((int)BrowsingProtectionView.ItemIndex.SafeBrowser, null, Localizer.GetText("F.Main.BrowsingProtection.SafeBrowser"), Localizer.GetText("F.Main.BrowsingProtection.StartHere")));
 	}
 	
 	private void UpdateHeaderText()
 	{
-		string str = Localizer.GetString("F.Main.BrowsingProtection.Title");
+		string str = Localizer.GetText("F.Main.BrowsingProtection.Title");
 		// When no title position is returned, the header text is cleared rather than drawn at a
 		// stale position.
 		Point? point = this.metrics.GetTitlePosition(this.formHeader.Text, this.formHeader.Font);

@@ -4,6 +4,8 @@ using App.Platform;
 using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
+using Localizer = Common.LocalizedText;
+using RegistryHelper = Common.RegistryHelper;
 
 namespace ActionHandlers
 {
@@ -74,7 +76,7 @@ namespace ActionHandlers
             set
             {
                 this.firewallSettingsLevelComboBox.Enabled = value;
-                if (!ComboEnabled && SelectedLevel != ProtectionLevel.C())
+                if (!ComboEnabled && SelectedLevel != ProtectionLevel.Custom())
                 {
                     //hide the Edit RuleSet link
                     this.editRulesetLinkLabel.Visible = false;
@@ -109,14 +111,14 @@ namespace ActionHandlers
             if (!PlatformInfo.b())	// Check wheter we are running on Smartphone
             {
                 this.internalDoneButton = new MenuItem();
-                this.internalDoneButton.Text = Localizer.A("SP.Menu.Done");
+                this.internalDoneButton.Text = Localizer.GetText("SP.Menu.Done");
                 this.internalMainMenu.MenuItems.Add(this.internalDoneButton);
                 this.internalDoneButton.Click += new System.EventHandler(this.CloseButton_Click);
 
-                Localizer.A("F.Settings.Firewall", this.internalMainMenu);
+                Localizer.LocalizeMenus("F.Settings.Firewall", this.internalMainMenu);
             }
 
-            Localizer.A("F.Settings.Firewall", this);
+            Localizer.LocalizeControls("F.Settings.Firewall", this);
 
             this.UpdateStyles();
 
@@ -128,12 +130,12 @@ namespace ActionHandlers
 
         public void ShowDenyAllWarning()
         {
-            MessageBox.Show(Localizer.A("M.ConfirmRulesetDenyAll"), Localizer.A("SP.MessageBox.Alert"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+            MessageBox.Show(Localizer.GetText("M.ConfirmRulesetDenyAll"), Localizer.GetText("SP.MessageBox.Alert"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
         }
 
         public DialogResult AskAllowAll()
         {
-            return MessageBox.Show(Localizer.A("M.ConfirmRulesetAllowAll"), Localizer.A("SP.MessageBox.Confirm"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+            return MessageBox.Show(Localizer.GetText("M.ConfirmRulesetAllowAll"), Localizer.GetText("SP.MessageBox.Confirm"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
         }
 
         protected override void OnLoad(System.EventArgs e)
@@ -183,8 +185,8 @@ namespace ActionHandlers
             {
                 if (this.enablePacketLogCheckBox.Visible)
                 {
-                    ConfigStore.A(ConfigStore.tu, RegistrySettings.RootKey, "EnablePacketFilterLog", (uint)(this.enablePacketLogCheckBox.Checked ? 1 : 0));
-                    App.Device.E.A().E(this.enablePacketLogCheckBox.Checked);
+                    RegistryHelper.SetDwordValue(RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), "EnablePacketFilterLog", (uint)(this.enablePacketLogCheckBox.Checked ? 1 : 0));
+                    App.Device.Dispatcher.GetInstance().IsRealTimeEnabled(this.enablePacketLogCheckBox.Checked);
                 }
 
                 e.Cancel = internalFirewallSettingsPresenter.ConfirmDiscard();
@@ -238,7 +240,7 @@ namespace ActionHandlers
                 this.enablePacketLogCheckBox.Font = this.internalStyle.I();
 
                 uint value = 0;
-                if (ConfigStore.A(ConfigStore.tu, RegistrySettings.RootKey, "EnablePacketFilterLog", ref value))
+                if (RegistryHelper.GetDwordValue(RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), "EnablePacketFilterLog", ref value))
                 {
                     this.enablePacketLogCheckBox.Checked = value == 1;
                 }
@@ -248,7 +250,7 @@ namespace ActionHandlers
 
             //ComboBox
             this.firewallSettingsLevelComboBox.Font = this.internalStyle.I();
-            foreach (ProtectionLevel option in ProtectionLevel.A())
+            foreach (ProtectionLevel option in ProtectionLevel.Normal())
             {
                 this.firewallSettingsLevelComboBox.Items.Add(option);
 
@@ -341,7 +343,7 @@ namespace ActionHandlers
 
         private void EditRulesetLinkLabel_Click(object sender, System.EventArgs e)
         {
-            this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.C().A());
+            this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.Custom().A());
         }
 
         private void FirewallSettingsView_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
@@ -349,7 +351,7 @@ namespace ActionHandlers
             if (e.KeyCode == System.Windows.Forms.Keys.Return)
             {
                 //Edit RuleSet
-                this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.C().A());
+                this.internalFirewallSettingsPresenter.ShowLink(ProtectionLevel.Custom().A());
             }
 
             if (!PlatformInfo.b() && e.KeyCode == System.Windows.Forms.Keys.Down)

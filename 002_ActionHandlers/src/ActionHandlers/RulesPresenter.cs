@@ -35,7 +35,7 @@ namespace ActionHandlers
             get
             {
                 try {
-                    return FirewallStore.Instance().LoadRules(profileName, (byte)ruleSetId);
+                    return Dispatcher.GetInstance().GetRules(profileName, (byte)ruleSetId);
                 } catch {
                     return new ItemCollection();
                 }
@@ -50,7 +50,7 @@ namespace ActionHandlers
         public bool EnsureRulesExist()
         {
             if (GetEngine.Count == 0) {
-                EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.NoRules);
+                EngineHolder.GetEngine().GetSession().ReportError(ScanState.NoRules);
                 view.CloseView();
                 return false;
             }
@@ -68,11 +68,11 @@ namespace ActionHandlers
         {
             if (view.ConfirmResetChanges() == DialogResult.Yes) {
                 try {
-                    FirewallStore.Instance().ResetRules(profileName, (byte)ruleSetId);
+                    Dispatcher.GetInstance().ResetRules(profileName, (byte)ruleSetId);
                     GetEngine.SetModified(true);
                     view.ReloadRules();
                 } catch {
-                    EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.ResetFailed);
+                    EngineHolder.GetEngine().GetSession().ReportError(ScanState.ResetFailed);
                 }
             }
         }
@@ -87,13 +87,13 @@ namespace ActionHandlers
         public void RequestAddRule()
         {
             object[] args = new object[] { null, profileName };
-            EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallRule, args);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallRule, args);
         }
 
         public void RequestAddTriggerRule()
         {
             object[] args = new object[] { null, profileName };
-            EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallTriggerRule, args);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallTriggerRule, args);
         }
 
         public void RequestEditRule(int id)
@@ -104,14 +104,14 @@ namespace ActionHandlers
                 return;
             }
             if ((rule.Station() & AccessFlags.Predefined) == AccessFlags.Predefined) {
-                EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.Enabled, args);
+                EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.Enabled, args);
                 return;
             }
             if ((rule.Zone() & ScanFlags.Triggered) == ScanFlags.Triggered) {
-                EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallTriggerRule, args);
+                EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallTriggerRule, args);
                 return;
             }
-            EngineHolder.GetEngine().GetNavigator().Navigate(ProtectionFeature.FirewallRule, args);
+            EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.FirewallRule, args);
         }
 
         public bool SetRuleEnabled(int id, bool enabled)
@@ -158,17 +158,17 @@ namespace ActionHandlers
         private void SaveRules()
         {
             try {
-                FirewallStore.Instance().SaveRules(profileName, (byte)ruleSetId);
+                Dispatcher.GetInstance().SaveRules(profileName, (byte)ruleSetId);
                 GetEngine.SetModified(false);
             } catch {
-                EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.SaveFailed);
+                EngineHolder.GetEngine().GetSession().ReportError(ScanState.SaveFailed);
             }
-            AppSettings settings = AppSettings.Current();
-            if (settings.Level() == ProtectionLevel.Custom()) {
+            AppSettings settings = AppSettings.GetInstance();
+            if (settings.Revision == ProtectionLevel.Custom()) {
                 try {
-                    FirewallStore.Instance().ApplyRules(profileName);
+                    Dispatcher.GetInstance().ApplyRules(profileName);
                 } catch {
-                    EngineHolder.GetEngine().GetNavigator().ShowError(ScanState.SaveFailed);
+                    EngineHolder.GetEngine().GetSession().ReportError(ScanState.SaveFailed);
                 }
             }
         }

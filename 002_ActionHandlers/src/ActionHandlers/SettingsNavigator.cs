@@ -3,6 +3,7 @@ using App.Platform;
 using JalviBex.Mobile.AntiVirus;
 using System;
 using System.Windows.Forms;
+using Localizer = Common.LocalizedText;
 
 namespace ActionHandlers
 {
@@ -17,41 +18,41 @@ namespace ActionHandlers
 
     public void GetEngine()
     {
-      EngineHolder.GetEngine().B().f(ProtectionFeature.g, null);
+      EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.g, null);
     }
 
     public void ShowVirusProtection()
     {
-      EngineHolder.GetEngine().B().f(ProtectionFeature.H, null);
+      EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.H, null);
     }
 
     public void ShowAntiTheft()
     {
-      if (RuleStore.A().A())
+      if (Dispatcher.GetInstance().IsProtectionActive())
       {
         if (Platform.NativeMethods.A(Platform.NativeMethods.Signature.ToByteArray(), "", this.m_ownerView.Handle, (uint) ((Environment.OSVersion.Version.Build >= 21234 ? 1 : 0) << 4), IntPtr.Zero) == 0)
           return;
-        EngineHolder.GetEngine().B().f(ProtectionFeature.Alert, null);
+        EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.Alert, null);
       }
       else
       {
-        string text = Localizer.A("M.AntiTheftNotSupported");
-        string title = EngineHolder.GetEngine().B().A().b("FormTitle");
-        EngineHolder.GetEngine().B().e(text, title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+        string text = Localizer.GetText("M.AntiTheftNotSupported");
+        string title = EngineHolder.GetEngine().GetSession().Storage.GetString("FormTitle");
+        EngineHolder.GetEngine().GetSession().ShowMessage(text, title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
       }
     }
 
     public void ShowBrowsingProtection()
     {
-      if (RuleStore.A().C())
+      if (Dispatcher.GetInstance().IsBrowsingProtectionSupported())
       {
-        EngineHolder.GetEngine().B().f(ProtectionFeature.m, null);
+        EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.m, null);
       }
       else
       {
-        string text = Localizer.A("M.AntiTheftNotSupported");
-        string title = EngineHolder.GetEngine().B().A().b("FormTitle");
-        EngineHolder.GetEngine().B().e(text, title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+        string text = Localizer.GetText("M.AntiTheftNotSupported");
+        string title = EngineHolder.GetEngine().GetSession().Storage.GetString("FormTitle");
+        EngineHolder.GetEngine().GetSession().ShowMessage(text, title, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
       }
     }
   }

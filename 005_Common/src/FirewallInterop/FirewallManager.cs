@@ -109,6 +109,8 @@ namespace FirewallInterop
             return (o_res.Result != 0);
         }
 
+        private ItemList rules;
+
         public FirewallManager()
         {
             rules = new ItemList();
@@ -129,14 +131,14 @@ namespace FirewallInterop
             if (!IsEnabled())
                 return null;
 
-            if (rules.Count == 0 || rules.Name().Equals(name) == false || rules.NameLength() != nameLength)
+            if (rules.Count == 0 || rules.Name.Equals(name) == false || rules.Kind != nameLength)
             {
                 rules.Clear();
                 
                 if (ReadRules(name, nameLength, rules, false))
                 {
-                    rules.SetName(name);
-                    rules.SetNameLength(nameLength);
+                    rules.Name = name;
+                    rules.Kind = nameLength;
                     return rules;
                 }
                 else
@@ -163,7 +165,7 @@ namespace FirewallInterop
                 int ifiSize = Marshal.SizeOf(new NativeRuleData()) + (nameLength * 2);
                 for (int i = 0; i < rules.Count; i++)
                 {
-                    processesByteList.Add(ToNativeData(rules.ItemAt(i)));
+                    processesByteList.Add(ToNativeData(rules[i]));
                 }
 
                 processesStruct.RuleCount = (uint)processesByteList.Count;
@@ -190,7 +192,7 @@ namespace FirewallInterop
             return (processesListed.Result != 0);
         }
 
-        public bool GetVersion(out uint major, out uint minor, out uint build)
+        public bool GetCounters(out uint major, out uint minor, out uint build)
         {
             DeviceControl.VersionData filteringStatus = new DeviceControl.VersionData();
             DeviceControl.VersionOutput filteringStatusReturn = new DeviceControl.VersionOutput();
@@ -251,7 +253,7 @@ namespace FirewallInterop
 
         void OnProductChanged(object sender, EventArgs e)
         {
-            SettingsStore.GetInstance().Product(ProtectionLevel.Default());
+            SettingsStore.GetInstance().Product = Common.ProtectionLevel.Default();
         }
 
         static bool ReadRules(string name, byte nameLength, ItemList list, bool reload)

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Common;
 using DeviceState;
 
 namespace NativeInterop
@@ -49,6 +50,15 @@ namespace NativeInterop
             }
         }
 
+        public static void Control(ControlCode code, object request, object response)
+        {
+            int error = Send((uint)code, request, response);
+            if (error != 0)
+            {
+                throw new ErrorCodeException(error);
+            }
+        }
+
         private static uint Size(object value)
         {
             return value == null ? 0 : (uint)Marshal.SizeOf(value);
@@ -91,6 +101,7 @@ namespace NativeInterop
             Code2077 = 2077, Code2080 = 2080, Code2081, Code2082, Code2083, Code2084, Code2085, Code2086, Code2087,
             QueryConnection = 2088, GetDetails, Restart, IsPresent, GetStatus, IsSecure, IsEnabled, SetServiceLocked, SetAutoStart, Initialize, IsVerified, Shutdown, IsLoaded, IsInstalled,
             BeginPreferences = 2102, EndPreferences, GetFlag, GetNumber, ReadText, ReadBlock, SetFlag, SetNumber, SetText, WriteBlock, GetTextFlag, GetTextNumber, ReadTextWithLength, ReadBlockWithLength,
+            GetUpdateStatus = 2125, InstallUpdate, ReportUpdateResult, ClearActivation,
         }
 
         // Responses: Result != 0 is success or "yes".

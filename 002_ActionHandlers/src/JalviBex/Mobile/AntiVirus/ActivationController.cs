@@ -5,6 +5,7 @@ using App.Device;
 using App.Platform;
 using Commands;
 using Model;
+using Localizer = Common.LocalizedText;
 
 namespace JalviBex.Mobile.AntiVirus
 {
@@ -27,14 +28,14 @@ namespace JalviBex.Mobile.AntiVirus
 
             try
             {
-                if (m_session.Dialogs().TopForm() != null)
+                if (m_session.GetSession().TopForm != null)
                 {
-                    m_session.Dialogs().TopForm().Text = string.Empty;
+                    m_session.GetSession().TopForm.Text = string.Empty;
                 }
 
                 if (CheckLicenseFile() == LogLevel.Invalid)
                 {
-                    m_session.Dialogs().ShowMessage(Localizer.Get("M.Error.LicenseFileIsInvalid"), m_session.Dialogs().Storage().GetString("LongApplicationName"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                    m_session.GetSession().ShowMessage(Localizer.GetText("M.Error.LicenseFileIsInvalid"), m_session.GetSession().Storage.GetString("LongApplicationName"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 }
 
                 bool registeringNeeded = (SubscriptionPluginHost.Flags & 16) == 16;
@@ -44,26 +45,26 @@ namespace JalviBex.Mobile.AntiVirus
                 {
                     AppSettings settings = AppSettings.GetInstance();
 
-                    if (settings.ActivationCode().Length == 0 && settings.LicenseKey().Length == 0 && settings.CustomerId().Length == 0 && settings.ProductId().Length == 0 && settings.PartnerId().Length == 0)
+                    if (settings.Title.Length == 0 && settings.Label.Length == 0 && settings.Footer.Length == 0 && settings.Locale.Length == 0 && settings.Region.Length == 0)
                     {
                         noSubscriptionData = true;
                     }
                 }
 
-                if (confirm && !noSubscriptionData && !m_session.Dialogs().ConfirmProductActivation())
+                if (confirm && !noSubscriptionData && !m_session.GetSession().ConfirmProductActivation())
                 {
                     return false;
                 }
 
                 if (noSubscriptionData)
                 {
-                    m_session.SetBusy(true);
+                    m_session.SetEnabled(true);
                     SubscriptionPluginHost.GetInstance().ScanStateChanged += RefreshLicense;
                     SubscriptionPluginHost.GetInstance().Start();
                     return true;
                 }
 
-                if (!DeviceContext.Current().StartUpdate(silent))
+                if (!Dispatcher.GetInstance().StartUpdate(silent))
                 {
                     return false;
                 }
@@ -72,14 +73,14 @@ namespace JalviBex.Mobile.AntiVirus
             }
             catch (Exception)
             {
-                m_session.SetBusy(false);
-                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                m_session.SetEnabled(false);
+                m_session.GetSession().ReportError(ScanState.ActivationError);
                 return false;
             }
             catch
             {
-                m_session.SetBusy(false);
-                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                m_session.SetEnabled(false);
+                m_session.GetSession().ReportError(ScanState.ActivationError);
                 return false;
             }
             finally
@@ -90,36 +91,36 @@ namespace JalviBex.Mobile.AntiVirus
 
         public bool CheckPreconditions()
         {
-            if (!m_session.EnsureReady())
+            if (!m_session.IsReady())
             {
                 return false;
             }
 
             try
             {
-                if (!m_session.Dialogs().ConfirmUpdate())
+                if (!m_session.GetSession().ConfirmUpdate())
                 {
                     return false;
                 }
 
-                if (m_session.Dialogs().TopForm() != null)
+                if (m_session.GetSession().TopForm != null)
                 {
-                    m_session.Dialogs().TopForm().Text = string.Empty;
+                    m_session.GetSession().TopForm.Text = string.Empty;
                 }
 
-                if (!DeviceContext.Current().PrepareActivation())
+                if (!Dispatcher.GetInstance().PrepareActivation())
                 {
                     return false;
                 }
             }
             catch (Exception)
             {
-                m_session.Dialogs().ReportError(ScanState.UpdateError);
+                m_session.GetSession().ReportError(ScanState.UpdateError);
                 return false;
             }
             catch
             {
-                m_session.Dialogs().ReportError(ScanState.UpdateError);
+                m_session.GetSession().ReportError(ScanState.UpdateError);
                 return false;
             }
 
@@ -132,7 +133,7 @@ namespace JalviBex.Mobile.AntiVirus
             bool useTempDatabaseFolder = false;
             bool recover = false;
 
-            if (DeviceContext.Current().PrepareLicenseInstall(out useTempDatabaseFolder, out recover))
+            if (Dispatcher.GetInstance().PrepareLicenseInstall(out useTempDatabaseFolder, out recover))
             {
                 saved = LicenseFileStore.SaveLicenseFile(license, useTempDatabaseFolder);
             }
@@ -161,51 +162,51 @@ namespace JalviBex.Mobile.AntiVirus
             m_reopenQuarantine = false;
             m_reopenSettings = false;
 
-            if (DeviceContext.Current().IsOpen(ExitCode.Scan))
+            if (Dispatcher.GetInstance().Contains(ExitCode.Scan))
             {
-                DeviceContext.Current().Close(new ExitCode[1] { ExitCode.Scan });
+                Dispatcher.GetInstance().Remove(new ExitCode[1] { ExitCode.Scan });
                 m_reopenScan = true;
             }
 
-            if (DeviceContext.Current().IsOpen(ExitCode.Quarantine))
+            if (Dispatcher.GetInstance().Contains(ExitCode.Quarantine))
             {
-                DeviceContext.Current().Close(new ExitCode[1] { ExitCode.Quarantine });
+                Dispatcher.GetInstance().Remove(new ExitCode[1] { ExitCode.Quarantine });
                 m_reopenQuarantine = true;
             }
 
-            if (DeviceContext.Current().IsOpen(ExitCode.Settings))
+            if (Dispatcher.GetInstance().Contains(ExitCode.Settings))
             {
-                DeviceContext.Current().Close(new ExitCode[1] { ExitCode.Settings });
+                Dispatcher.GetInstance().Remove(new ExitCode[1] { ExitCode.Settings });
                 m_reopenSettings = true;
             }
 
             PluginHost pluginHost = new PluginHost();
             string message = null;
 
-            if (LicenseState.Features.AutomaticUpdates.UserSetting.IsSupported() && AppSettings.GetInstance().IsAutoUpdateUserSettingEnabled())
+            if (LicenseState.TextGroupE.GroupAf.FlagsAf.Tag() && AppSettings.GetInstance().Dirty)
             {
-                message = string.Format(Localizer.GetProvider(), Localizer.Get("N.AutomaticUpdatesInfoWithUserSetting", pluginHost), pluginHost.GetString("LongApplicationName"));
+                message = string.Format(Localizer.Culture, (pluginHost.GetString("N.AutomaticUpdatesInfoWithUserSetting") ?? Localizer.GetText("N.AutomaticUpdatesInfoWithUserSetting")), pluginHost.GetString("LongApplicationName"));
             }
             else
             {
-                message = string.Format(Localizer.GetProvider(), Localizer.Get("N.AutomaticUpdatesInfo", pluginHost), pluginHost.GetString("ShortApplicationName"));
+                message = string.Format(Localizer.Culture, (pluginHost.GetString("N.AutomaticUpdatesInfo") ?? Localizer.GetText("N.AutomaticUpdatesInfo")), pluginHost.GetString("ShortApplicationName"));
             }
 
             object[] arguments = new object[4] { message, AboutView.DialogButtons.Ok, null, null };
-            m_session.Dialogs().OpenForm(ProtectionFeature.AutomaticUpdatesInfo, arguments, OnAutomaticUpdatesInfoClosed);
+            m_session.GetSession().OpenForm(ProtectionFeature.AutomaticUpdatesInfo, arguments, OnAutomaticUpdatesInfoClosed);
         }
 
         public void SetDecodedProperty()
         {
             AppSettings settings = AppSettings.GetInstance();
-            byte[] decoded = Convert.FromBase64String(settings.EncodedConfiguration());
+            byte[] decoded = Convert.FromBase64String(settings.Body);
             string configuration = Encoding.UTF8.GetString(decoded, 0, decoded.Length);
             SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.Configuration, configuration);
         }
 
         private static LogLevel CheckLicenseFile()
         {
-            return DeviceContext.Current().CheckLicenseFile();
+            return Dispatcher.GetInstance().CheckLicenseFile();
         }
 
         #region Processing Subscription
@@ -214,7 +215,7 @@ namespace JalviBex.Mobile.AntiVirus
         {
             SubscriptionPluginHost.GetInstance().ScanStateChanged -= RefreshLicense;
 
-            m_session.SetBusy(false);
+            m_session.SetEnabled(false);
 
             bool io = false;
 
@@ -227,31 +228,31 @@ namespace JalviBex.Mobile.AntiVirus
 
                     if (n != null)
                     {
-                        AppSettings.GetInstance().SetSubscriptionNumber(n);
+                        AppSettings.GetInstance().Category = n;
                     }
                     else
                     {
-                        AppSettings.GetInstance().SetSubscriptionNumber("");
+                        AppSettings.GetInstance().Category = "";
                     }
                     
-                    if (!LicenseState.UpdatesPreconfigured.IsSet() && DeviceContext.Current().StartUpdate(false) == true)
+                    if (!LicenseState.GroupB.BoolGroupA.Selected() && Dispatcher.GetInstance().StartUpdate(false) == true)
                     {
                         io = true;
                     }
 
                     if ((SubscriptionPluginHost.Flags & 64) == 64 || !io)
                     {
-                        AppSettings.GetInstance().SetSubscriptionCountLimited(true);
+                        AppSettings.GetInstance().Pinned = true;
                     }
                 }
             }
             catch (Exception)
             {
-                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                m_session.GetSession().ReportError(ScanState.ActivationError);
             }
             catch
             {
-                m_session.Dialogs().ReportError(ScanState.ActivationError);
+                m_session.GetSession().ReportError(ScanState.ActivationError);
             }
             finally
             {
@@ -259,7 +260,7 @@ namespace JalviBex.Mobile.AntiVirus
                 {
                     if (SubscriptionPluginHost.GetInstance().GetBooleanValue(PluginProperty.Activated))
                     {
-                        m_session.CompleteActivation();
+                        m_session.NotifyStatusChanged();
                     }
                 }
             }
@@ -271,20 +272,20 @@ namespace JalviBex.Mobile.AntiVirus
         {
             if (m_reopenScan)
             {
-                DeviceContext.Current().Open(ExitCode.Scan, null);
+                Dispatcher.GetInstance().Add(ExitCode.Scan, null);
             }
 
             if (m_reopenQuarantine)
             {
-                DeviceContext.Current().Open(ExitCode.Quarantine, null);
+                Dispatcher.GetInstance().Add(ExitCode.Quarantine, null);
             }
 
             if (m_reopenSettings)
             {
-                DeviceContext.Current().Open(ExitCode.Settings, null);
+                Dispatcher.GetInstance().Add(ExitCode.Settings, null);
             }
 
-            m_session.CompleteActivation();
+            m_session.NotifyStatusChanged();
         }
     }
 }

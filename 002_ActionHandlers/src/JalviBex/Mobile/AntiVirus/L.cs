@@ -16,7 +16,7 @@ namespace JalviBex.Mobile.AntiVirus
         private const int UPDATE_INSTALL_INFO = 12;
         private const int UPDATE_CANCEL_INSTALL = 13;
 
-        private static IResponseTarget s_keyViewerMonitor;
+        private static ProtectionService s_keyViewerMonitor;
         private static ProtectionMonitor s_keyViewerHandler;
         private static EventHandler s_keyViewerEventHandler;
 
@@ -26,7 +26,7 @@ namespace JalviBex.Mobile.AntiVirus
 
         // Public Methods (2)
 
-        public static void Attach(IResponseTarget keyViewerMonitor, ProtectionMonitor keyViewerHandler)
+        public static void Attach(ProtectionService keyViewerMonitor, ProtectionMonitor keyViewerHandler)
         {
             s_keyViewerMonitor = keyViewerMonitor;
             s_keyViewerHandler = keyViewerHandler;
@@ -59,26 +59,26 @@ namespace JalviBex.Mobile.AntiVirus
         {
             ProtectionEventArgs eventArgs = (ProtectionEventArgs)evtArgs;
 
-            IFileExclusions exclusions = App.Device.E.A();
-            exclusions.a(new ExitCode[] { eventArgs.EvtType });
+            IFileExclusions exclusions = App.Device.Dispatcher.GetInstance();
+            exclusions.Remove(new ExitCode[] { eventArgs.EvtType });
 
             switch (eventArgs.EvtType)
             {
                 case ExitCode.A:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.n((s_keyViewerMonitor.c() & 16) == 16);
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartProtection((s_keyViewerMonitor.GetSecurityFlags() & 16) == 16);
                     }
                     break;
 
                 case ExitCode.a:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.i();
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.DisableSecurity();
                     }
                     break;
 
@@ -87,9 +87,9 @@ namespace JalviBex.Mobile.AntiVirus
                 case ExitCode.l:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.I();
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartScan();
                     }
                     break;
 
@@ -100,62 +100,62 @@ namespace JalviBex.Mobile.AntiVirus
                 case ExitCode.K:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.p();
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.IsMonitoring();
                     }
                     break;
 
                 case ExitCode.b:
                     if (eventArgs.FromOperation == UPDATE_INSTALL_INFO)
                     {
-                        App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.l();
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.NotifyScanComplete();
                     }
                     break;
 
                 case ExitCode.h:
-                    if (eventArgs.FromOperation == UPDATE_CANCEL_INSTALL && AppSettings.bab().o())
+                    if (eventArgs.FromOperation == UPDATE_CANCEL_INSTALL && AppSettings.GetInstance().Exported)
                     {
-                        App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.k();
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartBackgroundScan();
                     }
                     break;
 
                 case ExitCode.I:
-                    if (eventArgs.FromOperation == 6 && AppSettings.bab().o())
+                    if (eventArgs.FromOperation == 6 && AppSettings.GetInstance().Exported)
                     {
-                        App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.k();
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartBackgroundScan();
                     }
                     else if (eventArgs.FromOperation == 7)
                     {
-                        App.Device.E.A().d();
-                        if (LicenseState.IntegrityChecker.A())
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        if (LicenseState.IntegrityChecker.Enabled())
                         {
-                            App.Device.E.A().A(ExitCode.p, null);
+                            App.Device.Dispatcher.GetInstance().Add(ExitCode.p, null);
                         }
                     }
                     break;
 
                 case ExitCode.Q:
-                    App.Device.E.A().d();
+                    App.Device.Dispatcher.GetInstance().Clear();
                     if (eventArgs.FromOperation == 1)
                     {
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.B().Open(ProtectionFeature.Alert, null);
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.GetSession().Open(ProtectionFeature.Alert, null);
                     }
                     break;
 
                 case ExitCode.R:
                     if (eventArgs.FromOperation == 6)
                     {
-                        App.Device.E.A().d();
-                        s_keyViewerMonitor.B().DismissDialog();
-                        s_keyViewerMonitor.k();
+                        App.Device.Dispatcher.GetInstance().Clear();
+                        s_keyViewerMonitor.GetSession().DismissDialog();
+                        s_keyViewerMonitor.StartBackgroundScan();
                     }
                     break;
 

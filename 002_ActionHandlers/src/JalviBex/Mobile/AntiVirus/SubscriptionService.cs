@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 using App.Device;
 using App.Platform;
+using Localizer = Common.LocalizedText;
 
 namespace JalviBex.Mobile.AntiVirus
 {
@@ -36,20 +37,20 @@ namespace JalviBex.Mobile.AntiVirus
 
         private bool Execute(SubscriptionOperation type)
         {
-            if (!Dispatcher.A().e())
+            if (!Dispatcher.GetInstance().IsOnline())
                 return false;
 
             Cursor oldC = Cursor.Current;
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
-                if (!Dispatcher.A().F())
+                if (!Dispatcher.GetInstance().Detect())
                     return false;
 
                 // Do not allow this operation unless subsciption URL is present
-                if (AppSettings.bab().C() == (Uri)null)
+                if (AppSettings.GetInstance().Website == (Uri)null)
                 {
-                    _session.B().ShowMessage(Localizer.A("M.UpdateRequiredBeforeSubscription.Msg"), _session.B().Storage.GetString("FormTitle"), MessageBoxButtons.OK,
+                    _session.GetSession().ShowMessage(Localizer.GetText("M.UpdateRequiredBeforeSubscription.Msg"), _session.GetSession().Storage.GetString("FormTitle"), MessageBoxButtons.OK,
                         MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 
                     Reset();
@@ -57,39 +58,39 @@ namespace JalviBex.Mobile.AntiVirus
                 }
 
                 // Clear the title of the current form
-                if (_session.B().TopForm != null)
-                    _session.B().TopForm.Text = String.Empty;
+                if (_session.GetSession().TopForm != null)
+                    _session.GetSession().TopForm.Text = String.Empty;
                     
                 SubscriptionPluginHost.GetInstance().ScanStateChanged += new EventHandler(OnOperationCompleted);
-                _session.g();
-                AppSettings s = AppSettings.bab();
+                _session.TryResume();
+                AppSettings s = AppSettings.GetInstance();
                 if (type == SubscriptionOperation.Subscribe)
                 {
-                    SubscriptionPluginHost.GetInstance().ChangeSubscriptionNumber(s.E());
+                    SubscriptionPluginHost.GetInstance().ChangeSubscriptionNumber(s.Category);
                 }
                 else if (type == SubscriptionOperation.Activate)
                 {
-                    SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.e, s.fo());
-                    SubscriptionPluginHost.GetInstance().Record(s.E(), Dispatcher.A().A(), s.A().Value);
+                    SubscriptionPluginHost.GetInstance().SetStringValue(PluginProperty.e, s.Owner);
+                    SubscriptionPluginHost.GetInstance().Record(s.Category, Dispatcher.GetInstance().GetProtectionState(), s.LastSync.Value);
                 }
                 else
                 {
-                    SubscriptionPluginHost.GetInstance().CancelSubscription(s.E());
+                    SubscriptionPluginHost.GetInstance().CancelSubscription(s.Category);
                 }
-                _session.e(true);
+                _session.SetEnabled(true);
 
                 return true;
 
             }
             catch (Exception)
             {
-                _session.B().ReportError(ScanState.B);
+                _session.GetSession().ReportError(ScanState.B);
                 Reset();
                 return false;
             }
             catch
             {
-                _session.B().ReportError(ScanState.B);
+                _session.GetSession().ReportError(ScanState.B);
                 Reset();
                 return false;
             }
@@ -102,7 +103,7 @@ namespace JalviBex.Mobile.AntiVirus
         // Called when the requested operation has completed.
         private void OnOperationCompleted(Object sender, EventArgs e)
         {
-            _session.e(false);
+            _session.SetEnabled(false);
 
             bool isRestartNeeded = true;
 
@@ -112,14 +113,14 @@ namespace JalviBex.Mobile.AntiVirus
                 string deviceId = SubscriptionPluginHost.GetInstance().GetStringValue(PluginProperty.e);
                 if (!string.IsNullOrEmpty(deviceId))
                 {
-                    AppSettings.bab().fo(deviceId);
+                    AppSettings.GetInstance().Owner = deviceId;
                 }
 
                 string xmlText = SubscriptionPluginHost.GetInstance().ReadSubscriptionNumber();
                 if (xmlText != null)
                 {
-                    AppSettings.bab().e(xmlText);
-                    if (_session.O(false, true))
+                    AppSettings.GetInstance().Keyword = xmlText;
+                    if (_session.StartMonitoring(false, true))
                     {
                         isRestartNeeded = false;
                     }
@@ -127,7 +128,7 @@ namespace JalviBex.Mobile.AntiVirus
                 }
                 else
                 {
-                    AppSettings.bab().e("");
+                    AppSettings.GetInstance().Keyword = "";
                 }
 
             }
@@ -137,7 +138,7 @@ namespace JalviBex.Mobile.AntiVirus
             {
                 if (SubscriptionPluginHost.GetInstance().GetBooleanValue(PluginProperty.g))
                 {
-                    _session.g();
+                    _session.TryResume();
                 }
                 
                 Reset();
@@ -149,9 +150,9 @@ namespace JalviBex.Mobile.AntiVirus
 
         private void Reset()
         {
-            _session.e(false);
+            _session.SetEnabled(false);
             SubscriptionPluginHost.ReleaseInstance();
-            Dispatcher.A().f();
+            Dispatcher.GetInstance().Refresh();
         }
 
         #region Enums
