@@ -5,7 +5,14 @@ using Xunit;
 
 namespace Security.Tests.CustomizationPlugin
 {
+	// libgdiplus measures text through fontconfig, which crashes when two threads use it at once.
+	[CollectionDefinition("Plug-in fonts", DisableParallelization = true)]
+	public class PluginFontsCollection
+	{
+	}
+
 	// The customization plug-in as its host creates it: Common.PluginHost loads bin/fsmscpl.dll by reflection.
+	[Collection("Plug-in fonts")]
 	public class PluginHostTests
 	{
 		[Fact]
