@@ -278,7 +278,7 @@ static int move_file(const char *from, const char *to)
 }
 
 /* ---- scanning ---- */
-static volatile int aborted, paused, walking, running_scan;
+static volatile int aborted, walking, running_scan;
 
 /* 0 clean, 1 infected, -1 unreadable. */
 static int file_infected(const char *host)
@@ -308,7 +308,7 @@ static int scan_path(const char *path, uint32_t *id, uint32_t *status)
     char *host = dev_host_path8(path);
     int r = file_infected(host);
     free(host);
-    put_num(K_ENGINE, "scan.scanned", num("scan.scanned", 0) + 1);
+    count("scan.scanned");
     count("stat.scanned");
     if (r < 0) {
         count("stat.errors");
@@ -323,7 +323,7 @@ static int scan_path(const char *path, uint32_t *id, uint32_t *status)
             else free(x.path);
         }
     }
-    put_num(K_ENGINE, "scan.found", num("scan.found", 0) + 1);
+    count("scan.found");
     count("stat.infected");
     if (it.id) {
         notify(EV_FILE_SCANNED, it.id, it.status);
@@ -374,7 +374,12 @@ static void walk(const char *path)
         struct stat st;
         int dir = stat(h, &st) == 0 && S_ISDIR(st.st_mode);
         free(h);
-        while (paused && !aborted) usleep(100000);
+        for (int paused = 1; paused && !aborted; ) {   /* a suspended engine (OpenSession/Pause, from any program) waits */
+            begin();
+            paused = num("scan.paused", 0);
+            end();
+            if (paused) usleep(100000);
+        }
         if (dir) {
             walk(child);
         } else {
@@ -607,9 +612,9 @@ static int32_t get_text(uint32_t key, const WCHAR *wname, WCHAR *buffer, uint32_
     char *name = utf8(wname);
     struct entry *e = find(key, name);
     free(name);
-    if (!e || e->type != 't') return 0;
-    put_out(buffer, length, (char *)e->data);
-    return 1;
+    int found = e && e->type == 't';
+    put_out(buffer, length, found ? (char *)e->data : "");
+    return found;
 }
 
 static int32_t call(unsigned fn, void *in, void *out)
@@ -634,8 +639,7 @@ static int32_t call(unsigned fn, void *in, void *out)
         return 1;
     case QUERY_READY: return 1;
     case IS_SCAN_ACTIVE: return walking || running_scan;
-    case OPEN_SESSION: paused = 1; return 1;
-    case CLOSE_SESSION: paused = 0; return 1;
+    case OPEN_SESSION: case CLOSE_SESSION: put_num(K_ENGINE, "scan.paused", fn == OPEN_SESSION); return 1;
     case SET_OPTION: put_num(K_ENGINE, "scan.option", ((struct flag *)in)->value != 0); return 1;
     case GET_VERSION: {
         uint32_t *v = in;
