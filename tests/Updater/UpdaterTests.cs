@@ -59,6 +59,11 @@ namespace Security.Tests.Updater
 
         private void Offer(int databaseCounter, string softwareVersion)
         {
+            Offer(databaseCounter, softwareVersion, "");
+        }
+
+        private void Offer(int databaseCounter, string softwareVersion, string operatorSection)
+        {
             string url = "http://127.0.0.1:" + port + "/";
             File.WriteAllText(Path.Combine(folder, "avupdate.xml"),
                 "<avupdate><product><license_information><devicechanged>0</devicechanged><ticketnumber></ticketnumber>" +
@@ -69,7 +74,7 @@ namespace Security.Tests.Updater
                 "<software><version>" + softwareVersion + "</version><size>0</size><filename>" + url + "sw.cab</filename><forced>0</forced></software>" +
                 "<database><lastsignatureid>" + databaseCounter + "</lastsignatureid><softwareversionrequired>1.0.0</softwareversionrequired>" +
                 "<size>11</size><filename>" + url + "db.dat</filename></database>" +
-                "<subscriptionexpires>31.12.2030</subscriptionexpires></product></avupdate>");
+                "<subscriptionexpires>31.12.2030</subscriptionexpires>" + operatorSection + "</product></avupdate>");
             File.WriteAllText(Path.Combine(folder, "db.dat"), "definitions");
             File.WriteAllText(Path.Combine(folder, "sw.cab"), "cabinet");
         }
@@ -136,6 +141,25 @@ namespace Security.Tests.Updater
             Assert.Contains(@"<characteristic type=""JalviBex Anti-Virus""><parm name=""uninstall"" value=""1""/>",
                 File.ReadAllText(Path.Combine(device, "provisioning.log")));
             Assert.False(File.Exists(AppPaths.GetSoftwareUpdatePath()));
+        }
+
+        [Fact]
+        public void BehindTheLicenceCheckTheOperatorsSettingsAreFetchedAndKept()
+        {
+            string url = "http://127.0.0.1:" + port + "/spconfig.xml";
+            Offer(loader.DefinitionsUpdateCounter, loader.ClientVersion,
+                "<sdconf><op_id>1</op_id><new_op>1</new_op><ver>1</ver><confurl>" + url + "</confurl><swverreq>1.0.0</swverreq></sdconf>");
+            string spconfig = "<spconfig><provider><cont><type>0</type></cont></provider></spconfig>";
+            File.WriteAllText(Path.Combine(folder, "spconfig.xml"), spconfig);
+            controller.CheckForUpdates();
+            SettingsStore.GetInstance().ShowErrors = true;
+
+            new StartupCheckModule(controller).Execute(true);
+
+            Assert.StartsWith("GET /spconfig.xml?KEY=", server.Log[2]);
+            Assert.StartsWith("POST /spconfig.xml?PLATFORM=FSMAV", server.Log[3]);
+            Assert.Equal(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(spconfig)), SettingsStore.GetInstance().ReleaseNotes);
+            Assert.False(SettingsStore.GetInstance().ShowErrors);
         }
 
         [Fact]

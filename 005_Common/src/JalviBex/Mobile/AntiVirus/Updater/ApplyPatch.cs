@@ -324,7 +324,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
 			try
 			{
-				if (string.Compare(f.GetValues("spconfig/provider/cont/type").ToString(), "0", StringComparison.Ordinal) == 0)
+				if (string.Compare(f.GetValue("spconfig/provider/cont/type"), "0", StringComparison.Ordinal) == 0)
 				{
 					preferences.ShowErrors = false;
 				}
