@@ -13,6 +13,7 @@ namespace Microsoft.WindowsCE.Forms
         private static readonly Dictionary<IntPtr, MessageWindow> windows = new Dictionary<IntPtr, MessageWindow>();
         private static int lastHandle = 0x10000;
         private readonly SynchronizationContext context;
+        private readonly Queue<Message> posted = new Queue<Message>();
         private IntPtr hwnd;
 
         private delegate bool WindowProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, bool wait);
@@ -54,8 +55,32 @@ namespace Microsoft.WindowsCE.Forms
             SendOrPostCallback call = delegate { window.WndProc(ref m); };
             if (window.context == null) call(null);
             else if (wait) window.context.Send(call, null);
-            else window.context.Post(call, null);
+            else
+            {
+                // Posted messages keep their order, as in a window's message queue, whatever the context's own order.
+                lock (window.posted)
+                {
+                    window.posted.Enqueue(m);
+                    if (window.posted.Count > 1) return true;
+                }
+                window.context.Post(window.DeliverPosted, null);
+            }
             return true;
+        }
+
+        private void DeliverPosted(object state)
+        {
+            while (true)
+            {
+                Message m;
+                lock (posted)
+                {
+                    if (posted.Count == 0) return;
+                    m = posted.Peek();
+                }
+                WndProc(ref m);
+                lock (posted) posted.Dequeue();
+            }
         }
 
         public void Dispose()
