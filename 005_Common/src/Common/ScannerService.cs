@@ -37,9 +37,12 @@ namespace Common
             Instance().service.Initialize();
         }
 
+        /// <summary>
+        /// The service is on the device (whether or not its agent runs): its agent can be unloaded and loaded again.
+        /// </summary>
         public static bool IsLoaded
         {
-            get { return Instance().service.IsLoaded(); }
+            get { return Instance().service.IsInstalled(); }
         }
 
         public static bool IsAvailable()
