@@ -685,16 +685,17 @@ namespace ActionHandlers
             return item;
         }
         /// <summary>
-        /// Reconciles the carousel with itemStates: for each category in order, index is its
-        /// position in that order, hidden items are removed and newly allowed ones are inserted at
-        /// index.
+        /// Reconciles the carousel with itemStates: for each category in order, hidden items are
+        /// removed and newly allowed ones are inserted where their category's order puts them.
         /// </summary>
         private void UpdateCarouselItems()
         {
             ThreatCategory category;
+            // The position in the carousel: it rises only for the categories that are shown, so
+            // with a hidden category before it an item's position is lower than its category's
+            // place in the order.
             int index = 0;
             bool found;
-            // index rises once per category, including categories that are currently hidden.
             foreach (KeyValuePair<ThreatCategory, bool> pair in itemStates)
             {
                 category = pair.Key;
@@ -714,13 +715,12 @@ namespace ActionHandlers
                             // never enumerated further.
                             carouselMenu.CarouselItems.Remove(item);
                             // A selection before this position needs no change. Otherwise it moves
-                            // back one: selection 5 with a removal at index 2 becomes 4.
-                            if (carouselMenu.SelectedItemIndex < index)
+                            // back one: selection 5 with a removal at position 2 becomes 4.
+                            if (carouselMenu.SelectedItemIndex >= index)
                             {
-
-                                break;
+                                carouselMenu.SelectedItemIndex -= 1;
                             }
-                            carouselMenu.SelectedItemIndex -= 1;
+                            index--;
                             break;
                         }
                         // Items that stay visible get their current enabled flag and the icon
@@ -731,16 +731,19 @@ namespace ActionHandlers
                         break;
                     }
                 }
-                // Missing and now allowed: a new item is inserted at index.
+                // Missing and now allowed: a new item is inserted at its position.
                 if (!found && presenter.IsActionEnabled(category))
                 {
                     carouselMenu.CarouselItems.Insert(index, CreateCarouselItem(category));
-                    // Moves the selection with its item: selection 3 with an insert at index 1
+                    // Moves the selection with its item: selection 3 with an insert at position 1
                     // becomes 4, so the same item stays selected.
                     if (carouselMenu.SelectedItemIndex >= index)
                         carouselMenu.SelectedItemIndex += 1;
                 }
-                index++;
+                if (found || presenter.IsActionEnabled(category))
+                {
+                    index++;
+                }
             }
 
         }

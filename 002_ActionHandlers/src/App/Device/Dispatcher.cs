@@ -44,8 +44,16 @@ namespace App.Device
             this.firewall = firewall;
             this.antiTheft = antiTheft;
             this.scanner = scanner;
-            AppSettings.GetInstance().AttachStore(store);
-            LicenseState.GetInstance().SetStore(store);
+            this.AttachSettings();
+        }
+
+        /// <summary>
+        /// The settings and the licence state read and write the engine's store.
+        /// </summary>
+        private void AttachSettings()
+        {
+            AppSettings.GetInstance().AttachStore(this.store);
+            LicenseState.GetInstance().SetStore(this.store);
         }
 
         public static Dispatcher GetInstance()

@@ -127,7 +127,10 @@ namespace App.Platform
             switch (this.interfaceVersion)
             {
                 case 1:
-                    object[] args = new object[] {(int) id, size};
+                    // The plug-in numbers its bitmaps itself: its bitmap 0 is the background behind the
+                    // screens, the one bitmap the screens ask the plug-in for.
+                    int bitmapId = (id == ImageKind.Background) ? 0 : (int) id;
+                    object[] args = new object[] {bitmapId, size};
                     tempIcon = (System.Drawing.Bitmap)this.GetPluginMethod("GetBitmap").Invoke(this.pluginInstance, args);
                     break;
 

@@ -4,7 +4,7 @@ namespace App.Platform
 
     /// <summary>
     /// Tells the user why a start attempt failed. A failure that another attempt follows is only
-    /// written to the debug output; the final one is shown in a message box.
+    /// written to the debug output and the error stream; the final one is shown in a message box.
     /// </summary>
     internal sealed class ErrorReporter
     {
@@ -19,6 +19,7 @@ namespace App.Platform
                 return;
             }
             System.Diagnostics.Debug.WriteLine(details);
+            System.Console.Error.WriteLine(details);
             if (final)
             {
                 string caption = "";

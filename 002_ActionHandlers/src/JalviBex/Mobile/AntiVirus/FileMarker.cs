@@ -25,6 +25,8 @@ namespace JalviBex.Mobile.AntiVirus
             catch
             {
             }
+            // The device's help folder, which the device has; created when a device lacks it.
+            Directory.CreateDirectory(Path.GetDirectoryName(AppPaths.HelpShortcutPath()));
             using (FileStream fs = new FileStream(AppPaths.HelpShortcutPath(), FileMode.Create, FileAccess.Write))
             {
                 using (StreamWriter streamWriter = new StreamWriter(fs, Encoding.ASCII))

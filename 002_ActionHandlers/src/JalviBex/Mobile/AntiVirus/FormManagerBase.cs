@@ -140,6 +140,7 @@ namespace JalviBex.Mobile.AntiVirus
                 {
                     Form form = (Form)_forms[_forms.Count - 1];    //The visible form on the top of the z-order
                     DeviceState.NativeMethods.SetForegroundWindow((IntPtr)((int)form.Handle | 1));
+                    App.Platform.WindowActivation.Activate(form);
                 }
             }
             else
@@ -262,7 +263,8 @@ namespace JalviBex.Mobile.AntiVirus
                         // Register the event for closing the window.
                         if (OnClose != null)
                             oldform.Disposed += OnClose;
-                        // Display the window
+                        // Display the window; it fills the screen, as a window does on the device.
+                        oldform.Bounds = Screen.PrimaryScreen.WorkingArea;
                         oldform.Show();
                     }
                     catch (Exception)
@@ -531,6 +533,9 @@ namespace JalviBex.Mobile.AntiVirus
         private void OnFormActivated(object sender, EventArgs e)
         {
             activeForm = (Form)sender;
+            // The active window carries the program's title, also when the focus went to one of
+            // its controls and the form itself got none.
+            activeForm.Text = GetFormTitle();
         }
 
         /// <summary>

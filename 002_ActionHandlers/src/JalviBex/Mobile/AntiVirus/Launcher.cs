@@ -120,6 +120,12 @@ namespace JalviBex.Mobile.AntiVirus
             }
             else
             {
+                // The program runs already: its window comes to the front (on the device the
+                // Compact Framework does this for the second start).
+                using (PluginHost host = new PluginHost())
+                {
+                    WindowActivation.ActivateOther(host.GetString("FormTitle"));
+                }
                 CoreDll.CloseHandle(instanceEvent);
                 instanceEvent = IntPtr.Zero;
             }

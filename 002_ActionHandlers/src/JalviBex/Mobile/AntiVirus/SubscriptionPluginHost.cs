@@ -92,15 +92,18 @@ namespace JalviBex.Mobile.AntiVirus
 			LoadPlugin(false);
 		}
         
+        /// <summary>
+        /// The plug-in beside the exe. CodeBase is a file: address; its local path names the exe.
+        /// </summary>
+        private static string PluginPath()
+        {
+            string exe = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath;
+            return Path.Combine(Path.GetDirectoryName(exe), AppPaths.SplashDllName());
+        }
+
         public static void LoadPlugin(bool runInstalled)
         {
-            Assembly exeAssembly = Assembly.GetExecutingAssembly();
-
-            // Construct the complete path names
-            string actualDllName = Path.GetDirectoryName(exeAssembly.GetName().CodeBase) + @"\" + AppPaths.SplashDllName();
-
-            // .Net:
-            Assembly assembly = Assembly.LoadFrom(actualDllName);
+            Assembly assembly = Assembly.LoadFrom(SubscriptionPluginHost.PluginPath());
             Type pluginType = assembly.GetType("JalviBex.Mobile.AntiVirus.SubscriptionPlugin.SubscriptionPlugin");
             object[] methodParamsIsDevice = new object[1] { runInstalled };
             pluginType.GetMethod("Initialize").Invoke(null, methodParamsIsDevice);
@@ -421,13 +424,7 @@ namespace JalviBex.Mobile.AntiVirus
         {
 		    try
 		    {
-		        Assembly exeAssembly = Assembly.GetExecutingAssembly();
-
-				// Construct the complete path names
-				string actualDllName = Path.GetDirectoryName(exeAssembly.GetName().CodeBase) + @"\" + AppPaths.SplashDllName();
-
-                // .Net:
-                Assembly assembly = Assembly.LoadFrom(actualDllName);
+                Assembly assembly = Assembly.LoadFrom(SubscriptionPluginHost.PluginPath());
                 m_PluginType = assembly.GetType("JalviBex.Mobile.AntiVirus.SubscriptionPlugin.SubscriptionPlugin");
                 m_InstanceObject = Activator.CreateInstance(m_PluginType);
 
