@@ -57,6 +57,8 @@ namespace Security.Tests.Calberen
             Commands.DeviceCommands store = new Commands.DeviceCommands();
             store.WriteText(StatusCode.LastSync, "");
             store.WriteText(StatusCode.LastUpdate, "");
+            // The device-state object raises its scanner's events on the thread that made it: this one.
+            App.Device.Dispatcher.Reset();
             App.Device.Dispatcher.Initialize();
             if (expiry.HasValue)
             {
@@ -89,6 +91,8 @@ namespace Security.Tests.Calberen
             SubscriptionPluginHost.ReleaseInstance();
             ProtectionMonitor.ReleaseInstance();
             LanguageCulture.InitializeLanguage();
+            // The process would end here; the next test starts afresh.
+            App.Device.Dispatcher.Reset();
         }
 
         /// <summary>Lets the shown forms handle their pending messages (layout, painting).</summary>

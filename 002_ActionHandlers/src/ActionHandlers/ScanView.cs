@@ -19,8 +19,15 @@ namespace ActionHandlers
 {
 	internal class ScanView : PlainScreen
 	{
-		/// <summary>The device root: "Scan all" scans everything below it.</summary>
-		public const string DeviceRoot = "\\";
+		/// <summary>
+		/// The device's root folder, above its documents folder: "Scan all" scans everything below
+		/// it ("\" on the device).
+		/// </summary>
+		public static string DeviceRoot()
+		{
+			string root = System.IO.Path.GetDirectoryName(AppPaths.DocumentsFolder());
+			return string.IsNullOrEmpty(root) ? "\\" : root;
+		}
 
 		private readonly string path;
 		private readonly List<string> infected = new List<string>();
@@ -43,7 +50,7 @@ namespace ActionHandlers
 		public ScanView(IRenderer renderer, IImageSource imageSource, IThemeColors colors, ILayoutMetrics metrics, string path)
 			: base(renderer, imageSource, colors, metrics, Localizer.GetText("F.Scan.Title"))
 		{
-			this.path = string.IsNullOrEmpty(path) ? DeviceRoot : path;
+			this.path = string.IsNullOrEmpty(path) ? DeviceRoot() : path;
 			this.stateLabel = this.AddLine(Localizer.GetText("F.Scan.Scanning"), true);
 			this.currentLabel = this.AddLine(string.Empty, false);
 			this.countLabel = this.AddLine(string.Empty, false);

@@ -443,7 +443,9 @@ namespace App.Process {
                 try {
                     try {
                         session.Owner = global::Model.Priority.Started;
-                        this.RaiseCompleted(session);
+                        // Each event gets its own argument object: the handlers run later on the
+                        // user interface thread, when the scan may have changed the shared one.
+                        this.RaiseCompleted(new global::Model.SessionEventArgs(session.Owner));
                         this.scanning = true;
                         timer = new global::System.Threading.Timer(new global::System.Threading.TimerCallback(this.OnTimer), null, 0, 5000);
                         this.abortRequested = false;
@@ -469,7 +471,7 @@ namespace App.Process {
                     if ((null != timer)) {
                         timer.Dispose();
                     }
-                    this.RaiseCompleted(session);
+                    this.RaiseCompleted(new global::Model.SessionEventArgs(session.Owner));
                     this.RaiseIdle();
                     this.scanning = false;
                     this.SetCapture((false == this.abortRequested));
@@ -538,7 +540,7 @@ namespace App.Process {
             }
             this.itemArgs.Target = global::MessageQueue.Stage.Scanning;
             this.itemArgs.Label = path;
-            this.RaiseStarted(this.itemArgs);
+            this.RaiseStarted(this.CopyItemArgs());
             if (this.abortRequested) {
                 return false;
             }
@@ -568,9 +570,15 @@ namespace App.Process {
                     break;
             }
             if ((false == this.abortRequested)) {
-                this.RaiseStarted(this.itemArgs);
+                this.RaiseStarted(this.CopyItemArgs());
             }
             return (this.abortRequested == false);
+        }
+        private global::Platform2.DeviceEventArgs CopyItemArgs() {
+            global::Platform2.DeviceEventArgs copy = new global::Platform2.DeviceEventArgs();
+            copy.Target = this.itemArgs.Target;
+            copy.Label = this.itemArgs.Label;
+            return copy;
         }
         private void OnTimer(object state) {
             global::DeviceState.NativeMethods.SystemIdleTimerReset();
@@ -613,6 +621,9 @@ namespace App.Process {
     }
 }
 namespace App.Device {
+    // One entry of the engine's list of infected items, as the engine writes it: two numbers in
+    // this order.
+    [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential)]
     public class FileEntry {
         private uint size;
         private uint offset;

@@ -22,7 +22,11 @@ namespace App.Platform
             get { return Environment.OSVersion.Platform == PlatformID.Unix && Environment.GetEnvironmentVariable("DISPLAY") != null; }
         }
 
-        /// <summary>Makes the form the active window.</summary>
+        /// <summary>
+        /// Makes the form the active window. As on the device, the activation has happened when this
+        /// returns: the form's activation and focus messages are handled before it returns, so none
+        /// of them arrives after the next window opens.
+        /// </summary>
         public static void Activate(Form form)
         {
             if (OnX11 && form != null && form.Visible)
@@ -30,6 +34,13 @@ namespace App.Platform
                 try
                 {
                     SetActive(form.Handle);
+                    XSync(Display(), false);
+                    for (int i = 0; i < 100 && (Form.ActiveForm != form || !form.ContainsFocus); i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(2);
+                    }
+                    Application.DoEvents();
                 }
                 catch (Exception)
                 {
@@ -168,5 +179,8 @@ namespace App.Platform
 
         [DllImport("libX11")]
         private static extern int XFlush(IntPtr display);
+
+        [DllImport("libX11")]
+        private static extern int XSync(IntPtr display, bool discard);
     }
 }
