@@ -118,7 +118,7 @@ namespace ActionHandlers
         {
             get
             {
-                return ProtectionFeature.Firewall;
+                return ProtectionFeature.FirewallTriggerRule;
             }
         }
 

@@ -30,11 +30,11 @@ namespace ActionHandlers
     public class FirewallRuleEditView : Form, IScanSource, IScanProfile
     {
         /// <summary>
-        /// Always reports the firewall feature, whatever the rule contents.
+        /// Always reports the rule editor, whatever the rule contents.
         /// </summary>
         public ProtectionFeature Kind
         {
-            get { return ProtectionFeature.Firewall; }
+            get { return ProtectionFeature.FirewallRule; }
         }
 
         /// <summary>

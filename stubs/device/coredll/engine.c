@@ -468,11 +468,34 @@ static int item_action(uint32_t id, int action)
 }
 
 /* ---- firewall rules: K_RULES entries named by rule set, block = uint32 name size + records ---- */
+/* The firewall's own rules, which every rule set starts with (and Reset brings back): predefined (Station 1),
+ * enabled, outgoing; the two web rules are one group (Category 1). Record words: 0 enabled, 2 station,
+ * 3 category, 6 number, 7 direction, 9 protocol, 15 port mode (1 one port), 16/17 first/last port. */
+static void default_rules(const char *name)
+{
+    static const struct { const char *name; uint32_t category, protocol, port; } rules[] = {
+        { "Web browsing", 1, 6, 80 }, { "Web browsing", 1, 6, 443 }, { "Name service", 0, 17, 53 } };
+    const uint32_t n = sizeof rules / sizeof rules[0], nameSize = 64, stride = RULE_SIZE + nameSize;
+    unsigned char block[4 + sizeof rules / sizeof rules[0] * (RULE_SIZE + 64)] = {0};
+    memcpy(block, &nameSize, 4);
+    for (uint32_t i = 0; i < n; i++) {
+        uint32_t *r = (uint32_t *)(block + 4 + i * stride);
+        r[0] = 1; r[2] = 1; r[3] = rules[i].category; r[6] = i + 1; r[9] = rules[i].protocol;
+        r[15] = 1; r[16] = r[17] = rules[i].port;
+        dev_put_utf16((WCHAR *)(r + RULE_SIZE / 4), nameSize / 2, rules[i].name);
+    }
+    put_data(K_RULES, name, 'b', block, sizeof block);
+}
+
 static int list_rules(const WCHAR *wname, int reload, uint32_t nameLength, uint32_t *count_io, unsigned char *buffer)
 {
     char *name = utf8(wname);
     if (reload) remove_entry(K_RULES, name);
     struct entry *e = find(K_RULES, name);
+    if (!e) {
+        default_rules(name);
+        e = find(K_RULES, name);
+    }
     free(name);
     uint32_t size = 0, n = 0;
     if (e && e->len >= 4) {

@@ -935,14 +935,11 @@ namespace Commands
         IEnumerator IEnumerable.GetEnumerator() => this.items.GetEnumerator();
 
         /// <summary>
-        /// Writes the rules to the firewall; with apply they also take effect at once.
+        /// Marks the rules as changed (or not): the rule list saves marked rules when it closes.
         /// </summary>
-        public bool Save(bool apply)
+        public void Save(bool modified)
         {
-            App.Device.Dispatcher device = App.Device.Dispatcher.GetInstance();
-            bool saved = device.SaveRules(this.Name, this.Version) && (!apply || device.ApplyRules(this.Name));
-            this.IsModified = !saved;
-            return saved;
+            this.IsModified = modified;
         }
     }
 }
