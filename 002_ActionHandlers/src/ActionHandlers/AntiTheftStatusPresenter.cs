@@ -54,7 +54,7 @@ namespace ActionHandlers
     private static string getWipeStatusString()
     {
       string str = "";
-      if (AppSettings.GetInstance().Frozen)
+      if (AppSettings.GetInstance().Rounded)
         str = Localizer.GetText("F.Status.AntiTheft.ON");
       else
         str = Localizer.GetText("F.Status.AntiTheft.OFF");

@@ -35,13 +35,8 @@ namespace ActionHandlers
 
         public void LaunchBrowser()
         {
-            try
-            {
-                Process process = new Process();
-                process.StartInfo.FileName = "IExplore.exe";
-                process.Start();
-            }
-            catch (System.ComponentModel.Win32Exception)
+            // The device's shell starts the browser, as the device's Process.Start does.
+            if (!OpenLink("IExplore.exe"))
             {
                 EngineHolder.GetEngine().GetSession().ReportError(ScanState.F);
             }

@@ -81,8 +81,7 @@ namespace ActionHandlers
 		{
 			get
 			{
-				// Always BrowsingProtection for this form.
-				return ProtectionFeature.BrowsingProtection;
+				return ProtectionFeature.m;
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace ActionHandlers
       string str = "";
       if (!Dispatcher.GetInstance().IsBrowsingProtectionEnabled())
         str = Localizer.GetText("F.Status.BrowsingProtection.None");
-      else if (AppSettings.GetInstance().Marked)
+      else if (AppSettings.GetInstance().Synced)
         str = Localizer.GetText("F.Status.BrowsingProtection.MyOperator");
       else
         str = Localizer.GetText("F.Status.BrowsingProtection.AllOperators");

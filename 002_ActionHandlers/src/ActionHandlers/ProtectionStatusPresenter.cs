@@ -484,7 +484,7 @@ namespace ActionHandlers
                 else
                 {
                     AppSettings modeFullUpdateThreshold = AppSettings.GetInstance();
-                    if (!(modeFullUpdateThreshold.Compact || modeFullUpdateThreshold.Frozen) && !modeFullUpdateThreshold.Shadowed && !modeFullUpdateThreshold.Muted)
+                    if (!(modeFullUpdateThreshold.Compact || modeFullUpdateThreshold.Rounded) && !modeFullUpdateThreshold.Shadowed && !modeFullUpdateThreshold.Muted)
                     {
                         gY = ScanDepth.a;
                     }
@@ -552,7 +552,7 @@ namespace ActionHandlers
                 {
                     if (flag)
                     {
-                        if (modeFullUpdateThreshold.Compact || modeFullUpdateThreshold.Frozen || modeFullUpdateThreshold.Shadowed)
+                        if (modeFullUpdateThreshold.Compact || modeFullUpdateThreshold.Rounded || modeFullUpdateThreshold.Shadowed)
                         {
                             fd1.SetCaption(Localizer.GetText("F.Main.AntiTheftEnabled"));
                         }

@@ -34,6 +34,8 @@ enum { RUN_STARTED = 0, RUN_REJECTED = 1, RUN_BUSY = 3 };
 #define K_ENGINE 0xFFFFFF00u
 #define K_ITEM 0xFFFFFF01u
 #define K_RULES 0xFFFFFF02u
+/* The program's settings (its StatusCode keys) that the service keeps when it is told to change them. */
+enum { P_MUTED = 42, P_COMPACT, P_ROUNDED, P_SHADOWED, P_NICKNAME, P_TRACKED = 51, P_SYNCED };
 #define RULE_SIZE 152   /* a firewall rule record, followed by its UTF-16 name */
 
 /* ---- the store: typed values by (key, name), persisted in engine/store ---- */
@@ -699,8 +701,8 @@ static int32_t call(unsigned fn, void *in, void *out)
     }
     case SET_PRIORITY: return item_action(((struct pair *)in)->first, (int)((struct pair *)in)->second);
     case QUERY_LICENSE: case QUERY_ACTIVATED: return 0;
-    case SET_BROWSING: put_num(K_ENGINE, "browsing", ((struct flag *)in)->value != 0); return 1;
-    case SET_NETWORK: put_num(K_ENGINE, "network", ((struct flag *)in)->value != 0); return 1;
+    case SET_BROWSING: put_num(P_TRACKED, "", ((struct flag *)in)->value != 0); return 1;
+    case SET_NETWORK: put_num(P_SYNCED, "", ((struct flag *)in)->value != 0); return 1;
     case QUERY_TIMESTAMP: {
         struct stamp *r = in;
         put_out(r->buffer, r->length, text("last.time", ""));
@@ -815,14 +817,14 @@ static int32_t call(unsigned fn, void *in, void *out)
     }
     case AT_COMMAND: return 1;
     case AT_FLAGS: put_num(K_ENGINE, "at.flags", ((struct flag *)in)->value); return 1;
-    case AT_OPTION1: put_num(K_ENGINE, "at.option1", ((struct flag *)in)->value != 0); return 1;
-    case AT_OPTION2: put_num(K_ENGINE, "at.option2", ((struct flag *)in)->value != 0); return 1;
-    case AT_OPTION3: put_num(K_ENGINE, "at.option3", ((struct flag *)in)->value != 0); return 1;
+    case AT_OPTION1: put_num(P_COMPACT, "", ((struct flag *)in)->value != 0); return 1;
+    case AT_OPTION2: put_num(P_ROUNDED, "", ((struct flag *)in)->value != 0); return 1;
+    case AT_OPTION3: put_num(P_MUTED, "", ((struct flag *)in)->value != 0); return 1;
     case AT_OPTION_TEXT: {
         struct flagtext *r = in;
         char *s = utf8(r->text);
-        put_num(K_ENGINE, "at.option4", r->flag != 0);
-        put_text(K_ENGINE, "at.text", s);
+        put_num(P_SHADOWED, "", r->flag != 0);
+        put_text(P_NICKNAME, "", s);
         free(s);
         return 1;
     }

@@ -213,7 +213,7 @@ namespace App.Device
 
         public bool IsBrowsingProtectionEnabled()
         {
-            return this.browsing.HasLicense();
+            return AppSettings.GetInstance().Tracked;
         }
 
         public bool EnableDisableBrowsingProtection(bool enabled)

@@ -28,9 +28,10 @@ namespace App.Platform
         }
 
         /// <summary>
-        /// Opens the address in the device's browser through the shell.
+        /// Opens the address in the device's browser through the shell (or starts the program it names).
         /// </summary>
-        protected static unsafe void OpenLink(string url)
+        /// <returns>False when the shell could not open it.</returns>
+        protected static unsafe bool OpenLink(string url)
         {
             ShellFileApi.ShellExecuteInfo info = new ShellFileApi.ShellExecuteInfo();
             fixed (char* file = (url + '\0').ToCharArray())
@@ -38,7 +39,7 @@ namespace App.Platform
                 info.ExecuteSize = (uint)Marshal.SizeOf(info);
                 info.ExecuteFile = (IntPtr)file;
                 info.ExecuteShowCmd = SwShow;
-                ShellFileApi.ExecuteShell(ref info);
+                return ShellFileApi.ExecuteShell(ref info) != 0;
             }
         }
     }

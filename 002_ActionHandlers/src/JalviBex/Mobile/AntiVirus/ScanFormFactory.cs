@@ -79,6 +79,8 @@ namespace JalviBex.Mobile.AntiVirus
                     return new AboutView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.BrowsingProtection:
                     return new BrowsingProtectionView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
+                case ProtectionFeature.m:
+                    return new BrowsingProtectionSettingsView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.BrowsingProtectionStatus:
                     return new BrowsingProtectionStatusView(theme.Storage, theme.Updater, theme.Configuration, theme.LicenseInfo);
                 case ProtectionFeature.Message:
