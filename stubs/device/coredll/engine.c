@@ -34,6 +34,8 @@ enum { RUN_STARTED = 0, RUN_REJECTED = 1, RUN_BUSY = 3 };
 #define K_ENGINE 0xFFFFFF00u
 #define K_ITEM 0xFFFFFF01u
 #define K_RULES 0xFFFFFF02u
+/* The program's settings (its StatusCode keys) that the service keeps when it is told to change them. */
+enum { P_MUTED = 42, P_COMPACT, P_ROUNDED, P_SHADOWED, P_NICKNAME, P_TRACKED = 51, P_SYNCED };
 #define RULE_SIZE 152   /* a firewall rule record, followed by its UTF-16 name */
 
 /* ---- the store: typed values by (key, name), persisted in engine/store ---- */
@@ -468,11 +470,34 @@ static int item_action(uint32_t id, int action)
 }
 
 /* ---- firewall rules: K_RULES entries named by rule set, block = uint32 name size + records ---- */
+/* The firewall's own rules, which every rule set starts with (and Reset brings back): predefined (Station 1),
+ * enabled, outgoing; the two web rules are one group (Category 1). Record words: 0 enabled, 2 station,
+ * 3 category, 6 number, 7 direction, 9 protocol, 15 port mode (1 one port), 16/17 first/last port. */
+static void default_rules(const char *name)
+{
+    static const struct { const char *name; uint32_t category, protocol, port; } rules[] = {
+        { "Web browsing", 1, 6, 80 }, { "Web browsing", 1, 6, 443 }, { "Name service", 0, 17, 53 } };
+    const uint32_t n = sizeof rules / sizeof rules[0], nameSize = 64, stride = RULE_SIZE + nameSize;
+    unsigned char block[4 + sizeof rules / sizeof rules[0] * (RULE_SIZE + 64)] = {0};
+    memcpy(block, &nameSize, 4);
+    for (uint32_t i = 0; i < n; i++) {
+        uint32_t *r = (uint32_t *)(block + 4 + i * stride);
+        r[0] = 1; r[2] = 1; r[3] = rules[i].category; r[6] = i + 1; r[9] = rules[i].protocol;
+        r[15] = 1; r[16] = r[17] = rules[i].port;
+        dev_put_utf16((WCHAR *)(r + RULE_SIZE / 4), nameSize / 2, rules[i].name);
+    }
+    put_data(K_RULES, name, 'b', block, sizeof block);
+}
+
 static int list_rules(const WCHAR *wname, int reload, uint32_t nameLength, uint32_t *count_io, unsigned char *buffer)
 {
     char *name = utf8(wname);
     if (reload) remove_entry(K_RULES, name);
     struct entry *e = find(K_RULES, name);
+    if (!e) {
+        default_rules(name);
+        e = find(K_RULES, name);
+    }
     free(name);
     uint32_t size = 0, n = 0;
     if (e && e->len >= 4) {
@@ -699,8 +724,8 @@ static int32_t call(unsigned fn, void *in, void *out)
     }
     case SET_PRIORITY: return item_action(((struct pair *)in)->first, (int)((struct pair *)in)->second);
     case QUERY_LICENSE: case QUERY_ACTIVATED: return 0;
-    case SET_BROWSING: put_num(K_ENGINE, "browsing", ((struct flag *)in)->value != 0); return 1;
-    case SET_NETWORK: put_num(K_ENGINE, "network", ((struct flag *)in)->value != 0); return 1;
+    case SET_BROWSING: put_num(P_TRACKED, "", ((struct flag *)in)->value != 0); return 1;
+    case SET_NETWORK: put_num(P_SYNCED, "", ((struct flag *)in)->value != 0); return 1;
     case QUERY_TIMESTAMP: {
         struct stamp *r = in;
         put_out(r->buffer, r->length, text("last.time", ""));
@@ -815,14 +840,14 @@ static int32_t call(unsigned fn, void *in, void *out)
     }
     case AT_COMMAND: return 1;
     case AT_FLAGS: put_num(K_ENGINE, "at.flags", ((struct flag *)in)->value); return 1;
-    case AT_OPTION1: put_num(K_ENGINE, "at.option1", ((struct flag *)in)->value != 0); return 1;
-    case AT_OPTION2: put_num(K_ENGINE, "at.option2", ((struct flag *)in)->value != 0); return 1;
-    case AT_OPTION3: put_num(K_ENGINE, "at.option3", ((struct flag *)in)->value != 0); return 1;
+    case AT_OPTION1: put_num(P_COMPACT, "", ((struct flag *)in)->value != 0); return 1;
+    case AT_OPTION2: put_num(P_ROUNDED, "", ((struct flag *)in)->value != 0); return 1;
+    case AT_OPTION3: put_num(P_MUTED, "", ((struct flag *)in)->value != 0); return 1;
     case AT_OPTION_TEXT: {
         struct flagtext *r = in;
         char *s = utf8(r->text);
-        put_num(K_ENGINE, "at.option4", r->flag != 0);
-        put_text(K_ENGINE, "at.text", s);
+        put_num(P_SHADOWED, "", r->flag != 0);
+        put_text(P_NICKNAME, "", s);
         free(s);
         return 1;
     }
