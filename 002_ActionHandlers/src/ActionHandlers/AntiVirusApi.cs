@@ -13,9 +13,10 @@ namespace ActionHandlers
             return session.GetResourceGuard().CanRemove(id);
         }
 
-        public static void Remove(IScanSession session, uint id)
+        /// <summary>Releases the item from quarantine.</summary>
+        public static void Release(IScanSession session, uint id)
         {
-            session.GetResourceGuard().Remove2(id);
+            session.GetResourceGuard().TryQuarantine(id);
         }
 
         /// <returns>The items that could not be deleted.</returns>
@@ -36,7 +37,7 @@ namespace ActionHandlers
             return failed;
         }
 
-        public static void Quarantine(IScanSession session, IList<uint> ids)
+        public static void Release(IScanSession session, IList<uint> ids)
         {
             foreach (uint id in ids)
             {

@@ -60,7 +60,7 @@ namespace ActionHandlers
 
         public void RemoveFile()
         {
-            AntiVirusApi.Remove(EngineHolder.GetEngine(), this.fileId);
+            AntiVirusApi.Release(EngineHolder.GetEngine(), this.fileId);
         }
 
         public void Close()
@@ -737,7 +737,7 @@ namespace ActionHandlers
         public void QuarantineItems(IList<uint> ids)
         {
             EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(new EventHandler(OnStateChanged));
-            AntiVirusApi.Quarantine(EngineHolder.GetEngine(), ids);
+            AntiVirusApi.Release(EngineHolder.GetEngine(), ids);
             EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(new EventHandler(OnStateChanged));
             this.OnStateChanged(null, EventArgs.Empty);
         }

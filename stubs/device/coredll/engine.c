@@ -36,6 +36,7 @@ enum { RUN_STARTED = 0, RUN_REJECTED = 1, RUN_BUSY = 3 };
 #define K_RULES 0xFFFFFF02u
 /* The program's settings (its StatusCode keys) that the service keeps when it is told to change them. */
 enum { P_MUTED = 42, P_COMPACT, P_ROUNDED, P_SHADOWED, P_NICKNAME, P_TRACKED = 51, P_SYNCED };
+#define P_LAST_SCAN 4   /* the program's last scan date (its StatusCode.Expiry), kept when a scan completes */
 #define RULE_SIZE 152   /* a firewall rule record, followed by its UTF-16 name */
 
 /* ---- the store: typed values by (key, name), persisted in engine/store ---- */
@@ -250,11 +251,16 @@ static uint32_t item_count(int infected_only)
     return n;
 }
 
-static void quarantine_path(char *out, size_t size, uint32_t id)
+/* An item's file in quarantine: quarantine/<id>/<its file name>. */
+static void quarantine_path(char *out, size_t size, uint32_t id, const char *path)
 {
+    const char *name = strrchr(path, '\\'), *slash = strrchr(path, '/');
+    if (!name || (slash && slash > name)) name = slash;
     snprintf(out, size, "%s/quarantine", dev_root());
     mkdir(out, 0755);
     snprintf(out + strlen(out), size - strlen(out), "/%u", id);
+    mkdir(out, 0755);
+    snprintf(out + strlen(out), size - strlen(out), "/%s", name ? name + 1 : path);
 }
 
 static int copy_file(const char *from, const char *to)
@@ -302,13 +308,24 @@ static int file_infected(const char *host)
     return found;
 }
 
+/* The quarantine keeps its files harmless: a scan does not report them again. */
+static int in_quarantine(const char *host)
+{
+    char q[4096], *real = realpath(host, NULL), *root = realpath(dev_root(), NULL);
+    snprintf(q, sizeof q, "%s/quarantine/", root ? root : dev_root());
+    int in = real && strncmp(real, q, strlen(q)) == 0;
+    free(real);
+    free(root);
+    return in;
+}
+
 /* Scans one file by its device path (UTF-8): 0 scanned, 1 aborted, 2 failed; *id and *status name the item when infected. */
 static int scan_path(const char *path, uint32_t *id, uint32_t *status)
 {
     *id = *status = 0;
     if (aborted) return 1;
     char *host = dev_host_path8(path);
-    int r = file_infected(host);
+    int r = in_quarantine(host) ? 0 : file_infected(host);
     free(host);
     count("scan.scanned");
     count("stat.scanned");
@@ -350,6 +367,7 @@ static void scan_finished(void)
     struct tm tm;
     strftime(stamp, sizeof stamp, "%Y-%m-%d %H:%M:%S", gmtime_r(&t, &tm));
     put_text(K_ENGINE, "last.time", stamp);
+    put_text(P_LAST_SCAN, "", stamp);
     put_num(K_ENGINE, "last.scanned", num("scan.scanned", 0));
     put_num(K_ENGINE, "last.found", num("scan.found", 0));
 }
@@ -438,7 +456,7 @@ static int item_action(uint32_t id, int action)
     struct item it;
     if (!item_get(id, &it)) return 0;
     char q[4096], *host = dev_host_path8(it.path);
-    quarantine_path(q, sizeof q, id);
+    quarantine_path(q, sizeof q, id, it.path);
     const char *where = it.status == ST_QUARANTINED ? q : host;
     int ok = 0;
     if (action == ACT_DELETE) {
@@ -464,6 +482,8 @@ static int item_action(uint32_t id, int action)
         }
     }
     if (ok && action != ACT_DELETE) item_put(&it);
+    *strrchr(q, '/') = 0;
+    rmdir(q);   /* the item's quarantine folder, once empty */
     free(host);
     free(it.path);
     return ok;
@@ -690,7 +710,9 @@ static int32_t call(unsigned fn, void *in, void *out)
     case QUERY_NAME: {
         struct nameq *r = in;
         if (!item_get(r->id, &it)) return 0;
-        put_out(r->buffer, r->length ? r->length - 1 : 0, it.path);
+        char q[4096];   /* where the file is now */
+        if (it.status == ST_QUARANTINED) quarantine_path(q, sizeof q, r->id, it.path);
+        put_out(r->buffer, r->length ? r->length - 1 : 0, it.status == ST_QUARANTINED ? q : it.path);
         r->first = it.status == ST_QUARANTINED;
         r->second = 1;
         free(it.path);

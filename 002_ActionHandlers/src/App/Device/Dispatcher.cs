@@ -335,9 +335,12 @@ namespace App.Device
             return true;
         }
 
+        /// <summary>
+        /// The update the user asks for: the Updater, with its questions.
+        /// </summary>
         public bool PrepareActivation()
         {
-            return this.service.Enable();
+            return this.StartUpdate(false);
         }
 
         public bool PrepareLicenseInstall(out bool useTempDatabaseFolder, out bool recover)

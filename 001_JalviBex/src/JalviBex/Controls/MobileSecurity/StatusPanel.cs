@@ -962,7 +962,9 @@ namespace JalviBex.Controls.MobileSecurity
         /// <param name="background">Device bitmap to calculate</param>
         private void RecalculateBackground(Bitmap background)
         {
-            if (background.Height <= 2 * Border ||
+            // Nothing to draw from until the parent provides its background.
+            if (this.ParentBackgroundImage == null ||
+                background.Height <= 2 * Border ||
                 background.Width <= 2 * Border ||
                 background == null)
             {

@@ -91,7 +91,7 @@ namespace JalviBex.Mobile.AntiVirus
 
         public bool CheckPreconditions()
         {
-            if (!m_session.IsReady())
+            if (!m_session.EnsureReady())
             {
                 return false;
             }

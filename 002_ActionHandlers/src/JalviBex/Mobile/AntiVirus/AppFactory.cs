@@ -577,10 +577,11 @@ namespace App.Shell
         Channel1,
         Channel2,
 
-        // What becomes of an infected item.
+        // What becomes of an infected item: Remove deletes it, Clean moves it into quarantine
+        // (the screens' Quarantine), Quarantine brings it out again (their Release).
         Remove = Channel0,
-        Clean = Channel1,
-        Quarantine = Channel2
+        Quarantine = Channel1,
+        Clean = Channel2
     }
 
     public interface IConfiguration

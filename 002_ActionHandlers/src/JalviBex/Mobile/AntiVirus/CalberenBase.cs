@@ -58,6 +58,7 @@ namespace JalviBex.Mobile.AntiVirus
         void TryResume();
         bool TryActivate();
         bool IsReady();
+        bool EnsureReady();
         bool StartScan();
         void DisableSecurity();
         void ReportProgress(uint pairingMethod);

@@ -346,6 +346,14 @@ namespace JalviBex.Mobile.AntiVirus
             return ( !isInitializing && !isShuttingDown && global::App.Device.Dispatcher.GetInstance().IsUpdateDue() );
         }
 
+        /// <summary>
+        /// Ready for what the user asks: started and not shutting down.
+        /// </summary>
+        public bool EnsureReady()
+        {
+            return ( !isInitializing && !isShuttingDown );
+        }
+
         public bool StartScan()
         {
             if ( IsReady() )
