@@ -37,7 +37,12 @@ namespace Security.Tests.Calberen.Virus
 
         private static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            Type type = owner.GetType();
+            while (type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) == null)
+            {
+                type = type.BaseType;
+            }
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         private static object Call(object owner, string name, params object[] args)
@@ -137,6 +142,95 @@ namespace Security.Tests.Calberen.Virus
                 File.Delete(Path.Combine(folder, "clean1.txt"));
                 File.Delete(Path.Combine(folder, "clean2.txt"));
             }
+        }
+
+        [Fact]
+        public void TheHubShowsTheUpdateDateAndItsStatusTheInfectionsAndRealTimeScanning()
+        {
+            ListView hub = OpenHub();
+            Assert.Equal("Updated: " + DateTime.Now.ToShortDateString(), hub.Items[2].Text2);
+            Tap(hub, 0);
+            StatusView status = Assert.IsType<VirusProtectionStatusView>(host.TopForm);
+            IList<JalviBex.Controls.MobileSecurity.StatusPanelItem> items = Field<IList<JalviBex.Controls.MobileSecurity.StatusPanelItem>>(Field<object>(status, "m_listView"), "m_StatusItemList");
+            Assert.Equal(EngineHolder.GetEngine().GetResourceGuard().GetItemCount().ToString(), items[0].ValueList[0]);
+            Assert.Equal(AppSettings.GetInstance().Enabled ? "Real-time scanning is on" : "Real-time scanning is off", items[1].ValueList[0]);
+        }
+
+        [Fact]
+        public void TheUpdateEntryStartsTheUpdater()
+        {
+            // Yes to the question whether to update.
+            Timer answer = new Timer();
+            answer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.GetType().Name == "MessageBoxForm")
+                    {
+                        answer.Stop();
+                        form.DialogResult = DialogResult.Yes;
+                        break;
+                    }
+                }
+            };
+            answer.Start();
+            Tap(OpenHub(), 2);
+            System.Diagnostics.Process updater = null;
+            Until(delegate
+            {
+                foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcesses())
+                {
+                    string stat = File.Exists("/proc/" + process.Id + "/stat") ? File.ReadAllText("/proc/" + process.Id + "/stat") : "";
+                    string line = File.Exists("/proc/" + process.Id + "/cmdline") ? File.ReadAllText("/proc/" + process.Id + "/cmdline") : "";
+                    if (line.Contains("Updater.exe") && stat.Split(' ')[3] == System.Diagnostics.Process.GetCurrentProcess().Id.ToString())
+                    {
+                        updater = process;
+                    }
+                }
+                return updater != null;
+            });
+            Assert.NotNull(updater);
+            updater.Kill();
+        }
+
+        [Fact]
+        public void SettingsChangedOnTheirScreenAreKeptAcrossARestart()
+        {
+            // The operator's product offers real-time scanning and automatic updates.
+            Commands.DeviceCommands store = new Commands.DeviceCommands();
+            store.WriteFlag(StatusCode.Sticky, true);
+            store.WriteFlag(StatusCode.Bookmarked, true);
+            Assert.True(host.Open(ProtectionFeature.VirusProtectionSettings, null));
+            IEngineSelector settings = Assert.IsType<VirusProtectionSettingsView>(host.TopForm);
+            Assert.True(settings.GetRealTimeEnabled() && settings.GetUpdatesEnabled());
+            bool realTime = !settings.GetRealTimeChecked();
+            AutomaticUpdatesMode mode = settings.GetSelectedMode() == AutomaticUpdatesMode.InHomeNetwork() ? AutomaticUpdatesMode.Never() : AutomaticUpdatesMode.InHomeNetwork();
+            settings.SetRealTimeChecked(realTime);
+            settings.SetSelectedMode(mode);
+            ((Form)settings).Close();
+
+            Program.EndSession();
+            Dispatcher.Reset();
+            Program.StartSession(DateTime.Now.AddDays(100), DateTime.Now);
+            Assert.True(EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.VirusProtectionSettings, null));
+            settings = Assert.IsType<VirusProtectionSettingsView>(EngineHolder.GetEngine().GetSession().TopForm);
+            Assert.Equal(realTime, settings.GetRealTimeChecked());
+            Assert.Same(mode, settings.GetSelectedMode());
+        }
+
+        [Fact]
+        public void OnADeviceNotActivatedTheSettingsAreDisabledAndNotKept()
+        {
+            Program.EndSession();
+            Dispatcher.Reset();
+            Program.StartSession(null, null);
+            bool realTime = AppSettings.GetInstance().Enabled;
+            Assert.True(EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.VirusProtectionSettings, null));
+            IEngineSelector settings = Assert.IsType<VirusProtectionSettingsView>(EngineHolder.GetEngine().GetSession().TopForm);
+            Assert.False(settings.GetRealTimeEnabled() || settings.GetUpdatesEnabled());
+            settings.SetRealTimeChecked(!realTime);
+            ((Form)settings).Close();
+            Assert.Equal(realTime, AppSettings.GetInstance().Enabled);
         }
     }
 }
