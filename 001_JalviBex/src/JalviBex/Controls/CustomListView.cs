@@ -1217,7 +1217,7 @@ namespace JalviBex.Controls
       {
          VScrollBar.Visible = this.ItemCount > this.VisibleRows;
          VScrollBar.LargeChange = this.VisibleRows;
-         VScrollBar.Maximum = this.ItemCount - 1;
+         VScrollBar.Maximum = Math.Max(this.ItemCount - 1, 0);
          if (!VScrollBar.Visible)
          {
             this.SetScrollOffset(0);
