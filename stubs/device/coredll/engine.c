@@ -755,14 +755,10 @@ static int32_t call(unsigned fn, void *in, void *out)
         v[0] = 1; v[1] = 0; v[2] = 0;
         return 1;
     }
-    case FW_STATISTICS: {
-        static const char *names[] = { "stat.scanned", "stat.infected", "stat.released", "stat.deleted", "stat.quarantined",
-                                       "stat.skipped", "stat.errors" };
-        uint32_t *v = in;
-        for (int i = 0; i < 7; i++) v[i] = (uint32_t)num(names[i], 0);
-        v[7] = item_count(0);
+    case FW_STATISTICS:
+        /* The firewall's connection counts (opened, blocked, warned); the stand-in filters no traffic. */
+        memset(in, 0, 8 * sizeof(uint32_t));
         return 1;
-    }
     case FW_REFRESH: return 1;
     case FW_SET_LOG: put_num(K_ENGINE, "fw.log", ((struct flag *)in)->value != 0); return 1;
     case FW_GET_LOG: ((struct flag *)in)->value = num("fw.log", 0); return 1;
