@@ -1,5 +1,4 @@
 [assembly: System.Reflection.AssemblyVersion("6.1.16361.0")]
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Security.Tests")]
 namespace Platform {
     internal class PlatformHelper : global::Platform.IScanSettings {
         public PlatformHelper() {

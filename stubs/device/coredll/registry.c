@@ -77,6 +77,17 @@ static void free_key(struct key *k)
     free(k->path);
 }
 
+/* What the device's registry holds from the start, where it has no other value: the built-in browser opens web
+ * addresses. */
+static void defaults(void)
+{
+    static const char *browser[] = { "HKEY_CLASSES_ROOT\\http\\Shell\\Open\\Command", "HKEY_CLASSES_ROOT\\https\\Shell\\Open\\Command" };
+    WCHAR command[64];
+    size_t n = dev_put_utf16(command, 64, "\"\\Windows\\iexplore.exe\" %1") + 1;
+    for (int i = 0; i < 2; i++)
+        if (!find_key(browser[i])) set_value(add_key(browser[i]), "", 1, command, (DWORD)(n * sizeof(WCHAR)));
+}
+
 static void load(void)
 {
     char path[PATH_MAX + 16];
@@ -118,6 +129,7 @@ static void load(void)
     }
     free(line);
     if (f) fclose(f);
+    defaults();
 }
 
 static void save(void)
