@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using ActionHandlers;
 using App.Platform;
@@ -34,9 +35,15 @@ namespace Security.Tests.Calberen.Firewall
             throw new MissingFieldException(owner.GetType().Name, name);
         }
 
-        /// <summary>Starts the session, opens the screen and hands it on; the session ends after the check.</summary>
+        /// <summary>
+        /// Starts the session, opens the screen and hands it on; the session ends after the check. A screen's event
+        /// handler that throws fails the check (in the program's message loop it would end the program).
+        /// </summary>
         private static void With<T>(ProtectionFeature feature, object argument, Action<IAlertDialogHost, T> check) where T : Form
         {
+            List<Exception> thrown = new List<Exception>();
+            ThreadExceptionEventHandler onThrown = delegate(object sender, ThreadExceptionEventArgs e) { thrown.Add(e.Exception); };
+            Application.ThreadException += onThrown;
             IScanSession session = Program.StartSession(null, null);
             try
             {
@@ -49,14 +56,16 @@ namespace Security.Tests.Calberen.Firewall
             finally
             {
                 Program.EndSession();
+                Application.ThreadException -= onThrown;
             }
+            Assert.Empty(thrown);
         }
 
         /// <summary>Runs the action, answering each message box it shows; the texts shown.</summary>
         private static List<string> Answer(DialogResult answer, Action action)
         {
             List<string> shown = new List<string>();
-            Timer timer = new Timer();
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
             timer.Interval = 50;
             timer.Tick += delegate
             {

@@ -964,7 +964,7 @@ namespace JalviBex.Controls.MobileSecurity
         {
             if (background.Height <= 2 * Border ||
                 background.Width <= 2 * Border ||
-                background == null)
+                background == null || this.ParentBackgroundImage == null)
             {
                 return;
             }
