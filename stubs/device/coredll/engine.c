@@ -34,6 +34,7 @@ enum { RUN_STARTED = 0, RUN_REJECTED = 1, RUN_BUSY = 3 };
 #define K_ENGINE 0xFFFFFF00u
 #define K_ITEM 0xFFFFFF01u
 #define K_RULES 0xFFFFFF02u
+#define K_LEVEL 38u   /* the programs' firewall level setting (Common's KeyCode.Product, the main program's Revision) */
 /* The program's settings (its StatusCode keys) that the service keeps when it is told to change them. */
 enum { P_MUTED = 42, P_COMPACT, P_ROUNDED, P_SHADOWED, P_NICKNAME, P_TRACKED = 51, P_SYNCED };
 #define RULE_SIZE 152   /* a firewall rule record, followed by its UTF-16 name */
@@ -765,7 +766,13 @@ static int32_t call(unsigned fn, void *in, void *out)
     case FW_SET_LOG: put_num(K_ENGINE, "fw.log", ((struct flag *)in)->value != 0); return 1;
     case FW_GET_LOG: ((struct flag *)in)->value = num("fw.log", 0); return 1;
     case SV_CONNECTED: ((struct flag *)in)->value = num("service.running", 1); return 1;
-    case SV_LEVEL: put_out(((struct buffer *)in)->buffer, ((struct buffer *)in)->length, text("fw.level", "Normal")); return 1;
+    case SV_LEVEL: {
+        /* The firewall works at the level set; a rule set applied by name stands until a level is set. */
+        struct entry *e = find(K_LEVEL, "");
+        const char *level = e && e->type == 't' && e->len ? (const char *)e->data : text("fw.level", "Normal");
+        put_out(((struct buffer *)in)->buffer, ((struct buffer *)in)->length, level);
+        return 1;
+    }
     case SV_RESTART: put_num(K_ENGINE, "service.running", 1); return 1;
     case SV_SHUTDOWN: put_num(K_ENGINE, "service.running", 0); return 1;
     case SV_PRESENT: case SV_SECURE: case SV_INITIALIZE: case SV_INSTALLED: return 1;

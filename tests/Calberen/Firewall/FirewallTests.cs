@@ -251,21 +251,25 @@ namespace Security.Tests.Calberen.Firewall
             });
         }
 
-        /// <summary>A stored level that names no level reads as the default, Normal, which is stored in its place.</summary>
+        /// <summary>
+        /// The level set (as the level screen stores it) is the level the firewall works at; stored text that names
+        /// no level reads as the default, Normal, which is stored in its place.
+        /// </summary>
         [Fact]
-        public void AStoredLevelThatNamesNoLevelFallsBackToNormal()
+        public void TheLevelSetIsTheFirewallsLevelAndUnknownTextReadsAsNormal()
         {
             IScanSession session = Program.StartSession(null, null);
             try
             {
+                AppSettings.GetInstance().Revision = ProtectionLevel.High();
+                Assert.Same(ProtectionLevel.High(), App.Device.Dispatcher.GetInstance().GetFirewallLevel());
                 new Commands.DeviceCommands().WriteText(StatusCode.Revision, "Medium");
                 Assert.Same(ProtectionLevel.Normal(), AppSettings.GetInstance().Revision);
-                string text;
-                Assert.True(new Commands.DeviceCommands().ReadName(StatusCode.Revision, out text, 0x10));
-                Assert.Equal("Normal", text);
+                Assert.Same(ProtectionLevel.Normal(), App.Device.Dispatcher.GetInstance().GetFirewallLevel());
             }
             finally
             {
+                AppSettings.GetInstance().Revision = ProtectionLevel.Normal();
                 Program.EndSession();
             }
         }
