@@ -12,6 +12,9 @@ namespace JalviBex.Mobile.AntiVirus
         public MainForm()
         {
             this.ShowInTaskbar = false;
+            // Its window exists though it is never shown: the messages for the program, and the
+            // quit request that ends the message loop, are sent to it.
+            this.CreateHandle();
         }
 
         protected override void SetVisibleCore(bool value)
