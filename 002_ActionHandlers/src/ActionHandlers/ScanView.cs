@@ -41,6 +41,7 @@ namespace ActionHandlers
 		private int scanned;
 		private bool running;
 		private bool finished;
+		private bool resultsPending;
 
 		public ScanView(IRenderer renderer, IImageSource imageSource, IThemeColors colors, ILayoutMetrics metrics)
 			: this(renderer, imageSource, colors, metrics, null)
@@ -142,8 +143,34 @@ namespace ActionHandlers
 			this.actionItem.Text = Localizer.GetText("F.Scan.Done");
 			if (args.Owner == Model.Priority.Completed || this.infected.Count > 0)
 			{
+				this.resultsPending = true;
+				this.OpenResults();
+			}
+		}
+
+		/// <summary>
+		/// The results screen opens over this one once this one has the focus: a focus that came
+		/// late would bring this screen back above the results and close them.
+		/// </summary>
+		private void OpenResults()
+		{
+			if (this.resultsPending && this.ContainsFocus)
+			{
+				this.resultsPending = false;
 				EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.ScanResults, new List<string>(this.infected));
 			}
+		}
+
+		protected override void OnGotFocus(EventArgs e)
+		{
+			base.OnGotFocus(e);
+			this.OpenResults();
+		}
+
+		protected override void OnActivated(EventArgs e)
+		{
+			base.OnActivated(e);
+			this.OpenResults();
 		}
 
 		private void UpdateCounts()
