@@ -8,7 +8,7 @@ namespace Common
 	/// <summary>
 	/// Identity of the device and of its phone line (TAPI general line info).
 	/// </summary>
-	internal sealed class SystemIdentity
+	public sealed class SystemIdentity
 	{
 		private const uint SPI_GETPLATFORMTYPE = 257;
 		private const uint SPI_GETOEMINFO = 258;

@@ -72,6 +72,34 @@ static unsigned char *unhex(const char *s, uint32_t *n)
 
 static void clear_entry(struct entry *e) { free(e->name); free(e->data); }
 
+static struct entry *put(uint32_t key, const char *name, char type);
+
+/* A new store starts with the installed product's configuration (product.conf beside the programs). */
+static void seed_product(void)
+{
+    char path[4096], *line = NULL;
+    size_t cap = 0;
+    snprintf(path, sizeof path, "%s/product.conf", dev_bin_dir());
+    FILE *f = fopen(path, "r");
+    while (f && getline(&line, &cap, f) > 0) {
+        char type, *value;
+        unsigned key;
+        int at = 0;
+        line[strcspn(line, "\n")] = 0;
+        if (line[0] == '#' || sscanf(line, "%u %c %n", &key, &type, &at) < 2 || !at) continue;
+        value = line + at;
+        if (type == 'n') {
+            put(key, "", 'n')->num = (int32_t)strtol(value, NULL, 10);
+        } else {
+            struct entry *e = put(key, "", 't');
+            e->data = (unsigned char *)strdup(value);
+            e->len = (uint32_t)strlen(value);
+        }
+    }
+    free(line);
+    if (f) fclose(f);
+}
+
 static void store_load(void)
 {
     for (size_t i = 0; i < nents; i++) clear_entry(&ents[i]);
@@ -95,6 +123,7 @@ static void store_load(void)
     }
     free(line);
     if (f) fclose(f);
+    else seed_product();
 }
 
 static void store_save(void)
