@@ -264,6 +264,7 @@ namespace JalviBex.Mobile.AntiVirus
                         if (OnClose != null)
                             oldform.Disposed += OnClose;
                         // Display the window; it fills the screen, as a window does on the device.
+                        oldform.StartPosition = FormStartPosition.Manual;
                         oldform.Bounds = Screen.PrimaryScreen.WorkingArea;
                         oldform.Show();
                     }
