@@ -18,14 +18,15 @@ namespace Security.Tests.Calberen
         /// <summary>
         /// The product configuration a device with the product installed holds in the engine's store (the values
         /// LicenseState reads; read failures there stop the start): every switch off, every number 0, every text
-        /// empty but the product id.
+        /// empty but the product id. The switches named are on instead (a test's own licence for the features they
+        /// hold).
         /// </summary>
-        public static void InstallProductConfiguration()
+        public static void InstallProductConfiguration(params string[] switchedOn)
         {
             Commands.DeviceCommands store = new Commands.DeviceCommands();
             foreach (string flag in "k1 K1 M1 m1 l1 p1 Q1 q1 R1 r1 T1 t1 U1 u1 V1 v1 W1 w1 X1 x1 Y1 A2 a2 b2 n1".Split(' '))
             {
-                store.WriteFlag((StatusCode)Enum.Parse(typeof(StatusCode), flag), false);
+                store.WriteFlag((StatusCode)Enum.Parse(typeof(StatusCode), flag), Array.IndexOf(switchedOn, flag) >= 0);
             }
             foreach (string number in "j1 N1 O1 o1 P1 y1 C2".Split(' '))
             {
@@ -50,9 +51,9 @@ namespace Security.Tests.Calberen
         /// Launcher.StartSession, then the binding Main makes; the session, or null when the start was refused.
         /// Before it, the subscription's expiry and the last update in the engine's store (null: none).
         /// </summary>
-        public static IScanSession StartSession(DateTime? expiry, DateTime? lastUpdate)
+        public static IScanSession StartSession(DateTime? expiry, DateTime? lastUpdate, params string[] switchedOn)
         {
-            InstallProductConfiguration();
+            InstallProductConfiguration(switchedOn);
             LoadStrings();
             Commands.DeviceCommands store = new Commands.DeviceCommands();
             store.WriteText(StatusCode.LastSync, "");

@@ -23,6 +23,7 @@ int SendMessage(HANDLE hwnd, DWORD msg, uintptr_t wParam, uintptr_t lParam)
 /* The project's windows are Windows Forms windows under Mono: the device knows none of them. */
 HANDLE GetCapture(void) { return 0; }
 HANDLE FindWindow(const WCHAR *className, const WCHAR *windowName) { return 0; }
+HANDLE GetWindow(HANDLE hwnd, DWORD relation) { return 0; }
 DWORD GetWindowThreadProcessId(HANDLE hwnd, DWORD *processId) { if (processId) *processId = 0; return 0; }
 BOOL SetForegroundWindow(HANDLE hwnd) { return 1; }
 

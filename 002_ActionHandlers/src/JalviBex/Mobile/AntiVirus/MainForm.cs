@@ -12,6 +12,8 @@ namespace JalviBex.Mobile.AntiVirus
         public MainForm()
         {
             this.ShowInTaskbar = false;
+            // Its window exists while hidden: the loop's quit message goes to it (and messages reach WndProc).
+            this.CreateHandle();
         }
 
         protected override void SetVisibleCore(bool value)
