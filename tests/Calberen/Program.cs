@@ -54,6 +54,8 @@ namespace Security.Tests.Calberen
         public static IScanSession StartSession(DateTime? expiry, DateTime? lastUpdate, params string[] switchedOn)
         {
             InstallProductConfiguration(switchedOn);
+            // A device whose user has accepted the disclaimer (an installed update may have left it pending).
+            Common.RegistryHelper.DeleteValue(Common.RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), RegistrySettings.Disclaimer());
             LoadStrings();
             Commands.DeviceCommands store = new Commands.DeviceCommands();
             store.WriteText(StatusCode.LastSync, "");

@@ -78,7 +78,7 @@ static void free_key(struct key *k)
 }
 
 /* What the device's registry holds from the start, where it has no other value: the built-in browser opens web
- * addresses. */
+ * addresses, and the installed product has its key. */
 static void defaults(void)
 {
     static const char *browser[] = { "HKEY_CLASSES_ROOT\\http\\Shell\\Open\\Command", "HKEY_CLASSES_ROOT\\https\\Shell\\Open\\Command" };
@@ -86,6 +86,7 @@ static void defaults(void)
     size_t n = dev_put_utf16(command, 64, "\"\\Windows\\iexplore.exe\" %1") + 1;
     for (int i = 0; i < 2; i++)
         if (!find_key(browser[i])) set_value(add_key(browser[i]), "", 1, command, (DWORD)(n * sizeof(WCHAR)));
+    if (!find_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Mobile Security")) add_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Mobile Security");
 }
 
 static void load(void)

@@ -142,38 +142,24 @@ namespace Security.Tests.Calberen.Firewall
         [Fact]
         public void TheLevelIsLockedUnlessLicensedAndThePacketLogChoiceIsKept()
         {
-            // The installed product's registry key holds the choice: made for the test where it is absent.
-            UIntPtr root = Common.RegistryHelper.DefaultRootKey;
-            bool installed = Common.RegistryHelper.KeyExists(root, RegistrySettings.RootKey());
-            Common.RegistryHelper.TryCreateKey(root, RegistrySettings.RootKey());
-            try
+            bool logged = false;
+            for (int i = 0; i < 2; i++)
             {
-                bool logged = false;
-                for (int i = 0; i < 2; i++)
+                With<FirewallSettingsForm>(ProtectionFeature.FirewallSettings, null, delegate(IAlertDialogHost host, FirewallSettingsForm settings)
                 {
-                    With<FirewallSettingsForm>(ProtectionFeature.FirewallSettings, null, delegate(IAlertDialogHost host, FirewallSettingsForm settings)
+                    Assert.False(settings.ComboEnabled);
+                    Assert.Same(ProtectionLevel.Normal(), settings.SelectedLevel);
+                    Assert.False(Field<Control>(settings, "editRulesetLinkLabel").Visible);
+                    JalviBex.Controls.CheckBox log = Field<JalviBex.Controls.CheckBox>(settings, "enablePacketLogCheckBox");
+                    if (i == 1)
                     {
-                        Assert.False(settings.ComboEnabled);
-                        Assert.Same(ProtectionLevel.Normal(), settings.SelectedLevel);
-                        Assert.False(Field<Control>(settings, "editRulesetLinkLabel").Visible);
-                        JalviBex.Controls.CheckBox log = Field<JalviBex.Controls.CheckBox>(settings, "enablePacketLogCheckBox");
-                        if (i == 1)
-                        {
-                            Assert.Equal(logged, log.Checked);
-                        }
-                        logged = !log.Checked;
-                        log.Checked = logged;
-                        settings.Close();
-                        Assert.False(host.IsOpen(ProtectionFeature.FirewallSettings));
-                    });
-                }
-            }
-            finally
-            {
-                if (!installed)
-                {
-                    Common.RegistryHelper.DeleteKey(root, RegistrySettings.RootKey());
-                }
+                        Assert.Equal(logged, log.Checked);
+                    }
+                    logged = !log.Checked;
+                    log.Checked = logged;
+                    settings.Close();
+                    Assert.False(host.IsOpen(ProtectionFeature.FirewallSettings));
+                });
             }
         }
 
