@@ -57,6 +57,7 @@ namespace Security.Tests.Calberen
         }
 
         [Theory]
+        [InlineData("", "", "weak")]
         [InlineData("abc", "abc", "weak")]
         [InlineData("12345678", "12345678", "weak")]
         [InlineData("aaaaaaaa", "aaaaaaaa", "weak")]

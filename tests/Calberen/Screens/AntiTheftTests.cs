@@ -65,38 +65,5 @@ namespace Security.Tests.Calberen.Screens
                 Program.EndSession();
             }
         }
-
-        /// <summary>A password that is short, all one character or 12345678 is weak; one unlike its confirmation is refused.</summary>
-        [Fact]
-        public void WeakOrUnconfirmedPasswordsAreRefused()
-        {
-            List<string> shown = new List<string>();
-            try
-            {
-                Screens.Start(Screens.AllFeatures);
-                Screens.Host.Open(ProtectionFeature.AntiTheftSettings, null);
-                Program.Pump();
-                AntiTheftSettingsView settings = Assert.IsType<AntiTheftSettingsView>(Screens.Top);
-                Screens.Field<CheckBox>(settings, "alarmBox").Checked = !Screens.Field<CheckBox>(settings, "alarmBox").Checked;
-                string[][] entries = { new[] { "", "" }, new[] { "abc1234", "abc1234" }, new[] { "aaaaaaaa", "aaaaaaaa" }, new[] { "12345678", "12345678" }, new[] { "abcdefgh", "abcdefgx" } };
-                using (Screens.Answer(shown, DialogResult.OK, DialogResult.OK, DialogResult.OK, DialogResult.OK, DialogResult.OK))
-                {
-                    foreach (string[] entry in entries)
-                    {
-                        Enter(entry[0], entry[1]);
-                        Screens.Choose(settings.Menu, "Done");
-                        Assert.False(settings.IsDisposed);
-                    }
-                }
-                string weak = "The security code is too weak: use at least 8 characters, not all the same and not 12345678.";
-                Assert.Equal(new[] { weak, weak, weak, weak, "The security codes do not match." }, shown);
-                Screens.Choose(settings.Menu, "Cancel");
-                Assert.True(settings.IsDisposed);
-            }
-            finally
-            {
-                Program.EndSession();
-            }
-        }
     }
 }
