@@ -159,7 +159,8 @@ namespace Security.Tests.Calberen.Screens
         /// <summary>What the device recorded of the programs it was asked to start and the addresses to open.</summary>
         public static string DeviceLog()
         {
-            string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "device", "device.log");
+            string root = Environment.GetEnvironmentVariable("CE_ROOT");
+            string log = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "device") : root, "device.log");
             return File.Exists(log) ? File.ReadAllText(log) : "";
         }
 
