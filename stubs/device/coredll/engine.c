@@ -34,6 +34,7 @@ enum { RUN_STARTED = 0, RUN_REJECTED = 1, RUN_BUSY = 3 };
 #define K_ENGINE 0xFFFFFF00u
 #define K_ITEM 0xFFFFFF01u
 #define K_RULES 0xFFFFFF02u
+#define K_LEVEL 38u   /* the programs' firewall level setting (Common's KeyCode.Product, the main program's Revision) */
 /* The program's settings (its StatusCode keys) that the service keeps when it is told to change them. */
 enum { P_MUTED = 42, P_COMPACT, P_ROUNDED, P_SHADOWED, P_NICKNAME, P_TRACKED = 51, P_SYNCED };
 #define P_LAST_SCAN 4   /* the program's last scan date (its StatusCode.Expiry), kept when a scan completes */
@@ -73,6 +74,34 @@ static unsigned char *unhex(const char *s, uint32_t *n)
 
 static void clear_entry(struct entry *e) { free(e->name); free(e->data); }
 
+static struct entry *put(uint32_t key, const char *name, char type);
+
+/* A new store starts with the installed product's configuration (product.conf beside the programs). */
+static void seed_product(void)
+{
+    char path[4096], *line = NULL;
+    size_t cap = 0;
+    snprintf(path, sizeof path, "%s/product.conf", dev_bin_dir());
+    FILE *f = fopen(path, "r");
+    while (f && getline(&line, &cap, f) > 0) {
+        char type, *value;
+        unsigned key;
+        int at = 0;
+        line[strcspn(line, "\n")] = 0;
+        if (line[0] == '#' || sscanf(line, "%u %c %n", &key, &type, &at) < 2 || !at) continue;
+        value = line + at;
+        if (type == 'n') {
+            put(key, "", 'n')->num = (int32_t)strtol(value, NULL, 10);
+        } else {
+            struct entry *e = put(key, "", 't');
+            e->data = (unsigned char *)strdup(value);
+            e->len = (uint32_t)strlen(value);
+        }
+    }
+    free(line);
+    if (f) fclose(f);
+}
+
 static void store_load(void)
 {
     for (size_t i = 0; i < nents; i++) clear_entry(&ents[i]);
@@ -96,6 +125,7 @@ static void store_load(void)
     }
     free(line);
     if (f) fclose(f);
+    else seed_product();
 }
 
 static void store_save(void)
@@ -779,19 +809,21 @@ static int32_t call(unsigned fn, void *in, void *out)
         v[0] = 1; v[1] = 0; v[2] = 0;
         return 1;
     }
-    case FW_STATISTICS: {
-        static const char *names[] = { "stat.scanned", "stat.infected", "stat.released", "stat.deleted", "stat.quarantined",
-                                       "stat.skipped", "stat.errors" };
-        uint32_t *v = in;
-        for (int i = 0; i < 7; i++) v[i] = (uint32_t)num(names[i], 0);
-        v[7] = item_count(0);
+    case FW_STATISTICS:
+        /* The firewall's connection counts (opened, blocked, warned); the stand-in filters no traffic. */
+        memset(in, 0, 8 * sizeof(uint32_t));
         return 1;
-    }
     case FW_REFRESH: return 1;
     case FW_SET_LOG: put_num(K_ENGINE, "fw.log", ((struct flag *)in)->value != 0); return 1;
     case FW_GET_LOG: ((struct flag *)in)->value = num("fw.log", 0); return 1;
     case SV_CONNECTED: ((struct flag *)in)->value = num("service.running", 1); return 1;
-    case SV_LEVEL: put_out(((struct buffer *)in)->buffer, ((struct buffer *)in)->length, text("fw.level", "Normal")); return 1;
+    case SV_LEVEL: {
+        /* The firewall works at the level set; a rule set applied by name stands until a level is set. */
+        struct entry *e = find(K_LEVEL, "");
+        const char *level = e && e->type == 't' && e->len ? (const char *)e->data : text("fw.level", "Normal");
+        put_out(((struct buffer *)in)->buffer, ((struct buffer *)in)->length, level);
+        return 1;
+    }
     case SV_RESTART: put_num(K_ENGINE, "service.running", 1); return 1;
     case SV_SHUTDOWN: put_num(K_ENGINE, "service.running", 0); return 1;
     case SV_PRESENT: case SV_SECURE: case SV_INITIALIZE: case SV_INSTALLED: return 1;

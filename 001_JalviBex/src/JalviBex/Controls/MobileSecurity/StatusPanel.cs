@@ -966,7 +966,7 @@ namespace JalviBex.Controls.MobileSecurity
             if (this.ParentBackgroundImage == null ||
                 background.Height <= 2 * Border ||
                 background.Width <= 2 * Border ||
-                background == null)
+                background == null || this.ParentBackgroundImage == null)
             {
                 return;
             }
