@@ -343,11 +343,12 @@ namespace ActionHandlers
         ScanAll,
         Update,
 
-        // The names the presenter uses for the same commands.
+        // The names the presenter uses for the same commands: B updates (always enabled, as on the
+        // virus protection hub), b scans (enabled with real-time scanning, as the hub's Scan now).
         A = None,
         a = Activate,
-        B = ScanAll,
-        b = Update
+        B = Update,
+        b = ScanAll
     }
 
     /// <summary>
