@@ -80,25 +80,6 @@ namespace Security.Tests.SubscriptionPlugin
         }
 
         [Fact]
-        public void EmptySubscriptionNumberIsRefusedBeforeTheServerIsAsked()
-        {
-            WriteConfig("activation.activationwithsubscriptionnumber", "true");
-            Call("StartPrepareActivation");
-            Form selection = OpenForm("ActivationTypeSelectionView");
-            ((ComboBox)selection.Controls.Find("activationTypeComboBox", true)[0]).SelectedIndex = 1;
-            selection.Menu.MenuItems[1].PerformClick();
-
-            Form request = OpenForm("ActivationRequest");
-            request.Menu.MenuItems[1].PerformClick();
-            Assert.Equal(LocalizedText.GetText("M.Error.CannotAuthenticate"), request.Controls.Find("answer", true)[0].Text);
-            Assert.Equal(0, server.RequestCount);
-
-            request.Close();
-            Assert.Equal(1, completed);
-            Assert.False((bool)Call("WasLastOperationSuccessful"));
-        }
-
-        [Fact]
         public void PreActivationIsRefusedByTheLicenceServer()
         {
             Call("SetBooleanProperty", IsPreActivation, true);

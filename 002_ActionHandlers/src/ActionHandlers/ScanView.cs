@@ -42,6 +42,7 @@ namespace ActionHandlers
 		private bool running;
 		private bool finished;
 		private bool resultsPending;
+		private bool activated;
 
 		public ScanView(IRenderer renderer, IImageSource imageSource, IThemeColors colors, ILayoutMetrics metrics)
 			: this(renderer, imageSource, colors, metrics, null)
@@ -149,27 +150,22 @@ namespace ActionHandlers
 		}
 
 		/// <summary>
-		/// The results screen opens over this one once this one has the focus: a focus that came
-		/// late would bring this screen back above the results and close them.
+		/// The results screen opens over this one once this one has been activated: the focus that
+		/// its activation gives it would otherwise come after the results and close them.
 		/// </summary>
 		private void OpenResults()
 		{
-			if (this.resultsPending && this.ContainsFocus)
+			if (this.resultsPending && this.activated)
 			{
 				this.resultsPending = false;
 				EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.ScanResults, new List<string>(this.infected));
 			}
 		}
 
-		protected override void OnGotFocus(EventArgs e)
-		{
-			base.OnGotFocus(e);
-			this.OpenResults();
-		}
-
 		protected override void OnActivated(EventArgs e)
 		{
 			base.OnActivated(e);
+			this.activated = true;
 			this.OpenResults();
 		}
 
