@@ -11,23 +11,24 @@ namespace Security.Tests.CustomizationPlugin
 	{
 	}
 
-	// The customization plug-in as its host creates it: Common.PluginHost loads bin/fsmscpl.dll by reflection.
+	// The customization plug-in as its hosts create it: the main program's App.Platform.PluginHost and the Updater's
+	// Common.PluginHost load bin/fsmscpl.dll by reflection.
 	[Collection("Plug-in fonts")]
 	public class PluginHostTests
 	{
 		[Fact]
 		public void HostLoadsPluginAndGetsNamesHeaderAndBackground()
 		{
-			using (PluginHost host = new PluginHost())
+			using (App.Platform.PluginHost host = new App.Platform.PluginHost())
 			{
-				Assert.Equal("Mobile Security", host.Localize("ShortApplicationName"));
-				Assert.Equal("JalviBex Mobile Security", host.Localize("LongApplicationName"));
+				Assert.Equal("Mobile Security", host.GetString("ShortApplicationName"));
+				Assert.Equal("JalviBex Mobile Security", host.GetString("LongApplicationName"));
 
-				Size header = host.GetPreferredSize(true);
+				Size header = host.GetHeaderSize(true);
 				Assert.Equal(Screen.PrimaryScreen.Bounds.Width, header.Width);
 				Assert.True(header.Height > 0);
 
-				Bitmap background = host.CreateImage(Priority.Level0, new Size(40, 60));
+				Bitmap background = host.GetBitmap(App.Platform.ImageKind.Background, new Size(40, 60));
 				Assert.Equal(new Size(40, 60), background.Size);
 			}
 		}
