@@ -140,7 +140,6 @@ namespace JalviBex.Mobile.AntiVirus
                 {
                     Form form = (Form)_forms[_forms.Count - 1];    //The visible form on the top of the z-order
                     DeviceState.NativeMethods.SetForegroundWindow((IntPtr)((int)form.Handle | 1));
-                    App.Platform.WindowActivation.Activate(form);
                 }
             }
             else
