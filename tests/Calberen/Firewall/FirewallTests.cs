@@ -1,57 +1,37 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ActionHandlers;
 using App.Platform;
-using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
+using Ui = Security.Tests.Calberen.Screens.Screens;
 using Xunit;
 using ListView = JalviBex.Controls.MobileSecurity.ListView;
 
 namespace Security.Tests.Calberen.Firewall
 {
     /// <summary>
-    /// Jobs 8-12: the firewall's screens as the session opens them, in the state the program reaches (not
-    /// activated). The home screen disables the firewall in that state, so each walk begins behind it.
+    /// Jobs 8-12: the firewall's screens as the program reaches them: the home screen's firewall entry opens the hub,
+    /// its Settings entry the level screen, whose Edit rules link opens the rule list. The walks begin behind the
+    /// licence check; a device not activated has the level locked.
     /// </summary>
     [Collection("Calberen session")]
     public class FirewallTests
     {
-        /// <summary>The rule set the level screen's link opens: ProtectionLevel.Custom().Name().</summary>
-        private const string RuleSet = "Custom";
-
-        private static T Field<T>(object owner, string name)
-        {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
-                if (field != null)
-                {
-                    return (T)field.GetValue(owner);
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
         /// <summary>
-        /// Starts the session, opens the screen and hands it on; the session ends after the check. A screen's event
-        /// handler that throws fails the check (in the program's message loop it would end the program).
+        /// Starts the program behind the licence check and hands on; the session ends after the check. A screen's
+        /// event handler that throws fails the check (in the program's message loop it would end the program).
         /// </summary>
-        private static void With<T>(ProtectionFeature feature, object argument, Action<IAlertDialogHost, T> check) where T : Form
+        private static void Behind(Action check)
         {
             List<Exception> thrown = new List<Exception>();
             ThreadExceptionEventHandler onThrown = delegate(object sender, ThreadExceptionEventArgs e) { thrown.Add(e.Exception); };
             Application.ThreadException += onThrown;
-            IScanSession session = Program.StartSession(null, null);
             try
             {
-                Assert.NotNull(session);
-                IAlertDialogHost host = session.GetSession();
-                Assert.True(host.Open(feature, argument));
-                Program.Pump();
-                check(host, Assert.IsType<T>(host.TopForm));
+                Ui.Start();
+                check();
             }
             finally
             {
@@ -61,33 +41,34 @@ namespace Security.Tests.Calberen.Firewall
             Assert.Empty(thrown);
         }
 
+        /// <summary>From the home screen (or the firewall hub) to the hub's entry of that name.</summary>
+        private static Form Open(string entry)
+        {
+            if (!(Ui.Top is FirewallMainView))
+            {
+                Ui.Tap(ThreatCategory.a);
+            }
+            Ui.Tap(entry, "ListViewItemClicked");
+            return Ui.Top;
+        }
+
+        /// <summary>On to the rule list through the level screen's Edit rules link.</summary>
+        private static RulesView OpenRules()
+        {
+            Control link = Ui.Field<Control>(Assert.IsType<FirewallSettingsForm>(Open("Settings")), "editRulesetLinkLabel");
+            Assert.True(link.Visible);
+            Ui.Call(link, "OnClick", EventArgs.Empty);
+            return Assert.IsType<RulesView>(Ui.Top);
+        }
+
         /// <summary>Runs the action, answering each message box it shows; the texts shown.</summary>
         private static List<string> Answer(DialogResult answer, Action action)
         {
             List<string> shown = new List<string>();
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (form.GetType().Name == "MessageBoxForm" && form.Visible)
-                    {
-                        shown.Add(Field<string>(form, "msgbox_text"));
-                        form.DialogResult = answer;
-                        break;
-                    }
-                }
-            };
-            timer.Start();
-            try
+            using (Ui.Answer(shown, answer, answer, answer))
             {
                 action();
                 Program.Pump();
-            }
-            finally
-            {
-                timer.Dispose();
             }
             return shown;
         }
@@ -95,7 +76,7 @@ namespace Security.Tests.Calberen.Firewall
         private static List<string> Items(RulesView rules)
         {
             List<string> items = new List<string>();
-            foreach (JalviBex.Controls.ListViewItem item in Field<ListView>(rules, "listView").Items)
+            foreach (JalviBex.Controls.ListViewItem item in Ui.Field<ListView>(rules, "listView").Items)
             {
                 items.Add(item.Text1 + "|" + item.Text2 + (item.Enabled ? "" : "|off"));
             }
@@ -104,13 +85,13 @@ namespace Security.Tests.Calberen.Firewall
 
         private static void Focus(RulesView rules, string name)
         {
-            ListView list = Field<ListView>(rules, "listView");
+            ListView list = Ui.Field<ListView>(rules, "listView");
             list.FocusedItemIndex = Items(rules).FindIndex(delegate(string item) { return item.StartsWith(name + "|"); });
         }
 
         private static void Click(Form form, string menuItem)
         {
-            Field<MenuItem>(form, menuItem).PerformClick();
+            Ui.Field<MenuItem>(form, menuItem).PerformClick();
             Program.Pump();
         }
 
@@ -122,35 +103,60 @@ namespace Security.Tests.Calberen.Firewall
             editor.EndPort = endPort;
         }
 
+        /// <summary>
+        /// Each level chosen on the level screen is kept after a restart, where the level screen and the firewall's
+        /// status show it; the walk ends back at the default, Normal.
+        /// </summary>
         [Fact]
-        public void TheHubOpensTheStatusWithLevelAndConnections()
+        public void EachLevelChosenIsKeptAndShowsOnTheStatus()
         {
-            With<FirewallMainView>(ProtectionFeature.Firewall, null, delegate(IAlertDialogHost host, FirewallMainView hub)
+            List<ProtectionLevel> levels = new List<ProtectionLevel>();
+            foreach (ProtectionLevel level in ProtectionLevel.Values())
             {
-                typeof(FirewallMainView).GetMethod("ListViewItemClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hub, new object[] { hub, 0 });
-                Program.Pump();
-                FirewallStatusView status = Assert.IsType<FirewallStatusView>(host.TopForm);
-                List<string> items = new List<string>();
-                foreach (StatusPanelItem item in Field<IList<StatusPanelItem>>(Field<StatusPanel>(status, "m_listView"), "m_StatusItemList"))
+                levels.Add(level);
+            }
+            levels.Add(ProtectionLevel.Normal());
+            ProtectionLevel chosen = null;
+            foreach (ProtectionLevel level in levels)
+            {
+                Behind(delegate
                 {
-                    items.Add(item.Name + " " + string.Join(",", new List<string>(item.ValueList).ToArray()));
-                }
-                Assert.Equal(new[] { "Security level: Normal", "Opened connections: 0", "Blocked connections: 0" }, items);
-            });
+                    if (chosen != null)
+                    {
+                        Assert.IsType<FirewallStatusView>(Open("Status"));
+                        Assert.Equal(new[] { chosen.ToString(), "0", "0" }, new[] { Ui.StatusOf("Security level:"), Ui.StatusOf("Opened connections:"), Ui.StatusOf("Blocked connections:") });
+                        Ui.Top.Close();
+                        Program.Pump();
+                    }
+                    FirewallSettingsForm settings = Assert.IsType<FirewallSettingsForm>(Open("Settings"));
+                    Assert.True(settings.ComboEnabled);
+                    Assert.Same(chosen ?? ProtectionLevel.Normal(), settings.SelectedLevel);
+                    settings.SelectedLevel = level;
+                    // Allow all asks first, Deny all warns.
+                    Answer(DialogResult.Yes, settings.Close);
+                    Assert.IsType<FirewallMainView>(Ui.Top);
+                });
+                chosen = level;
+            }
         }
 
         [Fact]
-        public void TheLevelIsLockedUnlessLicensedAndThePacketLogChoiceIsKept()
+        public void TheLevelIsLockedUnlessActivatedAndThePacketLogChoiceIsKept()
         {
             bool logged = false;
             for (int i = 0; i < 2; i++)
             {
-                With<FirewallSettingsForm>(ProtectionFeature.FirewallSettings, null, delegate(IAlertDialogHost host, FirewallSettingsForm settings)
+                IScanSession session = Program.StartSession(null, null);
+                try
                 {
+                    // A device not activated reaches no feature from the home screen; the screen is checked as it opens.
+                    IAlertDialogHost host = session.GetSession();
+                    Assert.True(host.Open(ProtectionFeature.FirewallSettings, null));
+                    Program.Pump();
+                    FirewallSettingsForm settings = Assert.IsType<FirewallSettingsForm>(host.TopForm);
                     Assert.False(settings.ComboEnabled);
-                    Assert.Same(ProtectionLevel.Normal(), settings.SelectedLevel);
-                    Assert.False(Field<Control>(settings, "editRulesetLinkLabel").Visible);
-                    JalviBex.Controls.CheckBox log = Field<JalviBex.Controls.CheckBox>(settings, "enablePacketLogCheckBox");
+                    Assert.False(Ui.Field<Control>(settings, "editRulesetLinkLabel").Visible);
+                    JalviBex.Controls.CheckBox log = Ui.Field<JalviBex.Controls.CheckBox>(settings, "enablePacketLogCheckBox");
                     if (i == 1)
                     {
                         Assert.Equal(logged, log.Checked);
@@ -159,22 +165,31 @@ namespace Security.Tests.Calberen.Firewall
                     log.Checked = logged;
                     settings.Close();
                     Assert.False(host.IsOpen(ProtectionFeature.FirewallSettings));
-                });
+                }
+                finally
+                {
+                    Program.EndSession();
+                }
             }
         }
 
+        /// <summary>
+        /// On the rule list: a rule and a trigger rule added, one edited, one removed, a predefined rule switched off,
+        /// a rule without a name refused; all kept after a restart.
+        /// </summary>
         [Fact]
-        public void RulesAddedEditedAndRemovedAreSavedWhenTheListCloses()
+        public void RulesChangedOnTheRuleListAreKeptAfterARestart()
         {
-            With<RulesView>(ProtectionFeature.FirewallRules, RuleSet, delegate(IAlertDialogHost host, RulesView rules)
+            Behind(delegate
             {
+                RulesView rules = OpenRules();
+                IAlertDialogHost host = Ui.Host;
                 Answer(DialogResult.Yes, delegate { Click(rules, "resetRulesMenuItem"); });
                 // The firewall's predefined rules, the web group as one item.
                 Assert.Equal(new[] { "Web browsing|", "Name service|" }, Items(rules));
 
                 Click(rules, "addRuleMenuItem");
                 FirewallRuleEditView editor = Assert.IsType<FirewallRuleEditView>(host.TopForm);
-                Assert.True(host.IsOpen(ProtectionFeature.FirewallRules));
                 Fill(editor, "", "8000", "8080");
                 Assert.Equal(new[] { "Specify a name for the rule." }, Answer(DialogResult.OK, editor.Close));
                 Assert.Same(editor, host.TopForm);
@@ -189,7 +204,6 @@ namespace Security.Tests.Calberen.Firewall
                 trigger.ExistingStartPort = trigger.ExistingEndPort = "5223";
                 trigger.Close();
                 Program.Pump();
-                Assert.Same(rules, host.TopForm);
                 Assert.Equal(new[] { "Web browsing|", "Name service|", "Game|Port: 8000-8080", "Chat|Port: 5222" }, Items(rules));
 
                 Focus(rules, "Game");
@@ -202,25 +216,10 @@ namespace Security.Tests.Calberen.Firewall
                 Focus(rules, "Chat");
                 Click(rules, "editMenuItem");
                 Assert.Equal("5223", Assert.IsType<FirewallRuleEditForm>(host.TopForm).ExistingStartPort);
-                ((Form)host.TopForm).Close();
+                host.TopForm.Close();
                 Program.Pump();
                 Click(rules, "removeRuleMenuItem");
-                Assert.Equal(new[] { "Web browsing|", "Name service|", "Games|Port: 8000-9000" }, Items(rules));
 
-                Assert.NotEmpty(Answer(DialogResult.Yes, rules.Close));
-            });
-            With<RulesView>(ProtectionFeature.FirewallRules, RuleSet, delegate(IAlertDialogHost host, RulesView rules)
-            {
-                Assert.Equal(new[] { "Web browsing|", "Name service|", "Games|Port: 8000-9000" }, Items(rules));
-            });
-        }
-
-        [Fact]
-        public void APredefinedRuleSwitchedOffStaysOff()
-        {
-            With<RulesView>(ProtectionFeature.FirewallRules, RuleSet, delegate(IAlertDialogHost host, RulesView rules)
-            {
-                Answer(DialogResult.Yes, delegate { Click(rules, "resetRulesMenuItem"); });
                 Focus(rules, "Web browsing");
                 Click(rules, "editMenuItem");
                 FirewallRuleDetailView detail = Assert.IsType<FirewallRuleDetailView>(host.TopForm);
@@ -228,12 +227,12 @@ namespace Security.Tests.Calberen.Firewall
                 detail.SetEnabled(false);
                 detail.Close();
                 Program.Pump();
-                Assert.Equal(new[] { "Web browsing||off", "Name service|" }, Items(rules));
+                Assert.Equal(new[] { "Web browsing||off", "Name service|", "Games|Port: 8000-9000" }, Items(rules));
                 Assert.NotEmpty(Answer(DialogResult.Yes, rules.Close));
             });
-            With<RulesView>(ProtectionFeature.FirewallRules, RuleSet, delegate(IAlertDialogHost host, RulesView rules)
+            Behind(delegate
             {
-                Assert.Equal(new[] { "Web browsing||off", "Name service|" }, Items(rules));
+                Assert.Equal(new[] { "Web browsing||off", "Name service|", "Games|Port: 8000-9000" }, Items(OpenRules()));
             });
         }
 

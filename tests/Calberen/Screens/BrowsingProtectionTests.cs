@@ -8,9 +8,12 @@ namespace Security.Tests.Calberen.Screens
     [Collection("Calberen session")]
     public class BrowsingProtectionTests
     {
-        /// <summary>From the home screen to the settings, switched on, and still on after a restart.</summary>
+        /// <summary>
+        /// From the home screen to the settings: protection switched on and the network to use changed, both kept
+        /// after a restart.
+        /// </summary>
         [Fact]
-        public void BrowsingProtectionSwitchedOnStaysOnAfterARestart()
+        public void BrowsingProtectionSwitchedOnAndItsNetworkAreKeptAfterARestart()
         {
             try
             {
@@ -25,9 +28,16 @@ namespace Security.Tests.Calberen.Screens
                 Screens.Tap("Settings", "OnItemClicked");
                 BrowsingProtectionSettingsView settings = Assert.IsType<BrowsingProtectionSettingsView>(Screens.Top);
                 JalviBex.Controls.CheckBox box = Screens.Field<JalviBex.Controls.CheckBox>(settings, "browsingProtectionCheckBox");
+                JalviBex.Controls.ComboBox network = Screens.Field<JalviBex.Controls.ComboBox>(settings, "networkToUseComboBox");
                 Assert.True(box.Enabled);
-                Screens.Call(box, "OnClick", System.EventArgs.Empty);
-                bool on = box.Checked;
+                if (!box.Checked)
+                {
+                    Assert.False(network.Enabled);
+                    Screens.Call(box, "OnClick", System.EventArgs.Empty);
+                }
+                Assert.True(box.Checked && network.Enabled);
+                network.SelectedIndex = 1 - network.SelectedIndex;
+                bool myOperator = settings.MyOperatorSelected;
                 Screens.Choose(settings.Menu, "Done");
                 Assert.IsType<BrowsingProtectionView>(Screens.Top);
                 Program.EndSession();
@@ -36,10 +46,11 @@ namespace Security.Tests.Calberen.Screens
                 Screens.Tap(ThreatCategory.b);
                 Screens.Tap("Status", "OnItemClicked");
                 Assert.IsType<BrowsingProtectionStatusView>(Screens.Top);
-                Assert.Equal(on ? "On" : "Off", Screens.StatusOf("Browsing protection status"));
+                Assert.Equal("On", Screens.StatusOf("Browsing protection status"));
                 Screens.Host.Open(ProtectionFeature.Settings, null);
                 Screens.Tap("Browsing protection", "m_listItemClicked");
-                Assert.Equal(on, Screens.Field<JalviBex.Controls.CheckBox>(Screens.Top, "browsingProtectionCheckBox").Checked);
+                Assert.True(Screens.Field<JalviBex.Controls.CheckBox>(Screens.Top, "browsingProtectionCheckBox").Checked);
+                Assert.Equal(myOperator, ((BrowsingProtectionSettingsView)Screens.Top).MyOperatorSelected);
             }
             finally
             {
