@@ -13,6 +13,7 @@ namespace Security.Tests.Controls
             public void Press(Keys key)
             {
                 OnKeyDown(new KeyEventArgs(key));
+                OnKeyUp(new KeyEventArgs(key));
             }
 
             public void Tap(int x)

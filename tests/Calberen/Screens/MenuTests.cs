@@ -187,6 +187,31 @@ namespace Security.Tests.Calberen.Screens
             }
         }
 
+        /// <summary>
+        /// With the keyboard, through the program's message loop: Return on the carousel opens the virus protection hub
+        /// alone (the key's release does not act on the hub's list as well); Down and Return there start a scan.
+        /// </summary>
+        [Fact]
+        public void ReturnOnTheCarouselOpensTheHubWhereDownAndReturnStartAScan()
+        {
+            try
+            {
+                Screens.Start();
+                bool hubAlone = false;
+                bool scanning = false;
+                Assert.True(Run(
+                    delegate { Screens.Field<Control>(Screens.Top, "carouselMenu").Focus(); SendKeys.Send("{ENTER}"); },
+                    delegate { hubAlone = Screens.Top is VirusProtectionMainView; SendKeys.Send("{DOWN}{ENTER}"); },
+                    delegate { scanning = Screens.Host.IsOpen(ProtectionFeature.Scan); MessagePump.PostQuit(); }));
+                Assert.True(hubAlone);
+                Assert.True(scanning);
+            }
+            finally
+            {
+                Program.EndSession();
+            }
+        }
+
         /// <summary>Exit asks for the password when one is set, then for confirmation, and ends the program.</summary>
         [Fact]
         public void ExitWithThePasswordEndsTheProgram()

@@ -9,6 +9,7 @@ using App.Platform;
 using JalviBex.Mobile.AntiVirus;
 using Xunit;
 using ListView = JalviBex.Controls.MobileSecurity.ListView;
+using Ui = Security.Tests.Calberen.Screens.Screens;
 
 namespace Security.Tests.Calberen.Virus
 {
@@ -82,8 +83,12 @@ namespace Security.Tests.Calberen.Virus
             return args[2] + " " + args[3];
         }
 
+        /// <summary>
+        /// With real-time scanning switched on in its settings, the home screen's Scan all scans the device; the
+        /// results list the one infection, and their soft key leads to the infected files, where it is handled.
+        /// </summary>
         [Fact]
-        public void FromTheHubAScanListsTheOneInfectionWhoseFileIsQuarantinedReleasedAndDeleted()
+        public void ScanAllListsTheOneInfectionWhoseFileIsQuarantinedReleasedAndDeleted()
         {
             string name = "eicar-" + Guid.NewGuid().ToString("N") + ".com";
             string folder = AppPaths.DocumentsFolder();
@@ -94,18 +99,24 @@ namespace Security.Tests.Calberen.Virus
             File.WriteAllText(Path.Combine(folder, "clean2.txt"), "EICAR in words is no test file");
             try
             {
-                // "Scan now" scans the device; its results list the one infection.
-                ListView hub = OpenHub();
-                Tap(hub, 1);
-                Assert.True(Until(() => host.TopForm is ScanResultsView));
-                List<string> found = ((ScanResultsView)host.TopForm).Infected;
+                Ui.Tap(ThreatCategory.c);
+                Ui.Tap("Virus protection", "m_listItemClicked");
+                IEngineSelector settings = Assert.IsType<VirusProtectionSettingsView>(Ui.Top);
+                Assert.True(settings.GetRealTimeEnabled());
+                settings.SetRealTimeChecked(true);
+                Ui.Top.Close();
+                Ui.Host.Open(ProtectionFeature.Home, null);
+                Program.Pump();
+                Assert.True(Ui.Find(Ui.Top.Menu, "Scan all").Enabled);
+                Ui.Choose(Ui.Top.Menu, "Scan all");
+                Assert.True(Until(() => Ui.Top is ScanResultsView));
+                List<string> found = ((ScanResultsView)Ui.Top).Infected;
                 Assert.Single(found);
                 Assert.EndsWith(name, found[0]);
 
-                // The results lead to the infected files, newest first.
-                Call(host.TopForm, "OnHandleClick", null, EventArgs.Empty);
-                Program.Pump();
-                InfectedFilesForm files = Assert.IsType<InfectedFilesForm>(host.TopForm);
+                // The results' soft key leads to the infected files, newest first.
+                Ui.Choose(Ui.Top.Menu, "Infected files");
+                InfectedFilesForm files = Assert.IsType<InfectedFilesForm>(Ui.Top);
                 Assert.Equal(name + " Released", Row(files, 0));
 
                 // Quarantine moves the file out of its folder; Release brings it back.
@@ -130,11 +141,9 @@ namespace Security.Tests.Calberen.Virus
                 Assert.False(File.Exists(file));
                 Assert.DoesNotContain(id, (List<uint>)Call(Field<object>(files, "presenter"), "GetIds"));
 
-                // Back on the hub, the scan's date.
+                // On the hub, the scan's date.
                 files.Close();
-                host.Open(ProtectionFeature.a, null);
-                Program.Pump();
-                Assert.Equal("Last scan: " + DateTime.Now.ToShortDateString(), hub.Items[1].Text2);
+                Assert.Equal("Last scan: " + DateTime.Now.ToShortDateString(), OpenHub().Items[1].Text2);
             }
             finally
             {
@@ -196,10 +205,6 @@ namespace Security.Tests.Calberen.Virus
         [Fact]
         public void SettingsChangedOnTheirScreenAreKeptAcrossARestart()
         {
-            // The operator's product offers real-time scanning and automatic updates.
-            Commands.DeviceCommands store = new Commands.DeviceCommands();
-            store.WriteFlag(StatusCode.Sticky, true);
-            store.WriteFlag(StatusCode.Bookmarked, true);
             Assert.True(host.Open(ProtectionFeature.VirusProtectionSettings, null));
             IEngineSelector settings = Assert.IsType<VirusProtectionSettingsView>(host.TopForm);
             Assert.True(settings.GetRealTimeEnabled() && settings.GetUpdatesEnabled());

@@ -228,12 +228,21 @@ namespace JalviBex.Controls
                 SelectedItemIndex += 1;
                 e.Handled = true;
             }
-            else if (e.KeyCode == Keys.Enter && carouselItems.Count > 0)
+            base.OnKeyDown(e);
+        }
+
+        /// <summary>
+        /// Enter clicks the selected item as the key comes up, as the lists of the screens it opens take
+        /// Return: the key's release then stays here and does not act on the next screen's list as well.
+        /// </summary>
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter && carouselItems.Count > 0)
             {
                 carouselItems[selectedItemIndex].PerformClick();
                 e.Handled = true;
             }
-            base.OnKeyDown(e);
+            base.OnKeyUp(e);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)

@@ -884,6 +884,26 @@ namespace JalviBex.Controls
       }
 
       /// <summary>
+      /// The keys OnKeyUp handles reach the list instead of moving the focus to the next control.
+      /// </summary>
+      protected override bool IsInputKey(System.Windows.Forms.Keys keyData)
+      {
+         switch (keyData)
+         {
+            case System.Windows.Forms.Keys.Up:
+            case System.Windows.Forms.Keys.Down:
+            case System.Windows.Forms.Keys.Next:
+            case System.Windows.Forms.Keys.Prior:
+            case System.Windows.Forms.Keys.Home:
+            case System.Windows.Forms.Keys.End:
+            case System.Windows.Forms.Keys.Return:
+               return true;
+            default:
+               return base.IsInputKey(keyData);
+         }
+      }
+
+      /// <summary>
       /// Handles following keystokes:
       /// Keys.Up
       /// Keys.Down
