@@ -76,6 +76,12 @@ namespace Security.Tests.Calberen
             if (started)
             {
                 ScanEventBinder.Bind(session, ProtectionMonitor.GetInstance());
+                // The window manager activates the home screen shortly after it shows.
+                ActionHandlers.ProtectionStatusForm home = session.GetSession().TopForm as ActionHandlers.ProtectionStatusForm;
+                for (int i = 0; i < 100 && home != null && !home.IsActive(); i++)
+                {
+                    Pump();
+                }
             }
             return started ? session : null;
         }
