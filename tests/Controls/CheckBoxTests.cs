@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
@@ -32,6 +33,27 @@ namespace Security.Tests.Controls
                 Assert.False(box.Checked);
                 box.Type('\r');
                 Assert.True(box.Checked);
+            }
+        }
+
+        [Fact]
+        public void TheDeviceDrawsTheBoxWithItsTickOnlyWhenChecked()
+        {
+            foreach (bool check in new[] { true, false })
+            {
+                using (Box box = new Box())
+                {
+                    box.Size = new Size(120, 24);
+                    box.BackColor = Color.Blue;
+                    box.Checked = check;
+                    using (Bitmap shot = Pixels.Paint(box))
+                    {
+                        // Inside the frame of the box at the top left: white, with the tick's black when checked.
+                        Rectangle inside = new Rectangle(3, 5, 10, 10);
+                        Assert.True(Pixels.Has(shot, inside, Color.White));
+                        Assert.Equal(check, Pixels.Has(shot, inside, Color.Black));
+                    }
+                }
             }
         }
     }
