@@ -13,7 +13,9 @@ namespace App.Platform
 
         public static void RunWithForm(Form form)
         {
-            Application.Run(form);
+            // The form is never shown, so never loads, and a loop whose main form has not loaded ticks no timer but
+            // spins on their expiry: the loop runs without a main form (the form gets its messages all the same).
+            Application.Run();
         }
 
         public static void AddFilter(IMessageFilter filter)
