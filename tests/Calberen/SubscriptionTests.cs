@@ -120,6 +120,44 @@ namespace Security.Tests.Calberen
         }
 
         [Fact]
+        public void AFreeEvaluationStartsTheUpdaterInItsActivationMode()
+        {
+            IScanSession session = Program.StartSession(null, null);
+            Timer answer = new Timer();
+            answer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.GetType().Name == "MessageBoxForm")
+                    {
+                        answer.Stop();
+                        form.DialogResult = DialogResult.Yes;
+                        break;
+                    }
+                }
+            };
+            answer.Start();
+            ((Form)session.GetSession().TopForm).Menu.MenuItems[0].PerformClick();
+            OpenForm("ActivationTypeSelectionView").Menu.MenuItems[1].PerformClick();
+            Program.Pump();
+
+            // The modes the Updater reads at its start, before it has ended its run; then the run's end, as the Updater reports it.
+            bool activation, quiet, software;
+            Common.ScannerService.Instance().GetUpdateStatus(out activation, out quiet, out software);
+            foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcesses())
+            {
+                string proc = "/proc/" + process.Id;
+                if (File.Exists(proc + "/cmdline") && File.ReadAllText(proc + "/cmdline").Contains("Updater.exe")
+                    && File.ReadAllText(proc + "/stat").Split(' ')[3] == System.Diagnostics.Process.GetCurrentProcess().Id.ToString())
+                {
+                    process.Kill();
+                }
+            }
+            Common.ScannerService.Instance().ReportUpdateResult(0, false, false);
+            Assert.True(activation && !quiet && !software);
+        }
+
+        [Fact]
         public void BuyOnAnExpiredSubscriptionIsAnsweredUnpaid()
         {
             WriteOperatorConfiguration("purchase.url", "http://127.0.0.1:" + port + "/purchase?number=$(SubscriptionNumber)&request=$(RequestType)");

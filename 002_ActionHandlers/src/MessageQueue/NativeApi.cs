@@ -36,6 +36,7 @@ namespace MessageQueue
             Start = Connect,
             Reset = 2102, Refresh, TrySetMode, TryGetCount, ReadName, ReadBlock, WriteFlag, WriteValue, WriteText, WriteBlock, TryWriteCheck, TryWriteCount, ReadText, ReadBlockWithName,
             StringOperation = 2116, SecondStringOperation, NoArgOperation, FlagsOperation, BoolOperation, BoolOperationAlt, BoolOperationThird, BoolStringOperation, QueryTimestamps,
+            StartUpdate = 2129,
         }
 
         // Responses: Result != 0 is success or "yes".
@@ -149,6 +150,7 @@ namespace MessageQueue
         [StructLayout(LayoutKind.Sequential)] public class BoolOperationAltRequest { public int Value; }
         [StructLayout(LayoutKind.Sequential)] public class BoolOperationThirdRequest { public int Value; }
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)] public class BoolStringOperationRequest { public int Flag; public string Text; }
+        [StructLayout(LayoutKind.Sequential)] public class StartUpdateRequest { public int SecurityUpdate; public int QuietMode; public int SoftwareUpdate; }
         [StructLayout(LayoutKind.Sequential)] public class TimestampsRequest { public uint BufferLength; public IntPtr FirstBuffer; public IntPtr SecondBuffer; public IntPtr ThirdBuffer; public int Action; }
     }
 }

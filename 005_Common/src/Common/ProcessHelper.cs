@@ -11,9 +11,14 @@ namespace Common
 		{
 		}
 
+		/// <summary>
+		/// Runs the message loop until the main form closes; the form shows only when its owner has shown it
+		/// (a quiet update keeps it hidden).
+		/// </summary>
 		public static void Run(Form mainForm)
 		{
-			Application.Run(mainForm);
+			mainForm.Closed += delegate { Application.ExitThread(); };
+			Application.Run();
 		}
 
 		public static void Run(IWindowCallback callback)

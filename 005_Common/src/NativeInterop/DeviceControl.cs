@@ -101,7 +101,7 @@ namespace NativeInterop
             Code2077 = 2077, Code2080 = 2080, Code2081, Code2082, Code2083, Code2084, Code2085, Code2086, Code2087,
             QueryConnection = 2088, GetDetails, Restart, IsPresent, GetStatus, IsSecure, IsEnabled, SetServiceLocked, SetAutoStart, Initialize, IsVerified, Shutdown, IsLoaded, IsInstalled,
             BeginPreferences = 2102, EndPreferences, GetFlag, GetNumber, ReadText, ReadBlock, SetFlag, SetNumber, SetText, WriteBlock, GetTextFlag, GetTextNumber, ReadTextWithLength, ReadBlockWithLength,
-            GetUpdateStatus = 2125, InstallUpdate, ReportUpdateResult, ClearActivation,
+            GetUpdateStatus = 2125, InstallUpdate, ReportUpdateResult, ClearActivation, StartUpdate,
         }
 
         // Responses: Result != 0 is success or "yes".

@@ -616,7 +616,7 @@ enum {
     PREF_BEGIN = 2102, PREF_END, GET_FLAG, GET_NUMBER, READ_TEXT, READ_BLOCK, SET_FLAG, SET_NUMBER, SET_TEXT, WRITE_BLOCK,
     GET_NAMED_FLAG, GET_NAMED_NUMBER, READ_NAMED_TEXT, READ_NAMED_BLOCK,
     AT_SET_PASSWORD = 2116, AT_CHECK_PASSWORD, AT_COMMAND, AT_FLAGS, AT_OPTION1, AT_OPTION2, AT_OPTION3, AT_OPTION_TEXT, AT_TIMESTAMPS,
-    UPDATE_STATUS = 2125, UPDATE_INSTALL, UPDATE_RESULT, CLEAR_ACTIVATION,
+    UPDATE_STATUS = 2125, UPDATE_INSTALL, UPDATE_RESULT, CLEAR_ACTIVATION, START_UPDATE,
 };
 
 /* Sizes of the requests each function needs (0: none). */
@@ -646,7 +646,7 @@ static unsigned need(unsigned fn)
     case READ_NAMED_TEXT: case READ_NAMED_BLOCK: return sizeof(struct keynamebuffer);
     case AT_OPTION_TEXT: return sizeof(struct flagtext);
     case AT_TIMESTAMPS: return sizeof(struct stamps);
-    case UPDATE_STATUS: case UPDATE_RESULT: return 3 * sizeof(int32_t);
+    case UPDATE_STATUS: case UPDATE_RESULT: case START_UPDATE: return 3 * sizeof(int32_t);
     case UPDATE_INSTALL: return sizeof(struct install);
     case SET_ABORT: case SET_MODE: case SET_OPTION: case GET_TOTAL: case GET_UNRESOLVED: case SET_BROWSING: case SET_NETWORK:
     case FW_SET_LOG: case FW_GET_LOG: case SV_CONNECTED: case SV_SET_REALTIME: case AT_FLAGS: case AT_OPTION1: case AT_OPTION2:
@@ -921,6 +921,14 @@ static int32_t call(unsigned fn, void *in, void *out)
         v[2] = num("update.software", 0);
         return 1;
     }
+    case START_UPDATE: {
+        /* The main program starts the Updater: the modes UPDATE_STATUS then answers, until the run's result. */
+        int32_t *v = in;
+        put_num(K_ENGINE, "update.security", v[0] != 0);
+        put_num(K_ENGINE, "update.quiet", v[1] != 0);
+        put_num(K_ENGINE, "update.software", v[2] != 0);
+        return 1;
+    }
     case UPDATE_INSTALL: {
         /* A downloaded virus database: kept as engine/database, the definitions counter goes up. */
         struct install *r = in;
@@ -936,6 +944,7 @@ static int32_t call(unsigned fn, void *in, void *out)
         int32_t *v = in;
         put_num(K_ENGINE, "update.result", v[0]);
         put_num(K_ENGINE, "update.security", 0);
+        put_num(K_ENGINE, "update.quiet", 0);
         put_num(K_ENGINE, "update.software", 0);
         notify(EV_UPDATE_FINISHED, (uint32_t)v[0], (uint32_t)v[2]);
         return 1;

@@ -318,12 +318,23 @@ namespace App.Device
         }
 
         /// <summary>
-        /// Starts the Updater, which downloads and installs what the update server offers; a
-        /// silent update shows no questions.
+        /// Starts the Updater in its activation mode, which confirms the licence with the update
+        /// server; a silent update shows no questions.
         /// </summary>
         public bool StartUpdate(bool silent)
         {
-            AppSettings.GetInstance().Hidden = silent;
+            return this.StartUpdater(true, silent);
+        }
+
+        /// <summary>
+        /// Tells the engine the modes the Updater asks it for (activation, quiet), then starts it.
+        /// </summary>
+        private bool StartUpdater(bool activation, bool silent)
+        {
+            MessageQueue.NativeApi.StartUpdateRequest modes = new MessageQueue.NativeApi.StartUpdateRequest();
+            modes.SecurityUpdate = activation ? 1 : 0;
+            modes.QuietMode = silent ? 1 : 0;
+            MessageQueue.NativeApi.Call(MessageQueue.NativeApi.NativeOperation.StartUpdate, modes, null);
             DeviceState.Kernel.ProcessInformation info;
             string updater = AppPaths.InstallFolder() + "\\" + AppPaths.UpdaterExeName();
             if (DeviceState.Kernel.CreateProcess(updater, string.Empty, IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, out info) == 0)
@@ -340,7 +351,7 @@ namespace App.Device
         /// </summary>
         public bool PrepareActivation()
         {
-            return this.StartUpdate(false);
+            return this.StartUpdater(false, false);
         }
 
         public bool PrepareLicenseInstall(out bool useTempDatabaseFolder, out bool recover)
