@@ -1,11 +1,15 @@
 // Stand-in for the licence/activation server and the billing server that the subscription plug-in
 // (and the Updater's licence check) send their requests to. It listens on 127.0.0.1; the port is its
 // argument (default 8081), and the programs find it through their server address settings.
+// Started as a program, it points the device's server address setting (the one the main program hands the
+// subscription plug-in) at itself.
 // Every licence or activation request is refused (401); every purchase (a path under /buy or
 // /purchase) is answered unpaid (402). Each request is logged to the console.
 using System;
 using System.Net;
 using System.Threading;
+using Common;
+using Devices;
 
 namespace LicenseServer
 {
@@ -34,7 +38,12 @@ namespace LicenseServer
             int port = args.Length > 0 ? int.Parse(args[0]) : 8081;
             using (new LicenseServer(port))
             {
-                Console.WriteLine("Licence and billing stand-in on http://127.0.0.1:" + port + "/");
+                SettingsStore settings = SettingsStore.GetInstance();
+                settings.SetBackend(new NativeHandleApi());
+                settings.Load();
+                settings.ServerName = "http://127.0.0.1:" + port + "/activate";
+                settings.Save();
+                Console.WriteLine("Licence and billing stand-in on http://127.0.0.1:" + port + "/; server address = " + settings.ServerName);
                 Thread.Sleep(Timeout.Infinite);
             }
             return 0;

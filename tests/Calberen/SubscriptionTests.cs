@@ -162,9 +162,12 @@ namespace Security.Tests.Calberen
         {
             WriteOperatorConfiguration("purchase.url", "http://127.0.0.1:" + port + "/purchase?number=$(SubscriptionNumber)&request=$(RequestType)");
             DateTime expiry = DateTime.Now.AddDays(-10);
-            // Renewing is offered by the product (a test's own licence for it); the subscription address came with an update.
+            // Renewing is offered by the product (a test's own licence for it); the subscription address came with an update,
+            // whose check keeps it under the Updater's name for it.
             IScanSession session = Program.StartSession(expiry, DateTime.Now, "M1");
-            AppSettings.GetInstance().Website = new Uri("http://127.0.0.1:" + port + "/");
+            Common.SettingsStore updater = Common.SettingsStore.GetInstance();
+            updater.SetBackend(new Devices.NativeHandleApi());
+            updater.ReportUrl = new Uri("http://127.0.0.1:" + port + "/");
             Program.Pump();
             ProtectionStatusForm home = Assert.IsType<ProtectionStatusForm>(session.GetSession().TopForm);
 

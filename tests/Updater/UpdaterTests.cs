@@ -90,6 +90,7 @@ namespace Security.Tests.Updater
             Assert.StartsWith("POST /avupdate.xml?PLATFORM=FSMAV&KEY=", server.Log[0]);
             Assert.Contains("&NEW_KEY=", server.Log[1]);
             Assert.True(controller.DownloadRequired);
+            Assert.Equal(new Uri("http://127.0.0.1:" + port + "/buy"), SettingsStore.GetInstance().ReportUrl);
             Assert.Equal("The update server did not accept your subscription.", view.Messages[view.Messages.Count - 1]);
             Assert.Equal(FormEvent.Failed, view.Events[view.Events.Count - 1]);
         }

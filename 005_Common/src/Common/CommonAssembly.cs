@@ -1,4 +1,5 @@
-// The Updater, the update server stand-in (for the settings) and the tests use Common.dll's internal classes.
+// The Updater, the update and licence server stand-ins (for the settings) and the tests use Common.dll's internal classes.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Updater")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Security.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("UpdateServer")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("LicenseServer")]

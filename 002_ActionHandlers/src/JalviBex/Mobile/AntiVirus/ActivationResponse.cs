@@ -72,7 +72,7 @@ namespace JalviBex.Mobile.AntiVirus
                 s.Title = activationKey;
 
                 // Update the purchase URL.
-                s.HomePage = purchaseURL;
+                s.Website = purchaseURL;
             }
             finally
             {

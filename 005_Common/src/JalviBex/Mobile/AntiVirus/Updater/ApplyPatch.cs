@@ -664,6 +664,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 				u.PollInterval = (uint) updaterInfo.UpdateWarningNotification;
 				u.BatchSize = (uint) updaterInfo.UpdateCriticalWarningNotification;
 				u.Pin = updaterInfo.TicketNumber;
+				u.ReportUrl = updaterInfo.PurchaseUrl;
 			}
 			finally
 			{
