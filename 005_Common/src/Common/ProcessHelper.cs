@@ -26,9 +26,12 @@ namespace Common
 			Application.AddMessageFilter(new Filter(callback));
 		}
 
+		/// <summary>
+		/// Ends the message loop; as on the device, the forms are not asked again whether they may close.
+		/// </summary>
 		public static void ExitApplication()
 		{
-			Application.Exit();
+			Application.ExitThread();
 		}
 
 		private class Filter : IMessageFilter

@@ -52,8 +52,8 @@ namespace App.Platform
                 }
                 try
                 {
-                    // The list comes oldest first.
-                    for (int i = 0; i < (int)count; i++)
+                    // The list comes oldest first; the newest screen with the title is the one in front.
+                    for (int i = (int)count - 1; i >= 0; i--)
                     {
                         IntPtr window = Marshal.ReadIntPtr(windows, i * IntPtr.Size);
                         if (Control.FromHandle(window) == null && title == Name(dpy, window))
