@@ -226,7 +226,7 @@ namespace ActionHandlers
             }
             else
             {
-                itemType = ItemType.ImageAndText;
+                itemType = ItemType.TwoTextOneLine;
             }
             return itemType;
         }
