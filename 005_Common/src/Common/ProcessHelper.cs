@@ -27,11 +27,12 @@ namespace Common
 		}
 
 		/// <summary>
-		/// Ends the message loop; as on the device, the forms are not asked again whether they may close.
+		/// Ends the message loop once the message in hand is handled; as on the device, the forms are not asked
+		/// again whether they may close.
 		/// </summary>
 		public static void ExitApplication()
 		{
-			Application.ExitThread();
+			System.Threading.SynchronizationContext.Current.Post(delegate { Application.ExitThread(); }, null);
 		}
 
 		private class Filter : IMessageFilter
