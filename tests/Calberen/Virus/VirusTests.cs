@@ -105,6 +105,7 @@ namespace Security.Tests.Calberen.Virus
                 Assert.True(settings.GetRealTimeEnabled());
                 settings.SetRealTimeChecked(true);
                 Ui.Top.Close();
+                Program.Pump();
                 Ui.Host.Open(ProtectionFeature.Home, null);
                 Program.Pump();
                 Assert.True(Ui.Find(Ui.Top.Menu, "Scan all").Enabled);
@@ -143,6 +144,7 @@ namespace Security.Tests.Calberen.Virus
 
                 // On the hub, the scan's date.
                 files.Close();
+                Program.Pump();
                 Assert.Equal("Last scan: " + DateTime.Now.ToShortDateString(), OpenHub().Items[1].Text2);
             }
             finally
