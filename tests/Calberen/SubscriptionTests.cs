@@ -123,23 +123,12 @@ namespace Security.Tests.Calberen
         public void AFreeEvaluationStartsTheUpdaterInItsActivationMode()
         {
             IScanSession session = Program.StartSession(null, null);
-            Timer answer = new Timer();
-            answer.Tick += delegate
+            using (Security.Tests.Calberen.Screens.Screens.Answer(new System.Collections.Generic.List<string>(), DialogResult.Yes))
             {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (form.GetType().Name == "MessageBoxForm")
-                    {
-                        answer.Stop();
-                        form.DialogResult = DialogResult.Yes;
-                        break;
-                    }
-                }
-            };
-            answer.Start();
-            ((Form)session.GetSession().TopForm).Menu.MenuItems[0].PerformClick();
-            OpenForm("ActivationTypeSelectionView").Menu.MenuItems[1].PerformClick();
-            Program.Pump();
+                ((Form)session.GetSession().TopForm).Menu.MenuItems[0].PerformClick();
+                OpenForm("ActivationTypeSelectionView").Menu.MenuItems[1].PerformClick();
+                Program.Pump();
+            }
 
             // The modes the Updater reads at its start, before it has ended its run; then the run's end, as the Updater reports it.
             bool activation, quiet, software;
