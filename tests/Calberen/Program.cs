@@ -104,6 +104,22 @@ namespace Security.Tests.Calberen
             App.Device.Dispatcher.Reset();
         }
 
+        /// <summary>The Updater processes this process has started (the device starts them as its children).</summary>
+        public static System.Collections.Generic.List<System.Diagnostics.Process> StartedUpdaters()
+        {
+            System.Collections.Generic.List<System.Diagnostics.Process> updaters = new System.Collections.Generic.List<System.Diagnostics.Process>();
+            foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcesses())
+            {
+                string stat = System.IO.File.Exists("/proc/" + process.Id + "/stat") ? System.IO.File.ReadAllText("/proc/" + process.Id + "/stat") : "";
+                string line = System.IO.File.Exists("/proc/" + process.Id + "/cmdline") ? System.IO.File.ReadAllText("/proc/" + process.Id + "/cmdline") : "";
+                if (line.Contains("Updater.exe") && stat.Split(' ')[3] == System.Diagnostics.Process.GetCurrentProcess().Id.ToString())
+                {
+                    updaters.Add(process);
+                }
+            }
+            return updaters;
+        }
+
         /// <summary>Lets the shown forms handle their pending messages (layout, painting).</summary>
         public static void Pump()
         {

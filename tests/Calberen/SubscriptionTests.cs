@@ -133,15 +133,7 @@ namespace Security.Tests.Calberen
             // The modes the Updater reads at its start, before it has ended its run; then the run's end, as the Updater reports it.
             bool activation, quiet, software;
             Common.ScannerService.Instance().GetUpdateStatus(out activation, out quiet, out software);
-            foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcesses())
-            {
-                string proc = "/proc/" + process.Id;
-                if (File.Exists(proc + "/cmdline") && File.ReadAllText(proc + "/cmdline").Contains("Updater.exe")
-                    && File.ReadAllText(proc + "/stat").Split(' ')[3] == System.Diagnostics.Process.GetCurrentProcess().Id.ToString())
-                {
-                    process.Kill();
-                }
-            }
+            Program.StartedUpdaters().ForEach(delegate(System.Diagnostics.Process updater) { updater.Kill(); });
             Common.ScannerService.Instance().ReportUpdateResult(0, false, false);
             Assert.True(activation && !quiet && !software);
         }

@@ -186,22 +186,14 @@ namespace Security.Tests.Calberen.Virus
             };
             answer.Start();
             Tap(OpenHub(), 2);
-            System.Diagnostics.Process updater = null;
+            List<System.Diagnostics.Process> updaters = null;
             Until(delegate
             {
-                foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcesses())
-                {
-                    string stat = File.Exists("/proc/" + process.Id + "/stat") ? File.ReadAllText("/proc/" + process.Id + "/stat") : "";
-                    string line = File.Exists("/proc/" + process.Id + "/cmdline") ? File.ReadAllText("/proc/" + process.Id + "/cmdline") : "";
-                    if (line.Contains("Updater.exe") && stat.Split(' ')[3] == System.Diagnostics.Process.GetCurrentProcess().Id.ToString())
-                    {
-                        updater = process;
-                    }
-                }
-                return updater != null;
+                updaters = Program.StartedUpdaters();
+                return updaters.Count > 0;
             });
-            Assert.NotNull(updater);
-            updater.Kill();
+            Assert.NotEmpty(updaters);
+            updaters.ForEach(delegate(System.Diagnostics.Process updater) { updater.Kill(); });
         }
 
         [Fact]
