@@ -31,6 +31,8 @@ static inline void dev_error(DWORD code) { errno = (int)code; }
 
 /* The device folder: $CE_ROOT, else the folder "device" beside libcoredll.so (bin/device). Made on first use. */
 const char *dev_root(void);
+/* Where the installed product lies in the device folder (the registry's AppPath). */
+#define DEV_INSTALL_FOLDER "Program Files/JalviBex/Mobile Security"
 /* The folder of libcoredll.so, where the project's programs stand (bin/). */
 const char *dev_bin_dir(void);
 /* A setting of the stand-in (an environment variable), or the default. */

@@ -56,6 +56,12 @@ namespace Security.Tests.Calberen
             InstallProductConfiguration(switchedOn);
             // A device whose user has accepted the disclaimer (an installed update may have left it pending).
             Common.RegistryHelper.DeleteValue(Common.RegistryHelper.DefaultRootKey, RegistrySettings.RootKey(), RegistrySettings.Disclaimer());
+            return Launch(expiry, lastUpdate);
+        }
+
+        /// <summary>StartSession on the device as it is.</summary>
+        public static IScanSession Launch(DateTime? expiry, DateTime? lastUpdate)
+        {
             LoadStrings();
             Commands.DeviceCommands store = new Commands.DeviceCommands();
             store.WriteText(StatusCode.LastSync, "");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using System.Windows.Forms;
 using ActionHandlers;
 using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
@@ -68,6 +69,39 @@ namespace Security.Tests.Calberen
                 Assert.Contains("Firewall", items);
                 Assert.Contains("Settings", items);
             });
+        }
+
+        /// <summary>
+        /// A disclaimer an installed update left pending shows the installed product's terms before the start: No ends
+        /// the program and keeps it pending, Yes accepts it and opens the home screen.
+        /// </summary>
+        [Fact]
+        public void APendingDisclaimerShowsItsTermsAndOnlyYesStartsTheProgram()
+        {
+            Program.InstallProductConfiguration();
+            Common.RegistryHelper.SetDwordValue(Common.RegistryHelper.DefaultRootKey, App.Platform.RegistrySettings.RootKey(), App.Platform.RegistrySettings.Disclaimer(), 1);
+            List<string> terms = new List<string>();
+            uint pending = 0;
+            try
+            {
+                using (Screens.Screens.Answer(terms, DialogResult.No))
+                {
+                    Assert.Null(Program.Launch(null, null));
+                }
+                Program.EndSession();
+                Assert.True(Common.RegistryHelper.GetDwordValue(Common.RegistryHelper.DefaultRootKey, App.Platform.RegistrySettings.RootKey(), App.Platform.RegistrySettings.Disclaimer(), ref pending));
+                using (Screens.Screens.Answer(terms, DialogResult.Yes))
+                {
+                    Assert.IsType<ProtectionStatusForm>(Program.Launch(null, null).GetSession().TopForm);
+                }
+                Assert.False(Common.RegistryHelper.GetDwordValue(Common.RegistryHelper.DefaultRootKey, App.Platform.RegistrySettings.RootKey(), App.Platform.RegistrySettings.Disclaimer(), ref pending));
+                Assert.Equal(2, terms.Count);
+                Assert.StartsWith("JalviBex Mobile Security", terms[0]);
+            }
+            finally
+            {
+                Program.EndSession();
+            }
         }
 
         /// <summary>The subscription line: days left up to a year, expired after the expiry day.</summary>

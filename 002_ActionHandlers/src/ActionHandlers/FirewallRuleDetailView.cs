@@ -339,14 +339,14 @@ namespace ActionHandlers
         {
             StringBuilder text = new StringBuilder();
             text.Append(Localizer.GetText("F.FirewallRuleEdit.Protocol"));
-            text.Append(": ");
+            text.Append(" ");
             text.Append(rule.Kind);
             text.Append(" ");
             text.Append("\r\n");
             text.Append(FormatPort((DeviceInfo)rule));
             text.Append("\r\n");
             text.Append(Localizer.GetText("F.FirewallRuleEdit.Direction"));
-            text.Append(": ");
+            text.Append(" ");
             text.Append(rule.Tier);
             return text.ToString();
         }
@@ -360,7 +360,7 @@ namespace ActionHandlers
             str.Append(Localizer.GetText("F.FirewallRuleEdit.IfConnectionExists"));
             str.Append("\r\n");
             str.Append(Localizer.GetText("F.FirewallRuleEdit.Protocol"));
-            str.Append(": ");
+            str.Append(" ");
             str.Append(localRule.BackupKind);
             str.Append("\r\n");
             str.Append(FormatConditionPort(localRule));

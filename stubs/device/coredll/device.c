@@ -12,6 +12,7 @@
 #include <strings.h>
 #include <sys/stat.h>
 #include <time.h>
+#include <unistd.h>
 
 static char root[PATH_MAX];
 static pthread_once_t root_once = PTHREAD_ONCE_INIT;
@@ -49,11 +50,24 @@ static void init_root(void)
     if (realpath(root, real)) snprintf(root, sizeof root, "%s", real);
     /* the folders every device has */
     static const char *folders[] = { "Windows", "Windows/Start Menu/Programs", "Windows/StartUp", "My Documents",
-                                     "Program Files", "Temp", "Application Data", ".kernel" };
+                                     "Program Files", DEV_INSTALL_FOLDER, "Temp", "Application Data", ".kernel" };
     for (size_t i = 0; i < sizeof folders / sizeof *folders; i++) {
         char path[PATH_MAX + 32];
         snprintf(path, sizeof path, "%s/%s", root, folders[i]);
         make_dirs(path);
+    }
+    /* the installed product's folder (its AppPath) holds the files it ships beside its programs */
+    static const char *installed[] = { "Disclaimer.txt" };
+    for (size_t i = 0; i < sizeof installed / sizeof *installed; i++) {
+        char from[PATH_MAX + 32], to[PATH_MAX + 64];
+        snprintf(from, sizeof from, "%s/%s", dev_bin_dir(), installed[i]);
+        snprintf(to, sizeof to, "%s/" DEV_INSTALL_FOLDER "/%s", root, installed[i]);
+        FILE *in = fopen(from, "rb"), *out = in && access(to, F_OK) != 0 ? fopen(to, "wb") : NULL;
+        char buf[4096];
+        size_t n;
+        while (out && (n = fread(buf, 1, sizeof buf, in)) > 0) fwrite(buf, 1, n, out);
+        if (out) fclose(out);
+        if (in) fclose(in);
     }
 }
 

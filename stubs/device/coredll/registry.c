@@ -78,7 +78,7 @@ static void free_key(struct key *k)
 }
 
 /* What the device's registry holds from the start, where it has no other value: the built-in browser opens web
- * addresses, and the installed product has its key. */
+ * addresses, and the installed product has its key and its folder (AppPath). */
 static void defaults(void)
 {
     static const char *browser[] = { "HKEY_CLASSES_ROOT\\http\\Shell\\Open\\Command", "HKEY_CLASSES_ROOT\\https\\Shell\\Open\\Command" };
@@ -87,6 +87,14 @@ static void defaults(void)
     for (int i = 0; i < 2; i++)
         if (!find_key(browser[i])) set_value(add_key(browser[i]), "", 1, command, (DWORD)(n * sizeof(WCHAR)));
     if (!find_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Mobile Security")) add_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Mobile Security");
+    struct key *app = find_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Applications\\0");
+    if (!app) app = add_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Applications\\0");
+    if (!find_value(app, "AppPath")) {
+        char folder[PATH_MAX];
+        WCHAR path[PATH_MAX];
+        snprintf(folder, sizeof folder, "%s/" DEV_INSTALL_FOLDER, dev_root());
+        set_value(app, "AppPath", 1, path, (DWORD)((dev_put_utf16(path, PATH_MAX, folder) + 1) * sizeof(WCHAR)));
+    }
 }
 
 static void load(void)

@@ -224,6 +224,9 @@ namespace Security.Tests.Calberen.Firewall
                 Click(rules, "editMenuItem");
                 FirewallRuleDetailView detail = Assert.IsType<FirewallRuleDetailView>(host.TopForm);
                 Assert.True(detail.IsEnabled());
+                string details = Ui.Field<Control>(detail, "textLabel").Text;
+                Assert.Contains("Protocol: Tcp", details);
+                Assert.Contains("Direction: Outgoing", details);
                 detail.SetEnabled(false);
                 detail.Close();
                 Program.Pump();

@@ -118,7 +118,7 @@ namespace Security.Tests.Calberen.Screens
         }
 
         /// <summary>
-        /// Answers the message boxes the program shows from now on, in order; the texts they showed go to the list.
+        /// Answers the message boxes (and the disclaimer) the program shows from now on, in order; the texts they showed go to the list.
         /// Dispose stops answering.
         /// </summary>
         public static IDisposable Answer(List<string> shown, params DialogResult[] answers)
@@ -130,9 +130,9 @@ namespace Security.Tests.Calberen.Screens
             {
                 foreach (Form box in Application.OpenForms)
                 {
-                    if (box.GetType().Name == "MessageBoxForm" && queue.Count > 0 && box.Visible)
+                    if ((box.GetType().Name == "MessageBoxForm" || box is DisclaimerDialog) && queue.Count > 0 && box.Visible)
                     {
-                        shown.Add(Field<string>(box, "msgbox_text"));
+                        shown.Add(box is DisclaimerDialog ? box.Controls[0].Text : Field<string>(box, "msgbox_text"));
                         box.DialogResult = queue.Dequeue();
                         return;
                     }
