@@ -72,24 +72,12 @@ namespace Security.Tests.Calberen
         {
             string imsi = Common.SystemIdentity.GetImsi();
             WriteOperatorConfiguration("serviceprovider.imsirange", imsi.StartsWith("00101") ? "00102" : "00101");
-            bool warned = false;
-            Timer answer = new Timer();
-            answer.Tick += delegate
+            System.Collections.Generic.List<string> warnings = new System.Collections.Generic.List<string>();
+            using (Security.Tests.Calberen.Screens.Screens.Answer(warnings, DialogResult.OK))
             {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (form.GetType().Name == "MessageBoxForm")
-                    {
-                        answer.Stop();
-                        warned = true;
-                        form.DialogResult = DialogResult.OK;
-                        break;
-                    }
-                }
-            };
-            answer.Start();
-            Assert.Null(Program.StartSession(null, null));
-            Assert.True(warned);
+                Assert.Null(Program.StartSession(null, null));
+            }
+            Assert.NotEmpty(warnings);
         }
 
         [Fact]

@@ -86,9 +86,8 @@ static void defaults(void)
     size_t n = dev_put_utf16(command, 64, "\"\\Windows\\iexplore.exe\" %1") + 1;
     for (int i = 0; i < 2; i++)
         if (!find_key(browser[i])) set_value(add_key(browser[i]), "", 1, command, (DWORD)(n * sizeof(WCHAR)));
-    if (!find_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Mobile Security")) add_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Mobile Security");
-    struct key *app = find_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Applications\\0");
-    if (!app) app = add_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Applications\\0");
+    add_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Mobile Security");
+    struct key *app = add_key("HKEY_LOCAL_MACHINE\\Software\\JalviBex\\Applications\\0");
     if (!find_value(app, "AppPath")) {
         char folder[PATH_MAX];
         WCHAR path[PATH_MAX];

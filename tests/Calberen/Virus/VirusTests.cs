@@ -171,27 +171,16 @@ namespace Security.Tests.Calberen.Virus
         public void TheUpdateEntryStartsTheUpdater()
         {
             // Yes to the question whether to update.
-            Timer answer = new Timer();
-            answer.Tick += delegate
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    if (form.GetType().Name == "MessageBoxForm")
-                    {
-                        answer.Stop();
-                        form.DialogResult = DialogResult.Yes;
-                        break;
-                    }
-                }
-            };
-            answer.Start();
-            Tap(OpenHub(), 2);
             List<System.Diagnostics.Process> updaters = null;
-            Until(delegate
+            using (Ui.Answer(new List<string>(), DialogResult.Yes))
             {
-                updaters = Program.StartedUpdaters();
-                return updaters.Count > 0;
-            });
+                Tap(OpenHub(), 2);
+                Until(delegate
+                {
+                    updaters = Program.StartedUpdaters();
+                    return updaters.Count > 0;
+                });
+            }
             Assert.NotEmpty(updaters);
             updaters.ForEach(delegate(System.Diagnostics.Process updater) { updater.Kill(); });
         }
