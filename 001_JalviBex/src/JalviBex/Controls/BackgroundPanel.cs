@@ -260,11 +260,14 @@ namespace JalviBex.Controls
                 backgroundGraphics
                     = Graphics.FromImage(background);
 
-                backgroundGraphics.DrawImage(this.m_ParentBackgroundImage,
-                    0, 0, this.Bounds, GraphicsUnit.Pixel);
+                if (this.m_ParentBackgroundImage != null)
+                {
+                    backgroundGraphics.DrawImage(this.m_ParentBackgroundImage,
+                        0, 0, this.Bounds, GraphicsUnit.Pixel);
 
-                whiteBitmapGraphics.DrawImage(this.m_ParentBackgroundImage,
-                    0, 0, this.Bounds, GraphicsUnit.Pixel);
+                    whiteBitmapGraphics.DrawImage(this.m_ParentBackgroundImage,
+                        0, 0, this.Bounds, GraphicsUnit.Pixel);
+                }
 
                 RecalculateBackground(backgroundGraphics, whiteBitmapGraphics);
             }
