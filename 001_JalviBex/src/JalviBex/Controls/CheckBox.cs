@@ -544,7 +544,7 @@ namespace JalviBex.Controls
         {
             if (AccessibilityHelper.IsTestDriverActive())
             {
-                if (Text.EndsWith("0", StringComparison.Ordinal) || Text.EndsWith("1", StringComparison.Ordinal))
+                if (Text.EndsWith(" 0", StringComparison.Ordinal) || Text.EndsWith(" 1", StringComparison.Ordinal))
                 {
                     Text = Text.Substring(0, Text.Length - 2);
                 }
@@ -571,7 +571,7 @@ namespace JalviBex.Controls
 
                 graphics.DrawString(Text, Font, brush, new Rectangle(
                     textLeftMargin, textTopMargin,
-                    Width - 2,
+                    Width - (2 + CheckBoxSize + 2 * LineThickness() + TextLeftMargin),
                     Height - 2),
                     textDrawingFormatString);
             }
