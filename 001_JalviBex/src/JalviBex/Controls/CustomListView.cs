@@ -623,6 +623,7 @@ namespace JalviBex.Controls
       /// <param name="e">Event arguments.</param>
       protected override void OnResize(EventArgs e)
       {
+         base.OnResize(e);
          // scroll bar is shown event when it's not necessary
          if (this.Size == m_lastSize)
          {
@@ -959,7 +960,7 @@ namespace JalviBex.Controls
                case System.Windows.Forms.Keys.Prior:
                   if (!IsShiftPressed() || !this.Selectable)
                   {
-                     SelectItem(FocusedItemIndex == 0 ? (ItemCount - 1) : FocusedItemIndex - VisibleRows);
+                     SelectItem(FocusedItemIndex == 0 ? (ItemCount - 1) : Math.Max(0, FocusedItemIndex - VisibleRows));
                   }
                   else
                   {
@@ -993,7 +994,8 @@ namespace JalviBex.Controls
                   e.Handled = true;
                   break;
                case System.Windows.Forms.Keys.Return:
-                  ActivateItem(FocusedItemIndex);
+                  if (FocusedItemIndex >= 0)
+                     ActivateItem(FocusedItemIndex);
                   e.Handled = true;
                   break;
                default:
