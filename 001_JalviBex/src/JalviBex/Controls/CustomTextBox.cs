@@ -234,9 +234,11 @@ namespace JalviBex.Controls
          if (this.Width < 1 || this.Height < 1)
             return;
          if (Enabled)
-            e.Graphics.DrawRectangle(new Pen(m_enabledBorderColor, 1), new Rectangle(0, 0, this.Width - 1, this.Height - 1));
+            using (Pen pen = new Pen(m_enabledBorderColor, 1))
+               e.Graphics.DrawRectangle(pen, new Rectangle(0, 0, this.Width - 1, this.Height - 1));
          else
-            e.Graphics.DrawRectangle(new Pen(m_disabledBorderColor, 1), new Rectangle(0, 0, this.Width - 1, this.Height - 1));
+            using (Pen pen = new Pen(m_disabledBorderColor, 1))
+               e.Graphics.DrawRectangle(pen, new Rectangle(0, 0, this.Width - 1, this.Height - 1));
       }
 
       /// <summary>
