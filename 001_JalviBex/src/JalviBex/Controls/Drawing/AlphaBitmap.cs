@@ -53,8 +53,15 @@ namespace JalviBex.Controls.Drawing
                = (App.Rendering.Com.IDeviceContext)Activator.CreateInstance(Type.GetType("Imaging.ImagingFactory, Imaging", true));
 
             // Copy the stream to a byte array.
-            byte[] data = new byte[stream.Length];
-            stream.Read(data, 0, (int)stream.Length);
+            byte[] data = new byte[stream.Length - stream.Position];
+            int total = 0;
+            while (total < data.Length)
+            {
+               int n = stream.Read(data, total, data.Length - total);
+               if (n <= 0)
+                  break;
+               total += n;
+            }
 
             // Create the renderer object from the stream.
             renderer.CreateFromBuffer(data, (uint)data.Length, BitmapFormat.Unspecified, out m_renderer);
@@ -151,12 +158,19 @@ namespace JalviBex.Controls.Drawing
       {
          Bitmap destination_map = new Bitmap(m_size.Width, m_size.Height);
          // Create a graphics object from the destination Bitmap object.
-         Graphics g = Graphics.FromImage(destination_map);
-
-         // Get HDC
-         IntPtr pDest = g.GetHdc();
-         Draw(pDest, new Point(0, 0));
-         g.ReleaseHdc(pDest);
+         using (Graphics g = Graphics.FromImage(destination_map))
+         {
+            // Get HDC
+            IntPtr pDest = g.GetHdc();
+            try
+            {
+               Draw(pDest, new Point(0, 0));
+            }
+            finally
+            {
+               g.ReleaseHdc(pDest);
+            }
+         }
          return destination_map;
       }
 
