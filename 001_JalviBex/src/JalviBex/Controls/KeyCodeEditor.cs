@@ -59,6 +59,7 @@ namespace JalviBex.Controls
             {
                 base.Font = value;
 		ReloadFont();
+		RecalculateLayout();
 		Invalidate();
             }
         }
@@ -507,7 +508,10 @@ namespace JalviBex.Controls
                 targetGraphics = Graphics.FromImage(parent);
             
                 // Paint parent background image on the target graphics
-                graphics.DrawImage(this.ParentBackgroundImage, 0, 0, this.Bounds, GraphicsUnit.Pixel);
+                if (this.ParentBackgroundImage != null)
+                {
+                    graphics.DrawImage(this.ParentBackgroundImage, 0, 0, this.Bounds, GraphicsUnit.Pixel);
+                }
 		
                 targetHdc = graphics.GetHdc();
                 sourceHdc = targetGraphics.GetHdc();
@@ -553,8 +557,11 @@ namespace JalviBex.Controls
         {
             SizeF dashSize = g.MeasureString(TEXT_BOX_SEPARATOR, this.Font);
 
-            g.DrawString(TEXT_BOX_SEPARATOR, this.Font, new SolidBrush(ForeColor), this.textBox1.Right + TextBoxSeparatorMargin, this.textBox1.Top + (this.textBox1.Height / 2 - dashSize.Height / 2));
-            g.DrawString(TEXT_BOX_SEPARATOR, this.Font, new SolidBrush(ForeColor), this.textBox2.Right + TextBoxSeparatorMargin, this.textBox2.Top + (this.textBox2.Height / 2 - dashSize.Height / 2));
+            using (SolidBrush brush = new SolidBrush(ForeColor))
+            {
+                g.DrawString(TEXT_BOX_SEPARATOR, this.Font, brush, this.textBox1.Right + TextBoxSeparatorMargin, this.textBox1.Top + (this.textBox1.Height / 2 - dashSize.Height / 2));
+                g.DrawString(TEXT_BOX_SEPARATOR, this.Font, brush, this.textBox2.Right + TextBoxSeparatorMargin, this.textBox2.Top + (this.textBox2.Height / 2 - dashSize.Height / 2));
+            }
         }
 
         private int Scale(int input)
