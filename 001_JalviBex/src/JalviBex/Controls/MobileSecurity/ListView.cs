@@ -847,6 +847,10 @@ namespace JalviBex.Controls.MobileSecurity
             var attributes = new ImageAttributes();
             attributes.SetColorKey(color, color);
             backBufferGraphics.DrawImage(iconImageToDraw, iconPosition, 0, 0, iconImageToDraw.Width, iconImageToDraw.Height, GraphicsUnit.Pixel, attributes);
+            if (iconImageToDraw != iconImage)
+            {
+                iconImageToDraw.Dispose();
+            }
         }
 
         #region Helper methods
