@@ -501,7 +501,7 @@ namespace JalviBex.Controls.MobileSecurity
 
             if (addValue != 0)
             {
-                this.m_VerticalScrollBar.Value -= addValue;
+                this.SetScrollValue(this.m_VerticalScrollBar.Value - addValue);
             }
         }
 
@@ -514,19 +514,19 @@ namespace JalviBex.Controls.MobileSecurity
             switch (e.KeyCode)
             {
                 case Keys.Down:
-                    this.m_VerticalScrollBar.Value += this.m_VerticalScrollBar.SmallChange;
+                    this.SetScrollValue(this.m_VerticalScrollBar.Value + this.m_VerticalScrollBar.SmallChange);
                     break;
 
                 case Keys.Up:
-                    this.m_VerticalScrollBar.Value -= this.m_VerticalScrollBar.SmallChange;
+                    this.SetScrollValue(this.m_VerticalScrollBar.Value - this.m_VerticalScrollBar.SmallChange);
                     break;
 
                 case Keys.Next:
-                    this.m_VerticalScrollBar.Value += this.m_VerticalScrollBar.LargeChange;
+                    this.SetScrollValue(this.m_VerticalScrollBar.Value + this.m_VerticalScrollBar.LargeChange);
                     break;
 
                 case Keys.Prior:
-                    this.m_VerticalScrollBar.Value -= this.m_VerticalScrollBar.LargeChange;
+                    this.SetScrollValue(this.m_VerticalScrollBar.Value - this.m_VerticalScrollBar.LargeChange);
                     break;
 
                 case Keys.Home:
@@ -797,7 +797,7 @@ namespace JalviBex.Controls.MobileSecurity
 
                 // Calculation is not 100% accurate therefore clean the partial
                 // line on the top edge of the control if scrolling down
-                if (this.m_VerticalScrollBar.Value > 0)
+                if (this.m_VerticalScrollBar.Value > 0 && this.ParentBackgroundImage != null)
                 {
                     Rectangle clearTopBorderRect;
                     Rectangle boundsRect = this.Bounds;
@@ -1124,14 +1124,14 @@ namespace JalviBex.Controls.MobileSecurity
                 string substr = string.Empty;
                 float substrlength = 0;
 
-                for (int i = startCharpos + 1; i <= text.Length; ++i)
+                for (int i = Math.Max(startCharpos, 0) + 1; i <= text.Length; ++i)
                 {
                     substr = text.Substring(0, i);
                     substrlength = graphics.MeasureString(substr, font).Width;
 
                     if (substrlength > maxWidth)
                     {
-                        return i - 1;
+                        return Math.Max(i - 1, 1);
                     }
 
                     if (substrlength == maxWidth)
@@ -1174,7 +1174,7 @@ namespace JalviBex.Controls.MobileSecurity
             while (index <= text.Length)
             {
                 lineCount++;
-                charsPerLine = minCharsPerLine + 1;
+                charsPerLine = Math.Max(minCharsPerLine, 0) + 1;
 
                 for (; charsPerLine <= text.Length - index; ++charsPerLine)
                 {
@@ -1192,7 +1192,7 @@ namespace JalviBex.Controls.MobileSecurity
                     }
                 }
 
-                index += charsPerLine;
+                index += Math.Max(charsPerLine, 1);
             }
 
             return lineCount;
@@ -1284,10 +1284,7 @@ namespace JalviBex.Controls.MobileSecurity
 
                         height += lineCount * this.m_StatusItemTextHeight;
 
-                        if (i < this.m_StatusItemList.Count - 1)
-                        {
-                            height += this.ValueMargin;
-                        }
+                        height += this.ValueMargin;
                     }
                 }
             }
@@ -1326,6 +1323,18 @@ namespace JalviBex.Controls.MobileSecurity
                 this.m_VerticalScrollBar.Value = 0;
                 StatusItemTextHeight = 0;
             }
+        }
+
+        /// <summary>
+        /// Sets the scrollbar value limited to its scrollable range
+        /// </summary>
+        /// <param name="value">Requested value</param>
+        private void SetScrollValue(int value)
+        {
+            int max = Math.Max(this.m_VerticalScrollBar.Minimum,
+                this.m_VerticalScrollBar.Maximum - this.m_VerticalScrollBar.LargeChange + 1);
+            this.m_VerticalScrollBar.Value =
+                Math.Min(Math.Max(value, this.m_VerticalScrollBar.Minimum), max);
         }
         #endregion
     }
