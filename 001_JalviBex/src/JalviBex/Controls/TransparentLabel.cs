@@ -227,6 +227,42 @@ namespace JalviBex.Controls
                             stringFormat.LineAlignment = StringAlignment.Near;
                             break;
                         }
+                    case ContentAlignment.MiddleLeft:
+                        {
+                            stringFormat.Alignment = StringAlignment.Near;
+                            stringFormat.LineAlignment = StringAlignment.Center;
+                            break;
+                        }
+                    case ContentAlignment.MiddleCenter:
+                        {
+                            stringFormat.Alignment = StringAlignment.Center;
+                            stringFormat.LineAlignment = StringAlignment.Center;
+                            break;
+                        }
+                    case ContentAlignment.MiddleRight:
+                        {
+                            stringFormat.Alignment = StringAlignment.Far;
+                            stringFormat.LineAlignment = StringAlignment.Center;
+                            break;
+                        }
+                    case ContentAlignment.BottomLeft:
+                        {
+                            stringFormat.Alignment = StringAlignment.Near;
+                            stringFormat.LineAlignment = StringAlignment.Far;
+                            break;
+                        }
+                    case ContentAlignment.BottomCenter:
+                        {
+                            stringFormat.Alignment = StringAlignment.Center;
+                            stringFormat.LineAlignment = StringAlignment.Far;
+                            break;
+                        }
+                    case ContentAlignment.BottomRight:
+                        {
+                            stringFormat.Alignment = StringAlignment.Far;
+                            stringFormat.LineAlignment = StringAlignment.Far;
+                            break;
+                        }
                 }
 
                 Invalidate();
@@ -326,7 +362,10 @@ namespace JalviBex.Controls
             try
             {
                 backgroundBitmapGraphics = Graphics.FromImage(backgroundBitmap);
-                g.DrawImage(ParentBackgroundImage, 0, 0, Bounds, GraphicsUnit.Pixel);
+                if (ParentBackgroundImage != null)
+                {
+                    g.DrawImage(ParentBackgroundImage, 0, 0, Bounds, GraphicsUnit.Pixel);
+                }
                 graphicsHdc = g.GetHdc();
                 hdcBackground = backgroundBitmapGraphics.GetHdc();
                 IntPtr nullPen = NativeGdi.CreatePen(5, 0, 0);
@@ -481,7 +520,7 @@ namespace JalviBex.Controls
                 {
                     if (liveControl.Site == null)
                     {
-                        return false;
+                        continue;
                     }
                     if (liveControl.Site.DesignMode)
                     {
