@@ -505,9 +505,9 @@ namespace ActionHandlers
             // Caps typed length at the same Priority() digit count used for the width.
             startPortTextBox.MaxLength = endPortTextBox.MaxLength = ruleEditController.Priority();
 
-            // The input panel exists only on smartphones, so SetLocationAndHeight treats a null
+            // The input panel does not exist on smartphones, so SetLocationAndHeight treats a null
             // inputPanel as having no keyboard to leave room for.
-            if (PlatformInfo.IsSmartphone())
+            if (!PlatformInfo.IsSmartphone())
             {
                 inputPanel = new InputPanel();
                 inputPanel.EnabledChanged += OnInputPanelEnabledChanged;
