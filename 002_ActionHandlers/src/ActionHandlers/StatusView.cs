@@ -27,15 +27,17 @@ namespace ActionHandlers
     private MainMenu mainMenu1;
     private Panel testPanel1;
     private MenuItem m_menuItemDone;
+    private string m_title;
 
     public string Title
     {
       get
       {
-        return this.m_calberenFormHeader.Text;
+        return this.m_title ?? this.m_calberenFormHeader.Text;
       }
       set
       {
+        this.m_title = value;
         this.m_calberenFormHeader.Text = value;
       }
     }
@@ -122,7 +124,9 @@ namespace ActionHandlers
 
     private void drawTitle()
     {
-      string headerText = this.Title;
+      if (this.m_title == null)
+        this.m_title = this.m_calberenFormHeader.Text;
+      string headerText = this.m_title;
       Point? textPosition = this.m_layout.CalculateTextPosition(headerText, this.m_calberenFormHeader.Font);
       if (textPosition.HasValue)
       {
