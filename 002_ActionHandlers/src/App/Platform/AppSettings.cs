@@ -348,7 +348,7 @@ namespace App.Platform
             }
             // The value is converted to universal time for storage and back to local time in the
             // getter, so the stored text does not depend on the device's time zone.
-            set { this.WriteDate(StatusCode.LastUpdate, value.Value.ToUniversalTime()); }
+            set { this.WriteDate(StatusCode.LastUpdate, value.HasValue ? value.Value.ToUniversalTime() : new DateTime(0L)); }
         }
 
         public DateTime? Expiry
