@@ -85,15 +85,17 @@ namespace App.Platform
                     RecDispose(con);    //  Recursive.
             }
 
-            // Only these control types have their Font disposed and cleared; any other control is
-            // disposed with its font left as it is.
+            // Only these control types have their own (not inherited) Font disposed and cleared; any
+            // other control is disposed with its font left as it is.
             if (ctrl is System.Windows.Forms.Label
                 || ctrl is System.Windows.Forms.TextBox
                 || ctrl is System.Windows.Forms.CheckBox
                 || ctrl is System.Windows.Forms.Button
                 || ctrl is IconTreeView)
             {
-                if (ctrl.Font != null)
+                if (ctrl.Font != null
+                    && !Object.ReferenceEquals(ctrl.Font, Control.DefaultFont)
+                    && (ctrl.Parent == null || !Object.ReferenceEquals(ctrl.Font, ctrl.Parent.Font)))
                 {
                     ctrl.Font.Dispose();
                     ctrl.Font = null;
