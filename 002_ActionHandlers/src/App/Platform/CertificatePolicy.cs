@@ -107,7 +107,7 @@ namespace App.Platform
 						// Verify that the name was extracted successfully
 						if (copied == length)
 						{
-							subjectName = Encoding.Unicode.GetString(buffer, 0, buffer.Length - 1);
+							subjectName = Encoding.Unicode.GetString(buffer, 0, buffer.Length - 2);
 						}
 					}
 				}
