@@ -319,8 +319,8 @@ namespace App.Platform
 		/// <param name="sizes">A hashtable containing font sizes.</param>
 		private void ApplyFontSizes(Hashtable sizes)
 		{
-			// Iterate through the form controls
-			foreach (Control control in this.form.Controls)
+			// Iterate through the managed controls
+			foreach (Control control in this.controls)
 			{
 				if (sizes.Contains(control))
 				{
@@ -331,8 +331,11 @@ namespace App.Platform
 					// Create new font
 					control.Font = new Font(oldFont.Name, (float)sizes[control], oldFont.Style);
 
-					// Dispose old one
-					oldFont.Dispose();
+					// Dispose old one unless it is shared with the parent
+					if (control.Parent == null || !object.ReferenceEquals(oldFont, control.Parent.Font))
+					{
+						oldFont.Dispose();
+					}
 				}
 			}
 		}
