@@ -39,6 +39,10 @@ namespace App.Platform
             {
               fileinfo.Attributes &= ~FileAttributes.ReadOnly;
             }
+            if (fileinfo is DirectoryInfo)
+            {
+              DeleteDirectory(fileinfo.FullName, true);
+            }
           }
         }
         dirinfo.Delete(true);
