@@ -40,8 +40,8 @@ namespace App.Platform
       // Check to see if Dispose has already been called.
       if (!this.disposed)
       {
-        // Dispose managed resources.
-        if (disposing && this.icons != null)
+        // Release the cached icon handles.
+        if (this.icons != null)
         {
           this.ClearIcons();
           this.icons = null;
@@ -60,7 +60,7 @@ namespace App.Platform
       // check if entry exists
       try
       {
-        sExt = Path.GetExtension(fileName);
+        sExt = Path.GetExtension(fileName) + (largeIcon ? "|large" : "|small");
       }
       catch
       {
