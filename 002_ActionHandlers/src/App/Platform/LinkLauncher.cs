@@ -12,6 +12,7 @@ namespace App.Platform
   {
     private const uint SeeMaskNoCloseProcess = 64;
     private const int SwHide = 0;
+    private const int SwShowNormal = 1;
 
     private Control parent;
     private Rectangle rectWhenActive;
@@ -50,13 +51,13 @@ namespace App.Platform
       fixed (char* pBytes = shell)
       {
         shellExecuteInfo.ExecuteSize = (uint)Marshal.SizeOf(shellExecuteInfo);
-        shellExecuteInfo.ExecuteMask = SeeMaskNoCloseProcess;
+        shellExecuteInfo.ExecuteMask = 0;
         shellExecuteInfo.ExecuteHwnd = System.IntPtr.Zero;
         shellExecuteInfo.ExecuteVerb = IntPtr.Zero;
         shellExecuteInfo.ExecuteFile = (IntPtr)pBytes;
         shellExecuteInfo.ExecuteParameters = System.IntPtr.Zero;
         shellExecuteInfo.ExecuteDirectory = System.IntPtr.Zero;
-        shellExecuteInfo.ExecuteShowCmd = SwHide;
+        shellExecuteInfo.ExecuteShowCmd = SwShowNormal;
         shellExecuteInfo.ExecuteInstance = System.IntPtr.Zero;
         shellExecuteInfo.ExecuteProcess = System.IntPtr.Zero;
         ShellFileApi.ExecuteShell(ref shellExecuteInfo);
