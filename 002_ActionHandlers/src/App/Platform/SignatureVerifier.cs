@@ -61,6 +61,7 @@ namespace App.Platform
 				// Verifier uses LittleEndian format for data which is LittleEndian format what .NET Framework:s hash
 				// functions return. However, since our signature is BigEndian we need to do a manual conversion to match
 				// the representation used when signing the file in the first place.
+				signature = (byte[])signature.Clone();
 				ReverseBytes(signature, 0, signature.Length / 2);
 				ReverseBytes(signature, signature.Length / 2, signature.Length / 2);
 				// Check using the signature
