@@ -732,10 +732,15 @@ namespace JalviBex.Mobile.AntiVirus
         private void OnServiceStopped( object sender , System.EventArgs e )
         {
             // Notify application components of status changes.
-            if( statusChanged != null )
+            System.EventHandler lHandler;
+            lock( this )
+            {
+                lHandler = statusChanged;
+            }
+            if( lHandler != null )
             {
                 // Raised with this instance as sender rather than the monitor's sender.
-                statusChanged( this , System.EventArgs.Empty );
+                lHandler( this , System.EventArgs.Empty );
             }
         }
 
