@@ -22,9 +22,11 @@ namespace JalviBex.Mobile.AntiVirus
 
             try
             {
-                FileStream fs = File.Create(GetFreePacketFilePath(useTempDatabaseFolder));
-                fs.Write(patternsRulesPull, 0, patternsRulesPull.Length);
-                fs.Close();
+                using (FileStream fs = File.Create(GetFreePacketFilePath(useTempDatabaseFolder)))
+                {
+                    fs.Write(patternsRulesPull, 0, patternsRulesPull.Length);
+                    fs.Close();
+                }
                 isUpdateComplete = true;
             }
             catch
