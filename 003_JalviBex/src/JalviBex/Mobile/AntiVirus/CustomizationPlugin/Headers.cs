@@ -261,11 +261,13 @@ namespace JalviBex.Mobile.AntiVirus.CustomizationPlugin
 
 		private void Initialize()
 		{
-			Font defaultFont = new Control().Font;
+			Control defaultControl = new Control();
+			Font defaultFont = defaultControl.Font;
 			titleFont = new Font("Nina", 9f, FontStyle.Bold);
 			titleFontHeight = GraphicsHelper.ToPixelHeight(titleFont);
 			titleBrush = new SolidBrush(Color.Black);
 			linkFont = new Font(defaultFont.Name, defaultFont.Size, FontStyle.Underline);
+			defaultControl.Dispose();
 			linkFontHeight = GraphicsHelper.ToPixelHeight(linkFont);
 			linkBrush = new SolidBrush(BackgroundColor);
 			topBarBrush = new SolidBrush(BackgroundColor);
