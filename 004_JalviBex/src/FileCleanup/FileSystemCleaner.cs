@@ -31,11 +31,19 @@ namespace FileCleanup
 			{
 				if(force)
 				{
+					if((d.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+					{
+						d.Attributes = d.Attributes & ~FileAttributes.ReadOnly;
+					}
 					foreach(FileSystemInfo f in d.GetFileSystemInfos())
 					{
 						if((f.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
 						{
 							f.Attributes = f.Attributes & ~FileAttributes.ReadOnly;
+						}
+						if(f is DirectoryInfo)
+						{
+							DeleteDirectory(f.FullName, true);
 						}
 					}
 				}
