@@ -82,18 +82,25 @@ namespace Catalog
 	}
 
 
+	public struct LineDialParams
+	{
+		public uint dwDialPause;
+		public uint dwDialSpeed;
+		public uint dwDigitDuration;
+		public uint dwWaitForDialtone;
+	}
+
 	public struct LineCallParams  // Call Parameters
 	{
 		public uint dwTotalSize;
-		public uint dwNeededSize;
-		public uint dwUsedSize;
 		public uint dwBearerMode;
 		public uint dwMinRate;
 		public uint dwMaxRate;
 		public uint dwMediaMode;
 		public uint dwCallParamFlags;
-		public VarString calledPartyID;
 		public uint dwAddressMode;
+		public uint dwAddressID;
+		public LineDialParams dialParams;
 		public uint dwOrigAddressSize;
 		public uint dwOrigAddressOffset;
 		public uint dwDisplayableAddressSize;
