@@ -10,6 +10,8 @@ namespace Common
 
 		private int version;
 
+		private byte[] key;
+
 		private Hashtable values = new Hashtable(30, StringComparer.OrdinalIgnoreCase);
 
 		public ConfigStore()
@@ -27,6 +29,7 @@ namespace Common
 		public ConfigStore(string path, byte[] key)
 		{
 			this.filePath = path;
+			this.key = key;
 			SecureFile secureFile = new SecureFile(path, key);
 			this.Parse(secureFile.SaveToText());
 			this.version = secureFile.GetVersion;
@@ -43,6 +46,7 @@ namespace Common
 		public void Load(string path)
 		{
 			this.filePath = path;
+			this.key = null;
 			this.values.Clear();
 			SecureFile secureFile = new SecureFile(path);
 			this.Parse(secureFile.SaveToText());
@@ -52,6 +56,7 @@ namespace Common
 		public void LoadWithKey(string path, byte[] key)
 		{
 			this.filePath = path;
+			this.key = key;
 			this.values.Clear();
 			SecureFile secureFile = new SecureFile(path, key);
 			this.Parse(secureFile.SaveToText());
@@ -60,7 +65,7 @@ namespace Common
 
 		public void Save()
 		{
-			SecureFile secureFile = new SecureFile(this.filePath);
+			SecureFile secureFile = (this.key != null) ? new SecureFile(this.filePath, this.key) : new SecureFile(this.filePath);
 			secureFile.WriteText(this.Serialize());
 		}
 
