@@ -214,7 +214,7 @@ namespace Common {
 				}
 
 				// return the string
-				lpszString = Encoding.Unicode.GetString(buffer, 0, buffer.Length);
+				lpszString = Encoding.Unicode.GetString(buffer, 0, (int)buffSize).TrimEnd('\0');
 
 				// all done
 				return true;
