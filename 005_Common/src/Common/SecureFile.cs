@@ -125,7 +125,7 @@ namespace Common
 				}
 				else
 				{
-					array = this.sessionKey;
+					array = (byte[])this.sessionKey.Clone();
 				}
 				this.DecryptContent(fileStream, array, ref output);
 			}
@@ -236,6 +236,10 @@ namespace Common
 				}
 				catch (IOException)
 				{
+					if (i == 9)
+					{
+						throw;
+					}
 					if (i > 1)
 					{
 						System.Threading.Thread.Sleep(100);
@@ -250,7 +254,10 @@ namespace Common
 		private static byte[] CreateSessionKey()
 		{
 			byte[] array = new byte[20];
-			new RNGCryptoServiceProvider().GetBytes(array);
+			using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
+			{
+				rng.GetBytes(array);
+			}
 			return array;
 		}
 
