@@ -135,7 +135,7 @@ namespace Common
             }
             set
             {
-                this.WriteDateTimeValueAtLocation(KeyCode.LastCheckTime, ((DateTime)value).ToUniversalTime());
+                this.WriteDateTimeValueAtLocation(KeyCode.LastCheckTime, value != null ? ((DateTime)value).ToUniversalTime() : new DateTime(0));
             }
         }
 
@@ -152,7 +152,7 @@ namespace Common
             }
             set
             {
-                this.WriteDateTimeValueAtLocation(KeyCode.LastInstallTime, ((DateTime)value).ToUniversalTime());
+                this.WriteDateTimeValueAtLocation(KeyCode.LastInstallTime, value != null ? ((DateTime)value).ToUniversalTime() : new DateTime(0));
             }
         }
 
