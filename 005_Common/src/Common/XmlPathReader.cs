@@ -64,7 +64,9 @@ namespace Common {
 				reader.XmlResolver = null;
 
 				// read the xml
-				while (reader.Read()) {
+				bool alreadyAdvanced = false;
+				while (alreadyAdvanced || reader.Read()) {
+					alreadyAdvanced = false;
 					switch (reader.NodeType) {
 						case XmlNodeType.Element:
 							if (reader.Depth < curIndex) {
@@ -79,6 +81,7 @@ namespace Common {
 									// if we have matched the entire xpath then add this to the return data
 									if (curIndex == splitXpathSize) {
 										dataArray.Add(reader.ReadInnerXml());
+										alreadyAdvanced = true;
 									}
 								}
 							}
