@@ -22,12 +22,12 @@ namespace Crypto
 
         public static DirectionType Outgoing()
         {
-            return FromValue(1);
+            return FromValue((int)DirectionKind.Outgoing);
         }
 
         public static DirectionType Incoming()
         {
-            return FromValue(2);
+            return FromValue((int)DirectionKind.Incoming);
         }
 
         public int Value() 
