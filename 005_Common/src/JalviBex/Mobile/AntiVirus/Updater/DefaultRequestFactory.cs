@@ -204,8 +204,8 @@ namespace JalviBex.Mobile.AntiVirus.Updater
       }
       queryString = queryString + "&DEVICE_ID=" + result;
       queryString = queryString + "&OS=" + SystemIdentity.GetOsVersion();
-      queryString = queryString + "&FIRMW=" + SystemIdentity.GetOrganization();
-      queryString = queryString + "&VENDOR=" + SystemIdentity.GetOwnerName();
+      queryString = queryString + "&FIRMW=" + DefaultRequestFactory.EscapeValue(SystemIdentity.GetOrganization());
+      queryString = queryString + "&VENDOR=" + DefaultRequestFactory.EscapeValue(SystemIdentity.GetOwnerName());
       queryString = queryString + "&DEV_LANG=" + CultureInfo.CurrentUICulture.Name;
       queryString = queryString + "&AV_LANG=" + Language.GetCurrentLanguage().Name;
       queryString = queryString + "&AV_VER=" + this.controller.Controller.ClientVersion;
@@ -269,6 +269,11 @@ namespace JalviBex.Mobile.AntiVirus.Updater
     {
       get { return this.clientTypeEnabled; }
       set { this.clientTypeEnabled = value; }
+    }
+
+    private static String EscapeValue(String value)
+    {
+      return value == null ? "" : Uri.EscapeDataString(value);
     }
   }
 }
