@@ -17,6 +17,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			if (i != 0)
 			{
 			  Kernel.CloseHandle(processInformation.ProcessHandle);
+			  Kernel.CloseHandle(processInformation.ThreadHandle);
 			}
 		  }
 		  catch
