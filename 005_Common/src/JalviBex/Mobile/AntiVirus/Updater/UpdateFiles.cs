@@ -62,6 +62,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		{
 		  if (Directory.Exists(AppPaths.UpdateFolder()))
 		  {
+			bool allArchived = true;
 			if (ScannerService.IsAvailable())
 			{
 			  ScannerService.Instance().Suspend();
@@ -81,7 +82,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 				  {
 					File.Move(file, AppPaths.ArchiveFolder() + "\\" + Path.GetFileName(file));
 				  }
-				  catch { }
+				  catch { allArchived = false; }
 				}
 			  }
 			}
@@ -92,7 +93,10 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 				ScannerService.Instance().Resume();
 			  }
 			}
-			FileHelper.DeleteDirectory(AppPaths.UpdateFolder(), true);
+			if (allArchived)
+			{
+			  FileHelper.DeleteDirectory(AppPaths.UpdateFolder(), true);
+			}
 		  }
 		}
 
