@@ -334,7 +334,7 @@ namespace JalviBex.Controls.MobileSecurity
         #region Overridden methods
         protected override void RenderToBitmap(Bitmap backBuffer)
         {
-            if (backBuffer == null || DesignMode)
+            if (backBuffer == null || DesignMode || ParentBackgroundImage == null)
             {
                 return;
             }
