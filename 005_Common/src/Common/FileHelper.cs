@@ -34,6 +34,10 @@ namespace Common
 					foreach (FileSystemInfo entry in folder.GetFileSystemInfos())
 					{
 						entry.Attributes &= ~FileAttributes.ReadOnly;
+						if (entry is DirectoryInfo)
+						{
+							DeleteDirectory(entry.FullName, true);
+						}
 					}
 				}
 				folder.Delete(true);
