@@ -57,6 +57,7 @@ namespace JalviBex.Mobile.AntiVirus
                 if (CoreDll.CreateProcess("peghelp.exe", cmdline, IntPtr.Zero, IntPtr.Zero, 0, 0U, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, out info) != 0)
                 {
                     CoreDll.CloseHandle(info.ProcessHandle);
+                    CoreDll.CloseHandle(info.ThreadHandle);
                 }
             }
             catch
