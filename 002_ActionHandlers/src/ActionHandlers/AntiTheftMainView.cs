@@ -217,9 +217,11 @@ namespace ActionHandlers
 		{
 			// The header text is positioned by the metrics provider, and cleared when no position
 			// is returned.
-			System.Nullable<System.Drawing.Point>  location=this.metricsProvider.CalculateTextPosition(this.formHeader.Text, this.formHeader.Font);
+			string title = Localizer.GetText("F.Main.AntiTheft.Title");
+			System.Nullable<System.Drawing.Point>  location=this.metricsProvider.CalculateTextPosition(title, this.formHeader.Font);
 			if (location.HasValue)
 			{
+				this.formHeader.Text=title;
 				this.formHeader.TextPosition=location.Value;
 			}
 			else

@@ -427,7 +427,7 @@ namespace ActionHandlers
 		string str = Localizer.GetText("F.Main.BrowsingProtection.Title");
 		// When no title position is returned, the header text is cleared rather than drawn at a
 		// stale position.
-		Point? point = this.metrics.CalculateTextPosition(this.formHeader.Text, this.formHeader.Font);
+		Point? point = this.metrics.CalculateTextPosition(str, this.formHeader.Font);
 		if (point.HasValue)
 		{
 			this.formHeader.Text = str;
