@@ -47,13 +47,19 @@ namespace Security.Tests.Controls
                 List<int> clicked = new List<int>();
                 list.ItemClicked += (sender, index) => clicked.Add(index);
 
+                // Nothing is focused yet, so Enter clicks nothing.
+                list.Press(Keys.Return);
                 list.Tap(4 + 44 + 10);
                 list.Press(Keys.Down);
                 list.Press(Keys.End);
                 list.Press(Keys.Down);
                 list.Press(Keys.Return);
+                // Less than a page below the top, Page Up goes to the first item.
+                list.Press(Keys.Down);
+                list.Press(Keys.Prior);
+                list.Press(Keys.Return);
 
-                Assert.Equal(new int[] { 1, 0 }, clicked.ToArray());
+                Assert.Equal(new int[] { 1, 0, 0 }, clicked.ToArray());
             }
         }
 

@@ -35,10 +35,19 @@ namespace Security.Tests.Controls
             }
         }
 
-        private static int StatusLines(int height)
+        private sealed class KeyedStatusPanel : StatusPanel
+        {
+            public void Press(Keys key)
+            {
+                OnKeyDown(new KeyEventArgs(key));
+            }
+        }
+
+        /// <summary>The blue lines the panel draws after the keys are pressed.</summary>
+        private static int StatusLines(int height, params Keys[] keys)
         {
             using (Form form = new Form())
-            using (StatusPanel panel = new StatusPanel())
+            using (KeyedStatusPanel panel = new KeyedStatusPanel())
             {
                 form.Controls.Add(panel);
                 panel.ParentBackgroundImage = Pixels.Solid(Color.White, 240, 100);
@@ -46,6 +55,10 @@ namespace Security.Tests.Controls
                 panel.Font = new Font(FontFamily.GenericSansSerif, 9f);
                 panel.ForeColor = Color.Blue;
                 panel.SetStatusItems(new List<StatusPanelItem> { new StatusPanelItem("MMMM", "MMMM"), new StatusPanelItem("MMMM", "MMMM") });
+                foreach (Keys key in keys)
+                {
+                    panel.Press(key);
+                }
 
                 int lines = 0;
                 bool inLine = false;
@@ -67,6 +80,8 @@ namespace Security.Tests.Controls
         {
             Assert.Equal(4, StatusLines(100));
             Assert.True(StatusLines(60) >= 2);
+            // Scrolling stops at either end of the content.
+            Assert.True(StatusLines(60, Keys.Up, Keys.Prior, Keys.End, Keys.Down, Keys.Next) >= 2);
         }
 
         [Fact]
