@@ -69,19 +69,19 @@ namespace ActionHandlers
       lastVerificationTimeString = Localizer.GetText("F.Status.BrowsingProtection.Never");
       queryCountString = "0";
       blockedCountString = "0";
-      DateTime? nullable = new DateTime?();
+      DateTime? lastVerification = new DateTime?();
+      uint reserved = 0;
       uint queryCount = 0;
       uint blockedCount = 0;
-      uint verificationErrors = 0;
-      if (!Dispatcher.GetInstance().GetBrowsingStatistics(out nullable, out queryCount, out blockedCount, out verificationErrors))
+      if (!Dispatcher.GetInstance().GetBrowsingStatistics(out lastVerification, out reserved, out queryCount, out blockedCount))
         return;
-      if (nullable.HasValue)
-        lastVerificationTimeString = nullable.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
-      if (blockedCount > 0U)
-        queryCountString = blockedCount.ToString((IFormatProvider) CultureInfo.CurrentCulture);
-      if (verificationErrors <= 0U)
+      if (lastVerification.HasValue)
+        lastVerificationTimeString = lastVerification.Value.ToString(CultureInfo.CurrentCulture);
+      if (queryCount > 0U)
+        queryCountString = queryCount.ToString(CultureInfo.CurrentCulture);
+      if (blockedCount <= 0U)
         return;
-      blockedCountString = verificationErrors.ToString((IFormatProvider) CultureInfo.CurrentCulture);
+      blockedCountString = blockedCount.ToString(CultureInfo.CurrentCulture);
     }
   }
 }
