@@ -13,7 +13,6 @@ using JalviBex.Controls;
 using Localizer = Common.LocalizedText;
 
 
-#region O.B.cs
 namespace ActionHandlers
 {
     class InfectedFileRecord : EngineHolder, IStatusProvider, IDisposable
@@ -794,4 +793,3 @@ namespace ActionHandlers
         }
     }
 }
-#endregion
