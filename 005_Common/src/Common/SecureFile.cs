@@ -179,7 +179,7 @@ namespace Common
 			{
 				using (MemoryStream memoryStream2 = new MemoryStream())
 				{
-					W.A(memoryStream, memoryStream2, this.GetDeviceKey());
+					FileEncryptor.EncryptStream(memoryStream, memoryStream2, this.GetDeviceKey());
 					byte[] array = new byte[]
 					{
 						Convert.ToByte(memoryStream2.Length)
@@ -212,7 +212,7 @@ namespace Common
 				fileStream.WriteByte(0);
 				fileStream.WriteByte(0);
 				this.WriteSessionKey(fileStream, array);
-				W.A(input, fileStream, array);
+				FileEncryptor.EncryptStream(input, fileStream, array);
 			}
 			finally
 			{

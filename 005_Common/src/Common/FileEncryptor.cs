@@ -7,16 +7,16 @@ namespace Common
 	/// Encrypts a stream as FileCipher decrypts it: RC2 under a key derived from the MD5 hash of the
 	/// key material, in chunks of 1000 bytes.
 	/// </summary>
-	internal sealed class W
+	internal sealed class FileEncryptor
 	{
 		private const int ChunkLength = 1000;
 		private const int BufferLength = 1008;
 
-		private W()
+		private FileEncryptor()
 		{
 		}
 
-		public static bool A(Stream source, Stream target, byte[] key)
+		public static bool EncryptStream(Stream source, Stream target, byte[] key)
 		{
 			uint provider = 0;
 			uint hash = 0;
