@@ -128,11 +128,11 @@ namespace Common {
 		}
 
 		public void Dispose() {
-			Dispose2(true);
+			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
 
-		protected void Dispose2(bool disposing) {
+		protected void Dispose(bool disposing) {
 			if (disposing == true) {
 				if (Event != null) {
 					Event.Close();

@@ -42,14 +42,14 @@ namespace App.Platform
         }
         ~PluginHost()
         {
-            this.Dispose2(false);
+            this.Dispose(false);
         }
         public void Dispose()
         {
-            this.Dispose2(true);
+            this.Dispose(true);
             System.GC.SuppressFinalize(this);
         }
-        protected virtual void Dispose2(bool b)
+        protected virtual void Dispose(bool b)
         {
             if (!this.disposed)
             {

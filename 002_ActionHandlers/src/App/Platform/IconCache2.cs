@@ -20,7 +20,7 @@ namespace App.Platform
 
     ~IconCache2()
     {
-      this.Dispose3(false);
+      this.Dispose(false);
     }
 
     #region IDisposable Members
@@ -28,14 +28,14 @@ namespace App.Platform
     public void Dispose()
     {
       // Dispose of unmanaged resources.
-      Dispose3(true);
+      Dispose(true);
       // Suppress finalization.
       GC.SuppressFinalize(this);
     }
 
     #endregion
 
-    protected virtual void Dispose3(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
       // Check to see if Dispose has already been called.
       if (!this.disposed)

@@ -78,7 +78,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// </summary>
 		~IconCache()
 		{
-			Dispose6(false);
+			Dispose(false);
 		}
 		#endregion
 
@@ -89,7 +89,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// </summary>
 		public void Dispose()
 		{
-			Dispose6(true);
+			Dispose(true);
 
 			instance = null;
 			GC.SuppressFinalize(this);
@@ -99,7 +99,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// Disposes unmanaged resources
 		/// </summary>
 		/// <param name="disposing">Called from Dispose</param>
-		protected virtual void Dispose6(bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 			if (!disposed)
 			{

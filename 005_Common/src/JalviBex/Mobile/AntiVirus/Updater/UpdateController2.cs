@@ -243,7 +243,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// </summary>
 		public void Dispose()
 		{
-			Dispose7(true);
+			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
 
@@ -355,7 +355,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// Dispose method.
 		/// </summary>
 		/// <param name="disposing">True if call explicitly, false if called by the garbage collector.</param>
-		protected virtual void Dispose7(bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 			if (!disposed)
 			{

@@ -231,7 +231,7 @@ namespace JalviBex.Mobile.AntiVirus
         public void Dispose()
         {
             // Passing true makes Dispose4 run ReleaseResources before finalization is suppressed.
-            this.Dispose4( true );
+            this.Dispose( true );
             System.GC.SuppressFinalize( this );
         }
 
@@ -659,7 +659,7 @@ namespace JalviBex.Mobile.AntiVirus
             }
         }
         
-        protected virtual void Dispose4( bool disposing )
+        protected virtual void Dispose( bool disposing )
         {
             if( !isDisposed )
             {
