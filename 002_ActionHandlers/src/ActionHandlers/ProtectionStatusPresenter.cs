@@ -59,7 +59,7 @@ namespace ActionHandlers
             // EngineHolder.GetEngine() must return an instance at construction, because these
             // calls dereference it without a check.
             AppSettings.GetInstance().AddChanged(settingsHandler);
-            EngineHolder.GetEngine().StatusChanged(engineHandler);
+            EngineHolder.GetEngine().AddStatusChanged(engineHandler);
             EngineHolder.GetEngine().GetResourceGuard().AddItemsChanged(engineStateHandler);
             EngineHolder.GetEngine().GetResourceGuard().AddRefreshed(engineStateHandler);
             ProtectionMonitor.GetInstance().AddLicenseChanged(licenseHandler);
@@ -449,7 +449,7 @@ namespace ActionHandlers
                     // delegate. The engine-state delegate is removed from both events it was added
                     // to.
                     AppSettings.GetInstance().RemoveChanged(settingsHandler);
-                    EngineHolder.GetEngine().StatusChanged2(engineHandler);
+                    EngineHolder.GetEngine().RemoveStatusChanged(engineHandler);
                     EngineHolder.GetEngine().GetResourceGuard().RemoveItemsChanged(engineStateHandler);
                     EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(engineStateHandler);
                     ProtectionMonitor.GetInstance().RemoveLicenseChanged(licenseHandler);

@@ -42,8 +42,8 @@ namespace JalviBex.Mobile.AntiVirus
 
     internal interface IScanSession : IDisposable
     {
-        void StatusChanged(EventHandler handler);
-        void StatusChanged2(EventHandler handler);
+        void AddStatusChanged(EventHandler handler);
+        void RemoveStatusChanged(EventHandler handler);
         IAlertDialogHost GetSession();
         IProtectionService GetResourceGuard();
         IDataVerifier GetMonitor();

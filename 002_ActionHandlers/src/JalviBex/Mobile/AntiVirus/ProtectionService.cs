@@ -68,13 +68,13 @@ namespace JalviBex.Mobile.AntiVirus
         /// calls cannot lose a delegate while the combined list is rebuilt.
         /// </summary>
         [MethodImpl( MethodImplOptions.Synchronized )]
-        public void StatusChanged( System.EventHandler aHandler )
+        public void AddStatusChanged( System.EventHandler aHandler )
         {
             this.statusChanged += aHandler;
         }
 
         [MethodImpl( MethodImplOptions.Synchronized )]
-        public void StatusChanged2( System.EventHandler aHandler )
+        public void RemoveStatusChanged( System.EventHandler aHandler )
         {
             this.statusChanged -= aHandler;
         }
