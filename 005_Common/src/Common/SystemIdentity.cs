@@ -62,13 +62,13 @@ namespace Common
 			return Environment.OSVersion.Version.ToString();
 		}
 
-		public static string GetOrganization()
+		public static string GetFirmwareRevision()
 		{
 			string revision = ReadLineInfo(Revision);
 			return revision == null ? "" : revision;
 		}
 
-		public static string GetOwnerName()
+		public static string GetManufacturer()
 		{
 			string manufacturer = ReadLineInfo(Manufacturer);
 			return manufacturer == null ? "" : manufacturer;

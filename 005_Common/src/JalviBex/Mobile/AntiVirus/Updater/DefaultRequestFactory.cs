@@ -204,8 +204,8 @@ namespace JalviBex.Mobile.AntiVirus.Updater
       }
       queryString = queryString + "&DEVICE_ID=" + result;
       queryString = queryString + "&OS=" + SystemIdentity.GetOsVersion();
-      queryString = queryString + "&FIRMW=" + DefaultRequestFactory.EscapeValue(SystemIdentity.GetOrganization());
-      queryString = queryString + "&VENDOR=" + DefaultRequestFactory.EscapeValue(SystemIdentity.GetOwnerName());
+      queryString = queryString + "&FIRMW=" + DefaultRequestFactory.EscapeValue(SystemIdentity.GetFirmwareRevision());
+      queryString = queryString + "&VENDOR=" + DefaultRequestFactory.EscapeValue(SystemIdentity.GetManufacturer());
       queryString = queryString + "&DEV_LANG=" + CultureInfo.CurrentUICulture.Name;
       queryString = queryString + "&AV_LANG=" + Language.GetCurrentLanguage().Name;
       queryString = queryString + "&AV_VER=" + this.controller.Controller.ClientVersion;
