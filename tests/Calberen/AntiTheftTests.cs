@@ -52,7 +52,7 @@ namespace Security.Tests.Calberen
             Dispatcher.Initialize();
             View view = new View();
             presenter = new ProtectionPresenter(view);
-            presenter.GetEngine();
+            presenter.LoadSettings();
             return view;
         }
 

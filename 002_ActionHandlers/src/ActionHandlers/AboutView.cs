@@ -1,7 +1,7 @@
 /*
  * Builds the About form, whose text is filled in by a small presenter. The AboutView constructor
  * creates an AboutPresenter over itself, applies theme colours and fonts, and calls the
- * presenter's GetEngine. GetEngine reads the assembly version, build kind, scanner database
+ * presenter's Start. Start reads the assembly version, build kind, scanner database
  * version, owner and subscription data, and writes them back through the view's setters.
  * InitializeLabels2 then joins those strings into one scrollable label. Resizing re-lays the
  * header, background and label only when the form size changes. The Done menu and
@@ -25,7 +25,7 @@ namespace ActionHandlers
 	{
 		#region Fields
 		/// <summary>
-		/// The presenter created in the constructor: GetEngine fills the values and RequestClose
+		/// The presenter created in the constructor: Start fills the values and RequestClose
 		/// closes the form.
 		/// </summary>
 		IStartable viewBehavior;
@@ -62,7 +62,7 @@ namespace ActionHandlers
 		#region Properties
 
 		/// <summary>
-		/// The getter and setter pairs return null until GetEngine sets them. The presenter reads
+		/// The getter and setter pairs return null until Start sets them. The presenter reads
 		/// the revision label and subscription number back and appends to what they already hold.
 		/// </summary>
 		public string GetMajorMinorVersion()
@@ -171,7 +171,7 @@ namespace ActionHandlers
 			Localizer.LocalizeControls("F.About", this);
 
 			// Must run before InitializeLabels2, which reads every value this call sets.
-			this.viewBehavior.GetEngine();
+			this.viewBehavior.Start();
 
 			this.InitializeLabels2();
 			this.loaded=true;
@@ -503,7 +503,7 @@ namespace ActionHandlers
 		/// <summary>
 		/// Fills in the about view values.
 		/// </summary>
-		public void GetEngine()
+		public void Start()
 		{
 			// Version 3.2.145 gives "3.2" here and "145" as the build number, both formatted with
 			// the invariant culture.

@@ -325,8 +325,8 @@ namespace ActionHandlers
 		/// </summary>
 		void DoneView(object sender, System.EventArgs e)
 		{
-			// Done calls the navigator's GetEngine.
-			this.navigator.GetEngine();
+			// Done calls the navigator's Dismiss.
+			this.navigator.Dismiss();
 		}
 	#endregion Event handling
 #region Dispose

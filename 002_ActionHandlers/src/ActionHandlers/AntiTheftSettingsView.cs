@@ -74,7 +74,7 @@ namespace ActionHandlers
 				return;
 			}
 			this.filling = true;
-			this.presenter.GetEngine();
+			this.presenter.LoadSettings();
 			this.passwordBox.Text = Placeholder;
 			this.confirmationBox.Text = Placeholder;
 			this.passwordChanged = false;

@@ -19,7 +19,7 @@ namespace ActionHandlers
       view.Title = Localizer.GetText("F.Status.AntiTheft.Title");
     }
 
-    public void GetEngine()
+    public void Close()
     {
       this.m_view.CloseView();
     }

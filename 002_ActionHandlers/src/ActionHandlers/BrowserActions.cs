@@ -18,7 +18,7 @@ namespace ActionHandlers
 
         #region IViewController Members
 
-        public void GetEngine()
+        public void Close()
         {
             this.parent.CloseView();
         }

@@ -33,11 +33,10 @@ namespace ActionHandlers
 		/// <summary>
 		/// Gets the current settings and sets them to the view.
 		/// </summary>
-		public new void GetEngine()
+		public void Load()
 		{
-			// The new keyword hides EngineHolder.GetEngine. The view calls this only when the
-			// protected browser is the default. The selector is enabled only when Compressed and
-			// Tracked are both true.
+			// The view calls this only when the protected browser is the default. The selector is
+			// enabled only when Compressed and Tracked are both true.
 			AppSettings settings = AppSettings.GetInstance();
 			this.view.BrowsingProtectionChecked = settings.Tracked;
 			this.view.MyOperatorSelected = settings.Synced;

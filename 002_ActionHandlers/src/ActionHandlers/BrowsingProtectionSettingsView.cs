@@ -158,10 +158,10 @@ namespace ActionHandlers
 			// the all-operators entry.
 			if (this.presenter.IsAntiVirusEnabled())
 			{
-				this.presenter.GetEngine();
+				this.presenter.Load();
 			}
 
-            // Must follow GetEngine, because SetColors selects the combo entry from
+            // Must follow Load, because SetColors selects the combo entry from
             // MyOperatorSelected.
             this.SetColors();
 

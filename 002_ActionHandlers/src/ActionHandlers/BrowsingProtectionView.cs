@@ -57,7 +57,7 @@ namespace ActionHandlers
 		/// Fills the view from AppSettings. HandleUnsavedChanges later compares the view against
 		/// the same AppSettings values, so any difference it finds comes from user edits.
 		/// </summary>
-		public void GetEngine()
+		public void LoadSettings()
 		{
 			AppSettings settings = AppSettings.GetInstance();
 			this.view.SetMuted(settings.Muted);
@@ -487,11 +487,11 @@ namespace ActionHandlers
 	}
 	
 	/// <summary>
-	/// The Done item hands control to the controller's GetEngine.
+	/// The Done item hands control to the controller's Close.
 	/// </summary>
 	private void OnDoneClick(object sender, EventArgs e)
 	{
-		this.controller.GetEngine();
+		this.controller.Close();
 	}
 	
 	/// <summary>

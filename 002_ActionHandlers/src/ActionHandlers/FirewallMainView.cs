@@ -35,7 +35,7 @@ namespace ActionHandlers
         /// <summary>
         /// Closes the view by calling Exit on it; ExitClick reaches this from the "Done" menu item.
         /// </summary>
-        public void GetEngine()
+        public void Exit()
         {
             this.firewallView.Exit();
         }
@@ -255,7 +255,7 @@ namespace ActionHandlers
         
         private void ExitClick(object sender, EventArgs e)
         {
-            presenter.GetEngine();            
+            presenter.Exit();            
         }
 
         protected override void Dispose(bool disposing)

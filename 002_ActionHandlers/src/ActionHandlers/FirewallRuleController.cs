@@ -36,7 +36,7 @@ namespace ActionHandlers
         #endregion
 
         #region Properties
-        public ItemCollection GetEngine()
+        public ItemCollection GetRules()
         {
             try
             {
@@ -69,7 +69,7 @@ namespace ActionHandlers
             if (this.view.IsEnabled() != this.rule.IsEnabled)
             {
                 this.SetRuleEnabled(this.rule, this.view.IsEnabled());
-                this.GetEngine().Save(true);
+                this.GetRules().Save(true);
             }
         }
 
@@ -93,7 +93,7 @@ namespace ActionHandlers
                 if (configuration.Category == 0) configuration.IsEnabled = enabled;
                 else
                 {
-                    foreach (DeviceInfo ci in this.GetEngine())
+                    foreach (DeviceInfo ci in this.GetRules())
                     {
                         if (ci.Category == configuration.Category)
                             ci.IsEnabled = enabled;

@@ -307,7 +307,7 @@ namespace ActionHandlers
             text.Append("\r\n");
             text.Append("\r\n");
 
-            foreach (DeviceInfo ci in this.controller.GetEngine())
+            foreach (DeviceInfo ci in this.controller.GetRules())
             {
                 if ((ci.Station & AccessFlags.Hidden) != AccessFlags.Hidden)
                 {

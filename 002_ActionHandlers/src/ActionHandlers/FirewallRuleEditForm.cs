@@ -454,7 +454,7 @@ namespace ActionHandlers
 
         /// <summary>
         /// The pattern repeats [0-9] as many times as the text is long, so it matches only when
-        /// every character is a digit. A digit string above GetEngine() is replaced by that limit.
+        /// every character is a digit. A digit string above MaxPort() is replaced by that limit.
         /// For example, with a limit of 500, typing 612 gives 500. That assignment raises
         /// TextChanged again, and the second pass finds the value within the limit and keeps it.
         /// Empty or non-digit text falls to the else branch and is replaced by the last accepted
@@ -467,9 +467,9 @@ namespace ActionHandlers
             if ((textBox != null) && ((textBox.Text.Length > 0) && regex.IsMatch(textBox.Text)))
             {
                 int num = Convert.ToInt32(textBox.Text, CultureInfo.InvariantCulture);
-                if (num > this.presenter.GetEngine())
+                if (num > this.presenter.MaxPort())
                 {
-                    textBox.Text = this.presenter.GetEngine().ToString(CultureInfo.CurrentCulture);
+                    textBox.Text = this.presenter.MaxPort().ToString(CultureInfo.CurrentCulture);
                 }
             }
             else

@@ -391,7 +391,7 @@ namespace ActionHandlers
         /// <summary>
         /// Shared by both port boxes. The pattern requires as many digits as the text has
         /// characters, so the text "80" builds [0-9]{2} and passes, while "8a" fails. A passing
-        /// value above the limit from GetEngine is replaced by that limit. Empty or non-numeric
+        /// value above the limit from MaxPort is replaced by that limit. Empty or non-numeric
         /// text is rolled back to the last accepted text, with the caret moved to its end. The
         /// assignments here fire TextChanged again, and that nested pass sees an accepted value.
         /// </summary>
@@ -403,9 +403,9 @@ namespace ActionHandlers
                 regularExpression.IsMatch(customTextBox.Text))
             {
                 int port = Convert.ToInt32(customTextBox.Text, CultureInfo.InvariantCulture);
-                if (port > ruleEditController.GetEngine())
+                if (port > ruleEditController.MaxPort())
                 {
-                    customTextBox.Text = ruleEditController.GetEngine().ToString(CultureInfo.CurrentCulture);
+                    customTextBox.Text = ruleEditController.MaxPort().ToString(CultureInfo.CurrentCulture);
                 }
             }
             else

@@ -123,7 +123,7 @@ namespace ActionHandlers
 
             this.UpdateStyles();
 
-            this.internalFirewallSettingsPresenter.GetEngine();
+            this.internalFirewallSettingsPresenter.Load();
             this.firewallSettingsLevelComboBox.SelectedValue = this.SelectedLevel;
 
             this.internalIsActivated = true;

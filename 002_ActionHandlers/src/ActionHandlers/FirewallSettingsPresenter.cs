@@ -13,7 +13,7 @@ namespace ActionHandlers
             this.internalView = view;
         }
 
-        public void GetEngine()
+        public void Load()
         {
             AppSettings protector = AppSettings.GetInstance();
             ScanKind securityState = App.Device.Dispatcher.GetInstance().GetProtectionState();

@@ -14,7 +14,7 @@ namespace ActionHandlers
 			this.target = target;
 		}
 
-		public void GetEngine()
+		public void Dismiss()
 		{
 			this.target.Dismiss();
 		}

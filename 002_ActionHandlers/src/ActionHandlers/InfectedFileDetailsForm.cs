@@ -56,17 +56,17 @@ namespace ActionHandlers
                 return;
             }
 
-            FileInfo fileInfo = new FileInfo(internalPresenter.GetEngine().FilePath);
+            FileInfo fileInfo = new FileInfo(internalPresenter.GetModel().FilePath);
             long fileLength = fileInfo.Length;
             float fileSize = (float)fileLength / 1024;
 
             IList<StatusPanelItem> statusItems = new List<StatusPanelItem>()
             {
-                new StatusPanelItem(Localizer.GetText("F.InfectedFileDetails.FileName"), internalPresenter.GetEngine().FilePath)
+                new StatusPanelItem(Localizer.GetText("F.InfectedFileDetails.FileName"), internalPresenter.GetModel().FilePath)
             };
 
             string status;
-            if ((int)internalPresenter.GetEngine().Threat == 0)
+            if ((int)internalPresenter.GetModel().Threat == 0)
             {
                 status = Localizer.GetText("F.InfectedFiles.Quarantined");
 
@@ -88,7 +88,7 @@ namespace ActionHandlers
 
             string infection = null;
             int index = 1;
-            foreach (string infectionName in internalPresenter.GetEngine().Infections)
+            foreach (string infectionName in internalPresenter.GetModel().Infections)
             {
                 infection += index.ToString(System.Globalization.CultureInfo.CurrentUICulture) + ". " + infectionName + "\r\n";
                 index++;
@@ -169,7 +169,7 @@ namespace ActionHandlers
 
         private void ReleaseOrQuarantineMenuItem_Click(object sender, System.EventArgs e)
         {
-            if ((int)internalPresenter.GetEngine().Threat == 0)
+            if ((int)internalPresenter.GetModel().Threat == 0)
             {
                 internalPresenter.RemoveFile();
             }

@@ -25,7 +25,7 @@ namespace ActionHandlers
 
         private InfectedFileModel model;
 
-        public InfectedFileModel GetEngine()
+        public InfectedFileModel GetModel()
         {
             return this.model;
         }
@@ -113,12 +113,12 @@ namespace ActionHandlers
             string[] signatures;
             if (EngineHolder.GetEngine().GetResourceGuard().TryGetItem(this.fileId, -1, out fileName, out threat, out removed, out flag, true, out signatures))
             {
-                this.GetEngine().FilePath = fileName;
-                this.GetEngine().Threat = threat;
-                this.GetEngine().Infections.Clear();
+                this.GetModel().FilePath = fileName;
+                this.GetModel().Threat = threat;
+                this.GetModel().Infections.Clear();
                 foreach (string signature in signatures)
                 {
-                    this.GetEngine().Infections.Add(signature);
+                    this.GetModel().Infections.Add(signature);
                 }
                 this.holder.RefreshDetails();
                 return true;
@@ -480,7 +480,7 @@ namespace ActionHandlers
 
         private void OnDoneClick(object sender, EventArgs e)
         {
-            this.presenter.GetEngine();
+            this.presenter.Close();
         }
 
         private void OnShowDetailsClick(object sender, EventArgs e)
@@ -746,7 +746,7 @@ namespace ActionHandlers
             EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.e, id);
         }
 
-        public void GetEngine()
+        public void Close()
         {
             this.view.Close();
         }

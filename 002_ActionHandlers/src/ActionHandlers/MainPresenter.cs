@@ -14,7 +14,7 @@ namespace ActionHandlers
     {
         private IDateTracker dateTracker;
 
-        public bool GetEngine
+        public bool RealTimeEnabled
         {
             get 
             {

@@ -344,7 +344,7 @@ namespace ActionHandlers
                 // The engine call runs only while Initialize has not yet completed, so it is
                 // skipped on later activations.
                 if (!IsInitialized())
-                    presenter.GetEngine();
+                    presenter.Load();
                 presenter.CheckSubscriptionState();
                 // When both conditions hold, the carousel selection is forced to the item at index
                 // 2.
@@ -1066,7 +1066,7 @@ namespace ActionHandlers
 
         /// <summary>
         /// Guards RefreshStatus and SelectItem, and decides whether OnActivated calls the
-        /// presenter's GetEngine.
+        /// presenter's Load.
         /// </summary>
         private bool isInitialized;
         private bool isActive;

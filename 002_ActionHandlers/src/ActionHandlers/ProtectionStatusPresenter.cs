@@ -134,7 +134,7 @@ namespace ActionHandlers
         /// Sends view.E a value from LicenseState, then gives view.h the eight categories in a
         /// fixed order (A, a, B, b, C, c, D, d). The view receives them in that order.
         /// </summary>
-        public void GetEngine()
+        public void Load()
         {
             view.SetShowEnabledBy(LicenseState.TextGroupE.Dirty());
             IList<ThreatCategory> items;

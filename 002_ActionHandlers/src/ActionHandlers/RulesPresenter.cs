@@ -30,7 +30,7 @@ namespace ActionHandlers
             GC.SuppressFinalize(this);
         }
 
-        public ItemCollection GetEngine
+        public ItemCollection Rules
         {
             get
             {
@@ -49,7 +49,7 @@ namespace ActionHandlers
 
         public bool EnsureRulesExist()
         {
-            if (GetEngine.Count == 0) {
+            if (Rules.Count == 0) {
                 EngineHolder.GetEngine().GetSession().ReportError(ScanState.NoRules);
                 view.CloseView();
                 return false;
@@ -59,7 +59,7 @@ namespace ActionHandlers
 
         public void PromptDiscardChanges()
         {
-            if (GetEngine.IsModified && view.ConfirmSaveChanges() == DialogResult.Yes) {
+            if (Rules.IsModified && view.ConfirmSaveChanges() == DialogResult.Yes) {
                 SaveRules();
             }
         }
@@ -69,7 +69,7 @@ namespace ActionHandlers
             if (view.ConfirmResetChanges() == DialogResult.Yes) {
                 try {
                     Dispatcher.GetInstance().ResetRules(profileName, (byte)ruleSetId);
-                    GetEngine.IsModified = true;
+                    Rules.IsModified = true;
                     view.ReloadRules();
                 } catch {
                     EngineHolder.GetEngine().GetSession().ReportError(ScanState.ResetFailed);
@@ -79,8 +79,8 @@ namespace ActionHandlers
 
         public void RemoveRule(int id)
         {
-            GetEngine.Remove(FindRule(id));
-            GetEngine.IsModified = true;
+            Rules.Remove(FindRule(id));
+            Rules.IsModified = true;
             view.ReloadRules();
         }
 
@@ -118,11 +118,11 @@ namespace ActionHandlers
         {
             DeviceInfo rule = FindRule(id);
             if (rule != null) {
-                GetEngine.IsModified = true;
+                Rules.IsModified = true;
                 if (rule.Category == Sensitivity.None) {
                     rule.IsEnabled = enabled;
                 } else {
-                    foreach (IConfiguration config in GetEngine) {
+                    foreach (IConfiguration config in Rules) {
                         DeviceInfo groupRule = (DeviceInfo)config;
                         if (groupRule.Category == rule.Category) {
                             groupRule.IsEnabled = enabled;
@@ -138,7 +138,7 @@ namespace ActionHandlers
         {
             if (!disposed) {
                 if (disposing) {
-                    GetEngine.Clear();
+                    Rules.Clear();
                 }
                 disposed = true;
             }
@@ -146,7 +146,7 @@ namespace ActionHandlers
 
         private DeviceInfo FindRule(int id)
         {
-            foreach (IConfiguration config in GetEngine) {
+            foreach (IConfiguration config in Rules) {
                 DeviceInfo rule = (DeviceInfo)config;
                 if (rule.Number == id) {
                     return rule;
@@ -159,7 +159,7 @@ namespace ActionHandlers
         {
             try {
                 Dispatcher.GetInstance().SaveRules(profileName, (byte)ruleSetId);
-                GetEngine.IsModified = false;
+                Rules.IsModified = false;
             } catch {
                 EngineHolder.GetEngine().GetSession().ReportError(ScanState.SaveFailed);
             }

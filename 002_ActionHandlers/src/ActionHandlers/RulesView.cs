@@ -85,7 +85,7 @@ namespace ActionHandlers
             listView.Items.Clear();
             List<Sensitivity> addedCategories = new List<Sensitivity>();
             DeviceInfo rule;
-            foreach (IConfiguration config in presenter.GetEngine) {
+            foreach (IConfiguration config in presenter.Rules) {
                 rule = (DeviceInfo)config;
                 if ((rule.Station & AccessFlags.Hidden) != AccessFlags.Hidden) {
                     if (rule.Category == Sensitivity.None) {
@@ -129,7 +129,7 @@ namespace ActionHandlers
             }
 
             try {
-                if (presenter.GetEngine.IsModified) {
+                if (presenter.Rules.IsModified) {
                     this.ReloadRules();
                 }
 
@@ -233,7 +233,7 @@ namespace ActionHandlers
 
         private FirewallDirection GetGroupDirection(Sensitivity category, FirewallDirection direction)
         {
-            foreach (DeviceInfo rule in presenter.GetEngine) {
+            foreach (DeviceInfo rule in presenter.Rules) {
                 if ((rule.Category == category) && direction != rule.Tier) {
                     return FirewallDirection.GetBoth;
                 }
@@ -326,7 +326,7 @@ namespace ActionHandlers
             if (listView.FocusedItemIndex < 0) {
                 return;
             }
-            foreach (IConfiguration config in presenter.GetEngine) {
+            foreach (IConfiguration config in presenter.Rules) {
                 if (listView.Items[listView.FocusedItemIndex] != null) {
                     if (((DeviceInfo)config).Number == listView.Items[listView.FocusedItemIndex].Id) {
                         if ((((DeviceInfo)config).Station & AccessFlags.Predefined) == AccessFlags.Predefined) {

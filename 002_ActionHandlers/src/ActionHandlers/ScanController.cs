@@ -12,7 +12,7 @@ namespace ActionHandlers
             this.selector = selector;
         }
 
-        public void GetEngine()
+        public void Load()
         {
             switch (Dispatcher.GetInstance().GetProtectionState())
             {

@@ -13,7 +13,7 @@ namespace ActionHandlers
 			startupHook = hook;
 		}
 
-		public new void GetEngine()
+		public void Run()
 		{
 			startupHook.Run();
 		}

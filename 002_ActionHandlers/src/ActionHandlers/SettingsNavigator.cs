@@ -16,7 +16,7 @@ namespace ActionHandlers
       this.m_ownerView = ownerView;
     }
 
-    public void GetEngine()
+    public void ShowFirewall()
     {
       EngineHolder.GetEngine().GetSession().Open(ProtectionFeature.g, null);
     }

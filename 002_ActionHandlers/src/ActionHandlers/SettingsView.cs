@@ -96,7 +96,7 @@ namespace ActionHandlers
           this.m_presenter.ShowVirusProtection();
           break;
         case SettingsView.ItemId.Firewall:
-          this.m_presenter.GetEngine();
+          this.m_presenter.ShowFirewall();
           break;
         case SettingsView.ItemId.AntiTheft:
           this.m_presenter.ShowAntiTheft();

@@ -30,7 +30,7 @@ namespace ActionHandlers
         private ILayoutMetrics metrics;
         private String key;
 
-        public int GetEngine()
+        public int MaxPort()
         {
             return RangeMax;
         }

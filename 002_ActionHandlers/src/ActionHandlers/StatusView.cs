@@ -139,7 +139,7 @@ namespace ActionHandlers
 
     private void OnDoneClicked(object sender, EventArgs e)
     {
-      this.Presenter.GetEngine();
+      this.Presenter.Close();
     }
 
     protected override void Dispose(bool disposing)

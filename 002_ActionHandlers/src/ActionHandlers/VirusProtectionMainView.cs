@@ -233,7 +233,7 @@ namespace ActionHandlers
 				lastScanString = Localizer.GetText( "F.Main.VirusProtection.NotScanned" );
 			}
 			ListViewItem scanNowItem = new ListViewItem( (int) ItemAction.Update, null, ( Localizer.GetText( "F.Main.VirusProtection.ScanNow" ) ), lastScanString );
-			scanNowItem.Enabled = _presenter.GetEngine;
+			scanNowItem.Enabled = _presenter.RealTimeEnabled;
 			_VirusProtectionItemList.Items.Add( scanNowItem );
 
 			// Update -----------------------------------

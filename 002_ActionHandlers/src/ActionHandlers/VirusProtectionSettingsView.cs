@@ -100,7 +100,7 @@ namespace ActionHandlers
 			Localizer.LocalizeControls( "F.Settings.VirusProtection", this );
 			Localizer.LocalizeMenus( "F.Settings.VirusProtection", this._mainMenu );
 
-			_presenter.GetEngine();
+			_presenter.Load();
 
 			_isMobileEdition = LicenseState.IntegrityChecker.Visible() && Dispatcher.GetInstance().GetProtectionState() == ScanKind.Default;
 			if ( _isMobileEdition )

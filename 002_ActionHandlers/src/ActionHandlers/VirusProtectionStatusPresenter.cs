@@ -18,7 +18,7 @@ namespace ActionHandlers
       view.Title = Localizer.GetText("F.Status.VirusProtection.Title");
     }
 
-    public void GetEngine()
+    public void Close()
     {
       this.m_view.CloseView();
     }

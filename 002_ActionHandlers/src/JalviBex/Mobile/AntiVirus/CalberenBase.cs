@@ -260,13 +260,13 @@ namespace ActionHandlers
 
     internal interface IStartable
     {
-        void GetEngine();
+        void Start();
         void RequestClose();
     }
 
     internal interface IMessageSink
     {
-        void GetEngine();
+        void Run();
         void ShowMessage(string message);
     }
 
@@ -277,7 +277,7 @@ namespace ActionHandlers
 
     internal interface IPageNavigator
     {
-        void GetEngine();
+        void Dismiss();
         void CheckWindow();
         void Stop();
     }
@@ -356,7 +356,7 @@ namespace ActionHandlers
     /// </summary>
     internal interface IFileScanner
     {
-        void GetEngine();
+        void LoadSettings();
         void SuspendPrompts();
         void CommitChanges();
         bool HandleUnsavedChanges();
@@ -374,7 +374,7 @@ namespace ActionHandlers
 
     internal interface IViewController
     {
-        void GetEngine();
+        void Close();
         void ShowPrimary();
         void ShowSecondary();
         void LaunchBrowser();
@@ -382,7 +382,7 @@ namespace ActionHandlers
 
     internal interface IRetryable
     {
-        Commands.ItemCollection GetEngine();
+        Commands.ItemCollection GetRules();
         void SaveEnabledState();
         void RequestClose();
     }
@@ -401,7 +401,7 @@ namespace ActionHandlers
 
     internal interface IProgressReporter
     {
-        void GetEngine();
+        void ShowFirewall();
         void ShowVirusProtection();
         void ShowAntiTheft();
         void ShowBrowsingProtection();
@@ -409,7 +409,7 @@ namespace ActionHandlers
 
     internal interface IPauseable
     {
-        void GetEngine();
+        void Exit();
         void ShowSettingsPage();
         void ShowDetailsPage();
     }
@@ -433,7 +433,7 @@ namespace ActionHandlers
 
     internal interface IRecordMatcher
     {
-        int GetEngine();
+        int MaxPort();
         int Priority();
         void CopyToEntry();
         bool ApplyAndSchedule();
@@ -442,7 +442,7 @@ namespace ActionHandlers
 
     public interface ILifecycle
     {
-        void GetEngine();
+        void Close();
         void Refresh();
     }
 
@@ -457,7 +457,7 @@ namespace ActionHandlers
 
     internal interface IStatusProvider
     {
-        InfectedFileModel GetEngine();
+        InfectedFileModel GetModel();
         void Refresh();
         void Close();
         bool CanRelease();
@@ -517,7 +517,7 @@ namespace ActionHandlers
 
     internal interface IVirusSignatureLoader : IDisposable
     {
-        void GetEngine();
+        void Load();
         void RefreshView();
         void CheckSubscriptionState();
         void HandleAction(ThreatCategory category, bool isSubscribeSelected);
@@ -559,7 +559,7 @@ namespace ActionHandlers
 
     internal interface IQueueProcessor
     {
-        void GetEngine();
+        void Load();
         void AcceptAndClose();
         void CloseWithoutSaving();
         bool SaveOnClose();
@@ -597,7 +597,7 @@ namespace ActionHandlers
 
     internal interface IBackgroundWorker : IDisposable
     {
-        Commands.ItemCollection GetEngine { get; }
+        Commands.ItemCollection Rules { get; }
         void RequestClose();
         bool EnsureRulesExist();
         void PromptDiscardChanges();
@@ -620,7 +620,7 @@ namespace ActionHandlers
 
     internal interface IPathResolver
     {
-        void GetEngine();
+        void Load();
         void ShowLink(string link);
         void Close();
         bool ConfirmDiscard();
@@ -628,7 +628,7 @@ namespace ActionHandlers
 
     internal interface IServiceRunner
     {
-        bool GetEngine { get; }
+        bool RealTimeEnabled { get; }
         void CloseView();
         void OpenScanner();
         void OpenQuarantine();
@@ -648,14 +648,14 @@ namespace ActionHandlers
 
     internal interface IRequestHandler
     {
-        void GetEngine();
+        void Load();
         void Stop();
         void Evaluate();
     }
 
     internal interface IScanCache : IDisposable
     {
-        void GetEngine();
+        void Close();
         void Start();
         List<uint> ConfirmAndDelete(List<uint> itemIds);
         void ReleaseItems(IList<uint> itemIds);
