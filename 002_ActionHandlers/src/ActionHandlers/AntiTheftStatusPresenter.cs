@@ -26,18 +26,18 @@ namespace ActionHandlers
 
     public void Refresh()
     {
-      IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
+      IList<StatusPanelItem> statusPanelItemList = new List<StatusPanelItem>();
       statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.RemoteLock"), AntiTheftStatusPresenter.getEnabledStatusString()));
       statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.RemoteWipe"), AntiTheftStatusPresenter.getWipeStatusString()));
-      string str1;
-      string str2;
-      string lastSecureLockTimeStr;
-      string str3;
-      AntiTheftStatusPresenter.getAntiTheftProperties(out str1, out str2, out lastSecureLockTimeStr, out str3);
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.LastLockTime"), str1));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.LastLockType"), str2));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.LastUnlock"), lastSecureLockTimeStr));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.PreviousUnLock"), str3));
+      string lastLockTimeStr;
+      string lastLockTypeStr;
+      string lastUnlockTimeStr;
+      string previousUnlockTimeStr;
+      AntiTheftStatusPresenter.getAntiTheftProperties(out lastLockTimeStr, out lastLockTypeStr, out lastUnlockTimeStr, out previousUnlockTimeStr);
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.LastLockTime"), lastLockTimeStr));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.LastLockType"), lastLockTypeStr));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.LastUnlock"), lastUnlockTimeStr));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.AntiTheft.PreviousUnLock"), previousUnlockTimeStr));
       this.m_view.ShowItems(statusPanelItemList);
     }
 
@@ -61,20 +61,20 @@ namespace ActionHandlers
       return str;
     }
 
-    private static void getAntiTheftProperties(out string lastLockTimeStr, out string lastLockTypeStr, out string lastSecureLockTimeStr, out string lastNonSecureLockTimeStr)
+    private static void getAntiTheftProperties(out string lastLockTimeStr, out string lastLockTypeStr, out string lastUnlockTimeStr, out string previousUnlockTimeStr)
     {
       lastLockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
       lastLockTypeStr = Localizer.GetText("F.Status.AntiTheft.LockTypeNone");
-      lastSecureLockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
-      lastNonSecureLockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
-      DateTime? nullable1 = new DateTime?();
+      lastUnlockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
+      previousUnlockTimeStr = Localizer.GetText("F.Status.AntiTheft.Never");
+      DateTime? lastLock = new DateTime?();
       ScanAction lockType = ScanAction.None;
-      DateTime? nullable2 = new DateTime?();
-      DateTime? nullable3 = new DateTime?();
-      if (!Dispatcher.GetInstance().GetLockInfo(out nullable1, out lockType, out nullable2, out nullable3))
+      DateTime? lastUnlock = new DateTime?();
+      DateTime? previousUnlock = new DateTime?();
+      if (!Dispatcher.GetInstance().GetLockInfo(out lastLock, out lockType, out lastUnlock, out previousUnlock))
         return;
-      if (nullable1.HasValue)
-        lastLockTimeStr = nullable1.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
+      if (lastLock.HasValue)
+        lastLockTimeStr = lastLock.Value.ToString(CultureInfo.CurrentCulture);
       switch (lockType)
       {
         case ScanAction.Local:
@@ -84,11 +84,11 @@ namespace ActionHandlers
           lastLockTypeStr = Localizer.GetText("F.Status.AntiTheft.LockTypeRemote");
           break;
       }
-      if (nullable2.HasValue)
-        lastSecureLockTimeStr = nullable2.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
-      if (!nullable3.HasValue)
+      if (lastUnlock.HasValue)
+        lastUnlockTimeStr = lastUnlock.Value.ToString(CultureInfo.CurrentCulture);
+      if (!previousUnlock.HasValue)
         return;
-      lastNonSecureLockTimeStr = nullable3.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
+      previousUnlockTimeStr = previousUnlock.Value.ToString(CultureInfo.CurrentCulture);
     }
   }
 }

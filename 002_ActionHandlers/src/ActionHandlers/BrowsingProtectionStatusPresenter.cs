@@ -25,7 +25,7 @@ namespace ActionHandlers
 
     public void Refresh()
     {
-      IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
+      IList<StatusPanelItem> statusPanelItemList = new List<StatusPanelItem>();
       statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.BrowsingProtection.Title"), BrowsingProtectionStatusPresenter.getEnabledStatusString()));
       string lastVerificationTimeString;
       string blockedUrlCountString;

@@ -25,7 +25,7 @@ namespace ActionHandlers
 
     public void Refresh()
     {
-      IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
+      IList<StatusPanelItem> statusPanelItemList = new List<StatusPanelItem>();
       statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.SecurityLevel"), this.getFirewallSecurityLevel()));
       uint localAppsOpened;
       uint connectionsOpened;
@@ -36,8 +36,8 @@ namespace ActionHandlers
       uint deniedVpn;
       uint connectionsWarned;
       Dispatcher.GetInstance().GetStatistics(out localAppsOpened, out connectionsOpened, out localAppsBlocked, out connectionsBlocked, out localAppsWarned, out deniedVpn, out unverifiedVpn, out connectionsWarned);
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.OpenedConnections"), (localAppsOpened + connectionsOpened).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
-      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.BlockedConnections"), (localAppsBlocked + connectionsBlocked).ToString((IFormatProvider) CultureInfo.CurrentCulture)));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.OpenedConnections"), (localAppsOpened + connectionsOpened).ToString(CultureInfo.CurrentCulture)));
+      statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.Firewall.BlockedConnections"), (localAppsBlocked + connectionsBlocked).ToString(CultureInfo.CurrentCulture)));
       this.m_view.ShowItems(statusPanelItemList);
     }
 

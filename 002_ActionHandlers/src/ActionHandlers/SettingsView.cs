@@ -150,7 +150,7 @@ namespace ActionHandlers
         this.headerPanel.TextPosition = textPosition.Value;
       }
       else
-        this.headerPanel.Text = (string) null;
+        this.headerPanel.Text = null;
     }
 
     private void m_menuItemDone_Click(object sender, EventArgs e)

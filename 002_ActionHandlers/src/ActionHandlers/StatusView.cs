@@ -134,7 +134,7 @@ namespace ActionHandlers
         this.m_calberenFormHeader.TextPosition = textPosition.Value;
       }
       else
-        this.m_calberenFormHeader.Text = (string) null;
+        this.m_calberenFormHeader.Text = null;
     }
 
     private void OnDoneClicked(object sender, EventArgs e)

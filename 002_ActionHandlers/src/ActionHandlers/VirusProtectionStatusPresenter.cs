@@ -25,14 +25,10 @@ namespace ActionHandlers
 
     public void Refresh()
     {
-      IList<StatusPanelItem> statusPanelItemList = (IList<StatusPanelItem>) new List<StatusPanelItem>();
-      IList<StatusPanelItem> statusPanelItems = statusPanelItemList;
+      IList<StatusPanelItem> statusPanelItemList = new List<StatusPanelItem>();
       string key = Localizer.GetText("F.Status.VirusProtection.InfectedFiles");
-      CultureInfo culture = Localizer.Culture;
-      string str = Localizer.GetText("F.Status.VirusProtection.FileCount");
-      object[] objArray = new object[1]{ (object) this.getInfectedFilesCount() };
-      string format = string.Format((IFormatProvider) culture, str, objArray);
-      statusPanelItems.Add(new StatusPanelItem(key, format));
+      string format = string.Format(Localizer.Culture, Localizer.GetText("F.Status.VirusProtection.FileCount"), this.getInfectedFilesCount());
+      statusPanelItemList.Add(new StatusPanelItem(key, format));
       statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.VirusProtection.VirusProtection"), this.getUpdateStatus()));
       statusPanelItemList.Add(new StatusPanelItem(Localizer.GetText("F.Status.VirusProtection.LastUpdated"), this.getLastUpdateTime()));
       this.m_view.ShowItems(statusPanelItemList);
@@ -40,7 +36,7 @@ namespace ActionHandlers
 
     private string getInfectedFilesCount()
     {
-      return EngineHolder.GetEngine().GetResourceGuard().GetItemCount().ToString((IFormatProvider) CultureInfo.CurrentUICulture);
+      return EngineHolder.GetEngine().GetResourceGuard().GetItemCount().ToString(CultureInfo.CurrentUICulture);
     }
 
     private string getUpdateStatus()
@@ -54,7 +50,7 @@ namespace ActionHandlers
     {
       DateTime? lastUpdateTime = AppSettings.GetInstance().LastUpdate;
       if (lastUpdateTime.HasValue)
-        return AppSettings.GetInstance().LastUpdate.Value.ToString((IFormatProvider) CultureInfo.CurrentCulture);
+        return AppSettings.GetInstance().LastUpdate.Value.ToString(CultureInfo.CurrentCulture);
       else
         return Localizer.GetText("F.Main.VirusProtection.NotUpdated");
     }
