@@ -18,7 +18,7 @@ namespace Security.Tests.Updater
         private readonly int port;
         private readonly UpdateServer.Server server;
         private readonly View view = new View();
-        private readonly UpdateController2 loader = new UpdateController2();
+        private readonly UpdaterApplication loader = new UpdaterApplication();
         private readonly UpdateController controller;
 
         public UpdaterTests()
@@ -40,7 +40,7 @@ namespace Security.Tests.Updater
             store.SetFlag(KeyCode.p1, false);
             ScannerService.InitializeDatabases();
             SettingsStore.GetInstance().MirrorUrl = new Uri("http://127.0.0.1:" + port + "/avupdate.xml");
-            typeof(UpdateController2).GetMethod("ReadVersionInfo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(loader, null);
+            typeof(UpdaterApplication).GetMethod("ReadVersionInfo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(loader, null);
             loader.MainForm = view;
             controller = new UpdateController(loader, new EventDispatcher(view));
         }

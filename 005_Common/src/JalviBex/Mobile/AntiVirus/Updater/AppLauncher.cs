@@ -8,12 +8,12 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 	{
 		private static void Main()
 		{
-			UpdateController2 updaterBase = null;
+			UpdaterApplication updaterBase = null;
 			try
 			{
 				try
 				{
-					updaterBase = new UpdateController2();
+					updaterBase = new UpdaterApplication();
 					updaterBase.RunWithRetry();
 				}
 				catch (Exception)

@@ -10,9 +10,9 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		private const int WmAppActivate = 0x8001;
 		private const int WmHelp = 0x0053;
 
-		private UpdateController2 window;
+		private UpdaterApplication window;
 
-		public MessageFilter(UpdateController2 t)
+		public MessageFilter(UpdaterApplication t)
 		{
 			this.window = t;
 		}

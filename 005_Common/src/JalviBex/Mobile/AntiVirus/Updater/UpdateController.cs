@@ -15,7 +15,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         private bool active;
         private bool silent;
         private EventDispatcher dispatcher;
-        private UpdateController2 controller;
+        private UpdaterApplication controller;
         private WebTransfer transfer;
         private UpdateInfo updateInfo;
         private RequestFactoryBase requestFactory;
@@ -236,7 +236,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
             }
         }
 
-        public UpdateController2 Controller
+        public UpdaterApplication Controller
         {
             get
             {
@@ -281,7 +281,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
             }
         }
 
-        public UpdateController(UpdateController2 controller, EventDispatcher dispatcher)
+        public UpdateController(UpdaterApplication controller, EventDispatcher dispatcher)
         {
             this.controller = controller;
             this.dispatcher = dispatcher;

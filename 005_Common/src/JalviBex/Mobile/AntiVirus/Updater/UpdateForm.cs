@@ -46,7 +46,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 
 		private FormState current_state;
 
-		private UpdateController2 _updater;
+		private UpdaterApplication _updater;
 
 		private Timer timerur;
 
@@ -192,7 +192,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			}
 		}
 
-		public UpdateForm(UpdateController2 updater)
+		public UpdateForm(UpdaterApplication updater)
 		{
 			sip_bitmap = IntPtr.Zero;
 			normal_font = new Font("Tahoma", 8f, FontStyle.Bold);

@@ -15,7 +15,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 	/// <summary>
 	/// Contains all logic related to updater main class
 	/// </summary>
-	internal class UpdateController2 : IDisposable
+	internal class UpdaterApplication : IDisposable
 	{
 		/// <summary>
 		/// Product ID.
@@ -69,7 +69,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 		/// <summary>
 		/// Default constructor
 		/// </summary>
-		public UpdateController2()
+		public UpdaterApplication()
 		{
 		}
 
