@@ -6,7 +6,7 @@ namespace App.Platform
   using System.IO;
   using App.Shell;
 
-  public class IconCache2 : IDisposable
+  public class FileIconCache : IDisposable
   {
     private const uint ShgfiIcon = 256;
     private const uint ShgfiSmallIcon = 1;
@@ -15,10 +15,10 @@ namespace App.Platform
     private bool disposed = false;
     private Hashtable icons = new Hashtable();
 
-    public IconCache2()
+    public FileIconCache()
     { }
 
-    ~IconCache2()
+    ~FileIconCache()
     {
       this.Dispose(false);
     }
