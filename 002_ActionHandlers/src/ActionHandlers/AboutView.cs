@@ -3,7 +3,7 @@
  * creates an AboutPresenter over itself, applies theme colours and fonts, and calls the
  * presenter's Start. Start reads the assembly version, build kind, scanner database
  * version, owner and subscription data, and writes them back through the view's setters.
- * InitializeLabels2 then joins those strings into one scrollable label. Resizing re-lays the
+ * SetAboutText then joins those strings into one scrollable label. Resizing re-lays the
  * header, background and label only when the form size changes. The Done menu and
  * ISettingsValues.CloseView both close the form through the presenter.
  */
@@ -170,10 +170,10 @@ namespace ActionHandlers
 
 			Localizer.LocalizeControls("F.About", this);
 
-			// Must run before InitializeLabels2, which reads every value this call sets.
+			// Must run before SetAboutText, which reads every value this call sets.
 			this.viewBehavior.Start();
 
-			this.InitializeLabels2();
+			this.SetAboutText();
 			this.loaded=true;
 		}
 
@@ -301,7 +301,7 @@ namespace ActionHandlers
 		}
 
 
-		void InitializeLabels2()
+		void SetAboutText()
 		{
 			this.aboutViewLabel.Text=string.Format(Localizer.Culture,Localizer.GetText("F.About.Version"), this.GetMajorMinorVersion(), this.GetBuildNumber())
 						+ "\r\n" + this.GetRevisionLabel()
@@ -577,7 +577,7 @@ namespace ActionHandlers
 			}
 
 			// Only Alpha builds fill this slot, with the skin name. Other builds set null, so
-			// InitializeLabels2 leaves that line out.
+			// SetAboutText leaves that line out.
 			if (revision.BuildTime()==DialogChoice.Alpha)
 			{
 				this.view.SetImsiNumber(DeviceEnvironment.GetSimImsi());

@@ -27,7 +27,7 @@ namespace ActionHandlers
             {
                 if (session.GetResourceGuard().CanRemove(id))
                 {
-                    session.GetResourceGuard().Remove2(id);
+                    session.GetResourceGuard().Remove(id);
                 }
                 else
                 {

@@ -203,6 +203,6 @@ namespace Common
 
         void Resume();
 
-        void Abort2();
+        void Abort();
     }
 }

@@ -172,7 +172,7 @@ namespace JalviBex.Mobile.AntiVirus
         Collection<uint> GetItemIds();
         void AddOrUpdate(uint itemId, uint status);
         bool CanRemove(uint itemId);
-        void Remove2(uint itemId);
+        void Remove(uint itemId);
         bool TryClean(uint itemId);
         bool TryQuarantine(uint itemId);
         bool GetItemAt(int index, out uint itemId, out string name, out UpdateMode mode, out bool resolved, bool includeDetails, out string[] details, out bool infected);

@@ -146,7 +146,7 @@ namespace JalviBex.Mobile.AntiVirus
             return Dispatcher.GetInstance().GetScanner().SetFlags(id, Channel.Remove);
         }
 
-        public void Remove2(uint id)
+        public void Remove(uint id)
         {
             int index = -1;
             FileEntry row = this.FindItem(id, ref index);
@@ -440,7 +440,7 @@ namespace JalviBex.Mobile.AntiVirus
         private void OnUrlBlocked(object sender, EventArgs e)
         {
             ItemUpdateEventArgs args = e as ItemUpdateEventArgs;
-            this.Remove2(args.GetItemId());
+            this.Remove(args.GetItemId());
         }
 
         private void OnConnectionOpened(object sender, EventArgs e)

@@ -296,7 +296,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
         {
             if (this.ConfirmCancel)
             {
-                this.transfer.Abort2();
+                this.transfer.Abort();
             }
         }
 

@@ -64,7 +64,7 @@ namespace JalviBex.Mobile.AntiVirus.Updater
             this.resumed.Set();
         }
 
-        public void Abort2()
+        public void Abort()
         {
             this.aborted = true;
             this.resumed.Set();
