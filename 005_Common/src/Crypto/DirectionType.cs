@@ -17,7 +17,7 @@ namespace Crypto
 
         public static DirectionType Default()
         {
-            return FromValue(0);
+            return FromValue((int)DirectionKind.Outgoing);
         }
 
         public static DirectionType Outgoing()

@@ -25,11 +25,11 @@ namespace App.Device
         public int Code
         { get { return (int)kind; } }
         public static FirewallDirection GetOutgoing
-        { get { return FromCode(0); } }
+        { get { return FromCode((int)DirectionKind.Outgoing); } }
         public static FirewallDirection GetIncoming
-        { get { return FromCode(1); } }
+        { get { return FromCode((int)DirectionKind.Incoming); } }
         public static FirewallDirection GetBoth
-        { get { return FromCode(2); } }
+        { get { return FromCode((int)DirectionKind.Both); } }
         /// <summary>
         /// Undefined codes fall back to Outgoing, so FromCode(5) yields the code 0 instance. A
         /// valid code always returns the same shared object.
