@@ -719,11 +719,11 @@ namespace ActionHandlers
         private void SetBackgroudImages()
         {
             formHeader.BackgroundImage = imageSource.GetBitmap(ImageKind.Header, formHeader.Size);
-            Bitmap contentsymbian = renderer.GetBitmap(ImageKind.Background, panel.Size);
+            Bitmap background = renderer.GetBitmap(ImageKind.Background, panel.Size);
             backgroundPanel.ParentBackgroundImage =
                 enableRuleCheckBox.ParentBackgroundImage = ruleNameLabel.ParentBackgroundImage = protocoLabel.ParentBackgroundImage =
                 directionLabel.ParentBackgroundImage = portsLabel.ParentBackgroundImage = hyphenLabel.ParentBackgroundImage =
-                contentsymbian;
+                background;
         }
 
         /// <summary>

@@ -19,8 +19,8 @@ namespace App.Device
         /// <summary>
         /// Private, so only CreateInstances builds objects, which keeps exactly one per kind.
         /// </summary>
-        private FirewallDirection(DirectionKind ading)
-        { kind = ading; }
+        private FirewallDirection(DirectionKind value)
+        { kind = value; }
         private DirectionKind kind = 0;
         public int Code
         { get { return (int)kind; } }
@@ -34,29 +34,29 @@ namespace App.Device
         /// Undefined codes fall back to Outgoing, so FromCode(5) yields the code 0 instance. A
         /// valid code always returns the same shared object.
         /// </summary>
-        public static FirewallDirection FromCode(int b)
+        public static FirewallDirection FromCode(int code)
         {
-            if(Enum.IsDefined(typeof(DirectionKind), (DirectionKind)b))
+            if(Enum.IsDefined(typeof(DirectionKind), (DirectionKind)code))
             {
                 // The list index equals the code because CreateInstances adds one instance per
                 // enum value, in order from 0.
-                return (FirewallDirection)instances[b];
+                return (FirewallDirection)instances[code];
             }
             else return GetOutgoing;
         }
         private enum DirectionKind { Outgoing, Incoming, Both }
         private static ArrayList CreateInstances()
         {
-            ArrayList ding = new ArrayList();
+            ArrayList list = new ArrayList();
             int i = 0;
             // Stops at the first undefined value, which relies on the enum values running 0, 1, 2
             // without gaps.
             while(Enum.IsDefined(typeof(DirectionKind), (DirectionKind)i))
             {
-                ding.Add(new FirewallDirection((DirectionKind)i));
+                list.Add(new FirewallDirection((DirectionKind)i));
                 i++;
             }
-            return ding;
+            return list;
         }
         private static ArrayList instances = CreateInstances();
         public override string ToString()
@@ -80,9 +80,9 @@ namespace App.Device
     /// </summary>
     public class ProtocolSelection
     {
-        public ProtocolSelection(ErrorState ading)
+        public ProtocolSelection(ErrorState value)
         {
-            Value = ading;
+            Value = value;
         }
         private ErrorState protocol;
         public ErrorState Value
