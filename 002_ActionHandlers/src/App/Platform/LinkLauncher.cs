@@ -10,8 +10,6 @@ namespace App.Platform
 
   internal class LinkLauncher
   {
-    private const uint SeeMaskNoCloseProcess = 64;
-    private const int SwHide = 0;
     private const int SwShowNormal = 1;
 
     private Control parent;
