@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Windows.Forms;
 using ActionHandlers;
+using App.Platform;
 using JalviBex.Controls;
 using JalviBex.Controls.MobileSecurity;
 using JalviBex.Mobile.AntiVirus;
@@ -102,6 +103,31 @@ namespace Security.Tests.Calberen
             {
                 Program.EndSession();
             }
+        }
+
+        /// <summary>An item hidden and shown again is the one the presenter selects, not the one taken away.</summary>
+        [Fact]
+        public void AnItemShownAgainIsTheOneSelected()
+        {
+            WithHome(null, null, delegate(ProtectionStatusForm home)
+            {
+                bool shown = AppSettings.GetInstance().Exported;
+                try
+                {
+                    foreach (bool exported in new bool[] { true, false, true })
+                    {
+                        AppSettings.GetInstance().Exported = exported;
+                        home.RefreshStatus();
+                    }
+                    home.SelectItem(ThreatCategory.Buy);
+                    CarouselMenu carousel = Field<CarouselMenu>(home, "carouselMenu");
+                    Assert.Equal("Buy", carousel.CarouselItems[carousel.SelectedItemIndex].Text);
+                }
+                finally
+                {
+                    AppSettings.GetInstance().Exported = shown;
+                }
+            });
         }
 
         /// <summary>The subscription line: days left up to a year, expired after the expiry day.</summary>

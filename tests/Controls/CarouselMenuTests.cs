@@ -133,6 +133,38 @@ namespace Security.Tests.Controls
         }
 
         [Fact]
+        public void DisabledSelectedItemIsPaintedDarkenedAtAnyOpacity()
+        {
+            using (Form form = new Form())
+            using (Bitmap background = Pixels.Solid(Color.White, 240, 90))
+            using (Menu menu = new Menu())
+            {
+                form.Controls.Add(menu);
+                menu.Bounds = new Rectangle(0, 0, 240, 90);
+                menu.ParentControlBackgroundImage = background;
+                menu.SelectedItemBackgroundColor = Color.Lime;
+                form.Show();
+                menu.Focus();
+                Assert.True(menu.Focused);
+                foreach (string text in new string[] { "a", "b", "c" })
+                {
+                    Item(menu, text).Image = Pixels.Solid(Color.White, 16, 16);
+                }
+                menu.CarouselItems[0].Enabled = false;
+                foreach (int opacity in new int[] { 128, 255 })
+                {
+                    menu.Opacity = opacity;
+                    menu.DisabledItemBrightness = 50;
+                    using (Bitmap shot = Pixels.Paint(menu))
+                    {
+                        Assert.True(Pixels.Has(shot, new Rectangle(80, 0, 80, 90), Color.FromArgb(0, 128, 0)));
+                        Assert.False(Pixels.Has(shot, new Rectangle(80, 0, 80, 90), Color.Lime));
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void DisabledItemShowsItsIconDimmed()
         {
             using (Bitmap icon = new Bitmap(4, 4))

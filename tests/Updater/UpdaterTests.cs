@@ -121,6 +121,10 @@ namespace Security.Tests.Updater
             Assert.Equal(loader.DefinitionsUpdateCounter + 1, (int)counter);
             Assert.False(Directory.Exists(AppPaths.PendingUpdateFolder()));
             Assert.Equal("GET /db.dat", server.Log[2].Substring(0, 11));
+
+            // With a software update accepted the database waits for it; with no download to stage, the install fails.
+            controller.SetDownloadAccepted(true);
+            Assert.Throws<UpdaterException>(() => new DatabaseInstallModule(controller).Execute());
         }
 
         [Fact]
@@ -135,13 +139,14 @@ namespace Security.Tests.Updater
 
             new SoftwareDownloadModule(controller).Execute();
             Assert.Equal("cabinet", File.ReadAllText(AppPaths.GetSoftwareUpdatePath()));
-            new SoftwareInstallModule(controller).Install();
+            // The device has no installer program: the install fails and the update stays for the next try.
+            Assert.Throws<UpdaterException>(() => new SoftwareInstallModule(controller).Install());
 
             string asked = File.ReadAllText(log).Substring((int)logged);
             Assert.Contains(@"\Windows\wceload.exe /noui /delete 0 """ + AppPaths.GetSoftwareUpdatePath() + @"""", asked);
             Assert.Contains(@"<characteristic type=""JalviBex Anti-Virus""><parm name=""uninstall"" value=""1""/>",
                 File.ReadAllText(Path.Combine(device, "provisioning.log")));
-            Assert.False(File.Exists(AppPaths.GetSoftwareUpdatePath()));
+            Assert.True(File.Exists(AppPaths.GetSoftwareUpdatePath()));
         }
 
         [Fact]

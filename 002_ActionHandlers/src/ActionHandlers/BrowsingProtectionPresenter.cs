@@ -18,7 +18,7 @@ namespace ActionHandlers
 		EngineHolder, IQueueProcessor
 	{
 		/// <summary>
-		/// Set only by AcceptAndClose; while it is true, SaveOnClose commits nothing.
+		/// Set only by CloseWithoutSaving; while it is true, SaveOnClose commits nothing.
 		/// </summary>
 		private bool formHasClosed;
 
@@ -47,7 +47,7 @@ namespace ActionHandlers
 		/// <summary>
 		/// Closes the form without committing the changes.
 		/// </summary>
-		public void AcceptAndClose()
+		public void CloseWithoutSaving()
 		{
 			this.formHasClosed = true;
 			this.view.FormHasClosing();
@@ -56,7 +56,7 @@ namespace ActionHandlers
 		/// <summary>
 		/// Closes the form.
 		/// </summary>
-		public void CloseWithoutSaving()
+		public void AcceptAndClose()
 		{
 			this.view.FormHasClosing();
 		}

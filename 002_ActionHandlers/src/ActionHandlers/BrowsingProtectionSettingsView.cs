@@ -291,7 +291,7 @@ namespace ActionHandlers
 			try
 			{
 				// SaveOnClose always returns false, so closing is never cancelled. It commits
-				// changed settings unless AcceptAndClose ran first.
+				// changed settings unless CloseWithoutSaving ran first.
 				e.Cancel = this.presenter.SaveOnClose();
 			}
 			finally
@@ -308,7 +308,7 @@ namespace ActionHandlers
 			// The presenter only calls FormHasClosing, which closes the form. OnClosing then runs
 			// SaveOnClose, and because formHasClosed is still false, changed settings are
 			// committed.
-			this.presenter.CloseWithoutSaving();
+			this.presenter.AcceptAndClose();
 		}
 
 		/// <summary>

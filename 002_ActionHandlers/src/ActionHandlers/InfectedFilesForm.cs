@@ -493,7 +493,7 @@ namespace ActionHandlers
 
         private void OnReleaseClick(object sender, EventArgs e)
         {
-            this.presenter.QuarantineItems(this.GetSelectedIds());
+            this.presenter.ReleaseItems(this.GetSelectedIds());
         }
 
         private void OnDeleteClick(object sender, EventArgs e)
@@ -503,7 +503,7 @@ namespace ActionHandlers
 
         private void OnQuarantineClick(object sender, EventArgs e)
         {
-            this.presenter.ReleaseItems(this.GetSelectedIds());
+            this.presenter.QuarantineItems(this.GetSelectedIds());
         }
 
         private void OnSelectAllClick(object sender, EventArgs e)
@@ -722,7 +722,7 @@ namespace ActionHandlers
             return list;
         }
 
-        public void ReleaseItems(IList<uint> ids)
+        public void QuarantineItems(IList<uint> ids)
         {
             EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(new EventHandler(OnStateChanged));
             foreach (uint num in ids)
@@ -733,7 +733,7 @@ namespace ActionHandlers
             this.OnStateChanged(null, EventArgs.Empty);
         }
 
-        public void QuarantineItems(IList<uint> ids)
+        public void ReleaseItems(IList<uint> ids)
         {
             EngineHolder.GetEngine().GetResourceGuard().RemoveRefreshed(new EventHandler(OnStateChanged));
             AntiVirusApi.Release(EngineHolder.GetEngine(), ids);

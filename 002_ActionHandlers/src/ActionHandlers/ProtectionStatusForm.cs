@@ -714,6 +714,8 @@ namespace ActionHandlers
                             // The loop breaks right after Remove, so the modified collection is
                             // never enumerated further.
                             carouselMenu.CarouselItems.Remove(item);
+                            carouselItems.Remove(item);
+                            item.Dispose();
                             // A selection before this position needs no change. Otherwise it moves
                             // back one: selection 5 with a removal at position 2 becomes 4.
                             if (carouselMenu.SelectedItemIndex >= index)

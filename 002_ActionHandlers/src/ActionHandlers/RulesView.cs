@@ -289,6 +289,9 @@ namespace ActionHandlers
 
         private void OnRemoveRuleClick(object sender, EventArgs e)
         {
+            if (listView.FocusedItemIndex == -1) {
+                return;
+            }
             presenter.RemoveRule(listView.Items[listView.FocusedItemIndex].Id);
         }
 
@@ -299,6 +302,9 @@ namespace ActionHandlers
 
         private void OnEditClick(object sender, EventArgs e)
         {
+            if (listView.FocusedItemIndex == -1) {
+                return;
+            }
             presenter.RequestEditRule(listView.Items[listView.FocusedItemIndex].Id);
         }
 

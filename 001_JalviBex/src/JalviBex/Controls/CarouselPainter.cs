@@ -176,6 +176,10 @@ namespace JalviBex.Controls
 		{
 			if ( !disposed )
 			{
+				ReleaseSelectedHandles();
+				ReleaseUnselectedHandles();
+				ReleaseSelectedBorderHandle();
+				ReleaseUnselectedBorderHandle();
 				disposed = true;
 			}
 		}
@@ -460,7 +464,9 @@ namespace JalviBex.Controls
                         dippedBackgroundGraphics.ReleaseHdc(dippedBackgroundHandle);
                     }
 
-                    transparentBrushPtr = NativeGdi.CreatePatternBrush(dippedBackground.GetHbitmap());
+                    IntPtr dippedBackgroundBitmap = dippedBackground.GetHbitmap();
+                    transparentBrushPtr = NativeGdi.CreatePatternBrush(dippedBackgroundBitmap);
+                    NativeGdi.DeleteObject(dippedBackgroundBitmap);
                 }
                 finally
                 {
@@ -514,7 +520,7 @@ namespace JalviBex.Controls
                 }
                 if (disabledSelectedItemBrush == System.IntPtr.Zero)
                 {
-                    disabledSelectedItemBrush = CreateTransparentBrush(selectedItemBackgroundColor);
+                    disabledSelectedItemBrush = NativeGdi.CreateSolidBrush(DpiHelper.ToColorRef(DarkenColor(selectedItemBackgroundColor)));
                 }
             }
             else
@@ -533,7 +539,7 @@ namespace JalviBex.Controls
                 }
                 if (disabledSelectedItemBrush == System.IntPtr.Zero)
                 {
-                    disabledSelectedItemBrush = NativeGdi.CreateSolidBrush(DpiHelper.ToColorRef(selectedItemBackgroundColor));
+                    disabledSelectedItemBrush = NativeGdi.CreateSolidBrush(DpiHelper.ToColorRef(DarkenColor(selectedItemBackgroundColor)));
                 }
             }
         }

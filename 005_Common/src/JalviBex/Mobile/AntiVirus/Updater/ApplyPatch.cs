@@ -791,7 +791,10 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 						pi.lpFile	        = (IntPtr) application;
 
 						// Starts new process
-						ShellInterop.ShellExecuteEx(ref pi);
+						if (ShellInterop.ShellExecuteEx(ref pi) == 0)
+						{
+							throw new UpdaterException(LocalizedText.GetText("M.Error.InstallingSoftwareUpdateFailed"));
+						}
 
 						// Waits process to end
 						Kernel.WaitForSingleObject(pi.hProcess, uint.MaxValue);
@@ -912,7 +915,13 @@ namespace JalviBex.Mobile.AntiVirus.Updater
 			// Database
 			if (updater.DownloadAccepted)
 			{
-				UpdateFiles.StageDownloadedUpdate();
+				if (!UpdateFiles.StageDownloadedUpdate())
+				{
+					throw new UpdaterException(
+						string.Format(
+							LocalizedText.GetCulture(),
+							LocalizedText.GetText("F.Update.VirusDefinitionsUpdateFailed")));
+				}
 				UpdateFiles.ArchiveOldUpdates();
 			}
 			else
